@@ -1,0 +1,8 @@
+namespace Galbenia.Web.Script.UI {
+    /// <summary>
+    /// Normal is the default value.
+    /// </summary>
+    public enum DateEditKind {
+        Normal, Date
+    }
+}

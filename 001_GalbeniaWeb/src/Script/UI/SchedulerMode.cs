@@ -1,0 +1,11 @@
+namespace Galbenia.Web.Script.UI
+{
+    public enum SchedulerMode
+    {
+        /// <summary>
+        /// Day is the default value.
+        /// </summary>
+        Day, Week, Month
+    }
+
+}

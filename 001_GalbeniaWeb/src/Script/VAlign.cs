@@ -1,0 +1,10 @@
+namespace Galbenia.Web.Script {
+    /// <summary>
+    /// Top is the default value.
+    /// </summary>
+    public enum VAlign {
+        Top,
+        Middle,
+        Bottom
+    }
+}

@@ -1,0 +1,8 @@
+using System.Collections.Specialized;
+
+namespace Galbenia.Web.Script
+{
+    public class XmlAttributes : NameValueCollection
+    {
+    }
+}

@@ -1,0 +1,115 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Galbenia.Task;
+using Galbenia.Web.Ajax;
+using Galbenia.Web.Base;
+using Galbenia.Web.Script;
+using D9.BLL;
+using D9.BLL.Auth;
+using D9.BLL.Bill;
+using D9.BLL.Bill.Stock;
+using D9.BLL.Goods;
+using D9.BLL.Login;
+using D9.BLL.Option;
+using D9.BLL.Property;
+using D9.BLL.Replenish;
+using D9.BLL.SysSet;
+using D9.BLL.WxService;
+using D9.Common;
+using D9.Interface.Model;
+using D9.Model;
+using D9.Model.Bill;
+using D9.Model.Bill.Stock;
+using D9.Model.Main;
+using D9.Model.Wx;
+using D9.SQLMapper;
+using StructureMap;
+
+
+namespace D9.Bill.Stock
+{
+  [Galbenia.Web.Script.NeedLogin]   [Pluggable("OtherInBill")] 
+  public partial class OtherInBill : BillPageParent<OtherInBillModel>
+    {
+        public override void Initialize()
+        {
+            base.Initialize();
+        }
+
+        public override BillType GetBillType()
+        {
+            return BillType.OtherInWhsBill;
+        }
+
+        public override Interface.Model.IResultData NewBill()
+        {
+            // A new bill starts with an empty BarCode. The cast expects the base result to be
+            // IResultData<object, object> with an IHashObject payload.
+            var res = base.NewBill();
+            (((IResultData<object, object>)res).Data as IHashObject)["BarCode"] = "";
+            return res;
+        }
+
+        protected override void LoadBill(LoadBillParams billParams)
+        {
+            // Result sets are read by position: 0 header, 1 detail lines, 2 serial numbers. Set 2
+            // is used only when serial-number management is on.
+            billParams.ProcedureName = "UP_PD_QueryInOutWhsBill";
+            billParams.OwnerLoadBilled += data =>
+            {
+                // With no result array the page gets an empty bill object instead of null.
+                if (data.dtArry == null)
+                {
+                    data.BillData = new HashObject();
+                    return;
+                }
+                IHashObject formData = data.dtArry[0].DataTableFirstRowToObject();
+                IHashObject billData = formData == null ? new HashObject() : formData;
+                billData["BillType"] = (int)(this.GetBillType());
+                billData["Details"] = data.dtArry[1].DataTableToObjectList();
+                data.BillData = billData;
+                if (ConfigData.GeteValue(ConfigKey.SNManager, false))
+                {
+                    IHashObjectList snList = data.dtArry[2].DataTableToObjectList();
+                    // Each detail line collects the serials whose BillDID equals its DID, and
+                    // SNQty is their count, 0 when none match.
+                    foreach (IHashObject row in (IHashObjectList)billData["Details"])
+                    {
+                        IHashObjectList newSnList=new HashObjectList();
+                        foreach (IHashObject d in snList)
+                        {
+                            if(Convert.ToInt32(row["DID"])==Convert.ToInt32(d["BillDID"]))
+                            {
+                                IHashObject newRow = new HashObject();
+                                newRow["Serial"] = d["Serial"];
+                                newRow["Remark"] = d["Remark"];
+                                newSnList.Add(newRow);
+                            }
+                        }
+                        row["SNQty"] = newSnList.Count;
+                        row["Serials"] = newSnList; 
+                    }
+
+                }
+            };
+        }
+
+        protected override void BindLimit()
+        {
+            base.BindLimit();
+            // ShowCost from the base is switched off unless the user holds the CostLimit right or
+            // the Edit right. This method never switches it on.
+            var limits = (IDictionary<string, object>)Context["Limits"];
+            var edit = Convert.ToBoolean(limits["Edit"]);
+            var examine = Convert.ToBoolean(limits["CostLimit"]);
+            if ((Convert.ToBoolean(Context["ShowCost"])) && !examine && !edit)
+                Context["ShowCost"] = false;
+        }
+
+        protected override int GetMenuId()
+        {
+            return (int)MenuId.OtherInBill;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+namespace D9.Bill
+{
+    public interface IPageIdentity
+    {
+        string IdentityID();
+        IDictionary<int, int> GetPageConfigID(List<int> pageConfigID);
+    }
+
+    public delegate void LoadBillEventHandler(LoadBilledEventArgs e);
+}

@@ -1,0 +1,64 @@
+using System.Web;
+using Galbenia.Data;
+using Galbenia.Data.SqlClient;
+using StructureMap;
+using Galbenia.Web.Script;
+using D9.Model.BaseInfo;
+using D9.IDAL.BaseInfo;
+using D9.DAL.BaseInfo;
+using Galbenia.Utility;
+using D9.Interface.Model;
+using Galbenia.Web.Script.QueryCondition;
+using D9.DAL;
+using D9.IDAL;
+using D9.Common;
+using D9.Common.Velocity.Pages;
+using Galbenia.Web.Component;
+using D9.Model.Api;
+using D9.DAL.Api;
+
+namespace D9.BLL.Api
+{
+    /// <summary>
+    /// 绑定库存交互
+    /// </summary>
+    [AutoCreateDAL]
+    class CustomerEditBLL : BLLParent<CustomerEditDAL, CustomerRegisterModel>
+    {
+
+        public CustomerEditBLL()
+        {
+
+        }
+
+
+        /// <summary>
+        /// This overload sets ConnectionString, so later database calls go to the given database.
+        /// </summary>
+        public CustomerEditBLL(string connstring)
+        {
+            ConnectionString = connstring;
+        }
+
+        /// <summary>
+        /// 编辑创建账套接口
+        /// </summary>
+        /// <param name="model"></param>
+        /// <param name="result"></param>
+        public void Edit(CustomerRegisterModel model, ref IResultData result)
+        {
+            // The caller's result is overwritten with the DAL's result, or with this fresh one if
+            // the helper body does not run.
+            IResultData dalresult = ObjectFactory.GetInstance<IResultData>();
+            CreateDbHelper(db =>
+            {
+                dalresult = DAL.Edit(model);
+
+            });
+            result = dalresult;
+        }
+
+       
+
+    }
+}

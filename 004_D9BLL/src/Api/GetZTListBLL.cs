@@ -1,0 +1,53 @@
+using System.Web;
+using System.Data;
+using Galbenia.Data;
+using Galbenia.Data.SqlClient;
+using StructureMap;
+using Galbenia.Web.Script;
+using D9.Model.BaseInfo;
+using D9.IDAL.BaseInfo;
+using D9.DAL.BaseInfo;
+using Galbenia.Utility;
+using D9.Interface.Model;
+using Galbenia.Web.Script.QueryCondition;
+using D9.DAL;
+using D9.IDAL;
+using D9.Common;
+using D9.Common.Velocity.Pages;
+using Galbenia.Web.Component;
+using D9.Model.Api;
+using D9.DAL.Api;
+
+namespace D9.BLL.Api
+{
+    /// <summary>
+    /// 绑定用户业务逻辑
+    /// </summary>
+    [AutoCreateDAL]
+    public class GetZTListBLL : BLLParent<GetZTListDAL, ZTModel>
+    {
+
+        public GetZTListBLL()
+        {
+        }
+
+        /// <summary>
+        /// Sets ConnectionString so the list query runs against the given database.
+        /// </summary>
+        public GetZTListBLL(string connstring)
+        {
+            ConnectionString = connstring;
+        }
+
+        public DataTable GetZTList()
+        {
+            // Null is returned unless the DAL assigns the table inside the helper.
+            DataTable listDB = null;
+            CreateDbHelper(db =>
+            {
+                listDB = DAL.GetDbList();
+            });
+            return listDB;
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using StructureMap;
+using D9.Interface;
+using D9.DAL.BaseInfo;
+using D9.DAL;
+using D9.Interface.Model;
+using Galbenia.Web.Script;
+using Galbenia.Web.Script.Converter;
+using Galbenia.Web.Script.QueryCondition;
+using D9.Model.Table;
+using D9.Model.WebPager;
+using D9.Model.BaseInfo;
+using D9.IDAL;
+using Galbenia.Web.Component;
+using D9.Common.Velocity.Pages;
+using Galbenia.Web.SDK.Forms.DataSource;
+
+
+namespace D9.BLL.BaseInfo.BtypeInfo
+{
+    /// <summary>
+    /// 自定义属性类型BLL
+    /// </summary>
+    [PluggableAttribute("CustomBaseTypeBLL")]
+    [AutoCreateDAL]
+    public class CustomBaseTypeBLL : BaseInfoParent<CustomBaseTypeDAL, CustomBaseTypeModel>
+    {
+        public CustomBaseTypeBLL()
+        { }
+
+
+        #region 业务操作
+        /// <summary>
+        /// 增加
+        /// </summary>
+        public override void Add(CustomBaseTypeModel model, ref IResultData result)
+        {
+            // The DAL fills the given result object in place.
+            DAL.SaveData(model, result);
+        }
+
+        /// <summary>
+        /// 删除
+        /// </summary>
+        /// <param name="model"></param>
+        /// <param name="result"></param>
+        public override void Delete(CustomBaseTypeModel model, ref IResultData result)
+        {
+            // The caller's result reference is replaced with the object the DAL returns.
+            result = DAL.Delete(model);
+        }
+        #endregion
+    }
+}

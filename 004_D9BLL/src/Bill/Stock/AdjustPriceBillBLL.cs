@@ -1,0 +1,4 @@
+namespace D9.BLL.Bill.Stock {
+    class AdjustPriceBillBLL {
+    }
+}

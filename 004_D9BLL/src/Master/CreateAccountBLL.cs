@@ -1,0 +1,66 @@
+using Galbenia.Web.Script;
+using D9.Interface.Model;
+using D9.DAL.Master;
+using D9.Model;
+using D9.Interface;
+
+namespace D9.BLL.Master
+{
+    public class CreateAccountBLL : BaseBLLParent
+    {
+        private CreateAccountDAL createaccountDAL;
+
+        public CreateAccountBLL()
+        {
+            this.createaccountDAL = new CreateAccountDAL();
+        }
+
+        public bool DataExists(string dbname)
+        {
+            bool flag = false;
+            using (var db = CreateDB())
+            {
+                flag = CreateAccountDAL.DataExists(db, dbname);
+            }
+            return flag;
+        }
+
+        public bool ExistAccount(string ztname, string ztcode)
+        {
+            bool flag = false;
+            using (var db = CreateDB())
+            {
+                flag = CreateAccountDAL.ExistAccount(db, ztname, ztcode);
+            }
+            return flag;
+        }
+
+        /// <summary>
+        /// 创建账套
+        /// </summary>
+        /// <param name="cmodel"></param>
+        /// <returns></returns>
+        public IResultData CreateAccount(D9.Model.D9AccountModel cmodel, string DBPath, string bakPath)
+        {
+            using (var db = CreateDB())
+            {
+                IResultData model = new ResultData();
+                return CreateAccountDAL.CreateAccount(db, cmodel, DBPath, bakPath, MasterSessionManager.GetMasterID);
+            }
+        }
+
+        /// <summary>
+        /// 修改客户信息
+        /// </summary>
+        /// <param name="model"></param>
+        /// <returns></returns>
+        public IResultData EditAccount(D9.Model.D9AccountModel model)
+        {
+            using (var db = CreateDB())
+            {
+                IResultData result = new ResultData();
+                return CreateAccountDAL.EditAccount(db, model);
+            }
+        }
+    }
+}

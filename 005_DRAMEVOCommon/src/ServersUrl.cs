@@ -1,0 +1,14 @@
+namespace DRAMEVO.Common
+{
+    public class ServersUrl
+    {
+        public const string AgentSystemUrl = "http://agent5.example/api/";
+        public const string AgentSystemUrl_SandBox = "http://demo5.agent.example/api/";
+
+        public static string GetUrl()
+        {
+            string url = AgentSystemUrl_SandBox;
+            return url;
+        }
+    }
+}

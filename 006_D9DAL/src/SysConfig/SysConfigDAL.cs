@@ -1,0 +1,36 @@
+using Galbenia.Web.Script;
+using System.Linq;
+using D9.Interface.SysConfig;
+using D9.Interface.Model;
+using D9.Model.Order;
+using D9.Model.SysSet;
+using D9.Model.SysModel;
+using D9.Model;
+using StructureMap;
+using D9.Common;
+using Galbenia.Utility;
+using ICSharpCode.SharpZipLib.Zip;
+using D9.Model.SysConfig;
+
+namespace D9.DAL.SysConfig
+{
+    public class SysConfigDAL : DALParent
+    {
+        /// <summary>
+        /// Returns the first matching cfgvalue as text, or an empty string when no row matches the
+        /// name.
+        /// </summary>
+        public string GetSS_OtherCfgValue(string CfgName)
+        {
+            string result = "";
+            string sql = @"select top 1 cfgvalue from SS_OtherCfg where cfgname=@cfgname";
+            Db.AddParameter("@cfgname", CfgName);
+            IHashObject hash= Db.SelectFirstRow(sql);
+            if(hash.Count>0)
+            {
+                result=hash["cfgvalue"].ToString();
+            }
+            return result;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+namespace D9.Model.Bill.Accounts
+{
+    /// <summary>
+    /// 描述：转账单结算方式明细
+    /// 创建时间：2014-01-04
+    /// </summary>
+    public class TransfersBillDetail : MoneyBillDetail
+    {
+        /// <summary>
+        /// One account line of the transfer bill.
+        /// </summary>
+        public int FinanceID = default(int);
+
+        public string FinanceName = "";
+
+        public decimal Total = default(decimal);
+
+        public string Remark = "";
+    }
+}
