@@ -15,3 +15,19 @@ int SuperCheck(void)
 {
     return 0;
 }
+
+/* Encrypt(void *buffer, int length): the dongle holds the cipher; without it nothing is encrypted. */
+int Encrypt(void *buffer, int length)
+{
+    (void)buffer;
+    (void)length;
+    return 0;
+}
+
+/* Decrypt(void *buffer, int length): likewise nothing is decrypted. */
+int Decrypt(void *buffer, int length)
+{
+    (void)buffer;
+    (void)length;
+    return 0;
+}
