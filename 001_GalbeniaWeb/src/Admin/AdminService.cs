@@ -3,16 +3,9 @@ namespace Galbenia.Web.Admin {
   using System.Web;
   using System.Web.Security;
   using Galbenia;
-  using Galbenia.Content;
   using Galbenia.Configuration;
   using Galbenia.Collections;
-  using Galbenia.Data;
-  using Galbenia.Data.Services;
-  using Galbenia.Data.Common;
-  using Galbenia.EntLib;
   using Galbenia.Logging;
-  using Galbenia.Logging.Entries;
-  using Galbenia.Utility;
   using Galbenia.Web.UI;
   using Galbenia.Web.Ajax;
   using Galbenia.Web.Common;

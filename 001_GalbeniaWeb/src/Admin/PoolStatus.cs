@@ -9,7 +9,6 @@ using Galbenia.Web.Common;
 using Galbenia.Web.Handlers;
 using Galbenia.Web.Script;
 
-using FirebirdSql.Data.FirebirdClient;
 
 using MySql.Data.MySqlClient;
 

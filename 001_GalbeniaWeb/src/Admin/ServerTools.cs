@@ -6,7 +6,6 @@ using System.Web.UI;
 using Galbenia.Common;
 using Galbenia.Web.Common;
 using Galbenia.Web.Ajax;
-using Galbenia.Collection;
 
 namespace Galbenia.Web.Admin
 {

@@ -6,12 +6,7 @@ using System.Collections;
 
 using Galbenia.Common;
 using Galbenia.Web.Configuration;
-using Galbenia.Collection;
 using Galbenia.Configuration;
-using Galbenia.Data;
-using Galbenia.DbAccess;
-using Galbenia.ORM;
-using Galbenia.Utility;
 using Galbenia.Web.DbAccess;
 using Galbenia.Logging;
 #endregion

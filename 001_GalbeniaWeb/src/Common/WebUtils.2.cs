@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 using System.Web;
 using System.Web.UI;
 using System.Reflection;
-using Galbenia.Cryptography;
 using Galbenia.Logging;
 using Galbenia.Web.Script;
 using System.Text.RegularExpressions;

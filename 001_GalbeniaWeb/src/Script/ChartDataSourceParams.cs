@@ -1,8 +1,6 @@
 using System;
 using System.Web.UI;
 using Galbenia;
-using Galbenia.IO;
-using Galbenia.Resources;
 using Galbenia.Web.Common;
 
 namespace Galbenia.Web.Script {

@@ -6,18 +6,12 @@ using System.Web;
 using Galbenia.Web.Script.UI;
 using Galbenia.Web.Script.Content;
 using Galbenia.Web.Script.Internal;
-using Galbenia.Utility;
 using System.Web.SessionState;
-using Galbenia.Data;
-using Galbenia.Data.ORM;
 using Galbenia.Web.ORM;
 using Galbenia.Web.Validation;
 using Galbenia.Web.Security;
 using System.Web.Security;
 using Galbenia.Web.ServiceContract;
-using Galbenia.Reporting;
-using Galbenia.Reporting.Data.InputModifying;
-using Galbenia.Reporting.WebUI;
 
 namespace Galbenia.Web.Script {
     /// <summary>

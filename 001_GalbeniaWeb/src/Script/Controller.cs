@@ -9,7 +9,6 @@ using Galbenia.Logging;
 using Galbenia.Web.Common;
 using Galbenia.Web.UI.Report;
 using System.Globalization;
-using Galbenia.Data;
 
 namespace Galbenia.Web.Script
 {

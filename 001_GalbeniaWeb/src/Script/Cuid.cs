@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Galbenia.Json.Converter;
 using System.Diagnostics;
 using System.IO;
 using System.Web;
@@ -9,7 +8,6 @@ using Galbenia.Logging;
 using Galbenia.Common;
 using Galbenia.Configuration;
 using System.Text.RegularExpressions;
-using Galbenia.Data;
 using System.Management;
 using System.Runtime.InteropServices;
 

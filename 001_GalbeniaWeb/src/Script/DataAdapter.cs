@@ -1,6 +1,5 @@
 namespace Galbenia.Web.Script {
     using System.Collections.Generic;
-    using Galbenia.Utility;
     using Galbenia.Web.Script.Serialization;
 
     /// <summary>

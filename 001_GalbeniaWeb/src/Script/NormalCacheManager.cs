@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Threading;
 using System.Web;
 using Galbenia.Configuration;
-using Galbenia.Data;
 using System.Data;
 using Galbenia.Logging;
 using Galbenia.Web.Script.Internal;

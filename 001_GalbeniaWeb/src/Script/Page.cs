@@ -2,7 +2,6 @@ namespace Galbenia.Web.Script
 {
     using System.Collections.Generic;
 	using System.Reflection;
-	using Galbenia.Text;
 	using Galbenia.Web.Script;
 	using Galbenia.Web.UI.Collection;
 	using Galbenia.Web.Handlers;

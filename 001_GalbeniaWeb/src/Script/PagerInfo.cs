@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Web;
 using System.Web.SessionState;
 
-using Galbenia.Data;
-using Galbenia.Validation;
 using Galbenia.Web.Script.UI;
 using Newtonsoft.Json.Linq;
 using Galbenia.Web.Common;

@@ -7,7 +7,6 @@ namespace Galbenia.Web.Script {
   using System.Web.SessionState;
   using System.Web.UI;
   using Galbenia.Configuration;
-  using Galbenia.Utility;
   using Galbenia.Web.UI;
   using Galbenia.Web.Script.Serialization;
   using Galbenia.Web.Script.UI;

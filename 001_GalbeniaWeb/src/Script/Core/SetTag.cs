@@ -2,8 +2,6 @@ using System.Collections;
 using System.Web;
 using System.Web.UI;
 
-using Galbenia.IO;
-using Galbenia.Script.Core;
 using Galbenia.Web.Script.Internal;
 
 namespace Galbenia.Web.Script.Core {

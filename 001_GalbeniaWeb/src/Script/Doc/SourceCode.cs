@@ -1,7 +1,6 @@
 using System;
 
 using Galbenia.Common;
-using Galbenia.IO;
 
 
 namespace Galbenia.Web.Script.Doc

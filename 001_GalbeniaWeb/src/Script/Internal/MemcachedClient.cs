@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Galbenia.Data;
-using Galbenia.DbAccess;
-using Galbenia.ORM;
-using Galbenia.Utility;
 using Galbenia.Web.Common;
 using Galbenia.Web.Configuration;
 using Galbenia.Web.ORM;

@@ -5,7 +5,6 @@ using System.Web.UI;
 using Galbenia.Common;
 using Galbenia.Expressions;
 using Galbenia.Logging;
-using Galbenia.Resources;
 using Galbenia.Web.Common;
 
 namespace Galbenia.Web.Script.Internal {

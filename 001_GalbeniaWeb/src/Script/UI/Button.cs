@@ -1,7 +1,6 @@
 namespace Galbenia.Web.Script.UI
 {
 	using System;
-	using Galbenia.Text;
 
     /// <summary>
     /// Declares Report as an allowed child type under the type name "Action".

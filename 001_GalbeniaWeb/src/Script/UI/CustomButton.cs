@@ -1,6 +1,5 @@
 namespace Galbenia.Web.Script.UI
 {
-	using Galbenia.Text;
 
     /// <summary>
     /// 网页控件页面对象模型的标准类型。

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Galbenia.Data;
 using Galbenia.Web.Validation;
 using Galbenia.Web.Validation.Validators;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Galbenia.Collection;
 namespace Galbenia.Web.Script.UI
 {
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Web;
 using System.Collections.Generic;
 using Galbenia.Web.Ajax;
-using Galbenia.Soa.Common;
 
 namespace Galbenia.Web.Script.UI
 {

@@ -1,10 +1,8 @@
 namespace Galbenia.Web.UI.Report
 {
     using Galbenia.Web.Script;
-    using Galbenia.DataAccess;
     using System.Data.SqlClient;
     using System.Web;
-    using Galbenia.Text;
 
     public class Report : Page
     {

@@ -3,12 +3,8 @@ namespace Galbenia.Web.UI.Report {
   using System.Data;
   using System.Web;
   using Galbenia;
-  using Galbenia.Content;
   using Galbenia.Configuration;
   using Galbenia.Collections;
-  using Galbenia.Data;
-  using Galbenia.Data.Services;  
-  using Galbenia.Data.Common;
   using Galbenia.Web.UI;
   using Galbenia.Web.Script;
   using Galbenia.Web.Services;

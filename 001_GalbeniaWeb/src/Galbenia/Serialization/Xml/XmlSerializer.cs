@@ -5,7 +5,9 @@ using System.IO;
 using System.Text;
 using System.Reflection;
 using System.Xml;
+using System.ComponentModel;
 using Galbenia.Common;
+using Galbenia.Web.Validation.Validators;
 
 namespace Galbenia.Serialization.Xml {
     /// <summary>
