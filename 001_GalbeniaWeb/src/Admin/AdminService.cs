@@ -16,16 +16,8 @@ namespace Galbenia.Web.Admin {
   using Galbenia.Web.UI;
   using Galbenia.Web.Ajax;
   using Galbenia.Web.Common;
-  using Galbenia.Web.Data;
   using Galbenia.Web.ORM;
-  using Galbenia.Web.Report;
-  using Galbenia.Web.Security;
-  using Galbenia.Web.Services;
-  using Galbenia.Web.Site.Common;
-  using Galbenia.Web.Site.Data;
   using Galbenia.Web.Script;
-  using Galbenia.Web.Upload;
-  using Galbenia.Web.UserAdmin;
 
   public class AdminService : WebService {
     [WebMethod(ReadOnlySession=false)]

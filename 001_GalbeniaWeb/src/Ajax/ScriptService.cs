@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using System.Web;
 
-using Galbenia.Web.Handler;
 
 namespace Galbenia.Web.Ajax
 {

@@ -12,7 +12,6 @@ using Galbenia.Data;
 using Galbenia.DbAccess;
 using Galbenia.ORM;
 using Galbenia.Utility;
-using Galbenia.Web.DbAccess;
 using Galbenia.Logging;
 #endregion
 

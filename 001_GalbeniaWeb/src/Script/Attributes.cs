@@ -2,7 +2,6 @@ using System;
 using System.Web.UI;
 using Galbenia.Expressions;
 using Galbenia.Web.Common;
-using Galbenia.Web.Controls;
 using Galbenia.Web.Script;
 
 namespace Galbenia.Web.Script

@@ -1,4 +1,5 @@
 using System;
+using Galbenia.Web.Validation;
 
 namespace Galbenia.Web.Script
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Specialized;
 using System.Text;
+using Galbenia.Web.Validation;
 
 namespace Galbenia.Web.Script
 {

@@ -1,7 +1,6 @@
 namespace Galbenia.Web.Script {
     using System.Collections.Generic;
     using Galbenia.Utility;
-    using Galbenia.Web.Script.Serialization;
 
     /// <summary>
     /// Base for handlers of client edits. Init must run before ConvertToType, because the converter

@@ -12,7 +12,6 @@ using Newtonsoft.Json;
 using Galbenia.Web.UI;
 using System.Text.RegularExpressions;
 using Galbenia.Web.Script.Actions;
-using Galbenia.Web.Script.Data;
 using Galbenia.Web.Ajax;
 using System.Collections;
 using Galbenia.Web.Script.UI;

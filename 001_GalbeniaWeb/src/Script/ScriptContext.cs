@@ -11,7 +11,6 @@ using Galbenia.Expressions;
 using Galbenia.Web.Common;
 using Galbenia.Web.Configuration;
 using Galbenia.Web.Handlers;
-using Galbenia.Web.Properties;
 using Galbenia.Web.Validation;
 using Galbenia.Web.Validation.Validators;
 

@@ -6,10 +6,8 @@ using Galbenia.Data;
 using Galbenia.Data.ORM;
 using Galbenia.Utility;
 using System.Web.Security;
-using Galbenia.Web.ServiceContract;
 using Galbenia.Web.Script.UI;
 using Galbenia.Web.Validation;
-using Galbenia.Web.Security;
 using Galbenia.Web.Ajax;
 using Galbenia.Web.Script.Internal;
 

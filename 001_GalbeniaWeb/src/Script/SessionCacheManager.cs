@@ -4,7 +4,6 @@ using System.Text;
 using System.Web;
 using System.Web.SessionState;
 
-using Galbenia.Web.Script.Serialization;
 using System.Data;
 
 using System.Web.Caching;

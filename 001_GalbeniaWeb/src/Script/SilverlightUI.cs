@@ -9,7 +9,6 @@ namespace Galbenia.Web.Script {
   using Galbenia.Configuration;
   using Galbenia.Utility;
   using Galbenia.Web.UI;
-  using Galbenia.Web.Script.Serialization;
   using Galbenia.Web.Script.UI;
   using Galbenia.Web.Common;
 

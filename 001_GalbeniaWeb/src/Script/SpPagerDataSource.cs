@@ -2,7 +2,6 @@ namespace Galbenia.Web.Script
 {
     using System;
     using System.Data;
-    using Galbenia.Web.Script.Expressions;
 
     /// <summary>
     /// SpPagerDataSource抽象基类

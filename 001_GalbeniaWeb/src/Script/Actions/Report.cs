@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Galbenia.Web.Common;
-using Galbenia.Web.Data;
 using Galbenia.Web.Script.UI;
 using System.Web.SessionState;
 using System.Web;

@@ -3,7 +3,6 @@ using System.Web;
 using System.Web.UI;
 using Galbenia.Web.Common;
 using Galbenia.Web.Html;
-using Galbenia.Web.Html.Reports;
 using Galbenia.Common;
 
 namespace Galbenia.Web.Script.Content

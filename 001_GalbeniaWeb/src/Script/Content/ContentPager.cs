@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 using Galbenia.Web.Script;
 using Galbenia.Web.Script.UI;
-using Galbenia.Web.Data;
-using Galbenia.Web.Collections;
 using Galbenia.Web.Common;
 using Galbenia.Web.Ajax;
 using Galbenia.Web.Html;

@@ -65,7 +65,7 @@ namespace Galbenia.Web.Script.Content
 		{
 			private ITag tag;
 
-			void IScriptInterceptor.DoTag(HtmlTextWriter writer, Galbenia.Web.Script.Internal.ITag tag)
+			void IScriptInterceptor.DoTag(HtmlTextWriter writer, ITag tag)
 			{
 				this.tag = tag;
 			}

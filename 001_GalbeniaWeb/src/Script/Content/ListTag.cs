@@ -5,7 +5,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Galbenia.Web.Html;
 using Galbenia.Web.Script.UI;
-using Galbenia.Web.Script.Serialization;
 
 namespace Galbenia.Web.Script.Content {
 	[ChildType(typeof(LinkCommandParam), TypeName = "LinkCommandControl")]

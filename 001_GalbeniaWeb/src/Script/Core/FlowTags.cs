@@ -1,4 +1,3 @@
-using Galbenia.Web.Script.Resource;
 
 
 namespace Galbenia.Web.Script.Core

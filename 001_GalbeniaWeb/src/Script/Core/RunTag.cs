@@ -47,7 +47,7 @@ namespace Galbenia.Web.Script.Core
 
 		#region DoTag
 
-		public override void DoTag(System.Web.UI.HtmlTextWriter writer)
+		public override void DoTag(HtmlTextWriter writer)
 		{
 			// An invisible tag writes nothing and skips the Url checks below.
 			if (!this.visible)
@@ -83,14 +83,14 @@ namespace Galbenia.Web.Script.Core
 				response.End();
 			}
 
-			Internal.IScript script = ScriptHandler.CompileScript(newContext);
+			IScript script = ScriptHandler.CompileScript(newContext);
 			((Internal.TagScript)script).Run(newContext, writer, new RunTagInterceptor(this.Parent));
 		}
 
 		private class RunTagInterceptor : Internal.IScriptInterceptor
 		{
-			private Core.ITag parent;
-			public RunTagInterceptor(Core.ITag parent)
+			private ITag parent;
+			public RunTagInterceptor(ITag parent)
 			{
 				this.parent = parent;
 			}
@@ -101,7 +101,7 @@ namespace Galbenia.Web.Script.Core
 			/// Each tag the script hands over gets this RunTag's parent before it runs, so the
 			/// output nests where the RunTag stands.
 			/// </summary>
-			public void DoTag(System.Web.UI.HtmlTextWriter writer, Core.ITag tag)
+			public void DoTag(HtmlTextWriter writer, ITag tag)
 			{
 				tag.Parent = this.parent;
 				tag.DoTag(writer);

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Web.UI;
 using System.Web;
 using Galbenia.Web.Ajax;
-using Galbenia.Web.Globalization;
 using Galbenia.Configuration;
 using Galbenia.Logging;
 

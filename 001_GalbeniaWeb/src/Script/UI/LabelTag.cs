@@ -54,7 +54,7 @@ namespace Galbenia.Web.Script.UI
 			AddScriptProperty("isMemo", isMemo, false);
 		}
 
-		protected override void BeginRender(Html.HtmlTextWriter writer)
+		protected override void BeginRender(HtmlTextWriter writer)
 		{
 			base.BeginRender(writer);
 			// A label caption, block display or a layout group parent needs a div; otherwise an
@@ -69,7 +69,7 @@ namespace Galbenia.Web.Script.UI
 			}
 		}
 
-		protected override void EndRender(Html.HtmlTextWriter writer)
+		protected override void EndRender(HtmlTextWriter writer)
 		{
 			if (!string.IsNullOrEmpty(onDblClick))
 			{

@@ -1,5 +1,4 @@
 using Galbenia.Web.Common;
-using Galbenia.Web.Data;
 
 namespace Galbenia.Web.Script.UI {
     /// <summary>

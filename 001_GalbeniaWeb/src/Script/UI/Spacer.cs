@@ -1,4 +1,3 @@
-using Galbenia.Web.Script.Client;
 using Galbenia.Web.Script;
 
 namespace Galbenia.Web.Script.UI

@@ -31,14 +31,14 @@ namespace Galbenia.Web.Script.UI
 			this.AddScriptProperty("text", GetText());
 		}
 
-		protected override void BeginRender(Html.HtmlTextWriter writer)
+		protected override void BeginRender(HtmlTextWriter writer)
 		{
 			base.BeginRender(writer);
 			// An input is rendered so that the text can be selected on the page.
 			writer.WriteBeginInput();
 		}
 
-		protected override void EndRender(Html.HtmlTextWriter writer)
+		protected override void EndRender(HtmlTextWriter writer)
 		{
 			base.EndRender(writer);
 			writer.WriteTypeAttribute("text");

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 
 using Galbenia.Web.Script;
-using Galbenia.Web.Script.Forms;
-using Galbenia.Web.Script.Builder;
-using Galbenia.Web.Collection;
-using Galbenia.Web.Data;
 using Galbenia.Web.Common;
 using Galbenia.Web.Ajax;
 

@@ -11,9 +11,6 @@ namespace Galbenia.Web.UI.Report {
   using Galbenia.Data.Common;
   using Galbenia.Web.UI;
   using Galbenia.Web.Script;
-  using Galbenia.Web.Services;
-  using Galbenia.Web.Site.Common;
-  using Galbenia.Web.Site.Data;
   using System.Web.Security;
 
 public class Setup : Page {

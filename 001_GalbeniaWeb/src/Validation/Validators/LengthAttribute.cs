@@ -1,6 +1,5 @@
 using System;
 using Galbenia.Configuration;
-using Galbenia.Web.Resources;
 using Galbenia.Web.Script;
 
 namespace Galbenia.Web.Validation.Validators
