@@ -7,7 +7,6 @@ using System.Collections;
 using Galbenia.Common;
 using Galbenia.Web.Configuration;
 using Galbenia.Configuration;
-using Galbenia.Web.DbAccess;
 using Galbenia.Logging;
 #endregion
 

@@ -9,9 +9,7 @@ using Galbenia.Web.Script.Internal;
 using System.Web.SessionState;
 using Galbenia.Web.ORM;
 using Galbenia.Web.Validation;
-using Galbenia.Web.Security;
 using System.Web.Security;
-using Galbenia.Web.ServiceContract;
 
 namespace Galbenia.Web.Script {
     /// <summary>

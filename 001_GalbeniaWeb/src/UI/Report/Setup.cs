@@ -7,9 +7,6 @@ namespace Galbenia.Web.UI.Report {
   using Galbenia.Collections;
   using Galbenia.Web.UI;
   using Galbenia.Web.Script;
-  using Galbenia.Web.Services;
-  using Galbenia.Web.Site.Common;
-  using Galbenia.Web.Site.Data;
   using System.Web.Security;
 
 public class Setup : Page {
