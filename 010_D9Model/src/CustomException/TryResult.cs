@@ -1,4 +1,3 @@
-using Galbenia.Core;
 using D9.Interface.Model;
 using StructureMap;
 using System;
