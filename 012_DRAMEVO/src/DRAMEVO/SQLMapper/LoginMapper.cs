@@ -1,11 +1,10 @@
-using DRAMEVO.Ado;
-using DRAMEVO.Model;
+using D9.Model;
 using Dapper;
 using System;
 using System.Data;
 using System.Linq;
 
-namespace DRAMEVO.SQLMapper
+namespace D9.SQLMapper
 {
     public class LoginMapper:BaseMapper
     {

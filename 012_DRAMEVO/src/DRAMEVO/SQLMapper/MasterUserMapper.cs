@@ -1,7 +1,8 @@
 using System.Data;
-using DRAMEVO.Model;
+using Dapper;
+using D9.Model;
 
-namespace DRAMEVO.SQLMapper
+namespace D9.SQLMapper
 {
     public class MasterUserMapper:BaseMapper
     {

@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using DRAMEVO.Model.D9Master;
-using DRAMEVO.Model;
+using Dapper;
+using D9.Model.D9Master;
+using D9.Model;
 
-namespace DRAMEVO.SQLMapper
+namespace D9.SQLMapper
 {
     public class ServersRegistMapper:BaseMapper
     {
