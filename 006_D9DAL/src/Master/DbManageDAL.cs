@@ -8,11 +8,9 @@ using System.Data.SqlClient;
 using Galbenia.Web;
 using Galbenia.Web.Script;
 using Galbenia.Utility;
-using D9.Common.Helper;
 using D9.Model;
 using FX.Encrypt;
 using D9.Common;
-using ApiUtils;
 using Galbenia.Task;
 namespace D9.DAL.Master
 {

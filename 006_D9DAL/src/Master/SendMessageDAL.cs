@@ -4,13 +4,10 @@ using Galbenia.Web;
 using Galbenia.Web.Script;
 using StructureMap;
 using Dapper;
-using D9.DAL.Helper;
-using D9.Common.Helper;
 using D9.Model.D9Master;
 using D9.Common;
 using FX.Encrypt;
 using D9.Cache;
-using D9.Common.Security;
 using Galbenia.Utility;
 using Galbenia.Task;
 

@@ -114,10 +114,9 @@ namespace D9.Common
         /// <param name="dbName">数据库名</param>
         public static string GetConnection(string dbName)
         {
-            string serverConnection = GetServerConnection();
             if (string.IsNullOrWhiteSpace(dbName))
             {
-                return serverConnection;
+                return GetServerConnection();
             }
             dbName = dbName.Trim();
             if (dbName.IndexOf('=') >= 0)
@@ -132,7 +131,7 @@ namespace D9.Common
                     return item.ConnectionString;
                 }
             }
-            SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(serverConnection);
+            SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(GetServerConnection());
             builder.InitialCatalog = dbName;
             return builder.ConnectionString;
         }

@@ -2,14 +2,14 @@ using System;
 using System.Linq;
 using System.Data;
 using Galbenia.Task;
-using DRAMEVO.Model;
+using D9.Model;
 using Galbenia;
 using Galbenia.Tasks;
 using System.Data.SqlClient;
 using Galbenia.Web.Mvc.ModelBinder;
-using DRAMEVO.Interface.Model;
+using D9.Interface.Model;
 using Galbenia.Web.Script;
-namespace DRAMEVO.DAL.BaseInfo.Attachment
+namespace D9.DAL.BaseInfo.Attachment
 {
     /// <summary>
     /// 附件上传DAL

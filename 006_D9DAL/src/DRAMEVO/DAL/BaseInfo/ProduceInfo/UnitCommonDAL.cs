@@ -1,15 +1,15 @@
 using System;
 using System.Linq;
-using DRAMEVO.Model;
+using D9.Model;
 using System.Data;
-using DRAMEVO.Model.Bill;
-using DRAMEVO.Model.BaseInfo;
+using D9.Model.Bill;
+using D9.Model.BaseInfo;
 using System.Data.SqlClient;
 using Galbenia.Web.Script;
 using Galbenia.Task;
 using Galbenia;
 
-namespace DRAMEVO.DAL.BaseInfo.ProduceInfo
+namespace D9.DAL.BaseInfo.ProduceInfo
 {
     /// <summary>
     ///DescriptionofUnitCommonDAL

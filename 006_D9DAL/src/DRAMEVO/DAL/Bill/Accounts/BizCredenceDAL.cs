@@ -2,18 +2,18 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Data;
-using DRAMEVO.Model.Bill.Accounts;
+using D9.Model.Bill.Accounts;
 using Galbenia.Task;
 using System.Data.SqlClient;
-using DRAMEVO.Model.Bill;
+using D9.Model.Bill;
 using Galbenia;
 using Galbenia.Web.Script;
 using Galbenia.Web;
 using Galbenia.Web.Mvc;
 using Galbenia.Web.Mvc.Context;
-using DRAMEVO.DAL;
+using D9.DAL;
 
-namespace DRAMEVO.DAL.Bill.Accounts
+namespace D9.DAL.Bill.Accounts
 {
     /// <summary>
     ///DescriptionofBizCredenceDAL
