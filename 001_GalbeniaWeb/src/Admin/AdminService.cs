@@ -3,29 +3,14 @@ namespace Galbenia.Web.Admin {
   using System.Web;
   using System.Web.Security;
   using Galbenia;
-  using Galbenia.Content;
   using Galbenia.Configuration;
   using Galbenia.Collections;
-  using Galbenia.Data;
-  using Galbenia.Data.Services;
-  using Galbenia.Data.Common;
-  using Galbenia.EntLib;
   using Galbenia.Logging;
-  using Galbenia.Logging.Entries;
-  using Galbenia.Utility;
   using Galbenia.Web.UI;
   using Galbenia.Web.Ajax;
   using Galbenia.Web.Common;
-  using Galbenia.Web.Data;
   using Galbenia.Web.ORM;
-  using Galbenia.Web.Report;
-  using Galbenia.Web.Security;
-  using Galbenia.Web.Services;
-  using Galbenia.Web.Site.Common;
-  using Galbenia.Web.Site.Data;
   using Galbenia.Web.Script;
-  using Galbenia.Web.Upload;
-  using Galbenia.Web.UserAdmin;
 
   public class AdminService : WebService {
     [WebMethod(ReadOnlySession=false)]
