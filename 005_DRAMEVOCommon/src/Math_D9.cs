@@ -4,7 +4,6 @@ using Galbenia.Common;
 using DRAMEVO.Common;
 using DRAMEVO;
 using System.Web.UI.WebControls;
-using Galbenia.Data;
 
 namespace DRAMEVO.Common
 {
