@@ -27,7 +27,7 @@ namespace GarveVio
         {
             Dictionary<string, object> request = new Dictionary<string, object>();
             request.Add("dogNumber", data.GetValue<string>("dognumber", ""));
-            request.Add("registerCode", data.GetValue<string>("registercode", ""));
+            request.Add("registerCode", data.GetValue<string>("registerCode", ""));
             request.Add("version", productName);
             request.Add("uuid", AppUtils.GetHardWareInfoHash());
             request.Add("wsd", wsd);

@@ -14,7 +14,8 @@ namespace D9VM
             /// 在站点SiteName的应用程序entityName下创建应用程序newEntityName，物理路径为path，
             /// 并为其新建同名的应用程序池(集成管道)。
             /// 同名应用程序池已存在时直接返回poolExist，不再创建目录；
-            /// 目录已存在时返回entityExist；entityName不存在时只建池，返回success。
+            /// 目录已存在时返回entityExist；entityName不存在时只建池，返回success；
+            /// 站点不存在时抛出ArgumentException。
             /// </summary>
             public static returnValue createVirtualDirectory(string SiteName, string entityName, string newEntityName, string path)
             {
