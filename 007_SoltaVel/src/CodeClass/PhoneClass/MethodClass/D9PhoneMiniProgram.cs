@@ -1,6 +1,5 @@
 using SoltaVel.Common;
 using SoltaVel.DBManager;
-using SoltaVel.DBManager.AccessModel;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,6 +1,4 @@
 using SoltaVel.DBManager;
-using SoltaVel.FilterClass;
-using D9Services.Common;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -4,10 +4,8 @@ using System.Linq;
 using System.Net.Http;
 using System.Web;
 using SoltaVel.DBManager;
-using SoltaVel.IClass;
 using D9Phone.DBManager.Helper;
 using Newtonsoft.Json;
-using SoltaVel.BaseCode.Atom;
 using System.Text;
 using System.Data.SqlClient;
 

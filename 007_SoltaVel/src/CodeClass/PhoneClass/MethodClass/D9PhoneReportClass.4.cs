@@ -5,7 +5,6 @@ using System.Net.Http;
 using System.Text;
 using System.Web;
 using Newtonsoft.Json;
-using SoltaVel.CodeClass.MethodClass;
 using SoltaVel.DBManager;
 
 namespace SoltaVel.CodeClass.PhoneClass.MethodClass

@@ -1,0 +1,88 @@
+// Stand-in for SQL Server: a command that records itself in CommandLog when run and answers
+// with no rows (no result columns, nothing affected, a null scalar).
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Linq;
+
+namespace SqlServerStub
+{
+    public sealed class StubCommand : DbCommand
+    {
+        private readonly StubParameterCollection parameters = new StubParameterCollection();
+
+        public override string CommandText { get; set; }
+        public override int CommandTimeout { get; set; }
+        public override CommandType CommandType { get; set; } = CommandType.Text;
+        public override bool DesignTimeVisible { get; set; }
+        public override UpdateRowSource UpdatedRowSource { get; set; }
+        protected override DbConnection DbConnection { get; set; }
+        protected override DbTransaction DbTransaction { get; set; }
+
+        protected override DbParameterCollection DbParameterCollection
+        {
+            get { return parameters; }
+        }
+
+        public override void Cancel()
+        {
+        }
+
+        public override void Prepare()
+        {
+        }
+
+        protected override DbParameter CreateDbParameter()
+        {
+            return new StubParameter();
+        }
+
+        public override int ExecuteNonQuery()
+        {
+            Record();
+            return 0;
+        }
+
+        public override object ExecuteScalar()
+        {
+            Record();
+            return null;
+        }
+
+        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
+        {
+            Record();
+            return new StubDataReader();
+        }
+
+        private void Record()
+        {
+            CommandLog.Add(new RecordedCommand
+            {
+                ConnectionString = Connection == null ? null : Connection.ConnectionString,
+                CommandText = CommandText,
+                CommandType = CommandType,
+                Parameters = parameters.Cast<DbParameter>()
+                    .Select(p => new KeyValuePair<string, object>(p.ParameterName, p.Value))
+                    .ToList()
+            });
+        }
+    }
+
+    public sealed class StubParameter : DbParameter
+    {
+        public override DbType DbType { get; set; } = DbType.String;
+        public override ParameterDirection Direction { get; set; } = ParameterDirection.Input;
+        public override bool IsNullable { get; set; }
+        public override string ParameterName { get; set; }
+        public override int Size { get; set; }
+        public override string SourceColumn { get; set; }
+        public override bool SourceColumnNullMapping { get; set; }
+        public override object Value { get; set; }
+
+        public override void ResetDbType()
+        {
+            DbType = DbType.String;
+        }
+    }
+}

@@ -1,0 +1,70 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using SoltaVel.CodeClass.PhoneClass.MethodClass;
+using SqlServerStub;
+using Xunit;
+
+namespace D9.Tests.SoltaVel
+{
+    public class D9PhoneReportClassTests
+    {
+        private static RecordedCommand[] Run(System.Action<D9PhoneReportClass> call)
+        {
+            CommandLog.Clear();
+            call(new D9PhoneReportClass());
+            return CommandLog.Commands.ToArray();
+        }
+
+        [Fact]
+        public void BillHead_GoodsBillDraft_ReadsSplitPaymentsOfItsBillTypeFirst()
+        {
+            var commands = Run(r => r.GetBillReportOfBillHead(JObject.Parse("{DbName:'D9Data',BillNumberID:'7',BillType:'Buy',IsBusiness:'Woolaudit'}")));
+
+            Assert.Equal(2, commands.Length);
+            Assert.Contains("PD_MulAccounts", commands[0].CommandText);
+            Assert.Contains("BillTypeID = 101", commands[0].CommandText);
+            Assert.Contains("from PD_PchBill a", commands[1].CommandText);
+            Assert.Contains("a.IsDraft='1'", commands[1].CommandText);
+        }
+
+        [Fact]
+        public void BillHead_SaleOrder_SumsPassedAmountFromSaleOrderDetails()
+        {
+            var commands = Run(r => r.GetBillReportOfBillHead(JObject.Parse("{DbName:'D9Data',BillNumberID:'7',BillType:'SaleOrder',IsBusiness:'Woolorder'}")));
+
+            var sql = commands.Single().CommandText;
+            Assert.Contains("from PD_SellOrdBill a", sql);
+            Assert.Contains("FROM PD_SellOrdDetail", sql);
+            Assert.Contains("'SaleOrder' AS BillType", sql);
+        }
+
+        [Fact]
+        public void BillList_OrderWithUnknownBillType_ListsOpenSaleOrdersWithLikeParameters()
+        {
+            var commands = Run(r => r.GetBillReportOfBillList(JObject.Parse(
+                "{DbName:'D9Data',IsBusiness:'Woolorder',BillType:'X',ZT:'0',ETypeID_:'',DTypeID_:'',PTypeID_:'',BTypeID_:'',KTypeID_:''," +
+                "BillCode:' B1 ',Comment:'',BeginDate:'2026-01-01',EndDate:'2026-01-31',JHBeginDate:'',JHEndDate:'',CountNub:'1'}")));
+
+            var list = commands.Single();
+            Assert.Contains("BBB.IsOver<>'1'", list.CommandText);
+            Assert.Contains("BBB.BillType='SaleOrder'", list.CommandText);
+            Assert.Contains("b.BillCode like @BillCode", list.CommandText);
+            Assert.DoesNotContain("b.DlvDate BETWEEN", list.CommandText);
+            Assert.Equal("%B1%", list["@BillCode"]);
+            Assert.Equal("", list["@KTypeID_"]);
+        }
+
+        [Fact]
+        public void PartnerLedger_IdThatIsNoCategory_FiltersOnePartnerInListAndBalances()
+        {
+            var commands = Run(r => r.GetBTypeAPTotalLinerReport(JObject.Parse("{DbName:'D9Data',BTypeID_:' 12 ',CountNub:'2'}")));
+
+            Assert.Equal(3, commands.Length);
+            Assert.Contains("FROM BD_Btype_type WHERE Path=@BTypeID_", commands[0].CommandText);
+            Assert.Equal("12", commands[0]["BTypeID_"]);
+            Assert.Contains("and b.BTypeID =@BTypeID_", commands[2].CommandText);
+            Assert.Contains("and apar.BTypeID =@BTypeID_", commands[2].CommandText);
+            Assert.Equal("12", commands[2]["@BTypeID_"]);
+        }
+    }
+}
