@@ -102,16 +102,25 @@ namespace XspHost
         {
             using (var file = File.OpenRead(filename))
             {
-                file.Seek(offset, SeekOrigin.Begin);
-                var buffer = new byte[length < 0 ? file.Length - offset : length];
-                int read = file.Read(buffer, 0, buffer.Length);
-                body.Write(buffer, 0, read);
+                CopyFrom(file, offset, length);
             }
         }
 
         public override void SendResponseFromFile(IntPtr handle, long offset, long length)
         {
-            throw new NotSupportedException("file handles");
+            using (var file = new FileStream(new Microsoft.Win32.SafeHandles.SafeFileHandle(handle, false), FileAccess.Read))
+            {
+                CopyFrom(file, offset, length);
+            }
+        }
+
+        // length below 0: to the end of the file
+        private void CopyFrom(FileStream file, long offset, long length)
+        {
+            file.Seek(offset, SeekOrigin.Begin);
+            var buffer = new byte[length < 0 ? file.Length - offset : length];
+            int read = file.Read(buffer, 0, buffer.Length);
+            body.Write(buffer, 0, read);
         }
 
         public override void FlushResponse(bool finalFlush)
