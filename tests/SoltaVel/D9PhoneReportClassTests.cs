@@ -1,24 +1,19 @@
 using System.Linq;
-using Newtonsoft.Json.Linq;
-using SoltaVel.CodeClass.PhoneClass.MethodClass;
-using SqlServerStub;
 using Xunit;
 
 namespace D9.Tests.SoltaVel
 {
     public class D9PhoneReportClassTests
     {
-        private static RecordedCommand[] Run(System.Action<D9PhoneReportClass> call)
+        private static PhoneApiRun.Sent[] Run(string method, string json)
         {
-            CommandLog.Clear();
-            call(new D9PhoneReportClass());
-            return CommandLog.Commands.ToArray();
+            return PhoneApiRun.Call("D9PhoneReportClass", method, json).Commands.ToArray();
         }
 
         [Fact]
         public void BillHead_GoodsBillDraft_ReadsSplitPaymentsOfItsBillTypeFirst()
         {
-            var commands = Run(r => r.GetBillReportOfBillHead(JObject.Parse("{DbName:'D9Data',BillNumberID:'7',BillType:'Buy',IsBusiness:'Woolaudit'}")));
+            var commands = Run("GetBillReportOfBillHead", "{DbName:'D9Data',BillNumberID:'7',BillType:'Buy',IsBusiness:'Woolaudit'}");
 
             Assert.Equal(2, commands.Length);
             Assert.Contains("PD_MulAccounts", commands[0].CommandText);
@@ -30,7 +25,7 @@ namespace D9.Tests.SoltaVel
         [Fact]
         public void BillHead_SaleOrder_SumsPassedAmountFromSaleOrderDetails()
         {
-            var commands = Run(r => r.GetBillReportOfBillHead(JObject.Parse("{DbName:'D9Data',BillNumberID:'7',BillType:'SaleOrder',IsBusiness:'Woolorder'}")));
+            var commands = Run("GetBillReportOfBillHead", "{DbName:'D9Data',BillNumberID:'7',BillType:'SaleOrder',IsBusiness:'Woolorder'}");
 
             var sql = commands.Single().CommandText;
             Assert.Contains("from PD_SellOrdBill a", sql);
@@ -41,9 +36,9 @@ namespace D9.Tests.SoltaVel
         [Fact]
         public void BillList_OrderWithUnknownBillType_ListsOpenSaleOrdersWithLikeParameters()
         {
-            var commands = Run(r => r.GetBillReportOfBillList(JObject.Parse(
+            var commands = Run("GetBillReportOfBillList",
                 "{DbName:'D9Data',IsBusiness:'Woolorder',BillType:'X',ZT:'0',ETypeID_:'',DTypeID_:'',PTypeID_:'',BTypeID_:'',KTypeID_:''," +
-                "BillCode:' B1 ',Comment:'',BeginDate:'2026-01-01',EndDate:'2026-01-31',JHBeginDate:'',JHEndDate:'',CountNub:'1'}")));
+                "BillCode:' B1 ',Comment:'',BeginDate:'2026-01-01',EndDate:'2026-01-31',JHBeginDate:'',JHEndDate:'',CountNub:'1'}");
 
             var list = commands.Single();
             Assert.Contains("BBB.IsOver<>'1'", list.CommandText);
@@ -57,7 +52,7 @@ namespace D9.Tests.SoltaVel
         [Fact]
         public void PartnerLedger_IdThatIsNoCategory_FiltersOnePartnerInListAndBalances()
         {
-            var commands = Run(r => r.GetBTypeAPTotalLinerReport(JObject.Parse("{DbName:'D9Data',BTypeID_:' 12 ',CountNub:'2'}")));
+            var commands = Run("GetBTypeAPTotalLinerReport", "{DbName:'D9Data',BTypeID_:' 12 ',CountNub:'2'}");
 
             Assert.Equal(3, commands.Length);
             Assert.Contains("FROM BD_Btype_type WHERE Path=@BTypeID_", commands[0].CommandText);
