@@ -13,22 +13,6 @@ namespace SqlServerStub
         public CommandType CommandType { get; internal set; }
         /// <summary>Parameter name (as given, with or without '@') to value, in the order added.</summary>
         public IList<KeyValuePair<string, object>> Parameters { get; internal set; }
-
-        public object this[string parameterName]
-        {
-            get
-            {
-                string name = parameterName.TrimStart('@');
-                foreach (var p in Parameters)
-                {
-                    if (p.Key.TrimStart('@') == name)
-                    {
-                        return p.Value;
-                    }
-                }
-                throw new KeyNotFoundException(parameterName);
-            }
-        }
     }
 
     public static class CommandLog
