@@ -39,5 +39,13 @@ namespace Galbenia.Task
             DataTable table = ExecuteSQL(sql);
             return table.Rows.Count > 0 ? table.Rows[0].ItemArray : null;
         }
+
+        /// <summary>
+        /// 执行存储过程，不要它返回的结果集。
+        /// </summary>
+        public void ExecuteNonQueryProcedure(string procedureName)
+        {
+            ExecuteProcedureEx(procedureName);
+        }
     }
 }
