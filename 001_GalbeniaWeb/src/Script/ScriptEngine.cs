@@ -3,10 +3,8 @@ using System.Web;
 using System.Web.SessionState;
 using System.Xml.Serialization;
 using System.Web.Security;
-using Galbenia.Web.ServiceContract;
 using Galbenia.Web.Script.UI;
 using Galbenia.Web.Validation;
-using Galbenia.Web.Security;
 using Galbenia.Web.Ajax;
 using Galbenia.Web.Script.Internal;
 

@@ -8,7 +8,6 @@ namespace Galbenia.Web.Script {
   using System.Web.UI;
   using Galbenia.Configuration;
   using Galbenia.Web.UI;
-  using Galbenia.Web.Script.Serialization;
   using Galbenia.Web.Script.UI;
   using Galbenia.Web.Common;
 
