@@ -76,6 +76,15 @@ namespace Enyim.Caching
             }
         }
 
+        /// <summary>
+        /// The stored value as T; default(T) when the key is not there.
+        /// </summary>
+        public T Get<T>(string key)
+        {
+            object value = Get(key);
+            return value == null ? default(T) : (T)value;
+        }
+
         public bool Remove(string key)
         {
             lock (items)
