@@ -381,6 +381,19 @@ namespace Galbenia.Web.Script
         }
 
         /// <summary>
+        /// 执行查询 SQL；paramValues 的每一项作为一个参数（键为参数名）。
+        /// </summary>
+        public DataTable ExecuteSQL(string sql, IDictionary<string, object> paramValues)
+        {
+            if (paramValues != null)
+            {
+                foreach (KeyValuePair<string, object> pair in paramValues)
+                    AddParameter(pair.Key, pair.Value);
+            }
+            return ExecuteSQL(sql);
+        }
+
+        /// <summary>
         /// 执行不返回结果的 SQL，返回影响的行数。
         /// </summary>
         public int ExecuteNonQuerySQL(string sql)
@@ -730,6 +743,14 @@ namespace Galbenia.Web.Script
             if (string.IsNullOrEmpty(text))
                 return text;
             return System.Text.RegularExpressions.Regex.Replace(text, @"(?i)\b(pwd|password)\s*=\s*[^;'""\s]*", "$1=******");
+        }
+
+        /// <summary>
+        /// 新的 Cuid（用作主键）。
+        /// </summary>
+        public static ulong NewCuid()
+        {
+            return Cuid.NewCuid();
         }
 
         /// <summary>

@@ -77,6 +77,16 @@ namespace Galbenia.Web.Script
             }
         }
 
+        /// <summary>
+        /// A new HashObject with the same entries (the values themselves are not copied).
+        /// </summary>
+        public HashObject Clone()
+        {
+            HashObject result = new HashObject();
+            CopyTo(result);
+            return result;
+        }
+
         public void CopyTo(IHashObject target)
         {
             if (target == null)

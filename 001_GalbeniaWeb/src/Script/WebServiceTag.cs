@@ -1,4 +1,3 @@
-using System.Web.UI;
 using Galbenia.Web.Script.UI;
 
 namespace Galbenia.Web.Script {

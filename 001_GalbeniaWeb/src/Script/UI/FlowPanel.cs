@@ -4,7 +4,7 @@ namespace Galbenia.Web.Script.UI
 	/// Panel whose items flow in one direction; its settings are passed to the client-side
 	/// FlowPanel script.
 	/// </summary>
-	[ChildType(typeof(IControl), TypeName="Control")]
+	[ChildType(typeof(IWebControl), TypeName="Control")]
 	public class FlowPanel : WebControl
 	{	
 		private string _caption;

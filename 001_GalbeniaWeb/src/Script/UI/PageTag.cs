@@ -20,7 +20,7 @@ using Galbenia.Common;
 
 namespace Galbenia.Web.Script.UI
 {
-    [NotChildType(typeof(TabPage), typeof(Column), typeof(Script.Content.HintMenuItem), typeof(Script.Content.PanelCaption), typeof(Script.Content.PanelTab), typeof(Script.Content.LinkCommandParam), typeof(Script.Content.CustomColumn))]
+    [NotChildType(typeof(TabPage), typeof(Column), typeof(Content.HintMenuItem), typeof(Content.PanelCaption), typeof(Content.PanelTab), typeof(Content.LinkCommandParam), typeof(Content.CustomColumn))]
     [ChildType(typeof(WebControl), typeof(Hotkey), typeof(LiteralControl), typeof(WebServiceTag), typeof(Core.RunTag), typeof(Actions.Report), typeof(Doc.SimpleHtmlTag), TypeName = "Control")]
     public class PageTag : Tag
     {

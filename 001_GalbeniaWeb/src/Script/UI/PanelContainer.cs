@@ -4,7 +4,7 @@ namespace Galbenia.Web.Script.UI
 	/// Lays out its child controls inside a div marked LayoutGroupContainer, and is only valid as a
 	/// direct child of a LayoutGroup.
 	/// </summary>
-	[ChildType(typeof(IControl), TypeName="Control")]
+	[ChildType(typeof(IWebControl), TypeName="Control")]
 	public class PanelContainer : WebControl
 	{
 		public PanelContainer()

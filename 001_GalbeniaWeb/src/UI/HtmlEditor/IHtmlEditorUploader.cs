@@ -1,5 +1,5 @@
 using Galbenia.Web.Script;
-using Galbenia.Web.UI.HtmlEditor.InsertImg;
+using static Galbenia.Web.UI.HtmlEditor.InsertImg;
 
 namespace Galbenia.Web.UI.HtmlEditor {
     public interface IHtmlEditorUploader {
