@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using Galbenia.Collections;
-using Galbenia.Collections.Internal;
 using Galbenia.Web.ORM.Internal;
 using Galbenia.Web.Script;
 

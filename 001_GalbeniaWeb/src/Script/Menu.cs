@@ -125,9 +125,9 @@ namespace Galbenia.Web.Script
         private Shortcut shortcut;
         private MenuNodeCollection childNodes = new MenuNodeCollection();
 
-        private Galbenia.Collections.IHashObject actionExecuteParam;
+        private IHashObject actionExecuteParam;
 
-        public Galbenia.Collections.IHashObject ActionExecuteParam
+        public IHashObject ActionExecuteParam
         {
             get => actionExecuteParam;
             set => actionExecuteParam = value;

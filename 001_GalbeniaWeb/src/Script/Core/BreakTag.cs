@@ -9,7 +9,7 @@ namespace Galbenia.Web.Script.Core
     /// </summary>
     public class BreakTag : Tag
     {
-        private Galbenia.Expressions.IExpression test;
+        private IExpression test;
         private string var;
 
         public override void DoTag(HtmlTextWriter writer)
@@ -35,7 +35,7 @@ namespace Galbenia.Web.Script.Core
             }
         }
 
-        public Galbenia.Expressions.IExpression Test
+        public IExpression Test
         {
             get { return test; }
             set { test = value; }

@@ -56,7 +56,7 @@ namespace Galbenia.Web.Script.Internal
 		private Galbenia.Web.Common.Url scriptUrl;
 		private string clientId;
 
-		protected Dictionary<string, IExpression> attributes = new Dictionary<string, Galbenia.Expressions.IExpression>();
+		protected Dictionary<string, IExpression> attributes = new Dictionary<string, IExpression>();
 
 		/// <summary>
 		/// 标签构造器

@@ -19,7 +19,7 @@ namespace Galbenia.Web.Script.UI
             return "Edit";
         }
 
-        protected override void Render(System.Web.UI.HtmlTextWriter writer)
+        protected override void Render(HtmlTextWriter writer)
         {
             // Base attributes go out first; readonly and spellcheck are then appended to the same
             // open tag, so this must run before the tag is closed.
@@ -27,7 +27,7 @@ namespace Galbenia.Web.Script.UI
             writer.WriteReadOnlyAttribute(ReadOnly);
             writer.WriteAttribute("spellcheck", "false");
         }
-        public override void RegisterInitScript(System.Web.UI.HtmlTextWriter writer)
+        public override void RegisterInitScript(HtmlTextWriter writer)
         {
             base.RegisterInitScript(writer);
         }
@@ -244,7 +244,7 @@ namespace Galbenia.Web.Script.UI
     public abstract class CustomInput : CustomEdit
     {
         protected abstract string GetInputTypeName();
-        protected override void BeginRender(System.Web.UI.HtmlTextWriter writer)
+        protected override void BeginRender(HtmlTextWriter writer)
         {
             base.BeginRender(writer);
             writer.WriteBeginInput();
@@ -255,13 +255,13 @@ namespace Galbenia.Web.Script.UI
         /// <summary>
         /// Type and value are written after the base attributes on the still-open input tag.
         /// </summary>
-        protected override void Render(System.Web.UI.HtmlTextWriter writer)
+        protected override void Render(HtmlTextWriter writer)
         {
             base.Render(writer);
             writer.WriteTypeAttribute(GetInputTypeName());
             writer.WriteValueAttribute(Text);
         }
-        protected override void EndRender(System.Web.UI.HtmlTextWriter writer)
+        protected override void EndRender(HtmlTextWriter writer)
         {
             base.EndRender(writer);
             writer.WriteEndTag();

@@ -39,14 +39,14 @@ namespace Galbenia.Web.Script.UI
 		}
 
 
-		protected override void BeginRender(IO.HtmlTextWriter writer)
+		protected override void BeginRender(HtmlTextWriter writer)
 		{
 			base.BeginRender(writer);
 			// The div opened here is closed in EndRender, after the IM markup.
 			writer.WriteBeginDiv();
 		}
 
-		protected override void EndRender(IO.HtmlTextWriter writer)
+		protected override void EndRender(HtmlTextWriter writer)
 		{
 			base.EndRender(writer);
 			// The IM badges are written just before the closing tag, so they sit inside the div.

@@ -1,7 +1,6 @@
 namespace Galbenia.Web.Validation.Validators
 {
 	using System;
-	using Galbenia.Validation.Validators;
 
     /// <summary>
     /// Represents a <see cref="Validator"/> which performs a range check for given upper and lower bounds.
