@@ -1,8 +1,6 @@
-using Galbenia.Utils;
 using Galbenia.Web;
 using Galbenia.Web.Script;
 using D9.Common;
-using D9.DAL.Base;
 using System.Data;
 using System.Linq;
 

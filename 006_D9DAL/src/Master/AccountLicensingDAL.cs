@@ -3,8 +3,6 @@ using Dapper;
 using System.Data;
 using D9.Model;
 using D9.Interface.Model;
-using D9.Model.RCT;
-using D9.Model.User;
 using D9.Model.D9Master;
 
 namespace D9.DAL.Master

@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
-using Galbenia.Extend;
 using System.Linq;
 using System.IO;
 using System.Runtime.Serialization;

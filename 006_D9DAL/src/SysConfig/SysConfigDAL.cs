@@ -1,16 +1,12 @@
 using Galbenia.Web.Script;
 using System.Linq;
-using D9.Interface.SysConfig;
 using D9.Interface.Model;
-using D9.Model.Order;
 using D9.Model.SysSet;
-using D9.Model.SysModel;
 using D9.Model;
 using StructureMap;
 using D9.Common;
 using Galbenia.Utility;
 using ICSharpCode.SharpZipLib.Zip;
-using D9.Model.SysConfig;
 
 namespace D9.DAL.SysConfig
 {

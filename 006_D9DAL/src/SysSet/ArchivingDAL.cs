@@ -1,11 +1,8 @@
 using Galbenia.Web.Script;
 using System;
 using System.Data;
-using D9.Interface.SysSetting;
 using D9.Interface.Model;
-using D9.Model.Order;
 using D9.Model.SysSet;
-using D9.Model.SysModel;
 using D9.Model;
 using StructureMap;
 using D9.Common;

@@ -2,17 +2,13 @@ namespace D9.DAL.SysSet {
     using Galbenia.Web.Script;
     using StructureMap;
     using D9.Interface.Model;
-    using D9.Interface.SysSetting;
     using D9.Model.SysSet;
-    using D9.Model.Sys;
     using D9.DAL;
     using D9.Model;
     using System.Collections.Generic;
     using System;
     using System.Data.SqlClient;
     using D9.Common;
-    using D9.Model.SysModel;
-    using D9.Model.Order;
     /// <summary>
     /// 单据打印相关
     /// </summary>

@@ -1,4 +1,3 @@
-using System.Windows.Forms;
 using Galbenia;
 using Galbenia.Web.Script;
 using Dapper;

@@ -4,9 +4,7 @@ using System.Data;
 using Galbenia.Task;
 using D9.Model;
 using Galbenia;
-using Galbenia.Tasks;
 using System.Data.SqlClient;
-using Galbenia.Web.Mvc.ModelBinder;
 using D9.Interface.Model;
 using Galbenia.Web.Script;
 namespace D9.DAL.BaseInfo.Attachment

@@ -9,8 +9,6 @@ using D9.Model.Bill;
 using Galbenia;
 using Galbenia.Web.Script;
 using Galbenia.Web;
-using Galbenia.Web.Mvc;
-using Galbenia.Web.Mvc.Context;
 using D9.DAL;
 
 namespace D9.DAL.Bill.Accounts
