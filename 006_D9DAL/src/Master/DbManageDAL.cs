@@ -7,7 +7,6 @@ using Dapper;
 using System.Data.SqlClient;
 using Galbenia.Web;
 using Galbenia.Web.Script;
-using Galbenia.Utility;
 using D9.Model;
 using FX.Encrypt;
 using D9.Common;

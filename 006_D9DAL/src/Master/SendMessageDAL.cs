@@ -8,7 +8,6 @@ using D9.Model.D9Master;
 using D9.Common;
 using FX.Encrypt;
 using D9.Cache;
-using Galbenia.Utility;
 using Galbenia.Task;
 
 namespace D9.DAL.Master

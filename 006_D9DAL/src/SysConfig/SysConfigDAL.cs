@@ -5,7 +5,6 @@ using D9.Model.SysSet;
 using D9.Model;
 using StructureMap;
 using D9.Common;
-using Galbenia.Utility;
 using ICSharpCode.SharpZipLib.Zip;
 
 namespace D9.DAL.SysConfig
