@@ -1,7 +1,6 @@
 using System;
 using System.Configuration;
 using System.IO;
-using System.Web;
 
 namespace D9.Cache
 {
@@ -81,8 +80,8 @@ namespace D9.Cache
             string path = ConfigurationManager.AppSettings["D9.Cache.FilePath"];
             if (string.IsNullOrWhiteSpace(path))
             {
-                string root = HttpRuntime.AppDomainAppPath ?? AppDomain.CurrentDomain.BaseDirectory;
-                path = Path.Combine(Path.Combine(root, "App_Data"), "D9Cache");
+                // the application base of a site's domain is the site root
+                path = Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "App_Data"), "D9Cache");
             }
             return path;
         }
