@@ -1,13 +1,14 @@
 using System.Data.Common;
 using D9.Cache;
 using D9.Interface.DAL;
+using Galbenia.Task;
 using Galbenia.Web.Script;
 
 namespace D9.DAL
 {
     /// <summary>
     /// DAL 基类
-    /// Db is the helper the BLL opened (or the one handed to the constructor); ConnString is the
+    /// Db is the task the BLL opened (or the one handed to the constructor); ConnString is the
     /// connection the DAL opens itself; CacheHelper is the cache the subclass picks in
     /// CreateCache.
     /// </summary>
@@ -21,7 +22,7 @@ namespace D9.DAL
         {
         }
 
-        protected DALParent(DbHelper db)
+        protected DALParent(Task db)
         {
             Db = db;
         }
@@ -37,7 +38,16 @@ namespace D9.DAL
         /// <summary>
         /// 数据库操作
         /// </summary>
-        public DbHelper Db { get; set; }
+        public Task Db { get; set; }
+
+        /// <summary>
+        /// The helper a BLL hands over through the interface; it is always a Task there.
+        /// </summary>
+        DbHelper IDataContext.Db
+        {
+            get { return Db; }
+            set { Db = (Task)value; }
+        }
 
         /// <summary>
         /// The connection string given to the constructor, else that of Db.
