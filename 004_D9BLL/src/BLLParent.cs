@@ -19,11 +19,6 @@ using D9.Interface.Model;
 
 namespace D9.BLL
 {
-    /// <summary>
-    /// Callback that receives the DbHelper opened by CreateDbHelper.
-    /// </summary>
-    public delegate void deleteEvent(DbHelper db);
-
     [Serializable]
     public abstract class BLLParent<Tdal, Tmodel> : IBLL
          where Tdal : IDataContext
@@ -99,7 +94,7 @@ namespace D9.BLL
         public virtual void CreateDbHelper(deleteEvent fun)
         {
             // The helper is disposed when fun returns or throws, so fun must not keep it.
-            using (DbHelper dbhelper = new Task(ConnectionString))
+            using (Task dbhelper = new Task(ConnectionString))
             {
                 // The DAL is pointed at this helper first, so its calls inside fun share the same
                 // connection.

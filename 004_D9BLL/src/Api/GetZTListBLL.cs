@@ -9,12 +9,9 @@ using D9.IDAL.BaseInfo;
 using D9.DAL.BaseInfo;
 using Galbenia.Utility;
 using D9.Interface.Model;
-using Galbenia.Web.Script.QueryCondition;
 using D9.DAL;
 using D9.IDAL;
 using D9.Common;
-using D9.Common.Velocity.Pages;
-using Galbenia.Web.Component;
 using D9.Model.Api;
 using D9.DAL.Api;
 

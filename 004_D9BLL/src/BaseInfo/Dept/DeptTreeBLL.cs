@@ -8,13 +8,10 @@ using D9.DAL;
 using D9.Interface.Model;
 using Galbenia.Web.Script;
 using Galbenia.Web.Script.Converter;
-using Galbenia.Web.Script.QueryCondition;
 using D9.Model.Table;
 using D9.Model.WebPager;
 using D9.Model.BaseInfo;
 using D9.IDAL;
-using Galbenia.Web.Component;
-using D9.Common.Velocity.Pages;
 
 
 namespace D9.BLL.BaseInfo.Dept
