@@ -4,7 +4,6 @@ using System.Web;
 using System.Web.SessionState;
 using D9.Model;
 using D9.DogHelper;
-using D9.DAL.Common;
 
 namespace D9.BLL
 {

@@ -7,7 +7,6 @@ using System.ServiceModel;
 using D9.Common;
 using D9.BLL.DogService;
 using D9.DogHelper;
-using D9.DogHelper.ReturnError;
 using D9.DogHelper.RequestEntity;
 using D9.DogHelper.ResultEntity;
 using D9.Interface.Model;

@@ -2,7 +2,6 @@ using System;
 using System.Web.Services;
 using System.Web.Script.Serialization;
 using Galbenia;
-using Galbenia.Web.WebService;
 using Galbenia.Web.Script;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
