@@ -1,0 +1,22 @@
+using System.Linq;
+using Xunit;
+
+namespace D9.Tests.SoltaVel
+{
+    public class PhoneApiMangerTests
+    {
+        [Fact]
+        public void Dispatch_RunsTheNamedReportMethodAgainstTheAccountDatabase()
+        {
+            var run = PhoneApiRun.Call("D9PhoneReportClass", "GetBillReportOfBillHead",
+                "{DbName:'D9Data',BillNumberID:' 42 ',BillType:'CashBill',IsBusiness:'Woolprocess'}");
+
+            Assert.Equal("1", (string)run.Response["ResCode"]);
+            var command = run.Commands.Single();
+            Assert.Contains("from MF_FeeRecBill a", command.CommandText);
+            Assert.Contains("a.IsDraft='0'", command.CommandText);
+            Assert.Equal("42", command["@BillNumberID"]);
+            Assert.Contains("Initial Catalog=D9Data", command.ConnectionString, System.StringComparison.OrdinalIgnoreCase);
+        }
+    }
+}
