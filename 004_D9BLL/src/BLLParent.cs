@@ -1,14 +1,10 @@
 using System;
-using D9.Common.KindeditorNet;
 using Galbenia.Task;
 using Galbenia.Web;
 using Galbenia.Web.Script;
-using D9.Common.KindeditorNet.Model;
-using Galbenia.Web.Script.Attr;
 using System.Web;
 using D9.Interface.BLL;
 using D9.Interface.DAL;
-using Fleck;
 using System.Data.SqlClient;
 using Galbenia.Web.Ajax;
 using D9.Model;

@@ -1,7 +1,5 @@
 using System.Web;
 using Galbenia.Web.Script;
-using D9.Model.Common;
-using D9.Common.ICSharpCode.SharpZipLib.Zip;
 using D9.Model;
 
 namespace D9.BLL

@@ -1,8 +1,5 @@
 using Galbenia.Web.Ajax;
-using D9.Common.KindeditorNet;
-using D9.Common.KindeditorNet.Model;
 using D9.Model;
-using Fleck;
 using StructureMap;
 using D9.Interface.BLL;
 using D9.Interface.DAL;

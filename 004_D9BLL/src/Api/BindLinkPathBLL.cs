@@ -1,6 +1,5 @@
 using System.Web;
 using Galbenia.Data;
-using Galbenia.Data.SqlClient;
 using StructureMap;
 using Galbenia.Web.Script;
 using D9.Model.BaseInfo;

@@ -1,7 +1,6 @@
 using System.Web;
 using System.Data;
 using Galbenia.Data;
-using Galbenia.Data.SqlClient;
 using StructureMap;
 using Galbenia.Web.Script;
 using D9.Model.BaseInfo;

@@ -3,7 +3,6 @@ using Galbenia.Web.Script;
 using D9.DAL.Bill;
 using D9.Interface.Model;
 using D9.Model.Bill;
-using D9.Model.Bill.WarningInfo;
 
 namespace D9.BLL.Bill
 {

@@ -3,7 +3,6 @@ using Galbenia.Web.Script;
 using D9.DAL.Master;
 using D9.Interface.Model;
 using D9.Model.BaseInfo;
-using D9.Model.Master;
 using System.Data;
 
 

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using Galbenia.Model;
 using D9.DogHelper;
-using Galbenia.Async.Extension;
 using Galbenia.Task;
 using Galbenia.Web.Script;
 using D9.DAL.Menu;

@@ -3,7 +3,6 @@ using Galbenia.Web.Script;
 using D9.Interface.BLL;
 using D9.Interface.DAL;
 using D9.Interface.Model;
-using D9.Model.Arap;
 
 namespace D9.BLL.OpeningData
 {

@@ -1,5 +1,4 @@
 using D9.Interface.Model;
-using D9.Model.Arap;
 using System;
 using System.Collections.Generic;
 using D9.DAL.OpeningData;

@@ -6,7 +6,6 @@ using D9.DAL.SysConfig;
 using D9.DAL.SysSet;
 using D9.Interface.Model;
 using D9.Model.BaseInfo;
-using D9.Model.Master;
 using D9.Model.SysSet;
 using StructureMap;
 

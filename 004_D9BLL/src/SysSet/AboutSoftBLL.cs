@@ -1,15 +1,11 @@
 using System.Collections.Generic;
 using System.Data;
-using Galbenia.Async;
-using Galbenia.Async.Extension;
 using Galbenia.Web.Script;
 using D9.DAL.SysSet;
 using D9.Model;
 using D9.Model.SysSet;
 using System.Data.Common;
 using D9.DogHelper;
-using D9.Common.Helper;
-using D9.Model.CRM;
 using MyGJP.SDK;
 
 namespace D9.BLL.SysSet

@@ -1,7 +1,5 @@
 using System;
 using System.Data.Common;
-using Galbenia.Async;
-using Galbenia.Async.Extension;
 using Galbenia.Web.Script;
 using D9.DAL.SysSet;
 using D9.Model;

@@ -6,13 +6,9 @@ using D9.IDAL;
 using Galbenia.Web.Script;
 using D9.Model.BaseInfo;
 using D9.Interface.Model;
-using Galbenia.Web.Script.Converter;
-using D9.Model.Table;
-using D9.Model.WebPager;
 using System.Web;
 using D9.DAL.BaseInfo;
 using System.Data;
-using Galbenia.Web.SDK.Forms.DataSource;
 
 namespace D9.BLL.BaseInfo.BtypeInfo
 {

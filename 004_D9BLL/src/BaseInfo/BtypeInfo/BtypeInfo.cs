@@ -5,22 +5,14 @@ using D9.IDAL;
 using D9.Model.BaseInfo;
 using D9.Interface.Model;
 using Galbenia.Web.Script;
-using Galbenia.Web.Script.Converter;
-using D9.Model.Table;
-using D9.Model.WebPager;
 using D9.DAL;
 using D9.Interface;
 using Galbenia.Task;
 using Galbenia.Data;
-using Galbenia.Data.SqlClient;
 using Galbenia.Utility;
 using System.Data;
 using Galbenia.Web;
-using Galbenia.Web.SDK.Forms.DataSource;
 using System.Web;
-using Galbenia.Web.Script.Json;
-using D9.Model.bms;
-using D9.Model.FilterModel;
 
 
 

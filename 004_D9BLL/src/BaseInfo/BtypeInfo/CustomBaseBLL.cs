@@ -4,12 +4,8 @@ using D9.DAL.BaseInfo;
 using D9.DAL;
 using D9.Interface.Model;
 using Galbenia.Web.Script;
-using Galbenia.Web.Script.Converter;
-using D9.Model.Table;
-using D9.Model.WebPager;
 using D9.Model.BaseInfo;
 using D9.IDAL;
-using Galbenia.Web.SDK.Forms.DataSource;
 
 
 namespace D9.BLL.BaseInfo.BtypeInfo

@@ -7,9 +7,6 @@ using D9.DAL.BaseInfo.Dept;
 using D9.DAL;
 using D9.Interface.Model;
 using Galbenia.Web.Script;
-using Galbenia.Web.Script.Converter;
-using D9.Model.Table;
-using D9.Model.WebPager;
 using D9.Model.BaseInfo;
 using D9.IDAL;
 

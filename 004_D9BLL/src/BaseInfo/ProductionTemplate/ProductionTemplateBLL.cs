@@ -4,7 +4,6 @@ using D9.DAL.BaseInfo.ProductionTemplate;
 using StructureMap;
 using D9.Model.BaseInfo;
 using D9.Model;
-using D9.Model.PBill;
 using D9.DAL;
 using D9.Common;
 using D9.Interface.Model;
