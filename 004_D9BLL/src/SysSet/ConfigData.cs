@@ -48,14 +48,23 @@ namespace D9.BLL.SysSet
         /// </summary>
         public static T GeteValue<T>(ConfigKey key, T defValue, DbHelper db)
         {
+            object value = GeteValue(key, db);
+            return value == null ? defValue : ConvertValue<T>(value, defValue);
+        }
+
+        /// <summary>
+        /// 取参数的原值，没有时为 null；给了 db 时在它的连接（和事务）中直接读库，不用缓存
+        /// </summary>
+        public static object GeteValue(ConfigKey key, DbHelper db = null)
+        {
             string table = TableOf(key);
             IHashObject data = db != null ? ReadTable(db, table) : GetData(SessionManager.ConnectionString, table);
             string strKey = key.ToString();
-            if (data == null || !data.ContainsKey(strKey) || data[strKey] == null || data[strKey] == DBNull.Value)
+            if (data == null || !data.ContainsKey(strKey) || data[strKey] == DBNull.Value)
             {
-                return defValue;
+                return null;
             }
-            return ConvertValue<T>(data[strKey], defValue);
+            return data[strKey];
         }
 
         /// <summary>
