@@ -1,14 +1,10 @@
 using System;
-using D9.Common.KindeditorNet;
 using Galbenia.Task;
 using Galbenia.Web;
 using Galbenia.Web.Script;
-using D9.Common.KindeditorNet.Model;
-using Galbenia.Web.Script.Attr;
 using System.Web;
 using D9.Interface.BLL;
 using D9.Interface.DAL;
-using Fleck;
 using System.Data.SqlClient;
 using Galbenia.Web.Ajax;
 using D9.Model;
@@ -19,11 +15,6 @@ using D9.Interface.Model;
 
 namespace D9.BLL
 {
-    /// <summary>
-    /// Callback that receives the DbHelper opened by CreateDbHelper.
-    /// </summary>
-    public delegate void deleteEvent(DbHelper db);
-
     [Serializable]
     public abstract class BLLParent<Tdal, Tmodel> : IBLL
          where Tdal : IDataContext
@@ -99,7 +90,7 @@ namespace D9.BLL
         public virtual void CreateDbHelper(deleteEvent fun)
         {
             // The helper is disposed when fun returns or throws, so fun must not keep it.
-            using (DbHelper dbhelper = new Task(ConnectionString))
+            using (Task dbhelper = new Task(ConnectionString))
             {
                 // The DAL is pointed at this helper first, so its calls inside fun share the same
                 // connection.

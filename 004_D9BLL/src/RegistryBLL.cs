@@ -1,3 +1,4 @@
+using StructureMap;
 using StructureMap.Configuration.DSL;
 using D9.BLL;
 namespace D9.BLL
