@@ -40,7 +40,7 @@ namespace Galbenia.Web.Ajax
         /// </summary>
         static AjaxHandler()
         {
-            string threshold = Configuration.AppSettings.GetString("Silverlight.DataCompressThreshold");
+            string threshold = Galbenia.Configuration.AppSettings.GetString("Silverlight.DataCompressThreshold");
             if (!string.IsNullOrEmpty(threshold))
             {
                 int t;

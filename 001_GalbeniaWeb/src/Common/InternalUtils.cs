@@ -134,7 +134,7 @@ namespace Galbenia.Web.Common
 		/// A MessageException (anywhere in the inner chain) carries a message for the user, not a
 		/// fault.
 		/// </summary>
-		internal static bool GetIsMessageException(Exception ex)
+		internal static bool GetIsMessageException(this Exception ex)
 		{
 			for (Exception e = ex; e != null; e = e.InnerException)
 			{
@@ -149,7 +149,7 @@ namespace Galbenia.Web.Common
 		/// SerializationException, or an InvalidCastException between two loads of one type
 		/// (its message starts with "[A]").
 		/// </summary>
-		internal static bool GetIsSessionException(Exception ex)
+		internal static bool GetIsSessionException(this Exception ex)
 		{
 			for (Exception e = ex; e != null; e = e.InnerException)
 			{

@@ -437,6 +437,14 @@ namespace Galbenia.Web.Script
         }
 
         /// <summary>
+        /// 执行查询，每行一个数据对象；paramValues 的每一项作为一个参数。
+        /// </summary>
+        public IHashObjectList Select(string sql, IHashObject paramValues)
+        {
+            return DataTableToObjectList(ExecuteSQL(sql, paramValues));
+        }
+
+        /// <summary>
         /// 第一行的数据对象；没有行时返回 null。
         /// </summary>
         public IHashObject SelectFirstRow(string sql)
@@ -565,6 +573,16 @@ namespace Galbenia.Web.Script
         }
 
         /// <summary>
+        /// insert into table，字段为 data 的全部键。
+        /// </summary>
+        public int Insert(string tableName, IHashObject data)
+        {
+            string[] fieldNames = new string[data.Count];
+            data.Keys.CopyTo(fieldNames, 0);
+            return Insert(tableName, fieldNames, data);
+        }
+
+        /// <summary>
         /// update table set fields[1..] where fields[0] = @fields[0]：第一个字段是主键。
         /// </summary>
         public int Update(string tableName, string[] fieldNames, IHashObject record)
@@ -651,11 +669,20 @@ namespace Galbenia.Web.Script
         /// </summary>
         public static IHashObjectList DataTableToObjectList(DataTable table)
         {
+            return table == null ? new HashObjectList() : DataTableToObjectList(table, 0, table.Rows.Count);
+        }
+
+        /// <summary>
+        /// count rows from first, one hash each; count below 0 means to the end. Deleted rows
+        /// are skipped.
+        /// </summary>
+        public static IHashObjectList DataTableToObjectList(DataTable table, int first, int count)
+        {
             HashObjectList list = new HashObjectList();
-            if (table == null)
-                return list;
-            foreach (DataRow row in table.Rows)
+            int end = count < 0 ? table.Rows.Count : Math.Min(table.Rows.Count, first + count);
+            for (int i = Math.Max(0, first); i < end; i++)
             {
+                DataRow row = table.Rows[i];
                 if (row.RowState != DataRowState.Deleted)
                     list.Add(DataRowToObject(row));
             }

@@ -87,6 +87,11 @@ namespace Galbenia.Web.Script
             return result;
         }
 
+        IHashObject IHashObject.Clone()
+        {
+            return Clone();
+        }
+
         public void CopyTo(IHashObject target)
         {
             if (target == null)

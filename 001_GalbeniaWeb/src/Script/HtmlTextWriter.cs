@@ -47,6 +47,14 @@ namespace Galbenia.Web.Script
         #endregion
 
         #region Code
+        /// <summary>
+        /// Writes into buffer without indenting.
+        /// </summary>
+        public HtmlTextWriter(StringBuilder buffer)
+            : this(buffer, false)
+        {
+        }
+
         public HtmlTextWriter(StringBuilder buffer, bool indenting)
         {
             this.buffer = buffer;

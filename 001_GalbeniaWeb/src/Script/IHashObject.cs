@@ -27,5 +27,10 @@ namespace Galbenia.Web.Script
         /// Copies every entry into target, overwriting entries with the same key.
         /// </summary>
         void CopyTo(IHashObject target);
+
+        /// <summary>
+        /// A new hash object with the same entries (the values themselves are not copied).
+        /// </summary>
+        IHashObject Clone();
     }
 }

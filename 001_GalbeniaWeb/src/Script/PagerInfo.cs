@@ -224,7 +224,7 @@ namespace Galbenia.Web.Script
         /// </summary>
         private void InvokeSetQueryParams(IHashObject queryParams)
         {
-            var serializer = JavaScriptSerializer.CreateInstance();
+            var serializer = Ajax.JavaScriptSerializer.CreateInstance();
             if (this.dataSource is PagerDataSource)
             {
                 var pds = (PagerDataSource)this.dataSource;

@@ -61,7 +61,7 @@ namespace Galbenia.Web.Script {
         throw new ArgumentException("HttpContext.Current");
       }
 
-      var sessionKey = VerificationCode.GetVerificationCodeSessionKey(id);
+      var sessionKey = UI.VerificationCode.GetVerificationCodeSessionKey(id);
       return (string)context.Session[sessionKey];
     }
 

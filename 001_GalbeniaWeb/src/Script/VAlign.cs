@@ -5,6 +5,8 @@ namespace Galbenia.Web.Script {
     public enum VAlign {
         Top,
         Middle,
-        Bottom
+        Bottom,
+        /// <summary>同 Top</summary>
+        Default = Top
     }
 }

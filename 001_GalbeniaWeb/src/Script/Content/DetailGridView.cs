@@ -26,13 +26,13 @@ namespace Galbenia.Web.Script.Content
 				}
 				if (rowContainer == null)
 				{
-					rowContainer = GetRowContainer(this);
+					rowContainer = ContentTag.GetRowContainer(this);
 				}
 				// The ID encodes the row index as "<container>_view_<row>", which BeforeUpdate
 				// parses back.
 				ID = ((Galbenia.Web.Script.UI.WebControl)rowContainer).ID + cViewPostfix + rowContainer.CurRowIndex;
 				this.SetClientID(null);
-				DataSource = GetRowDataValue(rowContainer.CurRowData, DataField);
+				DataSource = ContentTag.GetRowDataValue(rowContainer.CurRowData, DataField);
 				base.DoTag(writer);
 			}
 		}
@@ -49,7 +49,7 @@ namespace Galbenia.Web.Script.Content
 			v = cViewPostfix + rowIndex;
 			string tagID = id.Substring(0, id.Length - v.Length);
 
-			TagInfo tagInfo = this.ContentService.GetTagInfo(tagID);
+			TagInfo tagInfo = ContentService.GetTagInfo(tagID);
 			GetRowContainerInterceptor interceptor = new GetRowContainerInterceptor();
 			// Runs the container's script with a null writer only to capture the container tag.
 			tagInfo.TagScript.Run(context, new HtmlTextWriter(null, false), interceptor);

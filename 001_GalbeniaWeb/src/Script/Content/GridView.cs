@@ -193,7 +193,7 @@ namespace Galbenia.Web.Script.Content
 					{
 						throw new ScriptException("HiddenColumn 必须设置 Name 属性");
 					}
-					writer.WriteAttribute("_" + name, GetRowDataText(rowData, hiddenColumn.DataField));
+					writer.WriteAttribute("_" + name, ContentTag.GetRowDataText(rowData, hiddenColumn.DataField));
 				}
 			}
 

@@ -1,10 +1,8 @@
-using System.Collections.Generic;
-
 namespace Galbenia.Web.Script.UI
 {
     /// <summary>
-    /// ListView 模板中的控件：不直接输出，而是把创建参数（客户端类型、属性、事件）交给 ListView，
-    /// 由客户端为每个数据项创建。
+    /// ListView 模板中的控件：不直接输出，而是把自己交给 ListView，由 ListView 把它的创建参数
+    /// （GetCreateParams：客户端类型、属性、事件）交给客户端，为每个数据项创建。
     /// </summary>
     public abstract class DataControl : ScriptControl
     {
@@ -18,21 +16,12 @@ namespace Galbenia.Web.Script.UI
             view.AddControl(this);
         }
 
+        /// <summary>
+        /// A template control is not a page control of its own: the ListView sends its create
+        /// parameters, so nothing is registered here.
+        /// </summary>
         public override void RegisterInitScript(HtmlTextWriter writer)
         {
-        }
-
-        /// <summary>
-        /// { type: 客户端类型全名, properties: {...}, events: {...} }
-        /// </summary>
-        internal IHashObject GetCreateParams()
-        {
-            InitScript();
-            HashObject result = new HashObject();
-            result["type"] = ScriptTypeFullName;
-            result["properties"] = new Dictionary<string, object>(properties);
-            result["events"] = new Dictionary<string, string>(events);
-            return result;
         }
     }
 }

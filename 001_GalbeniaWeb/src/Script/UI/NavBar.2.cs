@@ -19,7 +19,7 @@ namespace Galbenia.Web.Script.UI
         /// </summary>
         private ITagWithNavGroups GetParentTag()
         {
-            Tag tag = FindAncestorWithType(typeof(ITagWithNavGroups));
+            Tag tag = (Tag)FindAncestorWithType(typeof(ITagWithNavGroups));
             if (tag == null)
             {
                 throw new ScriptTagException("This tag must be enclosed inside a ITagWithNavItems tag");
@@ -237,7 +237,7 @@ namespace Galbenia.Web.Script.UI
 
         private ITagWithNavItems GetParentTag()
         {
-            Tag tag = FindAncestorWithType(typeof(ITagWithNavItems));
+            Tag tag = (Tag)FindAncestorWithType(typeof(ITagWithNavItems));
             if (tag == null)
             {
                 throw new ScriptTagException("This tag must be enclosed inside a ITagWithNavItems tag");

@@ -327,7 +327,7 @@ namespace Galbenia.Web.Script.UI
                 string cssPath;
                 foreach (string css in additionalCssList)
                 {
-                    cssPath = css.StartsWith("~/") ? context.ConvertUrl(css) : this.Page.GetWebResourceUrl(GalbeniaWebSection.ApplicationSettings.PagesAssembly, css);
+                    cssPath = css.StartsWith("~/") ? context.ConvertUrl(css) : Page.GetWebResourceUrl(GalbeniaWebSection.ApplicationSettings.PagesAssembly, css);
                     RegisterCssLink(cssPath);
                 }
             }

@@ -510,7 +510,7 @@ namespace Galbenia.Web.UI.Chart
 			// get plain value arrays, each series using its own colour.
 			bool isSingle = dataSource.ChartItems.Count == 1;
 
-			string barType = chartParams.BarStyle == BarStyle.Standard ? "bar" : "bar_glass";
+			string barType = chartParams.BarStyle == BarStyle.Normal ? "bar" : "bar_glass";
 
 			foreach (var chartItem in dataSource.ChartItems)
 			{

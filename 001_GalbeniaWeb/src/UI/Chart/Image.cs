@@ -43,7 +43,7 @@ namespace Galbenia.Web.UI.Chart {
             // to list.
             masterPanel.Legend.IsVisible = (chartMode == ChartMode.Pie || chartParams.DataSource.ChartItems.Count != 1 || !string.IsNullOrEmpty(chartParams.DataSource.ChartItems[0].Title)) && (chartParams.legendPos != ChartLegendPos.None);
             if (masterPanel.Legend.IsVisible) {
-                LegendPos position = chartParams.legendPos;
+                LegendPos position = (LegendPos)chartParams.legendPos;
                 masterPanel.Legend.Location.Width = 30;
                 masterPanel.Legend.Fill = new Fill(chartParams.LegendColor);
                 // Right, top and the four inside positions stack entries vertically; every other

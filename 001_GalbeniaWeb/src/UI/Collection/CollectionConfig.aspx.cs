@@ -25,7 +25,7 @@ namespace Galbenia.Web.UI.Collection {
 
             if (allSaveCondition) {
                 object val;
-                if (context.Parameters.TryGetValue("gridId", out val)) {
+                if (Context.RequestParams.TryGetValue("gridId", out val)) {
                     IHashObjectList handledItems = collection.GetCollectionNames(val.ToString(), GridDataConditionModel.Collection);
                     if (handledItems != null) {
                        ((HashObjectList)items).AddRange(handledItems);

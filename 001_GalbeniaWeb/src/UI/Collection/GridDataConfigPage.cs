@@ -21,7 +21,7 @@ namespace Galbenia.Web.UI.Collection {
                     return gridDataProcessor;
                 }
                 object tmpVal;
-                if (context.Parameters != null && context.Parameters.TryGetValue("path", out tmpVal) && tmpVal != null) {
+                if (Context.RequestParams != null && Context.RequestParams.TryGetValue("path", out tmpVal) && tmpVal != null) {
                     PageInfo pageinfo = new PageInfo();
                     string configPath = tmpVal.ToString() + ".gspx";
                     string DirectoryName = pageinfo.ParsePath(ref configPath);
