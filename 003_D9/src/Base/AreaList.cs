@@ -11,7 +11,6 @@ using D9.BLL.BaseInfo;
 using D9.Model;
 using D9.Common;
 using Newtonsoft.Json;
-using D9.Interface.Control;
 
 namespace D9.Base
 {

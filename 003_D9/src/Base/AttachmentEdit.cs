@@ -2,13 +2,11 @@ using System;
 using Galbenia.Web.Script;
 using Galbenia.Web.Ajax;
 using D9.Interface.Model;
-using D9.Model.BaseInfo.Attachment;
 using D9.BLL;
 using D9.BLL.BaseInfo.Attachment;
 using System.Data;
 using System.Web;
 using System.IO;
-using D9.Model.XsData;
 using D9.BLL.SysSet;
 
 namespace D9.Base

@@ -3,16 +3,12 @@ using System;
 using System.Data;
 using Galbenia.Task;
 using Galbenia.Web.Script;
-using Galbenia.Web.Ajax.Design;
 using D9.Interface.BLL;
 using D9.BLL.BaseInfo;
 using D9.Interface.Model;
 using D9.Common;
 
-using Galbenia.Web.Script.Design;
 using D9.BLL.SysSet;
-using D9.BLL.Purchase;
-using D9.Model.Purchase;
 
 using System.Web.Script.Serialization;
 

@@ -1,6 +1,5 @@
 using Galbenia.Task;
 using Galbenia.Web.Script;
-using Galbenia.Web.Ajax.Design;
 using D9.Interface.BLL;
 using D9.BLL.BaseInfo;
 using D9.Interface.Model;

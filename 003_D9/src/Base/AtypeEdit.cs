@@ -1,11 +1,9 @@
 using Galbenia.Task;
 using Galbenia.Web.Script;
-using Galbenia.Web.Ajax.Design;
 using D9.Interface.BLL;
 using D9.BLL.BaseInfo;
 using D9.Interface.Model;
 using D9.Common;
-using D9.BLL.DataExchange;
 
 using D9.BLL.Login;
 

@@ -3,16 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Galbenia.Web.Script;
-using Galbenia.Web.Ajax.Design;
 using D9.Interface.BLL;
 using D9.BLL.BaseInfo;
 using D9.Interface.Model;
 using D9.Common;
-using D9.BLL.Purchase;
 using System.Data;
-using D9.Model.Purchase;
 using D9.Model;
-using D9.BLL.BD;
 
 namespace D9.Base
 {

@@ -3,15 +3,10 @@ using System.Data.Common;
 using Galbenia.Task;
 using Galbenia.Web.Script;
 using D9.BLL;
-using D9.BLL.Pager;
 using D9.Cache;
 using D9.DAL.Bill;
-using D9.IDAL.Pager;
-using D9.Interface.BLL.Pager;
 
 using D9.Interface.Model;
-using D9.Model.Common;
-using D9.Model.Pager;
 using StructureMap;
 using D9.Common;
 using D9.BLL.Login;

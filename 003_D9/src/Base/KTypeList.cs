@@ -5,7 +5,6 @@ using System.Linq;
 using System.Web;
 using Galbenia.Web;
 using Galbenia.Web.Script;
-using Galbenia.Web.Receiver;
 using Galbenia.Web.Ajax;
 using Galbenia.Task;
 
@@ -14,12 +13,9 @@ using D9.Interface.Model;
 using System.Data;
 using D9.BLL.SysConfig;
 using D9.BLL;
-using D9.Common.Constant;
 using D9.BLL.BaseInfo;
 using D9.Model.BaseInfo;
 using D9.Interface.BLL;
-using D9.BLL.SysPermission;
-using D9.Interface.Model.BaseInfo;
 using StructureMap;
 
 namespace D9.Base

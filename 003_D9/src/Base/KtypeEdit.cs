@@ -10,8 +10,6 @@ using D9.Common;
 using D9.BLL.BaseInfo;
 using D9.Model;
 
-using D9.Cache.BaseInfo;
-using D9.DAL.RTS;
 using D9.BLL;
 
 using StructureMap;

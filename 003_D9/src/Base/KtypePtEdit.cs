@@ -5,7 +5,6 @@ using System.Linq;
 using System.Web;
 using Galbenia.Web;
 using Galbenia.Web.Script;
-using Galbenia.Web.Receiver;
 using Galbenia.Web.Ajax;
 
 using D9.BLL.SysConfig;
@@ -15,7 +14,6 @@ using D9.BLL.BaseInfo;
 using D9.Model.BaseInfo;
 using D9.Common;
 using D9.Interface.Model;
-using D9.BLL.SysPermission;
 using Galbenia.Task;
 
 namespace D9.Base

@@ -1,11 +1,9 @@
 using System.Web;
 using Galbenia.Web;
 using Galbenia.Web.Script;
-using Galbenia.Web.Receiver;
 using Galbenia.Web.Ajax;
 using D9.Common;
 using System.Data.SqlClient;
-using D9.Common.Constant;
 using D9.Model.BaseInfo;
 using D9.BLL;
 using D9.BLL.BaseInfo;

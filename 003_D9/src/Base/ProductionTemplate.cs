@@ -14,9 +14,7 @@ using D9.Interface;
 using D9.Interface.BLL;
 using D9.Interface.Model;
 using D9.Bill;
-using D9.Common.Inventory;
 using Galbenia.Task;
-using Galbenia.Web.Script.Json;
 using D9.BLL.BaseInfo;
 
 namespace D9.Base

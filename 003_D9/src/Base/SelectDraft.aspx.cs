@@ -1,7 +1,6 @@
 using Galbenia.Web.Ajax;
 using Galbenia.Web.Script;
 using D9.Common;
-using D9.BLL.SaleBill;
 
 namespace D9.Base
 {

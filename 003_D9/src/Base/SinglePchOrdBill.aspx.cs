@@ -1,7 +1,6 @@
 using Galbenia.Web.Ajax;
 
 using D9.BLL.SysSet;
-using D9.Common.DitConvert;
 using D9.BLL.Login;
 using D9.BLL;
 using D9.BLL.OSMgt;

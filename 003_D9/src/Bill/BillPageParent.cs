@@ -22,30 +22,17 @@ using D9.BLL.Bill;
 using System.Security.Cryptography.X509Certificates;
 using WeiXinGraspSdk;
 using System.Reflection;
-using D9.Model.SS;
 using D9.BLL.SysConfig;
 using D9.BLL.Login;
-using D9.Interface.SysSet;
 using D9.SysSet;
-using D9.BLL.Finance;
 using D9.BLL.BaseInfo;
-using D9.Common.ExcelHelper;
 using D9.BLL.BaseInfo.Attachment;
 using D9.SQLMapper;
 using D9.Model.BaseInfo;
-using D9.Model.CRM;
-using D9.Model.Finance;
-using D9.Model.Review;
-using D9.Model.Scm;
-using D9.Model.Print;
-using D9.Model.CustomPrint;
 using System.Data.SqlClient;
-using D9.Web.UI.Bill;
 using NPOI.SS.Formula.Functions;
-using D9.Exceptions;
 using Dapper;
 using System.IO;
-using D9.Model.Review.HttpSend;
 
 namespace D9.Bill
 {

@@ -5,14 +5,10 @@ using System.Linq;
 using D9.BLL.SysSet;
 using D9.BLL.Bill.Stock;
 using D9.Common;
-using Galbenia.Web.Grid;
 using Galbenia.Web.Script;
 using D9.Model;
 using Galbenia.Task;
 using D9.Model.Bill;
-using D9.BLL.Bill.Base;
-using D9.BLL.Bill.Base.Parameter;
-using D9.Model.Common;
 using D9.BLL;
 namespace D9.Bill
 {

@@ -3,22 +3,17 @@ using System.Web.Script.Serialization;
 
 using D9.BLL;
 using D9.Model;  //使用申明
-using D9.Model.Report;
 using D9.BLL.Report;
 using D9.BLL.Login;
 using D9.Model.Bill;
 using D9.Model.Bill.Accounts;
 using D9.Model.BaseInfo;
-using D9.Model.Print;
 using D9.BLL.BaseInfo;
 using D9.BLL.Bill;
 using D9.Common;
-using D9.BLL.Print;
-using D9.SQLHelper.SqlMapper;
 using StructureMap;
 using D9.Interface.BLL;
 using System.Web.UI.WebControls;
-using D9.Bill.Operate;
 
 namespace D9.Bill
 {

@@ -4,28 +4,20 @@ using System.Web.Script.Serialization;
 using D9.BLL;
 using D9.Common;
 using Galbenia.Web;
-using D9.BLL.Supporting;
 
 using D9.Model;  //使用申明
-using D9.Model.Report;
 using D9.BLL.Report;
-using D9.Model.Login;
 using D9.BLL.Login;
 using D9.Model.Bill;
 using D9.Model.BaseInfo;
-using D9.Model.Print;
 using StructureMap;
 using D9.Interface.BLL;
 using D9.Model.Bill.Accounts;
 using System.Web.UI.WebControls;
-using D9.Bill.Operate;
-using D9.Model.Printer;
 using D9.BLL.Bill;
 using D9.BLL.BaseInfo;
 using D9.BLL.Bill.Accounts;
-using D9.BLL.BaseInfo.Account;
 using D9.Interface.Model;
-using D9.BLL.Supporting.Contactus;
 
 namespace D9.Bill
 {

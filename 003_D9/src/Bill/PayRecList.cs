@@ -1,8 +1,6 @@
 using Galbenia.Web.Script;
 using D9.Common;
 using Galbenia.Task;
-using D9.Model.Common;
-using D9.Common.Collection;
 using D9.BLL;
 using D9.BLL.Login;
 using D9.BLL.SysSet;

@@ -4,7 +4,6 @@ using System.Linq;
 using Galbenia.Web.Script;
 using D9.BLL;
 using Galbenia.Task;
-using Galbenia.ResultInfo;
 
 
 namespace D9.Bill

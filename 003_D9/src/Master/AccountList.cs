@@ -7,7 +7,6 @@ using D9.Model.D9Master;
 using D9.Interface.Model;
 using System.Data;
 using D9.Model;
-using D9.Model.Account;
 using D9.BLL.Login;
 
 namespace D9.Master

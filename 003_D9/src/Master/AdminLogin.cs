@@ -8,7 +8,6 @@ using D9.Common;
 using D9.Model.D9Master;
 using System.IO;
 using D9.BLL.Login;
-using D9.Cache.Model.Master;
 using Galbenia.Web.Ajax;
 using StructureMap;
 

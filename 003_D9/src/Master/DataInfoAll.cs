@@ -10,7 +10,6 @@ using System.Web.UI;
 using System.Data.SqlClient;
 using System.Web.UI.WebControls;
 using Galbenia.Web.UI;
-using Galbenia.Web.UI.Controls;
 using System.Management;
 using D9.Model;
 using D9.BLL;

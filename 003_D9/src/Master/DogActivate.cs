@@ -3,7 +3,6 @@ using D9.BLL.Master;
 using Galbenia.Web.Script;
 using Galbenia.Web.Ajax;
 using GarveVio;
-using D9.Cache.Model.Master;
 
 namespace D9.Master
 {

@@ -7,7 +7,6 @@ using System.Web.UI;
 using System.Data.SqlClient;
 using System.Web.UI.WebControls;
 using Galbenia.Web.UI;
-using Galbenia.Web.UI.Controls;
 
 namespace D9.Master
 {

@@ -1,8 +1,6 @@
 using Galbenia.Web.Script;
 using D9.BLL.Login;
 using D9.BLL.Master;
-using D9.BLL.WFC;
-using D9.Model.WF;
 using System.Data;
 using System.Web.UI.WebControls;
 using System;

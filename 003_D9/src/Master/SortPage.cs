@@ -7,10 +7,8 @@ using System.Web.UI;
 using System.Data.SqlClient;
 using System.Web.UI.WebControls;
 using Galbenia.Web.UI;
-using Galbenia.Web.UI.Controls;
 using D9.BLL;
 using D9.Model;
-using D9.Common.Help;
 
 namespace D9.Master
 {

@@ -1,4 +1,3 @@
-using Galbenia.Web.UI.Controls;
 using Galbenia.Web.Ajax;
 using Galbenia.Web.Script;
 using System.Data;

@@ -5,7 +5,6 @@ using Galbenia.Web.Script;
 using D9.BLL;
 using D9.Interface.Model;
 using StructureMap;
-using D9.BLL.InterfaceProxy;
 using D9.BLL.OSMgt;
 using System.Data;
 using MyGJP.SDK.InterfaceHandle;

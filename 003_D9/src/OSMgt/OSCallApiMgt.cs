@@ -5,7 +5,6 @@ using D9.Model;
 using Galbenia.Configuration;
 using Galbenia.Web.Ajax;
 using D9.DAL;
-using D9.BLL.Receive;
 
 namespace D9.OSMgt
 {

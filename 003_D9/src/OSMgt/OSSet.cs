@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using D9.BLL.InterfaceProxy;
 using Galbenia.Web.Script;
 using Galbenia.Web;
 using D9.BLL.Bill;

@@ -2,7 +2,6 @@ using System;
 using System.Web;
 
 using Galbenia.Web.Script;
-using Galbenia.Web.Script.Conversion;
 using Galbenia.Web.Ajax;
 using MyGJP.SDK;
 using MyGJP.SDK.Utils;
@@ -10,15 +9,11 @@ using MyGJP.SDK.InterfaceHandle;
 using MyGJP.SDK.InterfaceEntity;
 using StructureMap;
 using D9.Model.OSMgt;
-using D9.BLL.SellMgt;
 using Galbenia.Task;
 using D9.Cache;
 using D9.BLL;
-using Galbenia.Utility;
 using D9.BLL.OSMgt;
-using D9.BLL.WorkFlow;
 using D9.BLL.BaseInfo;
-using D9.Model.Common;
 using D9.Interface.Model;
 
 namespace D9.OSMgt

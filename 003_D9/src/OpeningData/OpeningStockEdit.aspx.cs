@@ -3,7 +3,6 @@ using Galbenia.Web.Ajax;
 using Galbenia.Web.Script;
 using D9.BLL;
 using D9.BLL.Bill;
-using D9.BLL.InvMgt;
 using D9.BLL.Login;
 using D9.BLL.OpeningData;
 using D9.BLL.SysSet;

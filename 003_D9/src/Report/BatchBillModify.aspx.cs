@@ -6,7 +6,6 @@ using Galbenia.Web.Ajax;
 using Galbenia.Web.Script;
 using D9.BLL;
 using D9.Interface.Model;
-using D9.Model.Sale;
 using D9.SQLMapper;
 using D9.UserDefined;
 using StructureMap;

@@ -23,7 +23,6 @@ using D9.Interface.Model;
 using System.Management;
 using System.Timers;
 using D9.BLL.Bill;
-using D9.BLL.Data;
 
 namespace D9.Report
 {

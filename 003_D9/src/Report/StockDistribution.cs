@@ -6,7 +6,6 @@ using D9.Common;
 using D9.DAL;
 using D9.Interface.Model;
 using D9.Model;
-using D9.Model.Print;
 using D9.SQLMapper;
 using NPOI.HPSF;
 using NPOI.HSSF.UserModel;

@@ -9,7 +9,6 @@ using D9.BLL.Master;
 using System.Data;
 using D9.BLL;
 using D9.Common;
-using D9.Common.Xml;
 using Microsoft.Win32;
 using StructureMap;
 using D9.Model.CustomException;

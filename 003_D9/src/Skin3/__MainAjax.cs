@@ -10,12 +10,9 @@ namespace D9.Skin3
 	using System.Web;
 	using System.Web.Script.Serialization;
 
-	using Galbenia.Task.Conditions;
 
 	using Galbenia.Web.Script;
 	using Galbenia.Web.Script.Actions;
-	using Galbenia.Web.Script.Html;
-	using Galbenia.Web.Script.Html.Controls;
 	using Galbenia.Web.Ajax;
 	using D9;
 	using D9.BLL;
@@ -24,20 +21,12 @@ namespace D9.Skin3
 	using D9.BLL.Menu;
 	using D9.BLL.SysSet;
 	using D9.Common;
-	using D9.Common.ConfigKeys;
-	using D9.Common.Extensions;
-	using D9.Common.MessageHandle;
-	using D9.Common.Security;
-	using D9.Common.WeChat;
 	using D9.Model;
 	using D9.Model.D9Master;
-	using D9.SDK.GoodsCenter.Sdk;
 	using MyGJP.SDK.BLL;
 	using MyGJP.SDK.Extensions;
 	using MyGJP.SDK.InterfaceHandle;
 	using GarveVio;
-	using D9.Model.SMSPoint;
-	using D9.BLL.SMS;
 
 	[NeedLogin]
 	public class Main : Page 

@@ -1,6 +1,5 @@
 using Galbenia;
 using Galbenia.Web.Script;
-using Galbenia.Web.Script.Extensions;
 using System;
 using System.Collections.Generic;
 
@@ -9,8 +8,6 @@ using Galbenia.Web.Ajax;
 using D9.Interface.Model;
 using StructureMap;
 using D9.BLL.SysSet;
-using D9.BLL.SysControl;
-using D9.BLL.PageDesign;
 using Galbenia.Task;
 using D9.Model;
 using D9.Common;

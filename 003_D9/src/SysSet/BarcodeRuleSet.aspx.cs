@@ -6,7 +6,6 @@ using D9.BLL.SysSet;
 using D9.Interface.Model;
 using D9.Model;
 using D9.Model.SysSet;
-using D9.Model.Print;
 using Galbenia.Task;
 
 namespace D9.SysSet

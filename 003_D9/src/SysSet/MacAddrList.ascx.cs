@@ -14,7 +14,6 @@ using StructureMap;
 using D9.Common;
 using D9.Interface.Model;
 using D9.Model;
-using D9.Model.Print;
 using D9.BLL;
 namespace D9.SysSet
 {

@@ -16,7 +16,6 @@ using ThoughtWorks.QRCode.Codec;
 using D9.Common;
 using D9.Interface.Model;
 using D9.Model;
-using D9.Model.Print;
 using D9.BLL;
 
 namespace D9.SysSet

@@ -2,16 +2,13 @@ using System.Web;
 using Galbenia.Web.Script;
 using Galbenia.Web.Ajax;
 using Galbenia.Task;
-using Galbenia.Data.Command;
 using D9.BLL;
 using D9.Model;
 using D9.Common;
 using System.Transactions;
 using Newtonsoft.Json.Linq;
-using D9.Common.WebSevReference;
 using System.Web.Script.Serialization;
 using Newtonsoft.Json;
-using D9.Model.Print;
 
 namespace D9.SysSet
 {

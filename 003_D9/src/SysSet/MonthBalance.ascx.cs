@@ -6,7 +6,6 @@ using D9.DAL;
 using D9.Interface.BLL;
 using D9.Interface.Model;
 using D9.BLL.SysSet;
-using D9.Model.Report;
 
 
 namespace D9.SysSet

@@ -8,7 +8,6 @@ using D9.Model;
 using StructureMap;
 using D9.BLL.SysSet;
 using D9.Common;
-using D9.Interface.Model.SysSet;
 using D9.Model.SysSet;
 
 namespace D9.SysSet

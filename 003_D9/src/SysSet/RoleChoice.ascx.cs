@@ -9,7 +9,6 @@ using D9.Model.SysSet;
 using D9.BLL;
 using D9.BLL.SysSet;
 using D9.Common;
-using D9.Interface.Model.SysSet;
 using D9.Model;
 
 namespace D9.SysSet

@@ -8,7 +8,6 @@ using D9.Interface.BLL;
 using D9.Model.SysSet;
 using D9.BLL;
 using D9.Common;
-using D9.Interface.Model.SysSet;
 
 namespace D9.SysSet
 {

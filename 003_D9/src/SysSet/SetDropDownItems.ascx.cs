@@ -1,7 +1,6 @@
 using Galbenia.Web.Ajax;
 using Galbenia.Web.Script;
 using Galbenia.Task;
-using Galbenia.Data;
 using StructureMap;
 using D9.Interface.Model;
 using D9.BLL.SysSet;

@@ -12,7 +12,6 @@ using StructureMap;
 using D9.Common;
 using D9.Interface.Model;
 using D9.Model;
-using D9.Model.Print;
 using D9.BLL;
 using D9.Interface.BLL;
 

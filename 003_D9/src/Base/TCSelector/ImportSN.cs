@@ -6,7 +6,6 @@ using Galbenia.Task;
 using Galbenia.Web.Script;
 using Galbenia.Web.Validation;
 using Galbenia.Web.Validation.Validators;
-using Galbenia.Utility;
 using System.Data;
 using D9.DAL;
 using System.Web;

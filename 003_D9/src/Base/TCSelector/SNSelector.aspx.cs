@@ -1,7 +1,6 @@
 using Galbenia.Web.Script;
 using D9.BLL.BaseInfo.TCSelector;
 using D9.Common;
-using D9.Model.SqlMap.Common;
 using System.Web;
 using System.Data;
 using Galbenia.Web.Ajax;

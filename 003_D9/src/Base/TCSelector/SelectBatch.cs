@@ -12,7 +12,6 @@ using D9.Model;
 using Galbenia.Web.Validation.Validators;
 using D9.DAL;
 using Galbenia.Web.Validation;
-using Galbenia.Task.Transactions;
 
 namespace D9.Base.TCSelector
 {

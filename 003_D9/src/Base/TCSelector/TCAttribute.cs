@@ -9,7 +9,6 @@ using D9.Model;
 using D9.Interface.BLL;
 using D9.Interface.Model;
 using D9.Common;
-using D9.Base.Adjustment;
 using D9.BLL.Login;
 using D9.BLL.Report;
 using Galbenia.Web.Script;

@@ -9,7 +9,6 @@ using D9.Common;
 using System.Data;
 using D9.Interface.BLL;
 using D9.Interface.Model;
-using D9.Base.Adjustment;
 using Galbenia.Web.Script;
 using D9.BLL.BaseInfo.TCSelector;
 namespace D9.Base.TCSelector

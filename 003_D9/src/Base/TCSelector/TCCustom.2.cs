@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Galbenia.Web.Script;
 using System.Data;
-using Galbenia.Encrypt;
 using D9.BLL;
 using D9.Common;
 using D9.Model;

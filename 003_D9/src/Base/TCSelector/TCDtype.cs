@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Web;
 using Galbenia.Web.Script;
 using System.Data;
-using Galbenia.Encrypt;
 using D9.BLL;
 using D9.Common;
 using D9.DAL;
@@ -12,7 +11,6 @@ using D9.Model.BaseInfo;
 using D9.BLL.BaseInfo.TCSelector.TCDtypeBLL;
 using D9.DAL.BaseInfo.TCSelector;
 using Galbenia.Web.Ajax;
-using D9.DAL.BaseInfo.TCSelector.TCDtypeDAL;
 
 namespace D9.Base.TCSelector
 {

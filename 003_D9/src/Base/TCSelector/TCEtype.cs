@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Web;
 using Galbenia.Web.Script;
 using System.Data;
-using Galbenia.Encrypt;
 using D9.BLL;
 using D9.Common;
 using D9.DAL;

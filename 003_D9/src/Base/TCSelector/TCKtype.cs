@@ -3,16 +3,13 @@ using System.Collections.Generic;
 using System.Web;
 using Galbenia.Web.Script;
 using System.Data;
-using Galbenia.Encrypt;
 using D9.BLL;
 using D9.Common;
 using D9.DAL;
 using D9.BLL.BaseInfo;
 using D9.Model.BaseInfo;
-using D9.Model.Enums;
 using D9.BLL.BaseInfo.TCSelector;
 using Galbenia.Web.Ajax;
-using D9.DAL.BaseInfo.TCSelector.TCKtypeDAL;
 
 namespace D9.Base.TCSelector
 {

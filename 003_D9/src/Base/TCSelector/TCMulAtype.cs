@@ -1,13 +1,11 @@
 using System;
 using System.Data;
 using Galbenia.Web.Script;
-using Galbenia.Encrypt;
 using Galbenia.Task;
 using SoltaVel;
 using D9.BLL;
 using D9.Common;
 using D9.BLL.Login;
-using D9.DAL.BaseInfo.TCSelector.TCMulAtypeDAL;
 using D9.BLL.BaseInfo.TCSelector;
 
 namespace D9.Base.TCSelector

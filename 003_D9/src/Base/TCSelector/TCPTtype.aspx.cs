@@ -5,7 +5,6 @@ using Galbenia.Web.Script;
 using D9.BLL;
 using D9.BLL.BaseInfo;
 using D9.BLL.BaseInfo.TCSelector;
-using D9.DAL.Factory;
 using D9.Model.BaseInfo;
 using System;
 using System.Management;

@@ -8,7 +8,6 @@ using D9.BLL.BaseInfo;
 using D9.BLL.BaseInfo.TCSelector;
 using D9.BLL.Login;
 using D9.BLL.SysSet;
-using D9.DAL.Factory;
 using D9.Interface.BLL;
 using D9.Model;
 using D9.Model.BaseInfo;

@@ -2,7 +2,6 @@ using Galbenia.Task;
 using Galbenia.Web.Ajax;
 using Galbenia.Web.Script;
 using D9.BLL;
-using D9.DAL.Factory;
 using System;
 using System.Management;
 

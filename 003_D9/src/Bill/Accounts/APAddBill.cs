@@ -8,8 +8,6 @@ using D9.Model.Bill.Accounts;
 using D9.DAL.Bill.Accounts;
 using D9.BLL.Bill;
 using D9.BLL.Bill.Accounts;
-using D9.BLL.Bill.Print;
-using D9.BLL.Bill.Event;
 using Galbenia;
 using D9.Interface;
 using D9.Interface.Model;

@@ -7,8 +7,6 @@ using Galbenia.Web.Ajax;
 using D9.BLL;
 using D9.BLL.Bill;
 using D9.BLL.Bill.Accounts;
-using D9.BLL.DAO;
-using D9.BLL.Interface;
 using D9.BLL.SysSet;
 using D9.Common;
 using D9.Interface.Model;

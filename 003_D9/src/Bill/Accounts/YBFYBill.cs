@@ -7,7 +7,6 @@ using D9.BLL;
 using D9.Common;
 using D9.Model;
 using D9.Model.Bill.Accounts;
-using D9.BLL.DAO;
 using D9.Model.Bill;
 using D9.BLL.Bill;
 using StructureMap;

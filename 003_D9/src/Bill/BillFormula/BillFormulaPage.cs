@@ -7,7 +7,6 @@ using Galbenia.Web.Script.UI;
 using D9.Interface.BLL;
 using System.CodeDom;
 using System.CodeDom.Compiler;
-using D9.Interface.Control;
 using D9.Base;
 
 namespace D9.Bill.BillFormula

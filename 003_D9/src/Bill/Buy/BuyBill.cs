@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using D9.Bill.Print;
 using D9.Model;
 using D9.Model.Bill;
 using D9.Model.Bill.Buy;
@@ -13,7 +12,6 @@ using D9.DAL.Bill;
 using D9.BLL.Bill.Buy;
 using D9.BLL.Login;
 using D9.BLL;
-using D9.Model.Print;
 
 namespace D9.Bill.Buy
 {

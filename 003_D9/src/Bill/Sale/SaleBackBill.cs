@@ -8,7 +8,6 @@ using D9.BLL;
 using D9.BLL.SysSet;
 using Galbenia.Web.Ajax;
 using D9.Model.SysSet;
-using D9.Web.App;
 using Galbenia.Task;
 using D9.Model;
 using D9.Interface.Model;

@@ -6,7 +6,6 @@ using D9.BLL.Login;
 using D9.BLL.SysSet;
 using D9.Interface.Model;
 using D9.Model;
-using D9.Model.Print;
 using D9.Report.Sale;
 using Galbenia.Task;
 using Galbenia.Web.Ajax;

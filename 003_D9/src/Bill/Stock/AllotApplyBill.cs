@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Galbenia.Web.Grid;
 using Galbenia.Web.Script;
 using D9.Common;
 using D9.BLL.SysSet;
@@ -9,10 +8,7 @@ using D9.Model;
 using Galbenia.Task;
 using D9.Model.Bill;
 using D9.Model.Bill.Stock;
-using D9.BLL.Bill.Base;
 using System.Data.SqlClient;
-using D9.BLL.Bill.Base.Parameter;
-using D9.Model.Common;
 using Galbenia.Web.Ajax;
 using D9.BLL;
 using D9.Interface.Model;

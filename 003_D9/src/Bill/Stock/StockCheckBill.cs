@@ -7,23 +7,12 @@ using Galbenia.Web.Ajax;
 using StructureMap;
 
 using D9.BLL;
-using D9.BLL.Accounting;
-using D9.BLL.Base;
 using D9.BLL.Bill;
-using D9.BLL.Bill.Bank;
-using D9.BLL.Bill.Cost;
-using D9.BLL.Bill.Purchase;
 using D9.BLL.Bill.Sale;
 using D9.BLL.Bill.Stock;
-using D9.BLL.Goods;
 using D9.BLL.Login;
 using D9.BLL.SysSet;
-using D9.Print.StockBill;
-using D9.Bill.CostBill;
-using D9.Bill.SaleBill;
-using D9.Bill.StockBill;
 using D9.Interface.Model;
-using D9.BLL.Cost;
 using D9.Model;
 
 namespace D9.Bill.Stock

@@ -2,7 +2,6 @@ using Galbenia.Task;
 using Galbenia.Web.Ajax;
 using Galbenia.Web.Script;
 using D9.BLL;
-using D9.BLL.DAO;
 using D9.Common;
 using D9.Interface.Model;
 using D9.Model.Bill;

@@ -3,15 +3,11 @@ using D9.BLL;
 using D9.Common;
 using D9.Model;
 using D9.Model.Bill;
-using D9.Model.Print;
 using Galbenia.Web.Script;
 using Galbenia.Web.Ajax;
 using D9.BLL.Bill;
-using D9.BLL.Print;
-using D9.BLL.Publisher;
 using D9.BLL.Vip;
 using D9.Model.Vip;
-using Galbenia.Data.Mapper;
 using D9.BLL.SysSet;
 namespace D9.Bill.Vip
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Galbenia.Data.Mapper;
 using Galbenia.Task;
 using Galbenia.Web.Ajax;
 using Galbenia.Web.Script;
@@ -9,7 +8,6 @@ using D9.BLL;
 using D9.Common;
 using D9.Model;
 using D9.Model.Bill;
-using D9.Model.Print;
 using D9.Model.Vip;
 
 namespace D9.Bill.Vip

@@ -1,13 +1,9 @@
 using System;
-using Galbenia.Data.Mapper;
 using Galbenia.Task;
 using Galbenia.Web.Ajax;
 using Galbenia.Web.Script;
 using D9.BLL;
 using D9.BLL.Bill;
-using D9.BLL.Entity.SqlTable;
-using D9.BLL.Print;
-using D9.BLL.Publisher;
 using D9.BLL.SysSet;
 using D9.BLL.Vip;
 using D9.Common;
@@ -15,7 +11,6 @@ using D9.Interface.Model;
 using D9.Model;
 using D9.Model.Bill;
 using D9.Model.Bill.Vip;
-using D9.Model.Print;
 using D9.Model.SysSet;
 using StructureMap;
 

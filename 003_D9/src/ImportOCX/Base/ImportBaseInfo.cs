@@ -5,7 +5,6 @@ using D9.Common;
 using Galbenia.Web.Ajax;
 using System.Data.SqlClient;
 using Galbenia.Web;
-using D9.DAL.Common;
 using D9.Cache;
 
 namespace D9.ImportOCX.Base

@@ -1,7 +1,6 @@
 using Galbenia.Web.Script;
 using D9.Common;
 using D9.Model.Bill;
-using D9.Model.Enum;
 using StructureMap;
 using System;
 

@@ -5,7 +5,6 @@ using D9.Model.Bill;
 using D9.ImportOCX.Bill;
 using D9.BLL;
 using Galbenia.Web.Common;
-using Galbenia.SharpZLib;
 using D9.Common;
 using System;
 using D9.SQLMapper;

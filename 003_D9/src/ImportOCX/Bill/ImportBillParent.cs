@@ -12,17 +12,12 @@ using D9.Interface.BLL;
 using D9.BLL.Bill;
 using D9.Model.BaseInfo;
 using D9.Common;
-using D9.Model.Sys;
-using D9.Model.Print;
 using System.Data;
-using D9.BLL.Print;
 using D9.Interface;
-using D9.BLL.MD;
 using StructureMap;
 using D9.ApiUtils.Utils;
 using D9.Interface.Model;
 using System.Data.SqlClient;
-using D9.DAL.MD;
 using D9.Model.SysSet;
 
 namespace D9.ImportOCX.Bill

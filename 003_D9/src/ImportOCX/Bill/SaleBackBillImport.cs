@@ -2,7 +2,6 @@ using Galbenia.Web.Script;
 using D9.ApiUtils.Utils;
 using D9.Common;
 using D9.Model.Bill.Sale;
-using D9.Model.Enum;
 using StructureMap;
 
 namespace D9.ImportOCX.Bill

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using D9.Common.Function;
-using D9.Model.Print;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
 using NPOI.HSSF.UserModel;

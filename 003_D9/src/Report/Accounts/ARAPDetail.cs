@@ -1,6 +1,5 @@
 using Galbenia.Task;
 using Galbenia.Web.Script;
-using Galbenia.Utility;
 using D9.BLL;
 using D9.Interface.Model;
 using D9.Model;

@@ -1,6 +1,5 @@
 using Galbenia.Task;
 using Galbenia.Web.Script;
-using Galbenia.Utility;
 using D9.BLL;
 using D9.BLL.Login;
 using D9.DAL;

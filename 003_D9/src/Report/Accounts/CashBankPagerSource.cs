@@ -5,7 +5,6 @@ using D9.Interface.Model;
 using System.Data;
 using StructureMap;
 using D9.BLL;
-using D9.Utils;
 using D9.Model;
 using D9.Model.SysSet;
 

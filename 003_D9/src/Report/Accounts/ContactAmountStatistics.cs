@@ -4,10 +4,8 @@ using D9.Interface.Model;
 using System.Data;
 using StructureMap;
 using D9.BLL;
-using D9.Utils;
 using D9.Report;
 using Galbenia.Task;
-using D9.BLL.Parameters;
 using D9.Report;
 using D9.BLL;
 

@@ -1,4 +1,3 @@
-using Galbenia.Utility;
 using Galbenia.Web;
 using Galbenia.Web.Ajax;
 using Galbenia.Web.Script;
@@ -8,7 +7,6 @@ using D9.Common;
 using D9.DAL;
 using D9.Interface.Model;
 using D9.Model;
-using D9.Model.Print.FormModel;
 using StructureMap;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using Galbenia.Web.Script;
 using D9.Interface.Model;
 using System.Data;
 using StructureMap;
-using D9.Utils;
 using D9.BLL;
 using D9.Model;
 

@@ -2,7 +2,6 @@ using Galbenia.Task;
 using Galbenia.Web.Script;
 using D9.BLL;
 using D9.BLL.Login;
-using D9.Model.Flow.FilterDay;
 using System;
 using System.Web;
 using D9.Interface.Model;

@@ -5,7 +5,6 @@ using D9.BLL;
 using D9.Interface.Model;
 using System.Data;
 using D9.Model;
-using D9.Model.Finance;
 using StructureMap;
 
 namespace D9.Report.Accounts

@@ -4,12 +4,9 @@ using Galbenia.Web.Ajax;
 using Galbenia.Web.Script;
 using Galbenia.Task;
 using D9.BLL;
-using D9.BLL.Common;
 using D9.Common;
-using D9.Common.Extesions;
 using D9.Interface.Model;
 using System.Data;
-using D9.Model.WLDZ;
 using StructureMap;
 
 namespace D9.Report.Accounts

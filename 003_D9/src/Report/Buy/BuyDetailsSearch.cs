@@ -1,6 +1,5 @@
 using Galbenia.Web.Script;
 using D9.BLL;
-using D9.BLL.BuyNSale;
 using D9.BLL.SysSet;
 using D9.Interface.Model;
 using D9.Model;

@@ -2,12 +2,10 @@ using System;
 using System.Data;
 using Galbenia.Web.Script;
 using D9.BLL;
-using D9.BLL.Query;
 using D9.Interface.Model;
 using D9.BLL.SysSet;
 using StructureMap;
 using Galbenia.Task;
-using D9.Model.Account;
 using D9.Common;
 
 

@@ -4,7 +4,6 @@ using Galbenia.Web.Script;
 using D9.BLL;
 using D9.BLL.Login;
 using D9.BLL.SysSet;
-using D9.DAL.Bill.Buy;
 using D9.Interface.Model;
 using D9.Model;
 using System;

@@ -11,27 +11,13 @@ using D9.BLL.Bill;
 using D9.BLL.Login;
 using D9.BLL.Report;
 using D9.BLL.SysSet;
-using D9.BLL.User;
 using D9.DAL.Bill;
-using D9.DAL.Log;
-using D9.DAL.System;
-using D9.DAL.Unit;
 using D9.Interface.BLL;
 using D9.Interface.Model;
 using D9.Model;
-using D9.Model.Energe;
-using D9.Model.Log;
-using D9.Model.NPOIDoc;
-using D9.Model.Printers;
-using D9.Report.Print;
-using D9.Server.ServicePeizhi;
 using MyGJP.SDK.InterfaceEntity;
 using MyGJP.SDK.InterfaceHandle;
-using D9.BLL.Print.DD;
-using D9.BLL.Print;
 using System.Collections.Concurrent;
-using ApiUtils;
-using D9.DAL.Log.WarehouseWebLog.PosLog;
 
 namespace D9.Report.Draft
 {

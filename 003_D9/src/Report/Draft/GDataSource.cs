@@ -1,36 +1,14 @@
 using System;
-using Galbenia.Web.Core;
 using Galbenia.Web.Script;
 using D9.BLL;
 using D9.Model;
-using D9.Model.Account;
-using D9.Model.Disbursement;
-using D9.Model.Finance;
 using Galbenia.Task;
-using D9.BLL.BasicData;
-using D9.BLL.CashManagement;
-using D9.BLL.Finance;
 using System.Data;
-using D9.BLL.Finance.Accounts;
-using D9.BLL.GoodsSource;
-using D9.BLL.Graphical;
 using D9.BLL.Login;
-using D9.BLL.OneVattingSource;
-using D9.BLL.Production;
-using D9.BLL.Query;
 using D9.BLL.Report;
 using D9.BLL.Report.Buy;
-using D9.BLL.Report.Credit;
-using D9.BLL.Report.FinanceReport;
-using D9.BLL.Report.Production;
-using D9.BLL.Report.Sales;
-using D9.BLL.Report.Stock;
-using D9.BLL.Services;
-using D9.BLL.StockManage;
 using D9.BLL.SysSet;
-using D9.BLL.Ty;
 using D9.DAL;
-using D9.DAL.Finance;
 
 namespace D9.Report.Draft{
 	

@@ -1,7 +1,6 @@
 using System;
 using Galbenia.Web.Script;
 using Galbenia.Task;
-using D9.DAL.Report.Sale;
 using D9.Interface.Model;
 using StructureMap;
 using D9.BLL;

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Galbenia.Web.Script;
-using Galbenia.Web.Ajax.UI;
-using Galbenia.Web.Ajax.UI.HTMLControls;
-using Galbenia.Web.Ajax.UI.PrintControls;
 using System.Web.UI;
 
 namespace D9.Report.Sale

@@ -1,6 +1,5 @@
 using Galbenia.Task;
 using Galbenia.Web.Script;
-using D9.DAL.Report.Sale;
 using D9.Interface.Model;
 using StructureMap;
 

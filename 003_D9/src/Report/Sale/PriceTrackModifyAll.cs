@@ -1,7 +1,6 @@
 using System;
 using Galbenia.Task;
 using Galbenia.Web.Script;
-using D9.DAL.Report.Sale;
 using D9.Interface.Model;
 using StructureMap;
 using D9.Model;

@@ -2,8 +2,6 @@ using Galbenia.Task;
 using Galbenia.Web.Script;
 using D9.BLL;
 using D9.BLL.Login;
-using D9.BLL.Manager;
-using D9.BLL.Model;
 using D9.Interface.Model;
 using D9.Model;
 using StructureMap;

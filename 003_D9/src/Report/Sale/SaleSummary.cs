@@ -2,7 +2,6 @@ using System;
 using Galbenia.Web.Script;
 using Galbenia.Task;
 using System.Data;
-using D9.Common.Report;
 using D9.BLL;
 using D9.Model;
 using D9.BLL.Login;
@@ -11,7 +10,6 @@ using D9.BLL.SysSet;
 using D9.Interface.Model;
 using StructureMap;
 using D9.Common;
-using D9.BLL.Common;
 
 namespace D9.Report.Sale
 {

@@ -5,7 +5,6 @@ using D9.BLL.Report.Buy;
 using D9.BLL.SysSet;
 using D9.Interface.Model;
 using D9.Model;
-using D9.Model.Print;
 using D9.Report.Buy;
 using System;
 using System.Collections;

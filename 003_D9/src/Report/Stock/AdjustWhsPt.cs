@@ -4,14 +4,12 @@ using Galbenia.Web.Ajax;
 using Galbenia.Web.Script;
 using D9.BLL;
 using D9.BLL.Bill;
-using D9.BLL.Report.PubData;
 using D9.Common;
 using D9.Model;
 using System;
 using System.Data;
 using System.Linq;
 using System.Web;
-using D9.BLL.Report.Stock;
 using StructureMap;
 using D9.Interface.Model;
 

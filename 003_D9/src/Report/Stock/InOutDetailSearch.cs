@@ -3,21 +3,17 @@ using System.Collections.Generic;
 using System.Web;
 using System.Data;
 using Galbenia.Task;
-using Galbenia.Data;
 using Galbenia.Web.Script;
 using Galbenia.Web.Ajax;
 using System.Data.SqlClient;
 using System.Web.UI.WebControls;
-using Galbenia.Utility;
 using StructureMap;
 
 using D9.Model;
-using D9.Model.Pager;
 using D9.BLL;
 using D9.DAL;
 using D9.Common;
 using D9.BLL.SysSet;
-using D9.BLL.Report.Stock;
 using D9.BLL.Login;
 using D9.Interface.Model;
 

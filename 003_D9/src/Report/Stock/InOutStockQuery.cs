@@ -7,7 +7,6 @@ using D9.BLL.Login;
 using D9.Interface.Model;
 using StructureMap;
 using D9.Common;
-using D9.Cache.Login;
 namespace D9.Report.Stock
 {
     /// <summary>

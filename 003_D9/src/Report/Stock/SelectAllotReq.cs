@@ -6,13 +6,11 @@ using Galbenia.Task;
 using Galbenia.Web.Script;
 using D9.Common;
 using D9.Interface.Model;
-using D9.Model.General;
 using Galbenia.Web.Ajax;
 using D9.BLL;
 using D9.BLL.Report;
 using D9.BLL.SysSet;
 using D9.Model;
-using D9.Model.SysSet.Print;
 using BD = D9.BLL.BD;
 
 namespace D9.Report.Stock

@@ -8,14 +8,10 @@ using Galbenia.Web.Ajax;
 using Galbenia.Web.Script;
 using D9.BLL;
 using D9.BLL.Login;
-using D9.BLL.SearchSolution;
 using D9.BLL.SysSet;
-using D9.BLL.SysSet.Operator;
 using D9.Common;
-using D9.Common.BaseData;
 using D9.Interface.Model;
 using D9.Model;
-using D9.Model.Query;
 using StructureMap;
 namespace D9.Report.Stock
 {

@@ -9,7 +9,6 @@ using D9.BLL.Bill.Stock;
 using D9.BLL.Login;
 using D9.BLL.SysSet;
 using D9.Common;
-using D9.DAL.Report.Stock;
 using D9.Interface.Model;
 using D9.Model;
 using D9.Model.Bill;

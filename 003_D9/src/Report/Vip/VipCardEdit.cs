@@ -8,7 +8,6 @@ namespace D9.Report.Vip
     using D9.Common;
     using Galbenia.Web.Ajax;
     using D9.Model;
-    using Galbenia.Web.Ajax.Script;
     using Script = Galbenia.Web.Script;
     using D9.Interface.Model;
     using System.Data;

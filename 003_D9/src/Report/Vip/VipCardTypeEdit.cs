@@ -5,7 +5,6 @@ using D9.Model.Vip;
 using D9.Interface.Model;
 using D9.Model;
 using Galbenia.Web.Ajax;
-using Galbenia.Task.Helper;
 using D9.BLL;
 using D9.BLL.Vip;
 
