@@ -1,7 +1,9 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.Linq;
 using Galbenia.Web.Script;
+using SqlServerStub;
 using Xunit;
 using DbType = Galbenia.Web.Script.DbType;
 
@@ -61,6 +63,27 @@ namespace D9.Tests.GalbeniaWeb
                 Assert.Equal(ParameterDirection.InputOutput, parameters[3].Direction);
                 Assert.Equal(4000, parameters[3].Size);
             }
+        }
+
+        [Fact]
+        public void ExecuteProcedure_SendsTheParametersOnceThroughTheConfiguredProvider()
+        {
+            CommandLog.Clear();
+            using (var db = new DbHelper("Data Source=127.0.0.1;Initial Catalog=GalbeniaTest;Integrated Security=True"))
+            {
+                db.AddParameter("BillId", 7).AddParameter("@BillType", 11);
+                DataTable table = db.ExecuteProcedure("UP_PD_Test");
+                IHashObjectList rows = db.Select("select 1");
+
+                Assert.Equal(0, table.Rows.Count);
+                Assert.Empty(rows);
+            }
+
+            RecordedCommand procedure = CommandLog.Commands[0], select = CommandLog.Commands[1];
+            Assert.Equal(CommandType.StoredProcedure, procedure.CommandType);
+            Assert.Equal("UP_PD_Test", procedure.CommandText);
+            Assert.Equal(new[] { "@BillId=7", "@BillType=11" }, procedure.Parameters.Select(p => p.Key + "=" + p.Value));
+            Assert.Empty(select.Parameters);
         }
 
         [Fact]

@@ -12,7 +12,8 @@ namespace Galbenia.Web.Script
     /// <summary>
     /// 数据库访问帮助类：一个连接，一组待用的参数，执行 SQL 或存储过程。
     /// 连接通过 DbProviderFactories 按提供者的固定名称打开：SQL Server 为 "System.Data.SqlClient"，
-    /// MySql 为 "MySql.Data.MySqlClient"。每次执行后参数清空。用完后 Dispose。
+    /// MySql 为 "MySql.Data.MySqlClient"；配置文件 connectionStrings 中有相同连接串的项时，用该项的 providerName。
+    /// 每次执行后参数清空。用完后 Dispose。
     /// </summary>
     public class DbHelper : IDisposable
     {
@@ -22,6 +23,7 @@ namespace Galbenia.Web.Script
         private const string ReturnValueName = "@__ReturnValue";
 
         private readonly string connectionString;
+        private readonly string originalConnectionString;
         private readonly DbType initialDbType;
         private DbType? dbType;
         private DbProviderFactory factory;
@@ -43,6 +45,7 @@ namespace Galbenia.Web.Script
         {
             if (string.IsNullOrEmpty(connectionString))
                 throw new ArgumentNullException("connectionString", "数据库连接串不能为空");
+            this.originalConnectionString = connectionString;
             this.initialDbType = GetDbType(connectionString);
             this.connectionString = AppendCharset(connectionString, this.initialDbType);
         }
@@ -151,9 +154,25 @@ namespace Galbenia.Web.Script
             get
             {
                 if (factory == null)
-                    factory = DbProviderFactories.GetFactory(initialDbType == DbType.MySql ? MySqlProviderName : SqlServerProviderName);
+                    factory = DbProviderFactories.GetFactory(GetProviderName(originalConnectionString, initialDbType));
                 return factory;
             }
+        }
+
+        /// <summary>
+        /// The providerName of the configured connection string (connectionStrings) that equals
+        /// connectionString; without one, "MySql.Data.MySqlClient" for MySql and
+        /// "System.Data.SqlClient" otherwise.
+        /// </summary>
+        internal static string GetProviderName(string connectionString, DbType type)
+        {
+            foreach (ConnectionStringSettings settings in ConfigurationManager.ConnectionStrings)
+            {
+                if (!string.IsNullOrEmpty(settings.ProviderName)
+                    && string.Equals(settings.ConnectionString, connectionString, StringComparison.OrdinalIgnoreCase))
+                    return settings.ProviderName;
+            }
+            return type == DbType.MySql ? MySqlProviderName : SqlServerProviderName;
         }
 
         #endregion
