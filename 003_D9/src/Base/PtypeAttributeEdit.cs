@@ -8,6 +8,7 @@ using D9.BLL.BaseInfo;
 using D9.BLL.OSMgt;
 using Galbenia.Web;
 using Galbenia.Web.Script;
+using Galbenia.Web.Ajax;
 using MyGJP.SDK.InterfaceHandle;
 using MyGJP.SDK.InterfaceEntity;
 

@@ -7,5 +7,4 @@ namespace D9.Bill
         IDictionary<int, int> GetPageConfigID(List<int> pageConfigID);
     }
 
-    public delegate void LoadBillEventHandler(LoadBilledEventArgs e);
 }

@@ -1,5 +1,6 @@
 using System;
 using Galbenia.Web.Script;
+using Galbenia.Web.Ajax;
 using D9.BLL.Master;
 using D9.Interface.Model;
 

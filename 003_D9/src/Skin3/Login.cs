@@ -164,7 +164,7 @@ namespace D9.Skin3
                 {
                     throw new TipInfoException("账套信息不存在！");
                 }
-                D9Master.ServerInfoModel server = new D9Master.ServerInfoModel();
+                Model.D9Master.ServerInfoModel server = new Model.D9Master.ServerInfoModel();
                 if (isMultiServer == 1)
                 {
                     server = loginHelper.GetServerInfo(account.ServerID);
@@ -247,7 +247,7 @@ namespace D9.Skin3
         /// 用友云平台登录
         /// </summary >
         [WebMethod]
-        public Interface.Model.IResultData YWPTLogin(D9Master.AdminLoginModel user, string url)
+        public Interface.Model.IResultData YWPTLogin(Model.D9Master.AdminLoginModel user, string url)
         {
             Interface.Model.IResultData result = ObjectFactory.GetInstance<Interface.Model.IResultData>();
             if (user.ShowVerificationCode)

@@ -12,7 +12,7 @@ using System.Web;
 
 namespace D9.WeChatLogin
 {
-    public class WeChatBind : Page
+    public class WeChatBind : Galbenia.Web.Script.Page
     {
         public override void Initialize()
         {

@@ -31,7 +31,7 @@ namespace D9.Bill.Accounts
         {
             return BillPostManager.CreateInstall<ARAPBillModel>("ARAPBill").BatchPost(bill);
         }
-        protected override void LoadBill(D9.BLL.Bill.LoadBillParams billParams)
+        protected override void LoadBill(LoadBillParams billParams)
         {
             billParams.ProcedureName = "UP_MF_ArAPLoadBill";
         }

@@ -24,7 +24,7 @@ namespace D9.Bill.Accounts
         {
             return BillType.CashBill;
         }
-        protected override void LoadBill(D9.BLL.Bill.LoadBillParams billParams)
+        protected override void LoadBill(LoadBillParams billParams)
         {
             billParams.ProcedureName = "UP_PD_CashBill";
 
@@ -32,7 +32,7 @@ namespace D9.Bill.Accounts
             billParams.OwnerLoadBilled += new D9.BLL.Bill.LoadBillEventHandler(billParams_OwnerLoadBilled);
         }
 
-        internal void billParams_OwnerLoadBilled(Model.LoadBilledEventArgs e)
+        internal void billParams_OwnerLoadBilled(LoadBilledEventArgs e)
         {
             if (e.dtArry == null)
                 e.BillData = new HashObject();

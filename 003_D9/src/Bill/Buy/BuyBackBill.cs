@@ -134,7 +134,7 @@ namespace D9.Bill.Buy
             configList.Add(D9.Model.ConfigKey.PurSet_AddUpCheckGoodsRepeat);
         }
 
-        [Ajax.WebMethod]
+        [WebMethod]
         public bool doMatchBtypeGoodsNo(string btypeid, string goodsid, string btypegoodsno)
         {
             using (Galbenia.Task.Task task = new Galbenia.Task.Task(D9.BLL.SessionManager.ConnectionString))

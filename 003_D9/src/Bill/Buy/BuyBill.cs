@@ -35,7 +35,7 @@ namespace D9.Bill.Buy
             return BillType.BuyBill;
         }
 
-        protected override void LoadBill(D9.BLL.Bill.LoadBillParams billParams)
+        protected override void LoadBill(LoadBillParams billParams)
         {
             billParams.ProcedureName = "UP_PD_QueryBuyBillData";
 

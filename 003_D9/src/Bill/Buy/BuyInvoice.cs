@@ -41,13 +41,13 @@ namespace D9.Bill.Buy
             //单据模式
             bill["InvoiceMode"] = Convert.ToInt32(InvoiceMode.Workflow);
         }
-        protected override void LoadBill(D9.BLL.Bill.LoadBillParams billParams)
+        protected override void LoadBill(LoadBillParams billParams)
         {
             billParams.ProcedureName = "UP_PD_QueryBuyInvoiceData";
             billParams.OwnerLoadBilled += new D9.BLL.Bill.LoadBillEventHandler(billParams_OwnerLoadBilled);
         }
 
-        internal void billParams_OwnerLoadBilled(Model.LoadBilledEventArgs e)
+        internal void billParams_OwnerLoadBilled(LoadBilledEventArgs e)
         {
             if (e.dtArry == null)
                 e.BillData = new HashObject();

@@ -42,13 +42,13 @@ namespace D9.Bill.Buy
             configList.Add(ConfigKey.GB117);
         }
 
-        protected override void LoadBill(D9.BLL.Bill.LoadBillParams billParams)
+        protected override void LoadBill(LoadBillParams billParams)
         {
             billParams.ProcedureName = "UP_PD_QueryPchOrdBill";
             billParams.OwnerLoadBilled += new D9.BLL.Bill.LoadBillEventHandler(billParams_OwnerLoadBilled);
         }
 
-        internal void billParams_OwnerLoadBilled(Model.LoadBilledEventArgs e)
+        internal void billParams_OwnerLoadBilled(LoadBilledEventArgs e)
         {
             bool loadBill = true;
             bool actionBillNotLimit = true;

@@ -153,7 +153,7 @@ namespace D9.Bill.Sale
         /// 获取相应价格
         /// </summary>
         /// <returns></returns>
-        [Ajax.WebMethod]
+        [WebMethod]
         public IHashObject GetBtypePrice(string BtypeID)
         {
             using (Galbenia.Task.Task Task = new Galbenia.Task.Task(D9.BLL.SessionManager.ConnectionString))
@@ -191,7 +191,7 @@ namespace D9.Bill.Sale
             }
         }
 
-        [Ajax.WebMethod]
+        [WebMethod]
         //销售单：matchBtypeGoodsNo
         public bool doMatchBtypeGoodsNo(string btypeid, string goodsid, string btypegoodsno)
         {
@@ -363,7 +363,7 @@ namespace D9.Bill.Sale
         /// 取消单据的确认状态
         /// <param name="billCode">单据编号</param>
         ///</summary>
-        [Ajax.WebMethod]
+        [WebMethod]
         public void CancelConfirmStatus(string billCode)
         {
             string sql = string.Format(@"UPDATE PD_SellOrdBill SET IsDraft = {0} WHERE BillCode = @BillCode",1);
@@ -374,7 +374,7 @@ namespace D9.Bill.Sale
             }
         }
 
-        [Ajax.WebMethod]
+        [WebMethod]
         public bool doMatchBtypeGoodsNo(string btypeid, string goodsid, string btypegoodsno)
         {
             using (Galbenia.Task.Task task = new Galbenia.Task.Task(D9.BLL.SessionManager.ConnectionString))

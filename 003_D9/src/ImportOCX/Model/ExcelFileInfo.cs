@@ -1,5 +1,6 @@
 using System.Web;
 using Galbenia.Serialization.Xml;
+using Galbenia.Web.Validation.Validators;
 
 namespace D9.ImportOCX.Model
 {

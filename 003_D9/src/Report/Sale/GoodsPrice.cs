@@ -1,5 +1,6 @@
 using System;
 using Galbenia.Web.Script;
+using Galbenia.Web.Ajax;
 using Galbenia.Task;
 using D9.Interface.Model;
 using StructureMap;

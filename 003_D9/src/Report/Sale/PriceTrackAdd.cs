@@ -1,5 +1,6 @@
 using Galbenia.Task;
 using Galbenia.Web.Script;
+using Galbenia.Web.Ajax;
 using D9.Interface.Model;
 using StructureMap;
 

@@ -1,6 +1,7 @@
 using System;
 using Galbenia.Task;
 using Galbenia.Web.Script;
+using Galbenia.Web.Ajax;
 using D9.Interface.Model;
 using StructureMap;
 using D9.Model;
