@@ -501,11 +501,91 @@ namespace Galbenia.Web.Script
         }
 
         /// <summary>
+        /// 执行存储过程，返回第一个结果表；参数取自 paramValues 中与存储过程的参数同名的项。
+        /// </summary>
+        public DataTable ExecuteProcedure(string procedureName, IHashObject paramValues)
+        {
+            AddProcedureParameters(procedureName, paramValues);
+            return ExecuteProcedure(procedureName);
+        }
+
+        /// <summary>
+        /// 执行存储过程，返回 RETURN 值；参数取自 paramValues 中与存储过程的参数同名的项。
+        /// </summary>
+        public int ExecuteReturnValueProcedure(string procedureName, IHashObject paramValues)
+        {
+            AddProcedureParameters(procedureName, paramValues);
+            return ExecuteReturnValueProcedure(procedureName);
+        }
+
+        /// <summary>
+        /// 执行 SQL，返回全部结果表。
+        /// </summary>
+        public DataTable[] ExecuteSQLEx(string sql)
+        {
+            DataTable[] tables = Run(sql, CommandType.Text, FillAll);
+            foreach (DataTable table in tables)
+                Lower(table);
+            return tables;
+        }
+
+        /// <summary>
+        /// Adds the entries of paramValues that the procedure declares (matched by name without
+        /// "@", ignoring case), in the procedure's order; a declared parameter missing from
+        /// paramValues is left to its default. When the declared parameters cannot be read, every
+        /// entry is added.
+        /// </summary>
+        private void AddProcedureParameters(string procedureName, IHashObject paramValues)
+        {
+            if (paramValues == null)
+                return;
+            List<ParameterItem> pending = new List<ParameterItem>(parameters);
+            parameters.Clear();
+            IList<string> declared = GetProcedureParameterNames(procedureName);
+            parameters.AddRange(pending);
+            if (declared.Count == 0)
+            {
+                foreach (KeyValuePair<string, object> pair in paramValues)
+                    AddParameter(pair.Key, pair.Value);
+                return;
+            }
+            foreach (string name in declared)
+            {
+                string key = name.TrimStart('@');
+                if (paramValues.ContainsKey(key))
+                    AddParameter(key, paramValues[key]);
+            }
+        }
+
+        private IList<string> GetProcedureParameterNames(string procedureName)
+        {
+            List<string> names = new List<string>();
+            string sql = initialDbType == DbType.MySql
+                ? "select PARAMETER_NAME from information_schema.PARAMETERS where SPECIFIC_SCHEMA=database() and SPECIFIC_NAME=@procedureName and PARAMETER_MODE is not null order by ORDINAL_POSITION"
+                : "select name from sys.parameters where object_id=object_id(@procedureName) order by parameter_id";
+            AddParameter("procedureName", procedureName);
+            foreach (DataRow row in Run(sql, CommandType.Text, Fill).Rows)
+            {
+                if (!(row[0] is DBNull))
+                    names.Add(Convert.ToString(row[0], CultureInfo.InvariantCulture));
+            }
+            return names;
+        }
+
+        /// <summary>
         /// 执行存储过程，每行一个数据对象。
         /// </summary>
         public IHashObjectList ProcedureSelect(string procedureName)
         {
             return DataTableToObjectList(ExecuteProcedure(procedureName));
+        }
+
+        /// <summary>
+        /// 执行存储过程，每行一个数据对象；参数取自 paramValues 中与存储过程的参数同名的项。
+        /// </summary>
+        public IHashObjectList ProcedureSelect(string procedureName, IHashObject paramValues)
+        {
+            return DataTableToObjectList(ExecuteProcedure(procedureName, paramValues));
         }
 
         /// <summary>
