@@ -5,7 +5,11 @@ using System.Data;
 using System.Data.Common;
 using System.Globalization;
 using System.Text;
+using System.Diagnostics;
 using System.Web;
+using Galbenia.Configuration;
+using Galbenia.Logging;
+using Galbenia.Web.Common;
 
 namespace Galbenia.Web.Script
 {
@@ -342,16 +346,131 @@ namespace Galbenia.Web.Script
         {
             if (string.IsNullOrEmpty(text))
                 throw new ArgumentNullException("text");
+            DateTime startTime = DateTime.Now;
+            Stopwatch watch = Stopwatch.StartNew();
+            string paramsText = FormatParameters();
             try
             {
+                long connectElapsed = 0;
+                if (connection == null)
+                {
+                    _ = Connection;
+                    connectElapsed = watch.ElapsedMilliseconds;
+                }
                 using (DbCommand command = CreateCommand(text, type))
                 {
-                    return action(command);
+                    if (initialDbType == DbType.MySql)
+                        SqlLogManager.LogMySqlConnection(command.Connection, startTime, text, paramsText);
+                    T result = action(command);
+                    LogSql(text, type, paramsText, startTime, connectElapsed, watch.ElapsedMilliseconds, RowCountOf(result), null);
+                    return result;
                 }
+            }
+            catch (Exception ex)
+            {
+                if (saveLogErrorToDb)
+                    LogSql(text, type, paramsText, startTime, 0, watch.ElapsedMilliseconds, 0, ex);
+                throw;
             }
             finally
             {
                 parameters.Clear();
+            }
+        }
+
+        private static int RowCountOf(object result)
+        {
+            if (result is DataTable)
+                return ((DataTable)result).Rows.Count;
+            DataTable[] tables = result as DataTable[];
+            if (tables != null)
+            {
+                int count = 0;
+                foreach (DataTable table in tables)
+                    count += table.Rows.Count;
+                return count;
+            }
+            return result is int ? (int)result : 0;
+        }
+
+        /// <summary>
+        /// "@a=1, @b=null" for the logs.
+        /// </summary>
+        private string FormatParameters()
+        {
+            if (parameters.Count == 0)
+                return null;
+            StringBuilder sb = new StringBuilder();
+            foreach (ParameterItem item in parameters)
+            {
+                if (sb.Length > 0)
+                    sb.Append(", ");
+                sb.Append(GetParameterName(item.Name)).Append('=').Append(item.Value == null ? "null" : Convert.ToString(item.Value, CultureInfo.InvariantCulture));
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// Unless IsLoggingSql is off: a session debugging SQL sees every command in the SQL
+        /// monitor; with LogModule.LogSql on, commands taking at least
+        /// LogModule.LogSqlElapsedThreshold ms (every command of a debugging session when
+        /// LogModule.SaveDebugSql is on, and every failed one) go to the log queue, with the call
+        /// stack when LogModule.SaveSqlStack is on, if the SQL log filter lets them pass.
+        /// </summary>
+        private void LogSql(string text, CommandType type, string paramsText, DateTime startTime, long connectElapsed, long elapsed, int rowCount, Exception error)
+        {
+            if (!isLoggingSql)
+                return;
+            try
+            {
+                HttpContext context = HttpContext.Current;
+                bool debugging = InternalUtils.IsDebuggingSql(context);
+                if (debugging)
+                {
+                    string message = paramsText == null ? text : text + "\r\n" + paramsText;
+                    if (error != null)
+                        message += "\r\n" + error.Message;
+                    Admin.SqlLog.Log(message, startTime, elapsed - connectElapsed, rowCount, 0, elapsed);
+                }
+                if (!LogQueue.LogDbEnabled || !AppSettings.GetBool("LogModule.LogSql"))
+                    return;
+                bool wanted = error != null
+                    || elapsed >= AppSettings.GetInt("LogModule.LogSqlElapsedThreshold")
+                    || (debugging && AppSettings.GetBool("LogModule.SaveDebugSql"));
+                if (!wanted || !SqlLogManager.CanWrittenSqlLog(new SqlLogFilterItem(text, connection == null ? null : connection.DataSource)))
+                    return;
+                SqlLogItem item = new SqlLogItem();
+                item.DateTime = startTime;
+                if (type == CommandType.StoredProcedure)
+                    item.ProcedureName = text;
+                else
+                    item.Sql = text;
+                item.Params = paramsText;
+                item.ConnectionString = connectionString;
+                item.ConnectElapsedMilliseconds = connectElapsed;
+                item.ExecuteElapsedMilliseconds = elapsed - connectElapsed;
+                item.ElapsedMilliseconds = elapsed;
+                item.RowCount = rowCount;
+                item.Error = error == null ? null : error.Message;
+                if (AppSettings.GetBool("LogModule.SaveSqlStack"))
+                    item.Stack = Environment.StackTrace;
+                if (context != null)
+                {
+                    item.Url = context.Request.Path;
+                    item.IPAddress = context.Request.UserHostAddress;
+                    LogItem requestItem = LogQueue.GetLogItem(context);
+                    if (requestItem != null)
+                    {
+                        item.RequestId = requestItem.RequestId;
+                        item.UserId = requestItem.UserId;
+                    }
+                }
+                LogQueue.Add(item);
+            }
+            catch (Exception ex)
+            {
+                // Logging must never break the command it reports on.
+                Log.Error("记录 SQL 日志出错", ex);
             }
         }
 
