@@ -12,6 +12,8 @@ using D9.Common;
 using MyGJP.SDK.InterfaceHandle;
 using System.Linq.Expressions;
 using MyGJP.SDK.InterfaceEntity;
+using PtypeEntity = MyGJP.SDK.InterfaceEntity.PtypeEntity;
+using PtypeProps = MyGJP.SDK.InterfaceEntity.PtypeProps;
 using D9.BLL.OSMgt;
 using D9.OSMgt;
 using Newtonsoft.Json;

@@ -19,6 +19,8 @@ using D9.Model.OSMgt;
 using D9.OSMgt;
 using MyGJP.SDK;
 using MyGJP.SDK.InterfaceEntity;
+using PtypeEntity = MyGJP.SDK.InterfaceEntity.PtypeEntity;
+using PtypeProps = MyGJP.SDK.InterfaceEntity.PtypeProps;
 using MyGJP.SDK.InterfaceHandle;
 using System;
 using Galbenia.Web.Validation.Validators;

@@ -32,8 +32,6 @@ namespace D9.Skin3
 	using D9.Model;
 	using D9.Model.D9Master;
 	using D9.SDK.GoodsCenter.Sdk;
-	using MyGJP.SDK.BLL;
-	using MyGJP.SDK.Extensions;
 	using MyGJP.SDK.InterfaceHandle;
 	using GarveVio;
 	using D9.Model.SMSPoint;

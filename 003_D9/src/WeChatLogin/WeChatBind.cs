@@ -4,7 +4,6 @@ using System.Web.UI;
 using Galbenia.Web.Script;
 using Galbenia.Web.Ajax;
 using D9.Model.CustomException;
-using Tt.Tools;
 using D9.Model;
 using D9.BLL;
 using D9.Common;

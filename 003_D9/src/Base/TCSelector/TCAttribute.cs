@@ -4,7 +4,6 @@ using Galbenia.Web.Script;
 using Galbenia.Web;
 using D9.BLL;
 using Galbenia.Web.Ajax;
-using DC.Base.UseCard;
 using D9.Model;
 using D9.Interface.BLL;
 using D9.Interface.Model;

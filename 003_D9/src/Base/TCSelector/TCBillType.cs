@@ -4,7 +4,6 @@ using Galbenia.Web;
 using D9.Model;
 using D9.BLL;
 using Galbenia.Web.Ajax;
-using DC.Base.UseCard;
 using D9.Common;
 using System.Data;
 using D9.Interface.BLL;
