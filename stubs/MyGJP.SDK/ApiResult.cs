@@ -16,5 +16,20 @@ namespace MyGJP.SDK
         public string ErrorMsg { get; set; }
 
         public IHashObject ResultData { get; set; }
+
+        /// <summary>
+        /// 平台的应答；没有应答时为 code 与 msg 两项的错误应答
+        /// </summary>
+        internal IHashObject ToReply()
+        {
+            if (ResultData != null)
+            {
+                return ResultData;
+            }
+            IHashObject reply = new HashObject();
+            reply["code"] = Dzt_Code;
+            reply["msg"] = ErrorMsg;
+            return reply;
+        }
     }
 }

@@ -19,19 +19,7 @@ namespace MyGJP.SDK.InterfaceHandle
         /// </summary>
         public IHashObject CallAPI(T param)
         {
-            return ToReply(CallApi(param));
-        }
-
-        internal static IHashObject ToReply(ApiResult result)
-        {
-            if (result.ResultData != null)
-            {
-                return result.ResultData;
-            }
-            IHashObject reply = new HashObject();
-            reply["code"] = result.Dzt_Code;
-            reply["msg"] = result.ErrorMsg;
-            return reply;
+            return CallApi(param).ToReply();
         }
     }
 }

@@ -11,7 +11,7 @@ namespace MyGJP.SDK.InterfaceHandle
         /// </summary>
         public static IHashObject GetShopItemsData()
         {
-            return BaseCallAPI<object>.ToReply(ApiClient.Call("GetShopItemsData", null));
+            return ApiClient.Call("GetShopItemsData", null).ToReply();
         }
 
         /// <summary>

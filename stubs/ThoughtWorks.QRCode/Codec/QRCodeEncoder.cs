@@ -54,8 +54,9 @@ namespace ThoughtWorks.QRCode.Codec
             // The bytes of the given encoding are carried one byte per character (ISO-8859-1),
             // which QRCoder writes back as exactly those bytes.
             string bytes = Encoding.GetEncoding(28591).GetString(encoding.GetBytes(content));
+            QRCodeGenerator.ECCLevel level = (QRCodeGenerator.ECCLevel)Enum.Parse(typeof(QRCodeGenerator.ECCLevel), QRCodeErrorCorrect.ToString());
             using (QRCodeGenerator generator = new QRCodeGenerator())
-            using (QRCodeData data = generator.CreateQrCode(bytes, QRCodeGenerator.ECCLevel.M, false, false, QRCodeGenerator.EciMode.Default, QRCodeVersion == 0 ? -1 : QRCodeVersion))
+            using (QRCodeData data = generator.CreateQrCode(bytes, level, false, false, QRCodeGenerator.EciMode.Default, QRCodeVersion == 0 ? -1 : QRCodeVersion))
             using (QRCoder.QRCode code = new QRCoder.QRCode(data))
             {
                 return code.GetGraphic(QRCodeScale, Color.Black, Color.White, true);
