@@ -12,7 +12,8 @@ namespace Galbenia.Web.Script
     /// <summary>
     /// 数据库访问帮助类：一个连接，一组待用的参数，执行 SQL 或存储过程。
     /// 连接通过 DbProviderFactories 按提供者的固定名称打开：SQL Server 为 "System.Data.SqlClient"，
-    /// MySql 为 "MySql.Data.MySqlClient"。每次执行后参数清空。用完后 Dispose。
+    /// MySql 为 "MySql.Data.MySqlClient"；配置文件 connectionStrings 中有相同连接串的项时，用该项的 providerName。
+    /// 每次执行后参数清空。用完后 Dispose。
     /// </summary>
     public class DbHelper : IDisposable
     {
@@ -22,6 +23,7 @@ namespace Galbenia.Web.Script
         private const string ReturnValueName = "@__ReturnValue";
 
         private readonly string connectionString;
+        private readonly string originalConnectionString;
         private readonly DbType initialDbType;
         private DbType? dbType;
         private DbProviderFactory factory;
@@ -43,6 +45,7 @@ namespace Galbenia.Web.Script
         {
             if (string.IsNullOrEmpty(connectionString))
                 throw new ArgumentNullException("connectionString", "数据库连接串不能为空");
+            this.originalConnectionString = connectionString;
             this.initialDbType = GetDbType(connectionString);
             this.connectionString = AppendCharset(connectionString, this.initialDbType);
         }
@@ -151,9 +154,25 @@ namespace Galbenia.Web.Script
             get
             {
                 if (factory == null)
-                    factory = DbProviderFactories.GetFactory(initialDbType == DbType.MySql ? MySqlProviderName : SqlServerProviderName);
+                    factory = DbProviderFactories.GetFactory(GetProviderName(originalConnectionString, initialDbType));
                 return factory;
             }
+        }
+
+        /// <summary>
+        /// The providerName of the configured connection string (connectionStrings) that equals
+        /// connectionString; without one, "MySql.Data.MySqlClient" for MySql and
+        /// "System.Data.SqlClient" otherwise.
+        /// </summary>
+        internal static string GetProviderName(string connectionString, DbType type)
+        {
+            foreach (ConnectionStringSettings settings in ConfigurationManager.ConnectionStrings)
+            {
+                if (!string.IsNullOrEmpty(settings.ProviderName)
+                    && string.Equals(settings.ConnectionString, connectionString, StringComparison.OrdinalIgnoreCase))
+                    return settings.ProviderName;
+            }
+            return type == DbType.MySql ? MySqlProviderName : SqlServerProviderName;
         }
 
         #endregion
@@ -437,6 +456,14 @@ namespace Galbenia.Web.Script
         }
 
         /// <summary>
+        /// 执行查询，每行一个数据对象；paramValues 的每一项作为一个参数。
+        /// </summary>
+        public IHashObjectList Select(string sql, IHashObject paramValues)
+        {
+            return DataTableToObjectList(ExecuteSQL(sql, paramValues));
+        }
+
+        /// <summary>
         /// 第一行的数据对象；没有行时返回 null。
         /// </summary>
         public IHashObject SelectFirstRow(string sql)
@@ -565,6 +592,16 @@ namespace Galbenia.Web.Script
         }
 
         /// <summary>
+        /// insert into table，字段为 data 的全部键。
+        /// </summary>
+        public int Insert(string tableName, IHashObject data)
+        {
+            string[] fieldNames = new string[data.Count];
+            data.Keys.CopyTo(fieldNames, 0);
+            return Insert(tableName, fieldNames, data);
+        }
+
+        /// <summary>
         /// update table set fields[1..] where fields[0] = @fields[0]：第一个字段是主键。
         /// </summary>
         public int Update(string tableName, string[] fieldNames, IHashObject record)
@@ -651,11 +688,20 @@ namespace Galbenia.Web.Script
         /// </summary>
         public static IHashObjectList DataTableToObjectList(DataTable table)
         {
+            return table == null ? new HashObjectList() : DataTableToObjectList(table, 0, table.Rows.Count);
+        }
+
+        /// <summary>
+        /// count rows from first, one hash each; count below 0 means to the end. Deleted rows
+        /// are skipped.
+        /// </summary>
+        public static IHashObjectList DataTableToObjectList(DataTable table, int first, int count)
+        {
             HashObjectList list = new HashObjectList();
-            if (table == null)
-                return list;
-            foreach (DataRow row in table.Rows)
+            int end = count < 0 ? table.Rows.Count : Math.Min(table.Rows.Count, first + count);
+            for (int i = Math.Max(0, first); i < end; i++)
             {
+                DataRow row = table.Rows[i];
                 if (row.RowState != DataRowState.Deleted)
                     list.Add(DataRowToObject(row));
             }
