@@ -190,7 +190,7 @@ namespace D9.BLL.BaseInfo
         /// <summary>
         /// 本资料的自定义资料类型：模型上有哪个类型的主键字段（如 GoodsID、BTypeID）就是哪个类型
         /// </summary>
-        protected virtual CustBaseType CustomBaseType
+        private static CustBaseType CustomBaseType
         {
             get
             {

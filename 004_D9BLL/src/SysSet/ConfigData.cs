@@ -68,17 +68,6 @@ namespace D9.BLL.SysSet
         }
 
         /// <summary>
-        /// 清除缓存（保存参数后调用）
-        /// </summary>
-        public static void ClearConfigData()
-        {
-            lock (lockObject)
-            {
-                cache.Clear();
-            }
-        }
-
-        /// <summary>
         /// 参数所在的表
         /// </summary>
         internal static string TableOf(ConfigKey key)
