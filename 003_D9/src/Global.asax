@@ -1,0 +1,1 @@
+<%@ Application Inherits="D9.Global" Language="C#" %>
