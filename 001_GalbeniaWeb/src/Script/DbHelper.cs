@@ -338,7 +338,7 @@ namespace Galbenia.Web.Script
         /// Runs action on a command for text; the pending parameters are used once and cleared,
         /// also when the command fails.
         /// </summary>
-        private T Run<T>(string text, CommandType type, Func<DbCommand, T> action)
+        internal T Run<T>(string text, CommandType type, Func<DbCommand, T> action)
         {
             if (string.IsNullOrEmpty(text))
                 throw new ArgumentNullException("text");
@@ -365,7 +365,7 @@ namespace Galbenia.Web.Script
             return table;
         }
 
-        private static DataTable[] FillAll(DbCommand command)
+        internal static DataTable[] FillAll(DbCommand command)
         {
             List<DataTable> tables = new List<DataTable>();
             using (DbDataReader reader = command.ExecuteReader())
@@ -381,7 +381,7 @@ namespace Galbenia.Web.Script
             return tables.ToArray();
         }
 
-        private DataTable Lower(DataTable table)
+        internal DataTable Lower(DataTable table)
         {
             if (fieldNameToLower)
             {

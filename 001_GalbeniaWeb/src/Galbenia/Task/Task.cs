@@ -41,6 +41,17 @@ namespace Galbenia.Task
         }
 
         /// <summary>
+        /// 执行 SQL 批，返回它的全部结果表（字段名按 FieldNameToLower 处理）。
+        /// </summary>
+        public DataTable[] ExecuteSQLEx(string sql)
+        {
+            DataTable[] tables = Run(sql, CommandType.Text, FillAll);
+            foreach (DataTable table in tables)
+                Lower(table);
+            return tables;
+        }
+
+        /// <summary>
         /// 执行存储过程，不要它返回的结果集。
         /// </summary>
         public void ExecuteNonQueryProcedure(string procedureName)
