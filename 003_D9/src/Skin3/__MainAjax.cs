@@ -23,8 +23,6 @@ namespace D9.Skin3
 	using D9.Common;
 	using D9.Model;
 	using D9.Model.D9Master;
-	using MyGJP.SDK.BLL;
-	using MyGJP.SDK.Extensions;
 	using MyGJP.SDK.InterfaceHandle;
 	using GarveVio;
 
