@@ -66,10 +66,10 @@ namespace D9.Tests.GalbeniaWeb
         }
 
         [Fact]
-        public void ExecuteProcedure_SendsTheParametersOnceThroughTheConfiguredProvider()
+        public void ExecuteProcedure_SendsTheParametersOnceThroughTheProviderConfiguredForItsServer()
         {
             CommandLog.Clear();
-            using (var db = new DbHelper("Data Source=127.0.0.1;Initial Catalog=GalbeniaTest;Integrated Security=True"))
+            using (var db = new DbHelper("Data Source=127.0.0.1;Initial Catalog=ZT000123;Integrated Security=True"))
             {
                 db.AddParameter("BillId", 7).AddParameter("@BillType", 11);
                 DataTable table = db.ExecuteProcedure("UP_PD_Test");

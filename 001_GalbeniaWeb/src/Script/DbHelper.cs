@@ -164,19 +164,28 @@ namespace Galbenia.Web.Script
         }
 
         /// <summary>
-        /// The providerName of the configured connection string (connectionStrings) that equals
-        /// connectionString; without one, "MySql.Data.MySqlClient" for MySql and
-        /// "System.Data.SqlClient" otherwise.
+        /// The providerName of the configured connection string (connectionStrings) of the same
+        /// server and login as connectionString (the databases of one server share its provider);
+        /// without one, "MySql.Data.MySqlClient" for MySql and "System.Data.SqlClient" otherwise.
         /// </summary>
         internal static string GetProviderName(string connectionString, DbType type)
         {
+            string server = WithoutDatabase(connectionString);
             foreach (ConnectionStringSettings settings in ConfigurationManager.ConnectionStrings)
             {
                 if (!string.IsNullOrEmpty(settings.ProviderName)
-                    && string.Equals(settings.ConnectionString, connectionString, StringComparison.OrdinalIgnoreCase))
+                    && string.Equals(WithoutDatabase(settings.ConnectionString), server, StringComparison.OrdinalIgnoreCase))
                     return settings.ProviderName;
             }
             return type == DbType.MySql ? MySqlProviderName : SqlServerProviderName;
+        }
+
+        private static string WithoutDatabase(string connectionString)
+        {
+            var builder = new DbConnectionStringBuilder { ConnectionString = connectionString };
+            builder.Remove("Initial Catalog");
+            builder.Remove("Database");
+            return builder.ConnectionString;
         }
 
         #endregion
