@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 
-namespace DRAMEVO.Common
+namespace D9.Common
 {
     /// <summary>
     /// 定时器

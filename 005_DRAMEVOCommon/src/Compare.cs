@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace DRAMEVO.Common
+namespace D9.Common
 {
     public delegate bool EqualsComparer<T>(T x, T y);
     public class Compare<T> : IEqualityComparer<T>

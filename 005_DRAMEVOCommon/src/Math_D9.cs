@@ -1,11 +1,10 @@
 using System;
 using Galbenia.Web.Script;
 using Galbenia.Common;
-using DRAMEVO.Common;
 using DRAMEVO;
 using System.Web.UI.WebControls;
 
-namespace DRAMEVO.Common
+namespace D9.Common
 {
     public static class Math_D9
     {

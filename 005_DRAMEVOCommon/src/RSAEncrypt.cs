@@ -3,7 +3,7 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 
-namespace DRAMEVO.Common
+namespace D9.Common
 {
     public class RSAEncrypt
     {

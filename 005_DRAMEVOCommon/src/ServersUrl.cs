@@ -1,4 +1,4 @@
-namespace DRAMEVO.Common
+namespace D9.Common
 {
     public class ServersUrl
     {

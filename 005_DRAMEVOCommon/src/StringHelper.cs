@@ -8,7 +8,7 @@ using System.Data;
 using System.Reflection;
 using System.Globalization;
 
-namespace DRAMEVO.Common
+namespace D9.Common
 {
     /// <summary>
     /// 字符串帮助类

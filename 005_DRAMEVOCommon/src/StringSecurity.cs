@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Web;
 
-namespace DRAMEVO.Common
+namespace D9.Common
 {
     internal class StringSecurity
     {

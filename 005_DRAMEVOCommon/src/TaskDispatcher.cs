@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Threading;
 
-namespace DRAMEVO.Common
+namespace D9.Common
 {
     /// <summary>
     /// 任务执行句柄

@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.Collections;
 
-namespace DRAMEVO.Common
+namespace D9.Common
 {
     class TestTaskManager
     {

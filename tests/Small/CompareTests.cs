@@ -1,5 +1,5 @@
 using System.Linq;
-using DRAMEVO.Common;
+using D9.Common;
 using Xunit;
 
 namespace D9.Tests.Small

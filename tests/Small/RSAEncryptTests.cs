@@ -1,6 +1,6 @@
 using System;
 using System.Security.Cryptography;
-using DRAMEVO.Common;
+using D9.Common;
 using Xunit;
 
 namespace D9.Tests.Small

@@ -1,5 +1,5 @@
 using System;
-using DRAMEVO.Common;
+using D9.Common;
 using Galbenia.Web.Script;
 using Xunit;
 
