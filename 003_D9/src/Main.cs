@@ -9,8 +9,6 @@ using Galbenia.Web.Script;
 using D9.BLL.Login;
 using D9.Common;
 using Galbenia.Web.Common;
-using Galbenia.Cryption;
-using D9.BLL.Log;
 using D9.BLL.Bill;
 using Galbenia.Web.Ajax;
 using D9.BLL;

@@ -1,5 +1,4 @@
 using System.Web;
-using Galbenia.Cryption;
 using Galbenia.Web.Script;
 using D9.BLL;
 using D9.BLL.SysSet;

@@ -1,6 +1,5 @@
 using Galbenia.Web.Script;
 using Galbenia.Task;
-using Galbenia.Web.Data;
 using Galbenia.Web;
 
 namespace D9

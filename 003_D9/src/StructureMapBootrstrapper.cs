@@ -1,10 +1,7 @@
 using D9.Interface;
-using D9.Interface.Bill;
-using D9.Interface.BasicData;
 
 using D9.BLL;
 using D9.BLL.Bill;
-using D9.BLL.BasicData;
 
 using D9.Model;
 

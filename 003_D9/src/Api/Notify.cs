@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Web;
 using Galbenia.Task;
+using Galbenia.Web.Script;
 using D9.ApiUtils;
 using D9.ApiUtils.Utils;
 using Newtonsoft.Json;

@@ -7,7 +7,6 @@ using Galbenia.Web.UI;
 using D9.Master;
 using D9.Model.CustomException;
 using D9.Model.D9Master;
-using D9.Model.MasterLicense;
 using D9.Common;
 using System.Data;
 using Newtonsoft.Json;

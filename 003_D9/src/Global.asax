@@ -1,1 +1,0 @@
-<%@ Application Inherits="D9.Global" Language="C#" %>
