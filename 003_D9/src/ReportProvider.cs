@@ -17,8 +17,8 @@ namespace D9
         /// </summary>
         public void AddMasterFields(IHashObject fields)
         {
-            fields["公司全名"] = ConfigData.GeteValue<string>(ConfigKey.CompFullName, "");
-            fields["公司联系人"] = ConfigData.GeteValue<string>(ConfigKey.Linkman, "");
+            fields["公司全名"] = ConfigData.GeteValue<string>(ConfigKey.CompanyName, "");
+            fields["公司联系人"] = ConfigData.GeteValue<string>(ConfigKey.LinkMan, "");
             fields["公司电话"] = ConfigData.GeteValue<string>(ConfigKey.Tel, "");
             ///公司地址
             string adress = "";
@@ -30,14 +30,14 @@ namespace D9
             {
                 adress += string.Format("{0}", ConfigData.GeteValue<string>(ConfigKey.City, ""));
             }
-            if (!string.IsNullOrWhiteSpace(ConfigData.GeteValue<string>(ConfigKey.County, "")))
+            if (!string.IsNullOrWhiteSpace(ConfigData.GeteValue<string>(ConfigKey.Area, "")))
             {
-                adress += string.Format("{0}", ConfigData.GeteValue<string>(ConfigKey.County, ""));
+                adress += string.Format("{0}", ConfigData.GeteValue<string>(ConfigKey.Area, ""));
             }
             adress += ConfigData.GeteValue<string>(ConfigKey.Address, "");
             fields["公司地址"] = adress;
-            fields["公司邮编"] = ConfigData.GeteValue<string>(ConfigKey.ZipCode, "");
-            fields["公司QQ"] = ConfigData.GeteValue<string>(ConfigKey.Qq, "");
+            fields["公司邮编"] = ConfigData.GeteValue<string>(ConfigKey.Postcode, "");
+            fields["公司QQ"] = ConfigData.GeteValue<string>(ConfigKey.QQ, "");
         }
 
         public void Init(HttpSessionState session, ReportConfig config)
