@@ -210,6 +210,16 @@ namespace D9.Model
         /// 录单时允许打印
         /// </summary>
         [EnumDescription("SS_SysCfg", "录单时允许打印", 219)]
-         newbillprint=219
+         newbillprint=219,
+        /// <summary>
+        /// 销售退货明细必须对应原销售明细（非0时每行都要有原销售明细）
+        /// </summary>
+        [EnumDescription("SS_SysCfg", "销售退货明细必须对应原销售明细", 312)]
+        C110 = 312,
+        /// <summary>
+        /// 表格合计行按全部查询结果合计（1 时启用）
+        /// </summary>
+        [EnumDescription("SS_SysCfg", "表格合计行按全部查询结果合计", 313)]
+        SameGraidTotalFooter = 313
     }
 }

@@ -1,14 +1,10 @@
 using System.Web;
-using Galbenia.Data;
 using StructureMap;
 using Galbenia.Web.Script;
 using D9.Model.BaseInfo;
-using D9.IDAL.BaseInfo;
 using D9.DAL.BaseInfo;
-using Galbenia.Utility;
 using D9.Interface.Model;
 using D9.DAL;
-using D9.IDAL;
 using D9.Common;
 using D9.Model.Api;
 using D9.DAL.Api;

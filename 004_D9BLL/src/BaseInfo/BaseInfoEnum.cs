@@ -127,6 +127,10 @@ namespace D9.BLL.BaseInfo
         /// </summary>
         ProduceModelBill = 93,
         #endregion
+        /// <summary>
+        /// 默认模型，没有对应的业务类
+        /// </summary>
+        DefaultModel = 94,
     }
 
     /// <summary>

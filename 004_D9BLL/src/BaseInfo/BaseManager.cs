@@ -57,7 +57,7 @@ namespace D9.BLL.BaseInfo
         /// </summary>
         /// <param name="_type"></param>
         /// <returns></returns>
-        internal static IBaseInfo<Tmodel> CreateInstall<Tmodel>(BaseInfoType _type) where Tmodel:IModel
+        public static IBaseInfo<Tmodel> CreateInstall<Tmodel>(BaseInfoType _type) where Tmodel:IModel
         {
             // Goes through the singleton so that an override of InvokeFactory is the one used.
             return Instance.InvokeFactory<Tmodel>(_type);

@@ -2,7 +2,6 @@ using Galbenia.Task;
 using Galbenia.Web.Script;
 using D9.BLL.SysSet;
 using D9.DAL.BaseInfo;
-using D9.DAL.BaseInfo.Branch;
 using D9.Interface.Model;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Data;
 using System.Collections;
 using System.Web.Configuration;
-using Galbenia.Data;
 using Galbenia.Task;
 using Galbenia.Web;
 using Galbenia.Web.Script;

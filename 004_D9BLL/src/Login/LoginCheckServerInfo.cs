@@ -1,6 +1,5 @@
 using Galbenia.Logging;
 using Galbenia.Web.Script;
-using D9.DAL.Login;
 using D9.Interface.Model;
 using D9.Model;
 using D9.Model.Api;

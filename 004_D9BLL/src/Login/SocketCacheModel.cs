@@ -1,7 +1,6 @@
 using Fleck;
 using System.Web;
 using D9.Model;
-using D9.DAL.Login;
 using D9.Common;
 using Galbenia.Web.Script;
 using System.Web.Script.Serialization;

@@ -2,7 +2,6 @@ using D9.Interface.Model;
 using D9.DAL.Master;
 using D9.Model.D9Master;
 using D9.Interface;
-using Galbenia.Data;
 using StructureMap.Attributes;
 using D9.Common;
 using Galbenia.Web.Script;

@@ -7,7 +7,6 @@ using D9.DAL;
 using D9.Model.D9Master;
 using D9.Common;
 using D9.DAL.Master;
-using Galbenia.SOA.Client;
 using D9.BLL;
 
 namespace D9.BLL.Master

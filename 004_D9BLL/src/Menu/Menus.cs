@@ -1,11 +1,9 @@
 using System;
 using System.Data;
-using Galbenia.Model;
 using D9.DogHelper;
 using Galbenia.Task;
 using Galbenia.Web.Script;
 using D9.DAL.Menu;
-using D9.Model.Input;
 using D9.BLL.SysSet;
 using D9.BLL.Extension;
 

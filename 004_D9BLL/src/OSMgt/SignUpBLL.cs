@@ -1,6 +1,5 @@
 namespace D9.BLL.OSMgt
 {
-    using Galbenia.Utility;
     using Galbenia.Web.Script;
     using D9.DAL.OSMgt;
     using D9.Interface.Model;

@@ -40,7 +40,7 @@ namespace D9.BLL.OpeningData
         /// </summary>
         /// <typeparam name="TModel">数据模型</typeparam>
         /// <param name="_type">开账助手类型</param>
-        internal static IOpeningData<TModel> CreateInstall<TModel>(OpeningDataType _type) where TModel : IModel
+        public static IOpeningData<TModel> CreateInstall<TModel>(OpeningDataType _type) where TModel : IModel
         {
             // Null has no registered instance, so it is rejected before the lookup.
             if (_type == OpeningDataType.Null)

@@ -293,7 +293,7 @@ namespace D9.BLL.Vip
                 Total = onEntTotal
             };
 
-            if (model.BillTypeID == BillType.GoodsReturned)//单据类型 
+            if (model.BillTypeID == BillType.SaleBackBill)//单据类型 
             {
                 // Returns record negative points, but the method still returns the positive value,
                 // so the bill total stays positive.
@@ -431,7 +431,7 @@ namespace D9.BLL.Vip
 
             listScoreDetail.Add(new VipCardScoreDetail()
             {
-                Cent = model.BillTypeID == BillType.GoodsReturned ? -centCount : centCount,
+                Cent = model.BillTypeID == BillType.SaleBackBill ? -centCount : centCount,
                 ScoreRemark = scoreRemark,
                 RecordType = ScoreRecordType.Turnover,
                 Total = model.TotalMoney

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using D9.Model;
 using D9.Model.Vip;
 using D9.Common;
 using D9.DAL;

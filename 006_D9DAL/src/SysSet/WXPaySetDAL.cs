@@ -10,7 +10,7 @@ namespace D9.DAL.SysSet
     /// <summary>
     /// 微信参数数据处理
     /// </summary>
-    class WXPaySetDAL : DALParent
+    public class WXPaySetDAL : DALParent
     {
         private const int HourRatio = 100000;
         private const int MinuteRatio = 1000;

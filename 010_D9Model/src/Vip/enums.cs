@@ -18,7 +18,15 @@ namespace D9.Model.Vip
         /// Placeholders are start date, end date, then multiplier.
         /// </summary>
         [EnumDescription("指定日期({0}到{1}){2}倍积分奖励")]
-        SpeicalDay = 3
+        SpeicalDay = 3,
+        /// <summary>
+        /// The reward names read by the score rules; each equals the member above of the same
+        /// value and takes its description from it.
+        /// </summary>
+        NoneRewared = None,
+        WeekRewared = WeekDay,
+        BirthdayRewared = BirthDay,
+        SpecifiedDayRewared = SpeicalDay
     }
 
     /// <summary> 
@@ -49,12 +57,24 @@ namespace D9.Model.Vip
         /// </summary> 
         [EnumDescription("按单次消费金额积分，每消费{0}元，积{1}分，{2}。")]
         TotalMoney = 1,
-        PtypeDetails = 2
+        PtypeDetails = 2,
+        /// <summary> 
+        /// 按单据金额（款项）积分，同 TotalMoney
+        /// </summary> 
+        BillMoney = TotalMoney,
+        /// <summary> 
+        /// 按商品明细积分，同 PtypeDetails
+        /// </summary> 
+        Goods = PtypeDetails
 
     }
 
     public enum GoodsScoreTypes
     {
+        /// <summary> 
+        ///  未设置
+        /// </summary>
+        Null = 0,
         /// <summary> 
         ///  按商品
         /// </summary>
@@ -84,7 +104,15 @@ namespace D9.Model.Vip
         /// <summary>
         /// Negative so it cannot match a valid card number result.
         /// </summary>
-        Fatal = -1
+        Fatal = -1,
+        /// <summary>
+        /// 会员卡或其积分方式设置异常
+        /// </summary>
+        CardError = -2,
+        /// <summary>
+        /// 会员信息或积分设置不符，不能记积分
+        /// </summary>
+        ReverseBalance = -3
     }
 
     //记录积分的类型
@@ -96,7 +124,19 @@ namespace D9.Model.Vip
         None,
         Total,
         Goods,
-        GoodsType
+        GoodsType,
+        /// <summary>
+        /// 按消费金额记的积分，同 Total
+        /// </summary>
+        Turnover = Total,
+        /// <summary>
+        /// 按商品记的积分，同 Goods
+        /// </summary>
+        GoodsScore = Goods,
+        /// <summary>
+        /// 按商品分类记的积分，同 GoodsType
+        /// </summary>
+        GoodsTypeScore = GoodsType
     }
 
     /// <summary>

@@ -2,7 +2,6 @@ using System;
 using StructureMap;
 using D9.Interface;
 using D9.DAL;
-using D9.IDAL;
 using Galbenia.Web.Script;
 using D9.Model.BaseInfo;
 using D9.Interface.Model;

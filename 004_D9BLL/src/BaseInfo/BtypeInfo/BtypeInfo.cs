@@ -1,15 +1,12 @@
 using System;
 using D9.DAL.BaseInfo;
 using StructureMap;
-using D9.IDAL;
 using D9.Model.BaseInfo;
 using D9.Interface.Model;
 using Galbenia.Web.Script;
 using D9.DAL;
 using D9.Interface;
 using Galbenia.Task;
-using Galbenia.Data;
-using Galbenia.Utility;
 using System.Data;
 using Galbenia.Web;
 using System.Web;

@@ -8,7 +8,6 @@ using D9.DAL;
 using D9.Interface.Model;
 using Galbenia.Web.Script;
 using D9.Model.BaseInfo;
-using D9.IDAL;
 
 
 namespace D9.BLL.BaseInfo.Dept
