@@ -12,7 +12,7 @@ namespace Galbenia.Web.Script
 	/// </summary>
 	public class Page:Controller
     {
-        protected IDictionary<string, object> ar;
+        protected IDictionary<string, object> pageParams;
 		public override void Initialize()
 		{
 			base.Initialize();
@@ -30,8 +30,8 @@ namespace Galbenia.Web.Script
 
         public override void SetPageParams(IDictionary<string, object> pageParams)
         {
-            // Keeps the caller's dictionary object itself in ar.
-            ar = pageParams;
+            // Keeps the caller's dictionary object itself in pageParams.
+            this.pageParams = pageParams;
         }
 
 		/// <summary>

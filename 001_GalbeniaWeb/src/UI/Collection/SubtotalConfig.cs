@@ -37,7 +37,7 @@ namespace Galbenia.Web.UI.Collection {
             //添加服务器设定的筛选条件
             if (allSaveCondition) {
                 object gridId;
-                if (ar.TryGetValue("gridId", out gridId)) {
+                if (pageParams.TryGetValue("gridId", out gridId)) {
                     IHashObjectList array = collection.GetCollectionNames(gridId.ToString(), GridDataConditionModel.Subtotal);
                     // A null result leaves only the default entry.
                     if (array != null) {
