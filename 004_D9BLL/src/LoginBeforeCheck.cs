@@ -7,7 +7,7 @@ namespace D9.BLL
     /// <summary>
     /// 判断Ajax登录
     /// </summary>
-    internal class LoginBeforeCheck : IAlternateLogin
+    public class LoginBeforeCheck : IAlternateLogin
     {
         /// <summary>
         /// 判断Ajax登录

@@ -33,11 +33,11 @@ namespace D9.Api
                 {
                     sUUID = o["uuid"].ToString();
                 }
-                sResult = string.Format("{0}{1}{2}{3}", sUUID, sServerPath, sSiteName, str).MD5Encoding().ToUpper().Trim();
+                sResult = StringHelper.MD5Encoding(string.Format("{0}{1}{2}{3}", sUUID, sServerPath, sSiteName, str)).ToUpper().Trim();
             }
             catch
             {
-                sResult = string.Format("{0}{1}{2}", sServerPath, sSiteName, str).MD5Encoding().ToUpper().Trim();
+                sResult = StringHelper.MD5Encoding(string.Format("{0}{1}{2}", sServerPath, sSiteName, str)).ToUpper().Trim();
             }
 
 

@@ -10,7 +10,7 @@ namespace D9.BLL.Api
     /// 修改连锁服务器BLL
     /// </summary>
     [AutoCreateDAL]
-    class ServerChangeBLL : BLLParent<ServerChangeDAL, CustomerRegisterModel>
+    public class ServerChangeBLL : BLLParent<ServerChangeDAL, CustomerRegisterModel>
     {
         #region 构造函数+ServerChangeBLL()
         public ServerChangeBLL() { }

@@ -7,7 +7,6 @@ using D9.Model.Api;
 using System;
 using System.Linq;
 using System.Web;
-using D9.Common.Const;
 using System.Data;
 using StructureMap;
 using D9.Interface.Model;

@@ -6,8 +6,6 @@ using D9.Common;
 using D9.Model.Api;
 using System;
 using System.Web;
-using D9.Common.Const;
-using D9.Cache.Product;
 using StructureMap;
 using D9.Interface.Model;
 using System.Net.Sockets;
