@@ -77,7 +77,7 @@ namespace D9.Tests.BLL
 
             Assert.False(result.IsSuccess);
             Assert.Contains("没有明细", (string)Info(result, "msg"));
-            Assert.Empty(poster.Steps);
+            Assert.DoesNotContain("index", poster.Steps);
             Assert.Empty(CommandLog.Commands);
         }
 

@@ -128,6 +128,7 @@ namespace D9.BLL.Bill
             {
                 this.Db = task;
                 SetDbHelper();
+                Check();
                 Save();
                 return bill.IsDraft != 0 || Posting();
             });
@@ -138,7 +139,7 @@ namespace D9.BLL.Bill
         #region 流程
 
         /// <summary>
-        /// 检查 -> 开事务 -> 保存 -> 过账 -> 提交；过账失败或异常时回滚
+        /// 连接 -> 检查 -> 开事务 -> 保存 -> 过账 -> 提交；过账失败或异常时回滚
         /// </summary>
         /// <param name="bill">单据</param>
         /// <param name="again">是否重新过账</param>
@@ -151,6 +152,8 @@ namespace D9.BLL.Bill
                 {
                     this.Db = db;
                     SetDbHelper();
+                    // 检查在事务外、用同一个连接（子类的检查经 DAL 读数据）；不通过时什么也不写
+                    Check();
                     db.BeginTransaction();
                     try
                     {
@@ -186,7 +189,7 @@ namespace D9.BLL.Bill
         }
 
         /// <summary>
-        /// 检查后执行保存过账；work 返回 false 时结果为 DealError 记下的信息，异常时为异常信息
+        /// 执行保存过账；work 返回 false 时结果为 DealError 记下的信息，异常时为异常信息
         /// </summary>
         private IResultData Execute(Tbill bill, Func<bool> work)
         {
@@ -195,8 +198,6 @@ namespace D9.BLL.Bill
             this.errorInfo = null;
             try
             {
-                // 检查不通过时不打开连接，什么也不写
-                Check();
                 result.IsSuccess = work();
                 result.CustomData = result.IsSuccess ? SuccessInfo() : (errorInfo ?? ErrorInfo(string.Format("单据【{0}】过账失败", bill.BillCode)));
             }
