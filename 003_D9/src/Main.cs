@@ -38,7 +38,7 @@ namespace D9
             Context["ZTCode"] = SessionManager.ZTCode;
             D9ZTInfoModel ztInfo = GetZTInfo.ZtInfo();
             string alluser = ztInfo.UserCount.ToString();
-            string time = ztInfo.Exprtime;
+            string time = ztInfo.Exprtime.ToString();
             Context["ztusercount"] = alluser;
             Context["tryMessage"] = "";
             Context["UserID"] = SessionManager.UserID;
@@ -109,7 +109,7 @@ namespace D9
             // User id 1 skips the menu limit lookup and always gets access.
             if (SessionManager.GetLoginUser().UserId == 1)
                 return true;
-            var d = OperatorLimit.GetLimit(OperatorLimit.LimitKey.Menu, new int[] { menuID });
+            var d = OperatorLimit.GetLimit(OperatorLimit.LimitKey.MenuID, new int[] { menuID });
             var keys = d.Keys.ToArray();
             foreach (var key in keys)
             {
@@ -295,7 +295,7 @@ namespace D9
             var result = new HashObject();
             var currSessionID = Session.SessionID;
             IHashObject cs = (IHashObject)System.Web.HttpContext.Current.Application["Users"] ?? new HashObject();
-            JavaScriptSerializer serializer = new JavaScriptSerializer();
+            System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
             if (cs.ContainsKey(currSessionID))
             {
                 var newUser = new HashObject();

@@ -1,3 +1,5 @@
+using Galbenia.Web.Script;
+
 namespace Galbenia.Web.Common
 {
     /// <summary>
@@ -20,5 +22,20 @@ namespace Galbenia.Web.Common
             get { return _token; }
             set { _token = value; }
         }
+
+        /// <summary>
+        /// 客户端随打印带来的参数（如单据类型、单据编号）
+        /// </summary>
+        public IHashObject ClientParams { get; set; }
+
+        /// <summary>
+        /// 本次打印的份数
+        /// </summary>
+        public int PrintTimes { get; set; }
+
+        /// <summary>
+        /// 本次导出的次数
+        /// </summary>
+        public int ExportTimes { get; set; }
     }
 }
