@@ -15,7 +15,7 @@ namespace D9.BLL.Api
     /// 绑定库存交互
     /// </summary>
     [AutoCreateDAL]
-    class CustomerEditBLL : BLLParent<CustomerEditDAL, CustomerRegisterModel>
+    public class CustomerEditBLL : BLLParent<CustomerEditDAL, CustomerRegisterModel>
     {
 
         public CustomerEditBLL()
