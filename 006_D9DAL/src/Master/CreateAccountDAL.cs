@@ -70,28 +70,37 @@ namespace D9.DAL.Master
                     return result;
                 }
 
-                // A dealer given only by code (the interface sends "master" for none) is looked up
-                // in DealerInfo; "master" stands for dealer 0, as at the platform's login.
-                int dealerId = cmodel.DealerID;
-                if (dealerId == 0 && !string.IsNullOrEmpty(cmodel.DealerCode) && !"master".Equals(cmodel.DealerCode, StringComparison.OrdinalIgnoreCase))
-                {
-                    dealerId = db.ExecuteScalar<int?>("select top 1 DealerID from DealerInfo where DealerCode=@DealerCode", new { DealerCode = cmodel.DealerCode }) ?? 0;
-                }
-
-                string sql = @"insert into D9AccountList (UserCode,FullName,DbName,RegisterName,PhoneNum,VersionNo,DealerID,SaleManID,Deleted,CreateDate)
-                               values (@UserCode,@FullName,@DbName,@RegisterName,@PhoneNum,@VersionNo,@DealerID,@SaleManID,0,getdate())";
-                int rows = db.Execute(sql, new
-                {
-                    UserCode = cmodel.UserCode,
-                    FullName = cmodel.FullName,
-                    DbName = cmodel.DbName,
-                    RegisterName = cmodel.RegisterName,
-                    PhoneNum = cmodel.PhoneNum,
-                    VersionNo = cmodel.VersionNo,
-                    DealerID = dealerId,
-                    SaleManID = masterID
-                });
+                int rows = InsertAccount(db, cmodel, masterID);
                 return rows > 0 ? Succeed(result) : Refuse(result, "账套登记失败");
+            });
+        }
+
+        /// <summary>
+        /// 把账套登记到账套列表 D9AccountList（业务员为 masterID）
+        /// </summary>
+        /// <returns>插入的行数</returns>
+        internal static int InsertAccount(IDbConnection db, D9AccountModel cmodel, int masterID)
+        {
+            // A dealer given only by code (the interface sends "master" for none) is looked up in
+            // DealerInfo; "master" stands for dealer 0, as at the platform's login.
+            int dealerId = cmodel.DealerID;
+            if (dealerId == 0 && !string.IsNullOrEmpty(cmodel.DealerCode) && !"master".Equals(cmodel.DealerCode, StringComparison.OrdinalIgnoreCase))
+            {
+                dealerId = db.ExecuteScalar<int?>("select top 1 DealerID from DealerInfo where DealerCode=@DealerCode", new { DealerCode = cmodel.DealerCode }) ?? 0;
+            }
+
+            string sql = @"insert into D9AccountList (UserCode,FullName,DbName,RegisterName,PhoneNum,VersionNo,DealerID,SaleManID,Deleted,CreateDate)
+                           values (@UserCode,@FullName,@DbName,@RegisterName,@PhoneNum,@VersionNo,@DealerID,@SaleManID,0,getdate())";
+            return db.Execute(sql, new
+            {
+                UserCode = cmodel.UserCode,
+                FullName = cmodel.FullName,
+                DbName = cmodel.DbName,
+                RegisterName = cmodel.RegisterName,
+                PhoneNum = cmodel.PhoneNum,
+                VersionNo = cmodel.VersionNo,
+                DealerID = dealerId,
+                SaleManID = masterID
             });
         }
 
@@ -120,7 +129,7 @@ namespace D9.DAL.Master
         /// <summary>
         /// 执行 body；异常时返回失败结果（异常信息为提示）
         /// </summary>
-        private static IResultData Guarded(Func<IResultData, IResultData> body)
+        internal static IResultData Guarded(Func<IResultData, IResultData> body)
         {
             IResultData result = new ResultData();
             try
@@ -135,7 +144,7 @@ namespace D9.DAL.Master
             }
         }
 
-        private static IResultData Succeed(IResultData result)
+        internal static IResultData Succeed(IResultData result)
         {
             result.ErrorCode = 0;
             result.IsSuccess = true;
@@ -145,7 +154,7 @@ namespace D9.DAL.Master
         /// <summary>
         /// 失败：提示放在 Msg 与 CustomData（页面和接口各读其一）
         /// </summary>
-        private static IResultData Refuse(IResultData result, string msg)
+        internal static IResultData Refuse(IResultData result, string msg)
         {
             result.ErrorCode = -1;
             result.IsSuccess = false;
