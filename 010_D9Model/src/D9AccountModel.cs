@@ -179,5 +179,25 @@ namespace D9.Model
         /// </summary>
         public int SaleManID { get; set; }
 
+        /// <summary>
+        /// 账套所在服务器ID（ServerInfo.ID）
+        /// </summary>
+        public int ServerID { get; set; }
+
+        /// <summary>
+        /// 软件到期提前提醒天数
+        /// </summary>
+        public int ExWarnDate { get; set; }
+
+        /// <summary>
+        /// 云服务到期提前提醒天数
+        /// </summary>
+        public int CloudExWarnDate { get; set; }
+
+        /// <summary>
+        /// 云服务费到期日期
+        /// </summary>
+        public string CloudFeeDate { get; set; }
+
     }
 }
