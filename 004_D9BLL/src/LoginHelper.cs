@@ -173,7 +173,8 @@ namespace D9.BLL
             }
 
             SessionManager.SetLoginUser(user);
-            SessionManager.WriteDogLog = GetZTInfo.GetSysInfo(LoadDataAccess.D9MasterName, "writedoglog").GetValue<string>("subvalue", "1");
+            IHashObject writeDogLog = GetZTInfo.GetSysInfo(LoadDataAccess.D9MasterName, "writedoglog");
+            SessionManager.WriteDogLog = writeDogLog == null ? "1" : writeDogLog.GetValue<string>("subvalue", "1");
             result.Code = 0;
             result.Msg = warning;
             return result;
