@@ -330,7 +330,7 @@ namespace D9.Skin3
             var key = HttpContext.Current.Session.SessionID.ToString();
             if (!MyApp.Keys.Contains(key))
             {
-                Galbenia.Web.Ajax.JavaScriptSerializer serializer = new Galbenia.Web.Ajax.JavaScriptSerializer();
+                System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
 
                 List<string> ss = MyApp.Keys.ToList();
                 for (var i = 0; i < ss.Count; i++)
