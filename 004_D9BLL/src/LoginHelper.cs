@@ -246,7 +246,8 @@ namespace D9.BLL
 
         #region 渠道商注册
         /// <summary>
-        /// 渠道商、销售员注册：在主库的管理员（MasterUser）中新增渠道商的登录用户
+        /// 渠道商、销售员注册：在主库的管理员（MasterUser）中新增渠道商的登录用户，
+        /// 上级为系统管理员（master）
         /// </summary>
         public IResultInfo doDealerRegister(DealerRegister dealer)
         {
@@ -262,7 +263,8 @@ namespace D9.BLL
             data["Position"] = string.Empty;
             data["EMail"] = string.Empty;
             data["Tel"] = string.Empty;
-            data["ParID"] = 0;
+            AdminLoginModel master = new AdminLoginBLL().GetAdmin();
+            data["ParID"] = master == null ? 0 : master.ID;
             data["DealerID"] = dealer.DealerID;
             data["Remark"] = string.Empty;
 
