@@ -12,7 +12,7 @@ namespace D9.BLL.Vip
     /// </summary>
     [StructureMap.Pluggable("VipCardBLL")]
     [AutoCreateDAL]
-    public class VipCardBLL : BLLParent<VipCardDAL, VipCard>, IVipCard
+    public partial class VipCardBLL : BLLParent<VipCardDAL, VipCard>, IVipCard
     {
         /// <summary>
         /// CardID is stored only; the methods here take their card ID as an argument.

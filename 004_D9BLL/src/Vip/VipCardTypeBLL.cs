@@ -8,7 +8,7 @@ using System.Data;
 
 namespace D9.BLL.Vip
 {
-    public class VipCardTypeBLL : BLL.BaseInfo.BaseInfoParent<VipCardTypeDAL, VipCardType>, IVipCardType
+    public partial class VipCardTypeBLL : BLL.BaseInfo.BaseInfoParent<VipCardTypeDAL, VipCardType>, IVipCardType
     {
         public override void Add(VipCardType model, ref IResultData result)
         {

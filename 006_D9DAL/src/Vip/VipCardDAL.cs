@@ -10,7 +10,7 @@ namespace D9.DAL.Vip
     /// <summary>
     /// VipCardDAL
     /// </summary>
-    public class VipCardDAL : DALParent
+    public partial class VipCardDAL : DALParent
     {
         /// <summary>
         /// 构造函数
