@@ -107,10 +107,9 @@ namespace D9.DAL.OSMgt
         {
             using (Task db = new Task(ConnString))
             {
-                db.BeginTransaction();
-                try
+                long shopID = data.GetValue<long>("EShopID", 0L);
+                IResultData saved = SaveTransaction.Run(db, delegate
                 {
-                    long shopID = data.GetValue<long>("EShopID", 0L);
                     foreach (OSConfigKey key in Enum.GetValues(typeof(OSConfigKey)))
                     {
                         EnumDescription field = EnumDescription.GetField(key);
@@ -137,19 +136,15 @@ namespace D9.DAL.OSMgt
                             db.ExecuteNonQuerySQL(string.Format("UPDATE {0} SET ConfigValue = @Value WHERE ConfigID = @ConfigID", Table(field)));
                         }
                     }
-                    db.CommitTransaction();
-                    result.IsSuccess = true;
-                }
-                catch (Exception ex)
-                {
-                    db.RollbackTransaction();
-                    result.IsSuccess = false;
-                    result.ExResult = ex;
-                    result.CustomData = "数据保存失败，请重试！";
-                    return;
-                }
+                }, "数据保存失败，请重试！");
+                result.IsSuccess = saved.IsSuccess;
+                result.ExResult = saved.ExResult;
+                result.CustomData = saved.CustomData;
             }
-            CacheHelper.InvalidData();
+            if (result.IsSuccess)
+            {
+                CacheHelper.InvalidData();
+            }
         }
 
         /// <summary>

@@ -39,22 +39,7 @@ namespace D9.DAL.OpeningData
         /// </summary>
         protected IResultData SaveInTransaction(Action save, string failMessage)
         {
-            IResultData result = new ResultData();
-            Db.BeginTransaction();
-            try
-            {
-                save();
-                Db.CommitTransaction();
-                result.IsSuccess = true;
-            }
-            catch (Exception ex)
-            {
-                Db.RollbackTransaction();
-                result.IsSuccess = false;
-                result.ExResult = ex;
-                result.CustomData = failMessage;
-            }
-            return result;
+            return SaveTransaction.Run(Db, save, failMessage);
         }
     }
 }

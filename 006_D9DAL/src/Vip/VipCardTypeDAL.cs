@@ -89,8 +89,7 @@ namespace D9.DAL.Vip
                 result.CustomData = "会员卡类型名称重复";
                 return result;
             }
-            Db.BeginTransaction();
-            try
+            result = SaveTransaction.Run(Db, delegate
             {
                 AddTypeParameters(model);
                 if (isNew)
@@ -104,38 +103,34 @@ namespace D9.DAL.Vip
                     Db.ExecuteNonQuerySQL("DELETE FROM VS_GoodsScore WHERE VipCardTypeID = @VipCardTypeID");
                 }
                 SaveGoodsScore(model.VipCardTypeID, model.GoodsList);
-                Db.CommitTransaction();
-                result.IsSuccess = true;
-                result.Data = model.VipCardTypeID;
-            }
-            catch (Exception ex)
+            }, "会员卡类型保存失败，请稍后重试");
+            if (result.IsSuccess)
             {
-                Db.RollbackTransaction();
-                result.IsSuccess = false;
-                result.ExResult = ex;
-                result.CustomData = "会员卡类型保存失败，请稍后重试";
+                result.Data = model.VipCardTypeID;
             }
             return result;
         }
 
-        private const string InsertSql = @"INSERT INTO VS_VipCardType(TypeName, Discount, AutoLevelUp, LevelUpType, LevelUpMoney, CentUpType, LevelUpCent,
-            BTypeID, IsScore, GiveCent, IsPerWeek, WeekDay, IsBirthDay, IsSpecified, PerWeekMul, BirthDayMul, SpecifiedMul, SpecifiedStartDate,
-            SpecifiedEndDate, ScoreType, BillTotal, BillCent, GoodsScoreType, IsOtherGoods, OtherTotal, OtherCent, IsDeduction, DeductionCent,
-            DeductionTotal, ULimitType, TotolULimit, PercentULimit, IsAllPay, FinanceID, Remark, IsDefault)
-            VALUES(@TypeName, @Discount, @AutoLevelUp, @LevelUpType, @LevelUpMoney, @CentUpType, @LevelUpCent,
-            @BTypeID, @IsScore, @GiveCent, @IsPerWeek, @WeekDay, @IsBirthDay, @IsSpecified, @PerWeekMul, @BirthDayMul, @SpecifiedMul, @SpecifiedStartDate,
-            @SpecifiedEndDate, @ScoreType, @BillTotal, @BillCent, @GoodsScoreType, @IsOtherGoods, @OtherTotal, @OtherCent, @IsDeduction, @DeductionCent,
-            @DeductionTotal, @ULimitType, @TotolULimit, @PercentULimit, @IsAllPay, @FinanceID, @Remark, 0)";
+        /// <summary>
+        /// The stored columns of a card type, each saved from the parameter of its name.
+        /// </summary>
+        private static readonly string[] SavedColumns =
+        {
+            "TypeName", "Discount", "AutoLevelUp", "LevelUpType", "LevelUpMoney", "CentUpType", "LevelUpCent", "BTypeID", "IsScore",
+            "GiveCent", "IsPerWeek", "WeekDay", "IsBirthDay", "IsSpecified", "PerWeekMul", "BirthDayMul", "SpecifiedMul",
+            "SpecifiedStartDate", "SpecifiedEndDate", "ScoreType", "BillTotal", "BillCent", "GoodsScoreType", "IsOtherGoods",
+            "OtherTotal", "OtherCent", "IsDeduction", "DeductionCent", "DeductionTotal", "ULimitType", "TotolULimit",
+            "PercentULimit", "IsAllPay", "FinanceID", "Remark"
+        };
 
-        private const string UpdateSql = @"UPDATE VS_VipCardType SET TypeName = @TypeName, Discount = @Discount, AutoLevelUp = @AutoLevelUp,
-            LevelUpType = @LevelUpType, LevelUpMoney = @LevelUpMoney, CentUpType = @CentUpType, LevelUpCent = @LevelUpCent, BTypeID = @BTypeID,
-            IsScore = @IsScore, GiveCent = @GiveCent, IsPerWeek = @IsPerWeek, WeekDay = @WeekDay, IsBirthDay = @IsBirthDay, IsSpecified = @IsSpecified,
-            PerWeekMul = @PerWeekMul, BirthDayMul = @BirthDayMul, SpecifiedMul = @SpecifiedMul, SpecifiedStartDate = @SpecifiedStartDate,
-            SpecifiedEndDate = @SpecifiedEndDate, ScoreType = @ScoreType, BillTotal = @BillTotal, BillCent = @BillCent, GoodsScoreType = @GoodsScoreType,
-            IsOtherGoods = @IsOtherGoods, OtherTotal = @OtherTotal, OtherCent = @OtherCent, IsDeduction = @IsDeduction, DeductionCent = @DeductionCent,
-            DeductionTotal = @DeductionTotal, ULimitType = @ULimitType, TotolULimit = @TotolULimit, PercentULimit = @PercentULimit,
-            IsAllPay = @IsAllPay, FinanceID = @FinanceID, Remark = @Remark
-            WHERE VipCardTypeID = @VipCardTypeID";
+        /// <summary>
+        /// A new type is not the default one.
+        /// </summary>
+        private static readonly string InsertSql = string.Format("INSERT INTO VS_VipCardType({0}, IsDefault) VALUES(@{1}, 0)",
+            string.Join(", ", SavedColumns), string.Join(", @", SavedColumns));
+
+        private static readonly string UpdateSql = string.Format("UPDATE VS_VipCardType SET {0} WHERE VipCardTypeID = @VipCardTypeID",
+            string.Join(", ", Array.ConvertAll(SavedColumns, c => c + " = @" + c)));
 
         private void AddTypeParameters(VipCardType model)
         {
@@ -219,22 +214,11 @@ namespace D9.DAL.Vip
                 result.CustomData = "该会员卡类型已被会员卡使用，不能删除";
                 return result;
             }
-            Db.BeginTransaction();
-            try
+            return SaveTransaction.Run(Db, delegate
             {
                 Db.AddParameter("@VipCardTypeID", model.VipCardTypeID);
                 Db.ExecuteNonQuerySQL("DELETE FROM VS_GoodsScore WHERE VipCardTypeID = @VipCardTypeID DELETE FROM VS_VipCardType WHERE VipCardTypeID = @VipCardTypeID");
-                Db.CommitTransaction();
-                result.IsSuccess = true;
-            }
-            catch (Exception ex)
-            {
-                Db.RollbackTransaction();
-                result.IsSuccess = false;
-                result.ExResult = ex;
-                result.CustomData = "会员卡类型删除失败，请稍后重试";
-            }
-            return result;
+            }, "会员卡类型删除失败，请稍后重试");
         }
 
         /// <summary>

@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+using System.Linq;
+using D9.BLL.OpeningData;
+using D9.Interface.Model;
+using D9.Model;
+using D9.Model.Bill;
+using D9.Model.OpeningData;
+using SqlServerStub;
+using StructureMap;
+using Xunit;
+
+namespace D9.Tests.OpeningData
+{
+    public class OpeningDataTests
+    {
+        // Named in tests/App.config with the SQL Server stand-in as its provider.
+        private const string StubConnection = "Data Source=127.0.0.1;Initial Catalog=GalbeniaTest;Integrated Security=True";
+
+        public OpeningDataTests()
+        {
+            // The application registers ModelRegistry through its scan of "D9.Model".
+            ObjectFactory.Container.Configure(x => x.AddRegistry<ModelRegistry>());
+            CommandLog.Clear();
+        }
+
+        private static object Param(RecordedCommand command, string name)
+        {
+            return command.Parameters.First(p => p.Key == name).Value;
+        }
+
+        [Fact]
+        public void ArapSaveAsksWhetherTheAccountHasStartedBeforeWritingTheOpeningAmounts()
+        {
+            OpeningArapBLL bll = new OpeningArapBLL { ConnectionString = StubConnection };
+
+            IResultData result = bll.Modify(new OpeningArapModel { BTypeID = 7, QcAR = 100m, QcBP = 20m });
+
+            Assert.True(result.IsSuccess);
+            IList<RecordedCommand> sent = CommandLog.Commands;
+            Assert.Contains("D9ZtInfo", sent[0].CommandText);
+            RecordedCommand save = Assert.Single(sent, c => c.CommandText.Contains("BD_ARAP"));
+            Assert.Equal(7, Param(save, "@BTypeID"));
+            Assert.Equal(100m, Param(save, "@QcAR"));
+            Assert.Equal(20m, Param(save, "@QcBP"));
+        }
+
+        [Fact]
+        public void StockWithoutDetailsIsSavedAsOneDetailHoldingItsQuantityAmountAndSerials()
+        {
+            OpeningStockBLL bll = new OpeningStockBLL { ConnectionString = StubConnection };
+            OpeningStockModel model = new OpeningStockModel { GoodsID = 3, WhsID = 2, Qty = 2m, Price = 5m, Total = 10m };
+            model.Serials.Add(new BillSerial { Serial = "SN-1" });
+            model.Serials.Add(new BillSerial { Serial = "SN-2" });
+
+            IResultData result = bll.Modify(model);
+
+            Assert.True(result.IsSuccess);
+            IList<RecordedCommand> sent = CommandLog.Commands;
+            RecordedCommand detail = Assert.Single(sent, c => c.CommandText == "UP_BD_SaveOpeningGoodsStockDetail");
+            Assert.Equal(2m, Param(detail, "@Qty"));
+            Assert.Equal(5m, Param(detail, "@CostPrice"));
+            Assert.Equal(10m, Param(detail, "@CostTotal"));
+            RecordedCommand serials = Assert.Single(sent, c => c.CommandText.Contains("BD_OpeningSerial"));
+            Assert.Equal("SN-1", Param(serials, "@Serial0"));
+            Assert.Equal("SN-2", Param(serials, "@Serial1"));
+        }
+    }
+}
