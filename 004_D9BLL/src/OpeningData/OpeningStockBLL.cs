@@ -49,7 +49,7 @@ namespace D9.BLL.OpeningData
         /// </summary>
         /// <param name="param"></param>
         /// <returns></returns>
-        internal DataRow GetStockData(IHashObject param)
+        public DataRow GetStockData(IHashObject param)
         {
             DataRow dr = null;
             CreateDbHelper((db) =>
@@ -66,7 +66,7 @@ namespace D9.BLL.OpeningData
         /// </summary>
         /// <param name="GoodsID"></param>
         /// <returns></returns>
-        internal int GetIsSerial(int GoodsID)
+        public int GetIsSerial(int GoodsID)
         {
             int IsSerial = 0;
             CreateDbHelper((db) =>
