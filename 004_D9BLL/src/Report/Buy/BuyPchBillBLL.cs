@@ -17,7 +17,7 @@ namespace D9.BLL.Report.Buy
         Bill.BillParentBLL blls = new Bill.BillParentBLL();
         public BillType GetBillType()
         {
-            return BillType.BuyPchOrderBill;
+            return BillType.BuyOrderBill;
 
         }
 
@@ -51,7 +51,7 @@ namespace D9.BLL.Report.Buy
                         
                           IHashObject condiction = new HashObject();
                           IHashObject param = new HashObject();
-                        BillType bt =  billType == 0 ? BillType.BuyPchOrderBill : BillType.BuyPchStockBill;
+                        BillType bt =  billType == 0 ? BillType.BuyOrderBill : BillType.BuyBill;
                      // Code 100 goes with BuyPchOrderBill and 101 with BuyPchStockBill; it must
                      // match the bt chosen above, or the number prefix and sequence disagree.
                      condiction["BillType"] = billType==0?100:101;
