@@ -144,6 +144,7 @@ namespace D9.BLL.Bill
             {
                 this.Db = task;
                 this.OSDb = task;
+                DAL.Db = task;
                 SetDbHelper();
                 Check();
                 Save();
@@ -173,6 +174,7 @@ namespace D9.BLL.Bill
                 {
                     this.Db = db;
                     this.OSDb = null;
+                    DAL.Db = db;
                     SetDbHelper();
                     // 检查在事务外、用同一个连接（子类的检查经 DAL 读数据）；不通过时什么也不写
                     Check();
@@ -312,7 +314,7 @@ namespace D9.BLL.Bill
         #region 子类实现
 
         /// <summary>
-        /// 把 Db 交给 DAL；子类覆盖时把它也交给自己的 DAL
+        /// 把 Db 交给 DAL；子类覆盖时交给自己的 DAL（基类的 DAL 在流程中已取得 Db，子类不调用本方法也可以）
         /// </summary>
         protected virtual void SetDbHelper()
         {
