@@ -114,6 +114,21 @@ namespace D9.DAL.Bill
         }
 
         /// <summary>
+        /// 红字反冲一张已过账的单据：过程返回 0 为成功，否则为错误码，msg 为说明
+        /// </summary>
+        public int RedBackBill(int billType, long billNo, int operatorID, out string msg)
+        {
+            Db.AddParameter("@BillTypeID", billType);
+            Db.AddParameter("@BillNo", billNo);
+            Db.AddParameter("@OperatorID", operatorID);
+            Db.AddOutputParameter("@ErrMsg", string.Empty);
+            IHashObject outputs;
+            int errCode = Db.ExecuteOutputParameterProcedureAndReturnValue("UP_PD_RedBackBill", out outputs);
+            msg = outputs == null ? null : Convert.ToString(outputs["@ErrMsg"]);
+            return errCode;
+        }
+
+        /// <summary>
         /// 删除草稿单据（BillNo、BillTypeID、OperatorID）；过程返回 0 为删除成功
         /// </summary>
         public bool DeleteDraftBill(IHashObject param)
