@@ -1,4 +1,5 @@
 using System.Runtime.CompilerServices;
 
-// 业务层调用单据 DAL 的 internal 保存方法（如 BizCredenceDAL.SaveBillindex）
+// D9.BLL calls internal members of the data classes (AreaTypeDAL.GetPath/CheckState/ChangeState,
+// BizCredenceDAL), so the data layer shows its internals to it.
 [assembly: InternalsVisibleTo("D9.BLL")]
