@@ -16,7 +16,7 @@ namespace Galbenia.Web.Script
     /// <para>为页面提供 API 的接口。 该控制器被 <see cref="WebServiceAttribute"/> 标记，以提供 API 服务。</para>
     /// </summary>
     [WebService(EnableSession = true)]
-    public class Controller
+    public partial class Controller
     {
         internal const string SessionPrefixPagerInfo = "pi_";
 

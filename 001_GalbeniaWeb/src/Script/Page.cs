@@ -12,7 +12,7 @@ namespace Galbenia.Web.Script
 	/// </summary>
 	public class Page:Controller
     {
-        protected IDictionary<string, object> pageParams;
+        protected IHashObject pageParams;
 		public override void Initialize()
 		{
 			base.Initialize();
@@ -30,8 +30,18 @@ namespace Galbenia.Web.Script
 
         public override void SetPageParams(IDictionary<string, object> pageParams)
         {
-            // Keeps the caller's dictionary object itself in pageParams.
-            this.pageParams = pageParams;
+            // The page params come from the JSON reader, which reads an object as a HashObject: that
+            // object itself is kept. Any other dictionary is copied into a HashObject.
+            IHashObject hashObject = pageParams as IHashObject;
+            if (hashObject == null && pageParams != null)
+            {
+                hashObject = new HashObject();
+                foreach (KeyValuePair<string, object> pair in pageParams)
+                {
+                    hashObject[pair.Key] = pair.Value;
+                }
+            }
+            this.pageParams = hashObject;
         }
 
 		/// <summary>

@@ -6,8 +6,6 @@ using D9.BLL;
 using Galbenia.Task;
 using D9.BLL.SysSet;
 using D9.Model.BaseInfo;
-using D9.DAL.Custom;
-using D9.BLL.MD;
 using D9.Model.SysSet;
 using D9.BLL.Bill;
 

@@ -5,6 +5,7 @@ using Galbenia.Web.Ajax;
 using Galbenia.Web.Script;
 using D9.Interface.Model;
 using D9.Model.SysSet;
+using D9.BLL;
 using StructureMap;
 
 namespace D9.SysSet

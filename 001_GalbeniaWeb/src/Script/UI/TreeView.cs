@@ -61,6 +61,20 @@ namespace Galbenia.Web.Script.UI
             return result;
         }
 
+        /// <summary>
+        /// 供页面方法返回给客户端 TreeView 的节点数据：节点及其全部子节点，格式与 nodes 的一项相同。
+        /// 数据源不是 ITreeNode（或为 null）时返回 null。
+        /// </summary>
+        public static object GetNodeScriptData(object node)
+        {
+            ITreeNode treeNode = node as ITreeNode;
+            if (treeNode == null)
+            {
+                return null;
+            }
+            return GetNodeScript(treeNode);
+        }
+
         protected override void BeginRender(HtmlTextWriter writer)
         {
             base.BeginRender(writer);
