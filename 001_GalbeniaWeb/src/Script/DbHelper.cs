@@ -638,6 +638,15 @@ namespace Galbenia.Web.Script
         }
 
         /// <summary>
+        /// 执行存储过程，返回全部结果表；参数取自 paramValues 中与存储过程的参数同名的项。
+        /// </summary>
+        public DataTable[] ExecuteProcedureEx(string procedureName, IHashObject paramValues)
+        {
+            AddProcedureParameters(procedureName, paramValues);
+            return ExecuteProcedureEx(procedureName);
+        }
+
+        /// <summary>
         /// 执行存储过程，返回 RETURN 值；参数取自 paramValues 中与存储过程的参数同名的项。
         /// </summary>
         public int ExecuteReturnValueProcedure(string procedureName, IHashObject paramValues)
