@@ -9,9 +9,11 @@ using D9.Interface.Model;
 using D9.Model;
 using D9.Model.Bill;
 using D9.Report;
+using D9.SysSet;
 using Galbenia.Web.Ajax;
 using Galbenia.Web.Script;
 using SqlServerStub;
+using StructureMap;
 using Xunit;
 
 namespace D9.Tests.Web
@@ -89,6 +91,38 @@ namespace D9.Tests.Web
             Assert.Contains(update.Parameters, p => p.Key == "@NoticeTitle" && (string)p.Value == "Stock count on Friday");
             Assert.Contains(update.Parameters, p => p.Key == "@NoticeID" && (string)p.Value == "7");
             Assert.False(result.IsSuccess);
+        }
+
+        [Fact]
+        public void OpenAccount_Initialize_WithNoOpenedAccountRow_ShowsTheOpeningStateAndLeavesTheAccountClosed()
+        {
+            var page = OpenPage<OpenAccount>("{}");
+            SignIn();
+
+            page.Initialize();
+
+            Assert.Equal("系统处于期初建账状态", page.Context["info"]);
+            Assert.Equal(false, page.Context["IsOpen"]);
+            RecordedCommand query = CommandLog.Commands.Single();
+            Assert.Contains("FROM D9ZtInfo", query.CommandText);
+            Assert.Equal(AccountDb, query.ConnectionString);
+        }
+
+        [Fact]
+        public void OpenAccount_Open_RunsTheOpeningProcedureWithTheStartDateAndReportsSuccessWhenItReturnsZero()
+        {
+            // The application registers ModelRegistry through its scan of "D9.Model".
+            ObjectFactory.Container.Configure(x => x.AddRegistry<ModelRegistry>());
+            var page = OpenPage<OpenAccount>("{}");
+            SignIn();
+            var startDate = new DateTime(2026, 1, 1);
+
+            IResultData result = page.Open(startDate);
+
+            RecordedCommand open = CommandLog.Commands.Single(c => c.CommandText == "UP_SS_OpenAccount");
+            Assert.Equal(AccountDb, open.ConnectionString);
+            Assert.Contains(open.Parameters, p => p.Key == "@StartDate" && (DateTime)p.Value == startDate);
+            Assert.True(result.IsSuccess);
         }
     }
 }
