@@ -1,4 +1,3 @@
-using D9.ImportOCX.Base;
 
 namespace D9.ImportOCX
 {
