@@ -85,6 +85,18 @@ namespace D9.BLL.Master
             }
         }
 
+        /// <summary>
+        /// 登录的是总部管理员（不属于经销商，DealerID 为 0；经销商的管理员只管理自己的数据）
+        /// </summary>
+        public static bool IsMaster
+        {
+            get
+            {
+                AdminLoginModel user = GetLoginUser();
+                return user != null && user.ID > 0 && user.DealerID == 0;
+            }
+        }
+
         public static int GetDealerID
         {
             get
