@@ -20,6 +20,23 @@ namespace D9.Model
         /// <summary>
         /// 高
         /// </summary>
-        High = 3
+        High = 3,
+        // The names the online-shop API log setting (appSettings "LogLevel") is read under.
+        /// <summary>
+        /// 只记录异常（同 None：不记录调用内容）
+        /// </summary>
+        记录异常 = None,
+        /// <summary>
+        /// 低（同 Low）
+        /// </summary>
+        记录低 = Low,
+        /// <summary>
+        /// 中（同 Middle）
+        /// </summary>
+        记录中 = Middle,
+        /// <summary>
+        /// 高（同 High）
+        /// </summary>
+        记录高 = High
     }
 }
