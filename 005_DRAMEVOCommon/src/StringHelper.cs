@@ -14,7 +14,7 @@ namespace D9.Common
     /// 字符串帮助类
     /// </summary>
     /// <seealso cref="Galbenia.Common.StringUtils"/>
-    public class StringHelper
+    public static class StringHelper
     {
         public static string MD5Encoding(string rawPass)
         {
@@ -103,7 +103,7 @@ namespace D9.Common
         /// <typeparam name="T">tohash的类</typeparam>
         /// <param name="data">待hash的数据</param>
         /// <param name="obj">需要corec的实例</param>
-        public static void ConvertFields<T>(IHashObject data, T obj)
+        public static void ConvertFields<T>(this IHashObject data, T obj)
         {
             Type thistype = obj.GetType();
             if (data == null)
