@@ -100,5 +100,59 @@ namespace D9.BLL.Master
                 return AccountManageDAL.doModifyDealerInfo(db, model,isasaveall);
             }
         }
+
+        /// <summary>
+        /// 停用（Deleted 为1）或启用账套
+        /// </summary>
+        public IResultData Start_StopAccount(D9.Model.D9AccountModel model)
+        {
+            return model.Deleted == 1 ? StopAccount(model) : StartAccount(model);
+        }
+
+        /// <summary>
+        /// 切换账套是否允许同一操作员同时登录
+        /// </summary>
+        public IResultData doOperatConcurrent(D9.Model.D9AccountModel model)
+        {
+            using (var db = CreateDB())
+            {
+                return AccountManageDAL.ToggleAccountFlag(db, model, "AllowConcurrent", "同时登录");
+            }
+        }
+
+        /// <summary>
+        /// 切换账套是否检查在线用户
+        /// </summary>
+        public IResultData doOperatOnlineUserCheck(D9.Model.D9AccountModel model)
+        {
+            using (var db = CreateDB())
+            {
+                return AccountManageDAL.ToggleAccountFlag(db, model, "OnlineUserCheck", "在线用户检查");
+            }
+        }
+
+        /// <summary>
+        /// 修改到期提醒天数
+        /// </summary>
+        /// <param name="isMultiServer">配置 IsMultiServer（账套列表在主库，不因服务器而不同）</param>
+        public IResultData doModifyExWarnDate(D9.Model.D9AccountModel model, int isMultiServer)
+        {
+            using (var db = CreateDB())
+            {
+                return AccountManageDAL.doModifyExWarnDate(db, model);
+            }
+        }
+
+        /// <summary>
+        /// 清除账套系统管理员的密码（账套库在 model.ServerID 的服务器上）
+        /// </summary>
+        /// <param name="isMultiServer">配置 IsMultiServer，0为单服务器</param>
+        public IResultData doClareAdminPWD(D9.Model.D9AccountModel model, int isMultiServer)
+        {
+            using (var db = CreateDB(ServerConnection.Get(model.ServerID, isMultiServer, string.Empty)))
+            {
+                return AccountManageDAL.doClareAdminPWD(db, model);
+            }
+        }
     }
 }

@@ -59,6 +59,18 @@ namespace D9.BLL.Master
         }
 
         /// <summary>
+        /// 获取服务器列表
+        /// </summary>
+        /// <returns></returns>
+        public DataTable GetServiceInfo()
+        {
+            using (var db = CreateDB())
+            {
+                return ImportAccountDAL.GetServiceInfo(db);
+            }
+        }
+
+        /// <summary>
         /// 判断数据库是否已经是D9数据中心的账套
         /// </summary>
         /// <returns></returns>
@@ -118,6 +130,60 @@ namespace D9.BLL.Master
             {
                 return ImportAccountDAL.GetZtInfo(db, dbname);
             }
+        }
+
+        /// <summary>
+        /// 获取服务器上所有的数据库名称（serverid 为0时为本服务器）
+        /// </summary>
+        /// <param name="serverid">服务器ID</param>
+        public DataTable GetDataBase(int serverid)
+        {
+            using (var db = CreateServerDB(serverid))
+            {
+                return ImportAccountDAL.GetDataBase(db);
+            }
+        }
+
+        /// <summary>
+        /// 判断服务器上的数据库是否已经是D9数据中心的账套
+        /// </summary>
+        public bool ExistsZTInfo(string dbname, int serverid)
+        {
+            using (var db = CreateServerDB(serverid))
+            {
+                return ImportAccountDAL.ExistsZTInfo(db, dbname);
+            }
+        }
+
+        /// <summary>
+        /// 验证服务器上账套的版本是否与D9数据中心的一致
+        /// </summary>
+        public bool CheckVersionNo(string dbname, int serverid)
+        {
+            using (var db = CreateServerDB(serverid))
+            {
+                OtherConfigModel model = ImportAccountDAL.CheckVersionNo(db, dbname).Where(c => c.ConfigID == "200").SingleOrDefault();
+                return model != null && model.ConfigValue != null && model.ConfigValue.Equals(D9Version.InternalVersion);
+            }
+        }
+
+        /// <summary>
+        /// 获取服务器上账套的账套信息
+        /// </summary>
+        public IHashObject GetZtInfo(string dbname, int serverid)
+        {
+            using (var db = CreateServerDB(serverid))
+            {
+                return ImportAccountDAL.GetZtInfo(db, dbname);
+            }
+        }
+
+        /// <summary>
+        /// 服务器（ServerInfo.ID，0为本服务器）的连接：本服务器时为主库
+        /// </summary>
+        private IDbConnection CreateServerDB(int serverid)
+        {
+            return serverid <= 0 ? CreateDB() : CreateDB(ServerConnection.Get(serverid, 1, string.Empty));
         }
     }
 }

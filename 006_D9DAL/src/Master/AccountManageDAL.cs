@@ -736,5 +736,63 @@ namespace D9.DAL.Master
             }
             return doresult;
         }
+
+        /// <summary>
+        /// 切换账套的一个开关列（D9AccountList 的 AllowConcurrent、OnlineUserCheck）：开改为关、关改为开；按 AId
+        /// </summary>
+        /// <param name="column">开关列名，只取上面两个</param>
+        /// <param name="caption">提示中的开关名称</param>
+        public static IResultData ToggleAccountFlag(IDbConnection db, D9AccountModel model, string column, string caption)
+        {
+            if (column != "AllowConcurrent" && column != "OnlineUserCheck")
+            {
+                return new ResultData { ErrorCode = -1, Msg = "不支持的设置" + column };
+            }
+            string sql = "update D9AccountList set " + column + " = case when isnull(" + column + ",0)=0 then 1 else 0 end where aid=@aid";
+            return RunAccountUpdate(model, caption + "设置", "失败！", () => db.Execute(sql, new { aid = model.AId }));
+        }
+
+        /// <summary>
+        /// 修改账套的到期提醒天数（D9AccountList 的 ExWarnDate、CloudExWarnDate），按账套编号和名称
+        /// </summary>
+        public static IResultData doModifyExWarnDate(IDbConnection db, D9AccountModel model)
+        {
+            string sql = "update D9AccountList set ExWarnDate=@ExWarnDate,CloudExWarnDate=@CloudExWarnDate where usercode=@usercode and fullname=@fullname";
+            return RunAccountUpdate(model, "到期提醒修改", "失败！", () => db.Execute(sql, new
+            {
+                ExWarnDate = model.ExWarnDate,
+                CloudExWarnDate = model.CloudExWarnDate,
+                usercode = model.UserCode,
+                fullname = model.FullName
+            }));
+        }
+
+        /// <summary>
+        /// 清除账套系统管理员（SS_Operator 的 ElyID 1）的密码：连接为账套库所在服务器，密码存为空文本
+        /// </summary>
+        public static IResultData doClareAdminPWD(IDbConnection db, D9AccountModel model)
+        {
+            string sql = string.Format("update [{0}].dbo.SS_Operator set [Password]='' where ElyID=1", (model.DbName ?? "").Replace("]", "]]"));
+            return RunAccountUpdate(model, "管理员密码清除", "失败（没有系统管理员）！", () => db.Execute(sql));
+        }
+
+        /// <summary>
+        /// 执行一个账套的修改：改到行为成功（ErrorCode 0），没有改到行或出错为失败（-1，出错时带错误信息）
+        /// </summary>
+        private static IResultData RunAccountUpdate(D9AccountModel model, string action, string noRowText, Func<int> execute)
+        {
+            IResultData doresult = new ResultData();
+            try
+            {
+                bool done = execute() > 0;
+                doresult.ErrorCode = done ? 0 : -1;
+                doresult.Msg = "账套" + model.FullName + action + (done ? "成功" : noRowText);
+            }
+            catch (Exception err)
+            {
+                doresult.ErrorCode = -1; doresult.Msg = "账套" + model.FullName + action + "失败！（" + err.Message + ")";
+            }
+            return doresult;
+        }
     }
 }

@@ -1,0 +1,33 @@
+using System.Linq;
+using D9.BLL.Master;
+using D9.Interface.Model;
+using Galbenia.Web.Script;
+using SqlServerStub;
+using Xunit;
+
+namespace D9.Tests.Master
+{
+    public class ServerInfoTests
+    {
+        // Named in tests/App.config with the SQL Server stand-in as its provider.
+        private const string StubConnection = "Data Source=127.0.0.1;Initial Catalog=GalbeniaTest;Integrated Security=True";
+
+        [Fact]
+        public void SavingAKnownServerUpdatesOnlyTheSentColumnsOfItsRowAndReportsAMissingRow()
+        {
+            CommandLog.Clear();
+            IHashObject data = new HashObject();
+            data["ID"] = 4;
+            data["ServerName"] = "s2";
+            data["RDSAreaID"] = 3;
+
+            IResultData result = new ServerInfoBLL().doSaveServerInfo(StubConnection, data);
+
+            RecordedCommand save = Assert.Single(CommandLog.Commands);
+            Assert.Equal("UPDATE dbo.ServerInfo SET ServerName=@ServerName,RDSAreaID=@RDSAreaID WHERE ID=@ID", save.CommandText);
+            Assert.Equal(new object[] { "s2", 3, 4 }, save.Parameters.Select(p => p.Value).ToArray());
+            // The stand-in changes no row: the server is not there.
+            Assert.Equal(-1, result.ErrorCode);
+        }
+    }
+}
