@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Data;
 using Galbenia.Web.Script;
 using D9.DAL.Master;
@@ -152,6 +154,92 @@ namespace D9.BLL.Master
             using (var db = CreateDB(ServerConnection.Get(model.ServerID, isMultiServer, string.Empty)))
             {
                 return AccountManageDAL.doClareAdminPWD(db, model);
+            }
+        }
+
+        /// <summary>
+        /// 账套的网页菜单（CustomData 为菜单表）
+        /// </summary>
+        /// <param name="param">账套（ServerID、DbName）</param>
+        /// <param name="isMultiServer">配置 IsMultiServer，0为单服务器</param>
+        public IResultData GetWebMenuData(D9.Model.D9AccountModel param, int isMultiServer)
+        {
+            using (var db = CreateDB(ServerConnection.Get(param.ServerID, isMultiServer, param.DbName)))
+            {
+                return new ResultData { ErrorCode = 0, IsSuccess = true, CustomData = AccountManageDAL.GetWebMenuData(db) };
+            }
+        }
+
+        /// <summary>
+        /// 保存账套显示的网页菜单；没有选中的菜单时不修改
+        /// </summary>
+        /// <param name="menuIds">选中的菜单ID，逗号分隔</param>
+        /// <param name="isMultiServer">配置 IsMultiServer，0为单服务器</param>
+        public IResultData ModifyWebMenuData(D9.Model.D9AccountModel model, string menuIds, int isMultiServer)
+        {
+            List<int> ids = new List<int>();
+            foreach (string id in (menuIds ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int menuId;
+                if (!int.TryParse(id.Trim(), out menuId))
+                {
+                    return new ResultData { ErrorCode = -1, Msg = "菜单ID " + id + " 不正确" };
+                }
+                ids.Add(menuId);
+            }
+            if (ids.Count == 0)
+            {
+                return new ResultData { ErrorCode = 0, IsSuccess = true, Msg = "操作成功" };
+            }
+            using (var db = CreateDB(ServerConnection.Get(model.ServerID, isMultiServer, model.DbName)))
+            {
+                return AccountManageDAL.ModifyWebMenuData(db, model, ids);
+            }
+        }
+
+        /// <summary>
+        /// 修改账套一个网页菜单的显示名称
+        /// </summary>
+        /// <param name="isMultiServer">配置 IsMultiServer，0为单服务器</param>
+        public IResultData ModifyMenuCaption(D9.Model.D9AccountModel model, string menuId, string caption, int isMultiServer)
+        {
+            if (string.IsNullOrEmpty(menuId))
+            {
+                return new ResultData { ErrorCode = 0, IsSuccess = true, Msg = "操作成功" };
+            }
+            int id;
+            if (!int.TryParse(menuId, out id))
+            {
+                return new ResultData { ErrorCode = -1, Msg = "菜单ID " + menuId + " 不正确" };
+            }
+            using (var db = CreateDB(ServerConnection.Get(model.ServerID, isMultiServer, model.DbName)))
+            {
+                return AccountManageDAL.ModifyMenuCaption(db, model, id, caption);
+            }
+        }
+
+        /// <summary>
+        /// 账套的产品信息；没有时为null
+        /// </summary>
+        /// <param name="param">账套（ServerID、DbName、AId、UserCode）</param>
+        /// <param name="isMultiServer">配置 IsMultiServer，0为单服务器</param>
+        public D9.Model.D9Master.AcProductInfoModel GetAcProductInfo(D9.Model.D9AccountModel param, int isMultiServer)
+        {
+            using (var db = CreateDB(ServerConnection.Get(param.ServerID, isMultiServer, param.DbName)))
+            {
+                return AccountManageDAL.GetAcProductInfo(db, param);
+            }
+        }
+
+        /// <summary>
+        /// 保存账套（服务器 serverid 上的数据库 dbname）的产品信息
+        /// </summary>
+        /// <param name="isMultiServer">配置 IsMultiServer，0为单服务器</param>
+        public IResultData doSaveProductInfo(D9.Model.D9Master.AcProductInfoModel data, int serverid, string dbname, int isMultiServer)
+        {
+            using (var db = CreateDB(ServerConnection.Get(serverid, isMultiServer, dbname)))
+            {
+                return AccountManageDAL.doSaveProductInfo(db, data);
             }
         }
     }

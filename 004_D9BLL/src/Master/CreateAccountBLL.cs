@@ -62,5 +62,17 @@ namespace D9.BLL.Master
                 return CreateAccountDAL.EditAccount(db, model);
             }
         }
+
+        /// <summary>
+        /// 账套升级到目标服务器和版本
+        /// </summary>
+        /// <param name="isMultiServer">配置 IsMultiServer，0为单服务器</param>
+        public IResultData AccountUpgrade(int serverID, int upgradeServerID, string upgradeVersion, string dbName, int isMultiServer)
+        {
+            using (var db = CreateDB())
+            {
+                return CreateAccountDAL.AccountUpgrade(db, serverID, upgradeServerID, upgradeVersion, dbName, isMultiServer);
+            }
+        }
     }
 }

@@ -794,5 +794,59 @@ namespace D9.DAL.Master
             }
             return doresult;
         }
+
+        /// <summary>
+        /// 账套库（连接所指）的网页菜单（SS_WebMenu），按菜单ID和顺序
+        /// </summary>
+        public static DataTable GetWebMenuData(IDbConnection db)
+        {
+            DataTable table = new DataTable();
+            using (IDataReader reader = db.ExecuteReader("SELECT MenuID, MenuName, Caption, ParID, Lvl, OrderID, IsRoot, HotKey, Stt, WebURL, IsGroup FROM dbo.SS_WebMenu ORDER BY MenuID, OrderID"))
+            {
+                table.Load(reader);
+            }
+            return table;
+        }
+
+        /// <summary>
+        /// 保存账套库（连接所指）显示的网页菜单：选中的菜单启用（Stt 1），其余停用（Stt 0）
+        /// </summary>
+        /// <param name="menuIds">选中的菜单ID</param>
+        public static IResultData ModifyWebMenuData(IDbConnection db, D9AccountModel model, IList<int> menuIds)
+        {
+            return RunAccountUpdate(model, "菜单修改", "失败！", () => db.Execute("UPDATE dbo.SS_WebMenu SET Stt = CASE WHEN MenuID IN @ids THEN 1 ELSE 0 END", new { ids = menuIds }));
+        }
+
+        /// <summary>
+        /// 修改账套库（连接所指）一个网页菜单的显示名称
+        /// </summary>
+        public static IResultData ModifyMenuCaption(IDbConnection db, D9AccountModel model, int menuId, string caption)
+        {
+            return RunAccountUpdate(model, "菜单名称修改", "失败（菜单不存在）！", () => db.Execute("UPDATE dbo.SS_WebMenu SET Caption=@Caption WHERE MenuID=@MenuID", new { Caption = caption, MenuID = menuId }));
+        }
+
+        /// <summary>
+        /// 账套库（连接所指）的产品信息（标志、标题、软件商信息；存储过程 UP_SS_QueryAcProductInfo）；没有时为null
+        /// </summary>
+        public static D9.Model.D9Master.AcProductInfoModel GetAcProductInfo(IDbConnection db, D9AccountModel model)
+        {
+            return db.Query<D9.Model.D9Master.AcProductInfoModel>("UP_SS_QueryAcProductInfo", new { AId = model.AId, UserCode = model.UserCode },
+                commandType: CommandType.StoredProcedure).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// 保存账套库（连接所指）的产品信息（存储过程 UP_SS_SaveAcProductInfo，返回值0为成功）
+        /// </summary>
+        public static IResultData doSaveProductInfo(IDbConnection db, D9.Model.D9Master.AcProductInfoModel data)
+        {
+            DynamicParameters param = new DynamicParameters(data);
+            param.Add("ReturnValue", dbType: System.Data.DbType.Int32, direction: ParameterDirection.ReturnValue);
+            D9AccountModel account = new D9AccountModel { AId = data.AId, UserCode = data.UserCode };
+            return RunAccountUpdate(account, "产品信息保存", "失败！", () =>
+            {
+                db.Execute("UP_SS_SaveAcProductInfo", param, commandType: CommandType.StoredProcedure);
+                return param.Get<int?>("ReturnValue") == 0 ? 1 : 0;
+            });
+        }
     }
 }

@@ -162,5 +162,28 @@ namespace D9.DAL.Master
             result.CustomData = msg;
             return result;
         }
+
+        /// <summary>
+        /// 账套升级：把服务器 serverID 上的账套库升级到目标服务器和版本（存储过程 OP_AccountUpgrade，返回值0为成功）
+        /// </summary>
+        /// <param name="isMultiServer">配置 IsMultiServer，0为单服务器</param>
+        public static IResultData AccountUpgrade(IDbConnection db, int serverID, int upgradeServerID, string upgradeVersion, string dbName, int isMultiServer)
+        {
+            return Guarded(result =>
+            {
+                DynamicParameters param = new DynamicParameters(new
+                {
+                    ServerID = serverID,
+                    UpgradeServerID = upgradeServerID,
+                    UpgradeVersion = upgradeVersion,
+                    DbName = dbName,
+                    IsMultiServer = isMultiServer
+                });
+                param.Add("ReturnValue", dbType: DbType.Int32, direction: ParameterDirection.ReturnValue);
+                db.Execute("OP_AccountUpgrade", param, commandType: CommandType.StoredProcedure);
+                int ret = param.Get<int?>("ReturnValue") ?? -1;
+                return ret == 0 ? Succeed(result) : Refuse(result, "账套" + dbName + "升级失败（" + ret + "）");
+            });
+        }
     }
 }
