@@ -62,8 +62,7 @@ namespace D9.BLL.Master
                 using (var db = CreateDB())
                 {
                     icount = GarveVio.GarveVio.activateDogInformation(data.GetValue<string>("dbname", ""), "D9", db.ConnectionString, data, wsd);
-                    icount = 1;
-                    if (icount >= 0)
+                    if (icount == 0)
                     {
                         return DogManagerDAL.updateCloudExpiringDate(db, data.GetValue<string>("ztname", ""), data.GetValue<string>("cloudexpiringdate", ""));
                     }
@@ -84,8 +83,7 @@ namespace D9.BLL.Master
             using (var db = CreateDB())
             {
                 icount = GarveVio.GarveVio.updateDog(data.GetValue<string>("dognumber", ""), db.ConnectionString, "D9", wsd, data.GetValue<string>("dbname", ""));
-                icount = 1;
-                if (icount >= 0)
+                if (icount == 0)
                 {
                     return DogManagerDAL.updateCloudExpiringDate(db, data.GetValue<string>("ztname", ""), data.GetValue<string>("cloudexpiringdate", ""));
                 }
