@@ -21,9 +21,9 @@ namespace D9.DAL.SysConfig
             string sql = @"select top 1 cfgvalue from SS_OtherCfg where cfgname=@cfgname";
             Db.AddParameter("@cfgname", CfgName);
             IHashObject hash= Db.SelectFirstRow(sql);
-            if(hash.Count>0)
+            if(hash!=null && hash.Count>0)
             {
-                result=hash["cfgvalue"].ToString();
+                result=System.Convert.ToString(hash["cfgvalue"]);
             }
             return result;
         }
