@@ -220,6 +220,12 @@ namespace D9.Model
         /// 表格合计行按全部查询结果合计（1 时启用）
         /// </summary>
         [EnumDescription("SS_SysCfg", "表格合计行按全部查询结果合计", 313)]
-        SameGraidTotalFooter = 313
+        SameGraidTotalFooter = 313,
+        /// <summary>
+        /// 往来单位资料的收付款结算方式. The 400s hold the options that the base information and
+        /// bill pages read under their own names.
+        /// </summary>
+        [EnumDescription("SS_SysCfg", "往来单位结算方式", 401)]
+        SYS10004 = 401
     }
 }

@@ -13,6 +13,7 @@ using D9.BLL.BaseInfo.BtypeInfo;
 using D9.BLL.Bill;
 using D9.BLL.BaseInfo;
 using D9.Common;
+using D9.Model;
 using D9.Interface.Model;
 using D9.Model.Bill;
 using D9.Interface.BLL;
@@ -55,7 +56,7 @@ namespace D9.Base
                 this.Context[item.Key] = item.Value;
             }
 
-            Context["IsCanConfigGrid"] = BLL.SessionManager.GetLoginUser().UserId == 1 || Login.OperatorLimit.GetLimit(1712210);
+            Context["IsCanConfigGrid"] = BLL.SessionManager.GetLoginUser().UserId == 1 || BLL.Login.OperatorLimit.GetLimit(1712210);
         }
     }
 
@@ -118,7 +119,7 @@ namespace D9.Base
                 iList.Add(GetLimitObj("DeleteClassLimit", true));
                 return;
             }
-            var query = Login.OperatorLimit.GetLimit(Login.OperatorLimit.LimitKey.Bill, new[] { menuID }).Keys.ToArray();
+            var query = BLL.Login.OperatorLimit.GetLimit(BLL.Login.OperatorLimit.LimitKey.MenuID, new[] { menuID }).Keys.ToArray();
 
             iList.Add(GetLimitObj("AddLimit", false));
             iList.Add(GetLimitObj("ModifyLimit", false));
@@ -194,7 +195,7 @@ namespace D9.Base
         [WebMethod]
         public object RefreshTreeNode(string baseType)
         {
-            var action = BaseManager.CreateInstall<D9.Model.BaseInfo.TreeNodeManageModel>(BaseInfoType.TreeNodeView);
+            var action = BaseManager.CreateInstall<D9.Model.BaseInfo.TreeNodeManageModel>(BaseInfoType.TreeNodeManage);
             return TreeView.GetNodeScriptData((ITreeNode)action.QueryData<object>(baseType).CustomData);
         }
 
@@ -216,7 +217,7 @@ namespace D9.Base
         //获取有控制的单价T
         protected void GetDIYPriceLimit()
         {
-            var bl = Login.OperatorLimit.GetLimit(Login.OperatorLimit.LimitKey.Function, new[] { 1132010, 1132110, 1132210, 1132310, 1132410, 1132510, 1132610, 1132710, 1132810, 1132910, 1133010, 1133110, 1133210, 1133310, 1133410 });
+            var bl = BLL.Login.OperatorLimit.GetLimit(BLL.Login.OperatorLimit.LimitKey.jurID, new[] { 1132010, 1132110, 1132210, 1132310, 1132410, 1132510, 1132610, 1132710, 1132810, 1132910, 1133010, 1133110, 1133210, 1133310, 1133410 });
             var priceHasDisplay = new ProductInfo().GetPriceHasDisplay();
             Context["PriceDisP6"] = priceHasDisplay.GetValue<bool>("Price6", false) ? GetAllowLimit(bl, 1132010) : false;
             Context["PriceDisP7"] = priceHasDisplay.GetValue<bool>("Price7", false) ? GetAllowLimit(bl, 1132110) : false;
@@ -364,7 +365,7 @@ namespace D9.Base
             if (SessionManager.UserID != 1)
             {
                 var priceLimits = new List<int> { 1131010, 1131110, 1131210, 1131310, 1131410, 1132010, 1132110, 1132210, 1132310, 1132410, 1132510, 1132610, 1132710, 1132810, 1132910 };
-                var limit = Login.OperatorLimit.GetLimit(Login.OperatorLimit.LimitKey.Function, priceLimits.ToArray());
+                var limit = BLL.Login.OperatorLimit.GetLimit(BLL.Login.OperatorLimit.LimitKey.jurID, priceLimits.ToArray());
                 bool isFirst = false;
                 foreach (var item in ps)
                 {
@@ -439,12 +440,12 @@ namespace D9.Base
 
             Context["UserID"] = SessionManager.UserID;
 
-            IBaseInfo<TreeNodeManageModel> node = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeView);
+            IBaseInfo<TreeNodeManageModel> node = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage);
             Context["dataTableTree"] = node.QueryData<object>("B").CustomData;
 
             Context["gridDataSource"] = btype.PageDataSource<object>(null);
             Context["typeMaxLevel"] = 5;
-            Context["CoverImportLimit"] = Login.OperatorLimit.GetLimit(1133710);
+            Context["CoverImportLimit"] = BLL.Login.OperatorLimit.GetLimit(1133710);
             IDictionary<string, object> delValue = new Dictionary<string, object>();
 
             CustomSettings(delValue);
@@ -473,13 +474,13 @@ namespace D9.Base
         [WebMethod]
         public object GetTreeData(string baseType)
         {
-            var action = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeView);
+            var action = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage);
             return TreeView.GetNodeScriptData((ITreeNode)action.QueryData<object>(baseType).CustomData);
         }
         [WebMethod]
         public bool CheckSon(string typeID, string baseType)
         {
-            if (TreeNodeManage.CheckSon(typeID, baseType))
+            if (BLL.BaseInfo.TreeNodeManage.CheckSon(typeID, baseType))
             {
                 throw new Exception("该分类下已经存在往来单位基本信息，不能添加子类");
             }
@@ -496,7 +497,7 @@ namespace D9.Base
             node.TypeCode = obj.GetValue<string>("typecode", string.Empty);
             node.TypeName = obj.GetValue<string>("typename", string.Empty);
             node.Typeid = obj.GetValue<int>("typeid");
-            var action = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeView);
+            var action = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage);
             var result = action.Delete(node);
             if (result.IsSuccess)
             {
@@ -536,7 +537,7 @@ namespace D9.Base
             IHashObject obj = new HashObject();
             obj["typeid"] = typeid;
             obj["basetype"] = "B";
-            var action = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeView);
+            var action = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage);
             return (IList<CustomNode>)action.QueryTypeChildData(obj).Data;
         }
         [WebMethod]
@@ -559,7 +560,7 @@ namespace D9.Base
             return 2512; //往来单位
         }
 
-        IBaseInfo<BtypeModel> btype = BaseManager.CreateInstall<BtypeModel>(BaseInfoType.Process);
+        IBaseInfo<BtypeModel> btype = BaseManager.CreateInstall<BtypeModel>(BaseInfoType.BtypeInfo);
 
 
         private void WriteOperatedRecord(int btypeid, string OperateType, int IfParentClass)

@@ -141,6 +141,34 @@ namespace D9.BLL.BaseInfo
 
         #endregion
 
+        #region 操作记录
+
+        /// <summary>
+        /// 刚新增的资料的 ID：表 tableName 中列 columnName 的最大值
+        /// </summary>
+        public int GetNewTypeID(string columnName, string tableName)
+        {
+            int id = 0;
+            CreateDbHelper(db =>
+            {
+                id = new BaseOperatedRecordDAL(db).GetNewTypeID(columnName, tableName);
+            });
+            return id;
+        }
+
+        /// <summary>
+        /// 写基本资料操作记录
+        /// </summary>
+        public void WriteOperatedRecord(BaseOperatedRecordModel model)
+        {
+            CreateDbHelper(db =>
+            {
+                new BaseOperatedRecordDAL(db).WriteOperatedRecord(model);
+            });
+        }
+
+        #endregion
+
         #region 自定义资料
 
         /// <summary>

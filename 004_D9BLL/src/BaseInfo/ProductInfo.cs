@@ -189,6 +189,14 @@ namespace D9.BLL.BaseInfo
             return result;
         }
         /// <summary>
+        /// 商品图片（开单与资料页面共用的查询）
+        /// </summary>
+        public System.Data.DataTable getGoodsGraph(string GoodsID)
+        {
+            return new D9.BLL.Bill.BillParentBLL().getGoodsGraph(GoodsID);
+        }
+
+        /// <summary>
         /// 获得默认仓位
         /// </summary>
         public IHashObject GetDefaultWhsPt(int WhsID)
