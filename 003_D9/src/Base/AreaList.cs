@@ -17,7 +17,7 @@ namespace D9.Base
     public class AreaList : BasePageParent
     {
        
-        private IBaseInfo<AreaTypeModel> areatype = BaseManager.CreateInstall<AreaTypeModel>(BaseInfoType.Area);
+        private IBaseInfo<AreaTypeModel> areatype = BaseManager.CreateInstall<AreaTypeModel>(BaseInfoType.AreaType);
         public override void Initialize()
         {
             base.Initialize();

@@ -45,7 +45,7 @@ namespace D9.Base
                 // to 15 and must keep that order.
                 List<int> nlist = new List<int>() { 1131010, 1131110, 1131210, 1131310, 1131410, 1132010, 1132110, 1132210, 1132310, 1132410, 1132510, 1132610, 1132710, 1132810, 1132910 };//对应价格属性权限的2级编号
                 //加载权限
-                var hObj = OperatorLimit.GetLimit(OperatorLimit.LimitKey.Price, nlist.ToArray());
+                var hObj = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID, nlist.ToArray());
                 foreach (var item in list)
                 {
                     var priceid = item.GetValue<int>("priceid");

@@ -17,10 +17,10 @@ using System.Web.SessionState;
 namespace D9.Base {
     [NeedLogin]
     public class CustomBaseList : BasePageParent {
-        IBaseInfo<CustomBaseModel> custom = BaseManager.CreateInstall<CustomBaseModel>(BaseInfoType.Trader);
+        IBaseInfo<CustomBaseModel> custom = BaseManager.CreateInstall<CustomBaseModel>(BaseInfoType.CustomBaseBLL);
         public override void Initialize() {
             base.Initialize();
-            CtxBag["dataTableTree"] = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.CustomBaseType).QueryData<object>("C").CustomData;
+            CtxBag["dataTableTree"] = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryData<object>("C").CustomData;
             IHashObject data = new HashObject();
             data["QueryIndex"] = -1;
             data["QueryData"] = "";
@@ -43,7 +43,7 @@ namespace D9.Base {
         }
         [WebMethod]
         public object GetTreeData(string baseType) {
-            return TreeView.GetNodeScriptData((BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.CustomBaseType).QueryData<object>(baseType)).CustomData as ITreeNode);
+            return TreeView.GetNodeScriptData((BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryData<object>(baseType)).CustomData as ITreeNode);
         }
         protected override int GetMenuId() {
             return 2522;

@@ -28,7 +28,7 @@ namespace D9.Base {
             CtxBag["operateShow"] = CtxBag["operateType"].ToString() == "Base";
             CtxBag["baseType"] = pageParams["baseType"].ToString();
             CtxBag["typeMaxLevel"] = 5;
-            CtxBag["dataTableTree"] = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.CustomBaseType).QueryData<object>("C").CustomData;
+            CtxBag["dataTableTree"] = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryData<object>("C").CustomData;
             //添加是否展开树【根据表里的配置项为准】	
             AboutSoftBLL srv = new AboutSoftBLL();
             DataTable dt = srv.getOtherCfg(SessionManager.ConnectionString);
@@ -45,7 +45,7 @@ namespace D9.Base {
         }
         [WebMethod]
         public object GetTreeData(string baseType) {
-            return TreeView.GetNodeScriptData((BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.CustomBaseType).QueryData<object>("C")).CustomData as ITreeNode);
+            return TreeView.GetNodeScriptData((BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryData<object>("C")).CustomData as ITreeNode);
         }
     }
 }

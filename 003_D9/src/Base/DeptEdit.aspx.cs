@@ -12,7 +12,7 @@ namespace D9.Base
     [NeedLogin]
     public class DeptEdit : BasePageParent
     {
-        private IBaseInfo<DeptModel> entity = BaseManager.CreateInstall<DeptModel>(BaseInfoType.Dept);
+        private IBaseInfo<DeptModel> entity = BaseManager.CreateInstall<DeptModel>(BaseInfoType.DeptBLL);
 
         #region 页面初始化
 

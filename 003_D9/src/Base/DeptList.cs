@@ -15,8 +15,8 @@ using System.Web.SessionState;
 namespace D9.Base {
     [NeedLogin]
     public class DeptList : BasePageParent {
-        IBaseInfo<DeptModel> deptTree = BaseManager.CreateInstall<DeptModel>(BaseInfoType.DeptType);
-        IBaseInfo<DeptModel> deptInfo = BaseManager.CreateInstall<DeptModel>(BaseInfoType.Dept);
+        IBaseInfo<DeptModel> deptTree = BaseManager.CreateInstall<DeptModel>(BaseInfoType.DeptTreeBLL);
+        IBaseInfo<DeptModel> deptInfo = BaseManager.CreateInstall<DeptModel>(BaseInfoType.DeptBLL);
 
         public override void Initialize() {
             base.Initialize();

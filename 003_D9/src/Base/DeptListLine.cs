@@ -15,7 +15,7 @@ using System.Web.SessionState;
 namespace D9.Base {
     [NeedLogin]
     public class DeptListLine : BasePageParent {
-        IBaseInfo<DeptModel> deptInfo = BaseManager.CreateInstall<DeptModel>(BaseInfoType.Dept);
+        IBaseInfo<DeptModel> deptInfo = BaseManager.CreateInstall<DeptModel>(BaseInfoType.DeptBLL);
 
         public override void Initialize() {
             base.Initialize();

@@ -24,8 +24,8 @@ using System.Web.SessionState;
 namespace D9.Base {
     [NeedLogin]
     public class EtypeList : BasePageParent {
-        IBaseInfo<DeptModel> deptTree = BaseManager.CreateInstall<DeptModel>(BaseInfoType.DeptType);
-        IBaseInfo<EtypeModel> eType = BaseManager.CreateInstall<EtypeModel>(BaseInfoType.Etype);
+        IBaseInfo<DeptModel> deptTree = BaseManager.CreateInstall<DeptModel>(BaseInfoType.DeptTreeBLL);
+        IBaseInfo<EtypeModel> eType = BaseManager.CreateInstall<EtypeModel>(BaseInfoType.EtypeBLL);
 
         public override void Initialize() {
             base.Initialize();

@@ -57,7 +57,7 @@ namespace D9.Base
         [Galbenia.Web.Ajax.WebMethod]
         public IResultData Save(BDFinanceModel data)
         {
-            var task = BaseManager.CreateInstall<BDFinanceModel>(BaseInfoType.financeItem);
+            var task = BaseManager.CreateInstall<BDFinanceModel>(BaseInfoType.BDFinanceBLL);
             if (data.isClsss)
             {
                 IResultData result = ObjectFactory.GetInstance<IResultData>();

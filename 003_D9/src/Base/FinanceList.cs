@@ -17,7 +17,7 @@ namespace D9.Base
         {
             base.Initialize();
 
-            IBaseInfo<BDFinanceModel> access = BaseManager.CreateInstall<BDFinanceModel>(BaseInfoType.financeItem);
+            IBaseInfo<BDFinanceModel> access = BaseManager.CreateInstall<BDFinanceModel>(BaseInfoType.BDFinanceBLL);
             
             Context["dataTableTree"] = access.QueryData (null).CustomData;
 
@@ -44,7 +44,7 @@ namespace D9.Base
             ActionType act = new ActionType();
             act.action = "add";
             act.actionName = "空白新增";
-            return (BaseManager.CreateInstall<BDFinanceModel>(BaseInfoType.financeItem) as BDFinanceBLL).BeforeCheck(model, act);
+            return (BaseManager.CreateInstall<BDFinanceModel>(BaseInfoType.BDFinanceBLL) as BDFinanceBLL).BeforeCheck(model, act);
         }
         [WebMethod]
         public IResultData CheckModify(BDFinanceModel model)
@@ -52,7 +52,7 @@ namespace D9.Base
             ActionType act = new ActionType();
             act.action = "edit";
             act.actionName = "修改";
-            return (BaseManager.CreateInstall<BDFinanceModel>(BaseInfoType.financeItem) as BDFinanceBLL).BeforeCheck(model, act);
+            return (BaseManager.CreateInstall<BDFinanceModel>(BaseInfoType.BDFinanceBLL) as BDFinanceBLL).BeforeCheck(model, act);
         }
         [WebMethod]
         public IResultData DeleteData(BDFinanceModel model)
@@ -66,7 +66,7 @@ namespace D9.Base
                 result.ExResult = new CustomAbortException("系统预置数据不允许删除");
                 return result;
             }
-            result = BaseManager.CreateInstall<BDFinanceModel>(BaseInfoType.financeItem).Delete(model);
+            result = BaseManager.CreateInstall<BDFinanceModel>(BaseInfoType.BDFinanceBLL).Delete(model);
 
             return result;
         }
@@ -91,7 +91,7 @@ namespace D9.Base
             ActionType act = new ActionType();
             act.action = "class";
             act.actionName = "分类";
-            IBaseInfo<BDFinanceModel> access = BaseManager.CreateInstall<BDFinanceModel>(BaseInfoType.financeItem);
+            IBaseInfo<BDFinanceModel> access = BaseManager.CreateInstall<BDFinanceModel>(BaseInfoType.BDFinanceBLL);
             if (model.Lvl > 5)
             {
                 
@@ -104,12 +104,12 @@ namespace D9.Base
         [WebMethod]
         public IResultData Start(BDFinanceModel model)
         {
-            return BaseManager.CreateInstall<BDFinanceModel>(BaseInfoType.financeItem).IsOperability<BDFinanceModel>(1, model);
+            return BaseManager.CreateInstall<BDFinanceModel>(BaseInfoType.BDFinanceBLL).IsOperability<BDFinanceModel>(1, model);
         }
         [WebMethod]
         public IResultData Stop(BDFinanceModel model)
         {
-            return BaseManager.CreateInstall<BDFinanceModel>(BaseInfoType.financeItem).IsOperability<BDFinanceModel>(0, model);
+            return BaseManager.CreateInstall<BDFinanceModel>(BaseInfoType.BDFinanceBLL).IsOperability<BDFinanceModel>(0, model);
         }
         protected override int GetMenuId()
         {

@@ -33,7 +33,7 @@ namespace D9.Base
             Context["DefaultHeight"] = Context.GetClientHeight(700);
             // The category tree for base type "K" is loaded once here. GetTreeData and
             // GetChildData reload parts of it later.
-            this.Context["dataTableTree"] = (BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.Ktype) as IAction<TreeNodeManageModel>).QueryData<object>("K").CustomData;
+            this.Context["dataTableTree"] = (BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage) as IAction<TreeNodeManageModel>).QueryData<object>("K").CustomData;
             Context["gridDataSource"] = ktype.PageDataSource<object>(null);
             Context["typeMaxLevel"] = 5;
             Context["OperatorID"] = D9.BLL.SessionManager.UserID;
@@ -126,7 +126,7 @@ namespace D9.Base
         [Galbenia.Web.Ajax.WebMethod]
         public object GetTreeData(string baseType)
         {
-            return Galbenia.Web.Script.UI.TreeView.GetNodeScriptData((ITreeNode)(BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.Ktype) as IAction<TreeNodeManageModel>).QueryData<object>(baseType).CustomData);
+            return Galbenia.Web.Script.UI.TreeView.GetNodeScriptData((ITreeNode)(BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage) as IAction<TreeNodeManageModel>).QueryData<object>(baseType).CustomData);
         }
         /// <summary>
         /// 查找该类型下是否存在其他数据
@@ -156,7 +156,7 @@ namespace D9.Base
             nodeManage.TypeCode = obj.GetValue<string>("typecode", String.Empty);
             nodeManage.TypeName = obj.GetValue<string>("typename", String.Empty);
             nodeManage.Typeid = obj.GetValue<int>("typeid");
-            var ret = (BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.Ktype) as IAction<TreeNodeManageModel>).Delete(nodeManage);
+            var ret = (BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage) as IAction<TreeNodeManageModel>).Delete(nodeManage);
             if (ret.IsSuccess)
             {
                 // Passing 1 marks the logged record as a category.
@@ -174,13 +174,13 @@ namespace D9.Base
             IHashObject param = new HashObject();
             param["typeid"] = typeid;
             param["basetype"] = "K";
-            return (IList<CustomNode>)BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.Ktype).QueryTypeChildData(param).Data;
+            return (IList<CustomNode>)BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryTypeChildData(param).Data;
         }
 
         /// <summary>
         /// Shared by Delete, Start, Stop and the grid data source.
         /// </summary>
-        private IBaseInfo<KtypeModel> ktype = BaseManager.CreateInstall<KtypeModel>(BaseInfoType.Gtype);
+        private IBaseInfo<KtypeModel> ktype = BaseManager.CreateInstall<KtypeModel>(BaseInfoType.KtypeInfo);
         /// <summary>
         /// 启用按钮点击事件
         /// </summary>

@@ -75,7 +75,7 @@ namespace D9.Base
             context["typeid"] = typeid;
             // This page always reads children from the "K" tree, whatever the client sends.
             context["basetype"] = "K";
-            return (IList<CustomNode>)((IResultData<object, object>)BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.Tree).QueryTypeChildData(context)).Data;
+            return (IList<CustomNode>)((IResultData<object, object>)BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryTypeChildData(context)).Data;
         }
 
         [WebMethod]

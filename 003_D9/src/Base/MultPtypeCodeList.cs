@@ -59,7 +59,7 @@ namespace D9.Base
             //往来单位多编码配置菜单ID
             return 2510;
         }
-        private IBaseInfo<MultPtypeCodeModel> multPtypeCodeBll = BaseManager.CreateInstall<MultPtypeCodeModel>(BaseInfoType.MultPtypeCode);        
+        private IBaseInfo<MultPtypeCodeModel> multPtypeCodeBll = BaseManager.CreateInstall<MultPtypeCodeModel>(BaseInfoType.MultPtypeCodeBLL);        
         private BillParentBLL bll = new BillParentBLL();
         /// <summary>
         /// 单据编号验重

@@ -35,6 +35,6 @@ namespace D9.Base
             // Saves the code through the same business object type used by MultPtypeCodeList.
             return multPtypeCodeBll.Update(model);
         }
-        private IBaseInfo<MultPtypeCodeModel> multPtypeCodeBll = BaseManager.CreateInstall<MultPtypeCodeModel>(BaseInfoType.MultPtypeCode);
+        private IBaseInfo<MultPtypeCodeModel> multPtypeCodeBll = BaseManager.CreateInstall<MultPtypeCodeModel>(BaseInfoType.MultPtypeCodeBLL);
     }
 }

@@ -22,7 +22,7 @@ namespace D9.Base
     [NeedLogin]
     public class ProductionTemplate : ReportParent
     {
-        IBaseInfo<ProductionTemplateModel> template = BaseManager.CreateInstall<ProductionTemplateModel>(BaseInfoType.颜色分码模板);
+        IBaseInfo<ProductionTemplateModel> template = BaseManager.CreateInstall<ProductionTemplateModel>(BaseInfoType.ProduceModelBill);
 
         public override void Initialize()
         {

@@ -118,7 +118,7 @@ namespace D9.Base
             {
                 return true;
             }
-            string[] keysArr = D9.BLL.Login.OperatorLimit.GetLimit(D9.BLL.Login.OperatorLimit.LimitKey.menuID, menuID).Keys.ToArray();
+            string[] keysArr = D9.BLL.Login.OperatorLimit.GetLimit(D9.BLL.Login.OperatorLimit.LimitKey.MenuID, menuID).Keys.ToArray();
             foreach (var key in keysArr)
             {
                 if (key.Substring(5) == "10")

@@ -67,12 +67,12 @@ namespace D9.Base
             bool flag = false;
             if (obj.GetValue<string>("edittype") == "New")
             {
-                flag = BaseManager.CreateInstall<PtypeAttributeModel>(BaseInfoType.商品属性).Add(model).IsSuccess;
+                flag = BaseManager.CreateInstall<PtypeAttributeModel>(BaseInfoType.PtypeAttributeListBLL).Add(model).IsSuccess;
             }
             else
             {
                 model.PptID = obj.GetValue<int>("PptId", 0);
-                flag = BaseManager.CreateInstall<PtypeAttributeModel>(BaseInfoType.商品属性).Update(model).IsSuccess;
+                flag = BaseManager.CreateInstall<PtypeAttributeModel>(BaseInfoType.PtypeAttributeListBLL).Update(model).IsSuccess;
             }
             if (EShopZT.DBName == D9.BLL.SessionManager.DBName && EShopZT.IsBindCompany())
             {

@@ -44,7 +44,7 @@ namespace D9.Base
            
             IHashObject obj = new HashObject();
             obj["type"] = type;
-            Context["GridDataSource"] = BaseManager.CreateInstall<PtypeAttributeModel>(BaseInfoType.PtypeAttribute).PageDataSource<Galbenia.Web.Script.IHashObject>(obj);
+            Context["GridDataSource"] = BaseManager.CreateInstall<PtypeAttributeModel>(BaseInfoType.PtypeAttributeListBLL).PageDataSource<Galbenia.Web.Script.IHashObject>(obj);
             Context["caption"] = pptName + "信息";
             Context["lable"] = string.Format("【{0}】信息", pptName);
             Context["PptName"] = pptName;
@@ -72,7 +72,7 @@ namespace D9.Base
             PtypeAttributeModel model = new PtypeAttributeModel();
             model.Type = obj.GetValue<string>("type");
             model.PptID = model.Type == "color" ? obj.GetValue<int>("PPt1ID", 0) : obj.GetValue<int>("PPt2ID", 0);
-            IAction<PtypeAttributeModel> ppt = BaseManager.CreateInstall<PtypeAttributeModel>(BaseInfoType.PtypeAttribute);
+            IAction<PtypeAttributeModel> ppt = BaseManager.CreateInstall<PtypeAttributeModel>(BaseInfoType.PtypeAttributeListBLL);
             // Only the shop-linked database with a bound company syncs to the online shop. Every
             // other case deletes locally straight away.
             if (EShopZT.DBName != SessionManager.DBName || EShopZT.IsBindCompany()==false)

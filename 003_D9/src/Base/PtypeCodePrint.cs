@@ -60,7 +60,7 @@ namespace D9.Base
         private void IniPriceColumn()
         {
             // 价格栏位权限
-            IHashObject limit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.menuID2
+            IHashObject limit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID
                                 , 1131010
                                 , 1131110
                                 , 1131210

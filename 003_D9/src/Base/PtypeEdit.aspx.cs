@@ -260,7 +260,7 @@ namespace D9.Base
         }
         private void IniPriceColumn()
         {
-            Galbenia.Web.Script.IHashObject operatorLimit = D9.BLL.Login.OperatorLimit.GetLimit(D9.BLL.Login.OperatorLimit.LimitKey.Ptype, new int[5]
+            Galbenia.Web.Script.IHashObject operatorLimit = D9.BLL.Login.OperatorLimit.GetLimit(D9.BLL.Login.OperatorLimit.LimitKey.jurID, new int[5]
       {
         1131010,
         1131110,
@@ -287,7 +287,7 @@ namespace D9.Base
         {
             // These are the permission IDs for Price6 to Price20, in order, 100 apart. For
             // example, Price10 maps to 1132010 + 4 × 100 = 1132410.
-            Galbenia.Web.Script.IHashObject operatorLimit = D9.BLL.Login.OperatorLimit.GetLimit(D9.BLL.Login.OperatorLimit.LimitKey.Ptype, new int[15]
+            Galbenia.Web.Script.IHashObject operatorLimit = D9.BLL.Login.OperatorLimit.GetLimit(D9.BLL.Login.OperatorLimit.LimitKey.jurID, new int[15]
             {
         1132010,
         1132110,

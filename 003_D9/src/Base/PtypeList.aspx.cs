@@ -31,7 +31,7 @@ namespace D9.Base
        [Galbenia.Web.Script.NeedLogin]
     public   class PtypeList : BasePageParent 
     {
-        IBaseInfo<ProductModel> ptype = BaseManager.CreateInstall<ProductModel>(BaseInfoType.Ptype);
+        IBaseInfo<ProductModel> ptype = BaseManager.CreateInstall<ProductModel>(BaseInfoType.ProductInfo);
         public override void Initialize()
         {
             base.Initialize();
@@ -45,7 +45,7 @@ namespace D9.Base
             Context["typeMaxLevel"] = 5;
             Context["HasWhsPt"] = ConfigData.GeteValue<bool>(ConfigKey.HasWhsPt, false);
             IniPriceColumn();
-            Context["dataTableTree"] = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.Treenode).QueryData<object>("P").CustomData;
+            Context["dataTableTree"] = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryData<object>("P").CustomData;
             IHashObject obj = new HashObject();
             obj["QueryIndex"] = -1;
             obj["QueryData"] = "";
@@ -70,7 +70,7 @@ namespace D9.Base
         {
             // One lookup covers all five price rights. Each V-key below then holds whether that
             // single right is allowed.
-            var limit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.DetailData, 1131010, 1131110, 1131210, 1131310, 1131410);
+            var limit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID, 1131010, 1131110, 1131210, 1131310, 1131410);
 
             Context["V1131010"] = this.GetAllowLimit(limit, 1131010);
             Context["V1131110"] = this.GetAllowLimit(limit, 1131110);
@@ -106,7 +106,7 @@ namespace D9.Base
         [Galbenia.Web.Ajax.WebMethod]
         public object GetTreeData(string baseType)
         {
-            return Galbenia.Web.Script.UI.TreeView.GetNodeScriptData(BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.Treenode).QueryData<object>(baseType).CustomData as ITreeNode);
+            return Galbenia.Web.Script.UI.TreeView.GetNodeScriptData(BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryData<object>(baseType).CustomData as ITreeNode);
         }
         [Galbenia.Web.Ajax.WebMethod]
         public IList<CustomNode> GetChildData(long typeid)
@@ -114,7 +114,7 @@ namespace D9.Base
             IHashObject obj = new HashObject();
             obj["typeid"] = typeid;
             obj["basetype"] = "P";
-            return BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.Treenode).QueryTypeChildData(obj).Data as IList<CustomNode>;
+            return BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryTypeChildData(obj).Data as IList<CustomNode>;
         }
         [Galbenia.Web.Ajax.WebMethod]
         public bool CheckSon(string typeID, string baseType)
@@ -139,7 +139,7 @@ namespace D9.Base
             model.TypeCode = obj.GetValue<string>("typecode", string.Empty);
             model.TypeName = obj.GetValue<string>("typename", string.Empty);
             model.Typeid = obj.GetValue<int>("typeid");
-            var data = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.Treenode).Delete(model);
+            var data = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).Delete(model);
             if (data.IsSuccess)
             {
                 // IfParentClass 1 marks the record as a category. Product operations log 0.

@@ -57,18 +57,18 @@ namespace D9.Base
             if (obj.GetValue<string>("edittype") == "New")
             {
 
-                data = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.Treenode).Add(model);
+                data = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).Add(model);
 
             }
             else
             {
                 model.Typeid = obj.GetValue<int>("typeid");
-                data = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.Treenode).Update(model);
+                data = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).Update(model);
             }
 
             if (data.IsSuccess)
             {
-                TreeNodeManage BLL = new TreeNodeManage();
+                D9.BLL.BaseInfo.TreeNodeManage BLL = new D9.BLL.BaseInfo.TreeNodeManage();
                 BaseOperatedRecordModel r = new BaseOperatedRecordModel();
                 // On New the logged id comes from typeid in the returned data, and on update from
                 // the posted typeid. data.Data must be a HashObject or the cast throws.

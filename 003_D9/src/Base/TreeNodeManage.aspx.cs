@@ -72,7 +72,7 @@ namespace D9.Base
 
             #region --设置树
 
-            Context["dataTableTree"] = ((IResultData<object, object>)BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.Tree).QueryData<object>(pageParams["baseType"].ToString()))
+            Context["dataTableTree"] = ((IResultData<object, object>)BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryData<object>(pageParams["baseType"].ToString()))
                 .CustomData;
             Context["ShowCheckBoxes"] = pageParams.ContainsKey("ShowCheckBoxes") && pageParams["ShowCheckBoxes"].ToString() == "1";
             #endregion
@@ -116,7 +116,7 @@ namespace D9.Base
                 iList.Add(GetLimitObj("DeleteClassLimit", true));
                 return;
             }
-            string[] array = OperatorLimit.GetLimit(OperatorLimit.LimitKey.FunctionMenu, menuID)
+            string[] array = OperatorLimit.GetLimit(OperatorLimit.LimitKey.MenuID, menuID)
                 .Keys.ToArray();
             #region
             // Starts with every right denied. The order (add class, add child, modify, delete)
@@ -215,7 +215,7 @@ namespace D9.Base
             entity.Typeid = obj.GetValue<int>("typeid");
 
 
-            return BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.Tree)
+            return BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage)
                 .Delete(entity);
         }
         /// <summary>
@@ -227,7 +227,7 @@ namespace D9.Base
         {
             // The tree's CustomData must be an ITreeNode for the script conversion.
             return TreeView.GetNodeScriptData((ITreeNode)((IResultData<object, object>)BaseManager
-                .CreateInstall<TreeNodeManageModel>(BaseInfoType.Tree)
+                .CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage)
                 .QueryData<object>(baseType)).CustomData);
         }
         /// <summary>
@@ -243,7 +243,7 @@ namespace D9.Base
             context["basetype"] = baseType;
 
             // Child rows come back in Data, not CustomData as in the tree queries.
-            return (IList<CustomNode>)((IResultData<object, object>)BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.Tree)
+            return (IList<CustomNode>)((IResultData<object, object>)BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage)
                 .QueryTypeChildData(context)).Data;
         }
     }

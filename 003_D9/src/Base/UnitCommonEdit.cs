@@ -51,12 +51,12 @@ namespace D9.Base
             {
                 // The edittype value "New" adds a unit. Any other value updates the row with the
                 // given Id, which defaults to 0.
-                result = BaseManager.CreateInstall<UnitCommonModel>(BaseInfoType.UnitCommon).Add(model).IsSuccess;
+                result = BaseManager.CreateInstall<UnitCommonModel>(BaseInfoType.UnitCommonListBLL).Add(model).IsSuccess;
             }
             else//修改
             {
                 model.Id = obj.GetValue<int>("Id", 0);
-                result = BaseManager.CreateInstall<UnitCommonModel>(BaseInfoType.UnitCommon).Update(model).IsSuccess;
+                result = BaseManager.CreateInstall<UnitCommonModel>(BaseInfoType.UnitCommonListBLL).Update(model).IsSuccess;
             }
             // Only the success flag reaches the client; any error message is dropped.
             return result;

@@ -23,7 +23,7 @@ namespace D9.Base
             base.Initialize();
             var dataSorce = new HashObject();
             // The first page is loaded with empty filter parameters.
-            Context["GridDataSource"] = BaseManager.CreateInstall<UnitCommonModel>(BaseInfoType.UnitCommon).PageDataSource<IHashObject>(dataSorce);
+            Context["GridDataSource"] = BaseManager.CreateInstall<UnitCommonModel>(BaseInfoType.UnitCommonListBLL).PageDataSource<IHashObject>(dataSorce);
             // Default size is 1000 by 700 when no client size is available.
             Context["DefaultWidth"] = base.Context.GetClientWidth(1000);
             Context["DefaultHeight"] = base.Context.GetClientHeight(700);
@@ -36,7 +36,7 @@ namespace D9.Base
             model.Id = obj.GetValue<int>("Id", 0);
             // The Id defaults to 0 when it is missing. The whole result, including any message,
             // goes back to the client.
-            return BaseManager.CreateInstall<UnitCommonModel>(BaseInfoType.UnitCommon).Delete(model);
+            return BaseManager.CreateInstall<UnitCommonModel>(BaseInfoType.UnitCommonListBLL).Delete(model);
         }
 
         protected override int GetMenuId()

@@ -440,7 +440,7 @@ namespace D9.Bill
             }
             else
             {
-                string[] keys = OperatorLimit.GetLimit(OperatorLimit.LimitKey.BillLimit, menuID).Keys.ToArray();
+                string[] keys = OperatorLimit.GetLimit(OperatorLimit.LimitKey.MenuID, menuID).Keys.ToArray();
                 iList.Add(GetLimitObj("View", false)); // 1710210
                 iList.Add(GetLimitObj("Edit", false)); // 1710310
                 iList.Add(GetLimitObj("Save", false)); // 1710610
@@ -1140,12 +1140,12 @@ namespace D9.Bill
             switch (baseType)
             {
                 case "P":
-                    dt = OperatorLimit.GetLimit(OperatorLimit.LimitKey.GoodsLimit, (int)LimitID.商品参数.单据商品档案明细查看, (int)LimitID.商品参数.单据商品档案明细修改);
+                    dt = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID, (int)LimitID.商品参数.单据商品档案明细查看, (int)LimitID.商品参数.单据商品档案明细修改);
                     returndata["view"] = GetAllowLimit(dt, (int)LimitID.商品参数.单据商品档案明细查看);
                     returndata["modify"] = GetAllowLimit(dt, (int)LimitID.商品参数.单据商品档案明细修改);
                     break;
                 case "B":
-                    dt = OperatorLimit.GetLimit(OperatorLimit.LimitKey.GoodsLimit, (int)LimitID.商品参数.往来单位明细查看, (int)LimitID.商品参数.往来单位明细修改);
+                    dt = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID, (int)LimitID.商品参数.往来单位明细查看, (int)LimitID.商品参数.往来单位明细修改);
                     returndata["view"] = GetAllowLimit(dt, (int)LimitID.商品参数.往来单位明细查看);
                     returndata["modify"] = GetAllowLimit(dt, (int)LimitID.商品参数.往来单位明细修改);
                     break;

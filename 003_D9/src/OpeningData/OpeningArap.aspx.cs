@@ -14,7 +14,7 @@ namespace D9.OpeningData
 {
     public class OpeningArap : BasePageParent
     {
-        private D9.Interface.BLL.IOpeningData<OpeningArapModel> openingArap = D9.BLL.OpeningData.OpeningManager.CreateInstall<OpeningArapModel>(OpeningDataType.OpeningArap);
+        private D9.Interface.BLL.IOpeningData<OpeningArapModel> openingArap = D9.BLL.OpeningData.OpeningManager.CreateInstall<OpeningArapModel>(OpeningDataType.Arap);
 
         public override void Initialize()
         {

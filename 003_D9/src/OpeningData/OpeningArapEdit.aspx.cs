@@ -15,7 +15,7 @@ namespace D9.OpeningData
     [NeedLogin]
     public class OpeningArapEdit : Galbenia.Web.Script.Page
     {
-        private D9.Interface.BLL.IOpeningData<OpeningArapModel> arap = D9.BLL.OpeningData.OpeningManager.CreateInstall<OpeningArapModel>(OpeningDataType.OpeningArap);
+        private D9.Interface.BLL.IOpeningData<OpeningArapModel> arap = D9.BLL.OpeningData.OpeningManager.CreateInstall<OpeningArapModel>(OpeningDataType.Arap);
         public override void Initialize()
         {
             base.Initialize();

@@ -12,7 +12,7 @@ namespace D9.OpeningData
     {
         private static int MenuId;
 
-        private D9.Interface.BLL.IOpeningData<OpeningFinanceModel> openingFinance = D9.BLL.OpeningData.OpeningManager.CreateInstall<OpeningFinanceModel>(OpeningDataType.OpeningFinance);
+        private D9.Interface.BLL.IOpeningData<OpeningFinanceModel> openingFinance = D9.BLL.OpeningData.OpeningManager.CreateInstall<OpeningFinanceModel>(OpeningDataType.Finance);
 
         public override void Initialize()
         {

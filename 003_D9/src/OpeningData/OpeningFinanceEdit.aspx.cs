@@ -15,7 +15,7 @@ namespace D9.OpeningData
     [NeedLogin]
     public class OpeningFinanceEdit :Galbenia.Web.Script.Page
     {
-        private D9.Interface.BLL.IOpeningData<OpeningFinanceModel> openingFinance = D9.BLL.OpeningData.OpeningManager.CreateInstall<OpeningFinanceModel>(OpeningDataType.OpeningFinance);
+        private D9.Interface.BLL.IOpeningData<OpeningFinanceModel> openingFinance = D9.BLL.OpeningData.OpeningManager.CreateInstall<OpeningFinanceModel>(OpeningDataType.Finance);
         public override void Initialize()
         {
             base.Initialize();
@@ -33,7 +33,7 @@ namespace D9.OpeningData
         [WebMethod]
         public IResultData Save(OpeningFinanceModel model)
         {
-            return D9.BLL.OpeningData.OpeningManager.CreateInstall<OpeningFinanceModel>(OpeningDataType.OpeningFinance).Modify(model);
+            return D9.BLL.OpeningData.OpeningManager.CreateInstall<OpeningFinanceModel>(OpeningDataType.Finance).Modify(model);
         }
 
     

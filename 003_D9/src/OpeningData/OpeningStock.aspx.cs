@@ -13,12 +13,14 @@ using D9.BLL.SysSet;
 using Galbenia.Web.Ajax;
 using D9.Interface.Model;
 using D9.Base;
+using D9.BLL;
+using D9.Model;
 
 namespace D9.OpeningData
 {
     public class OpeningStock : D9.Base.BasePageParent
     {
-        private D9.Interface.BLL.IOpeningData<OpeningStockModel> openingStock = D9.BLL.OpeningData.OpeningManager.CreateInstall<OpeningStockModel>(OpeningDataType.OpeningStock);
+        private D9.Interface.BLL.IOpeningData<OpeningStockModel> openingStock = D9.BLL.OpeningData.OpeningManager.CreateInstall<OpeningStockModel>(OpeningDataType.Stock);
         public override void Initialize()
         {
             base.Initialize();

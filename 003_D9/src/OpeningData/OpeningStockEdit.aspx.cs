@@ -22,7 +22,7 @@ namespace D9.OpeningData
     [NeedLogin]
     public class OpeningStockEdit : Galbenia.Web.Script.Page
     {
-        private D9.Interface.BLL.IOpeningData<OpeningStockModel> stock = D9.BLL.OpeningData.OpeningManager.CreateInstall<OpeningStockModel>(OpeningDataType.OpeningStock);
+        private D9.Interface.BLL.IOpeningData<OpeningStockModel> stock = D9.BLL.OpeningData.OpeningManager.CreateInstall<OpeningStockModel>(OpeningDataType.Stock);
 
         public override void Initialize()
         {

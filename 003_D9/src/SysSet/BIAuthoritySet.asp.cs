@@ -22,7 +22,7 @@ namespace D9.SysSet
     /// </summary>
     public class BIAuthoritySet : Page
     {
-        private IBaseInfo<KtypeModel> ktype = BaseManager.CreateInstall<KtypeModel>(BaseInfoType.Ktype);
+        private IBaseInfo<KtypeModel> ktype = BaseManager.CreateInstall<KtypeModel>(BaseInfoType.KtypeInfo);
         private IRole<RoleModel> roleBLL = ObjectFactory.GetInstance<IRole<RoleModel>>();
         public override void Initialize()
         {
@@ -170,7 +170,7 @@ namespace D9.SysSet
             {
                 htreeKT.Add("first", true);
             }
-            Context["dataTableTree_KT"] = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNode).QueryData(htreeKT).CustomData;
+            Context["dataTableTree_KT"] = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryData(htreeKT).CustomData;
             IHashObject hgridKT = new HashObject();
             // Grid type codes: 1 = warehouses, 2 = business partners, 3 = finance items.
             hgridKT.Add("type", 1);
@@ -182,7 +182,7 @@ namespace D9.SysSet
             htreeBT.Add("baseType", "BI_BT");
             htreeBT.Add("RoleID", RoleID);
             htreeBT.Add("first", true);
-            Context["dataTableTree_BT"] = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNode).QueryData(htreeBT).CustomData;
+            Context["dataTableTree_BT"] = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryData(htreeBT).CustomData;
             IHashObject hgridBT = new HashObject();
             hgridBT.Add("type", 2);
             hgridBT.Add("RoleID", RoleID);
@@ -193,7 +193,7 @@ namespace D9.SysSet
             htreeF.Add("baseType", "BI_F");
             htreeF.Add("RoleID", RoleID);
             htreeF.Add("first", true);
-            Context["dataTableTree_F"] = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNode).QueryData(htreeF).CustomData;
+            Context["dataTableTree_F"] = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryData(htreeF).CustomData;
             IHashObject hgridF = new HashObject();
             hgridF.Add("type", 3);
             hgridF.Add("RoleID", RoleID);
@@ -220,7 +220,7 @@ namespace D9.SysSet
         public object GetTreeData_BI(IHashObject obj)
         {
             // Returns the nodes in the script format that the client TreeView reads.
-            IResultData resultData = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNode).QueryData(obj);
+            IResultData resultData = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryData(obj);
             return TreeView.GetNodeScriptData(resultData.CustomData);
         }
 
@@ -246,7 +246,7 @@ namespace D9.SysSet
             obj.Add("first", false);
             // Loads the children of one partner category on demand. Data is cast to
             // IList<CustomNode>, so the child query must return that type.
-            IResultData resultData = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNode).QueryTypeChildData(obj);
+            IResultData resultData = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryTypeChildData(obj);
             return (IList<CustomNode>)resultData.Data;
         }
 

@@ -131,6 +131,10 @@ namespace D9.BLL.BaseInfo
         /// 默认模型，没有对应的业务类
         /// </summary>
         DefaultModel = 94,
+        /// <summary>
+        /// 常用单位
+        /// </summary>
+        UnitCommonListBLL = 95,
     }
 
     /// <summary>

@@ -66,7 +66,7 @@ namespace D9.Base.TCSelector
             ActionType type = new ActionType();
             type.action = "add";
             type.actionName = "空白新增";
-            BDFinanceBLL financeBll = (BDFinanceBLL)BaseManager.CreateInstall<BDFinanceModel>(BaseInfoType.Finance);
+            BDFinanceBLL financeBll = (BDFinanceBLL)BaseManager.CreateInstall<BDFinanceModel>(BaseInfoType.BDFinanceBLL);
             return financeBll.BeforeCheck(model, type);
         }
 

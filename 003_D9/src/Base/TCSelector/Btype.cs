@@ -46,7 +46,7 @@ namespace D9.Base.TCSelector
             }
             Context["showSelect"] = pageParams["showSelect"].ToString() == "1" ? true : false;
             // Tree data for base type "B".
-            Context["dataTableTree"] = ((IResultData<object, object>)BaseManager.CreateInstall<D9.Model.BaseInfo.TreeNodeManageModel>(BaseInfoType.Tree).QueryData<object>("B")).CustomData;
+            Context["dataTableTree"] = ((IResultData<object, object>)BaseManager.CreateInstall<D9.Model.BaseInfo.TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryData<object>("B")).CustomData;
             CustomSettings();
             Context["gridData"] = new TCBtypePagerSource(pageParams);
         }
@@ -73,7 +73,7 @@ namespace D9.Base.TCSelector
             IHashObject param = new HashObject();
             param["typeid"] = typeid;
             param["basetype"] = "B";
-            return (IList<CustomNode>)((IResultData<object, object>)BaseManager.CreateInstall<D9.Model.BaseInfo.TreeNodeManageModel>(BaseInfoType.Tree).QueryTypeChildData(param)).Data;
+            return (IList<CustomNode>)((IResultData<object, object>)BaseManager.CreateInstall<D9.Model.BaseInfo.TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryTypeChildData(param)).Data;
         }
 
 

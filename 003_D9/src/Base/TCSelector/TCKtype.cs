@@ -46,7 +46,7 @@ namespace D9.Base.TCSelector
             obj["baseType"] = "K";
             obj["IsLimit"] = isLimit;
             Context[TCKtypeFieldNames.DataTableTree] =
-            BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TCSelected).
+            BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).
                 QueryData<IHashObject>(obj).CustomData;
             Context["gridData"] = new TCKtypePagerSource(pageParams);
 
@@ -64,7 +64,7 @@ namespace D9.Base.TCSelector
             param["typeid"] = typeid;
             param["basetype"] = "K";
             param["IsLimit"] = isLimit;
-            return BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TCSelected).QueryTypeChildData(param).Data;
+            return BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryTypeChildData(param).Data;
         }
 
         protected override int GetMenuId()

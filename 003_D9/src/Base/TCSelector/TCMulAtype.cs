@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using Galbenia.Web.Script;
 using Galbenia.Task;
-using SoltaVel;
 using D9.BLL;
 using D9.Common;
 using D9.BLL.Login;

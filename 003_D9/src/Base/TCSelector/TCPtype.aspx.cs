@@ -46,7 +46,7 @@ namespace D9.Base.TCSelector
             Context["Search"] = pageParams.GetValue<string>("SearchStr");
             Context["SelectValue"] = pageParams.GetValue<int>("QueryType");
 
-            Context["dataTableTree"] = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.Ptype).QueryData<object>("P").CustomData;
+            Context["dataTableTree"] = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryData<object>("P").CustomData;
             CustomSettings();
             Context["gridData"] = new TCPtypePagerSource(pageParams);
 
@@ -99,7 +99,7 @@ namespace D9.Base.TCSelector
             HashObject t_params = new HashObject();
             t_params["typeid"] = typeid;
             t_params["basetype"] = "P";
-            return (IList<CustomNode>)BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.Ptype).
+            return (IList<CustomNode>)BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).
                             QueryTypeChildData(t_params).Data;
         }
 

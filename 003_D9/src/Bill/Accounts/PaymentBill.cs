@@ -126,7 +126,7 @@ namespace D9.Bill.Accounts
             if (SessionManager.GetLoginUser().UserId == 1)
             { return true; }
 
-            var menu = OperatorLimit.GetLimit(OperatorLimit.LimitKey.ByMenu, new int[] { menuID });
+            var menu = OperatorLimit.GetLimit(OperatorLimit.LimitKey.MenuID, new int[] { menuID });
             foreach (string operatorLimitID in menu.Keys.ToArray())
             {
                 if (operatorLimitID.Substring(5) == "10")

@@ -58,7 +58,7 @@ namespace D9.Bill.Buy
                 //当前操作员是否可以读取非自制单据 自制单据可以任意使用关联单据 默认可以
                 /////////读取成本限制,1131610 采购订单（成本），1210011 跨部门单据，可查看成本
                 int[] limitCodes = new int[2] { 1131610, 1210011};
-                var limit2 = D9.BLL.Login.OperatorLimit.GetLimit(D9.BLL.Login.OperatorLimit.LimitKey.MenuLimit, limitCodes);
+                var limit2 = D9.BLL.Login.OperatorLimit.GetLimit(D9.BLL.Login.OperatorLimit.LimitKey.jurID, limitCodes);
                 loadBill = Convert.ToBoolean(limit2["1131610"]);
                 actionBillNotLimit = Convert.ToBoolean(limit2["1210011"]);
             }
@@ -91,7 +91,7 @@ namespace D9.Bill.Buy
             {
                 //应收增加 1610012,应收减少 1610013
                 int[] limitCodes = new int[2] { 1610012, 1610013 };
-                var limit2 = D9.BLL.Login.OperatorLimit.GetLimit(D9.BLL.Login.OperatorLimit.LimitKey.MenuLimit, limitCodes);
+                var limit2 = D9.BLL.Login.OperatorLimit.GetLimit(D9.BLL.Login.OperatorLimit.LimitKey.jurID, limitCodes);
                 Context["Pay"] = Convert.ToBoolean(limit2["1610012"]) || Convert.ToBoolean(limit2["1610013"]);
             }
 
