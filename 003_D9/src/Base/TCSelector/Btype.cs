@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Galbenia.Web.Script;
 using Galbenia.Web;
+using D9.BLL;
 using D9.BLL.BaseInfo;
 using D9.Model.BaseInfo;
 using Galbenia.Web.Ajax;
