@@ -1,10 +1,7 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Web;
-using System.Web.SessionState;
 using D9.Base;
-using D9.BLL;
 using D9.Common;
 using D9.Model;
 using D9.Model.BaseInfo;
@@ -15,19 +12,14 @@ namespace D9.Tests.Web
 {
     public class BasePagesTests : IDisposable
     {
-        // The account database of the signed-in user; tests/App.config maps it to the SQL Server stand-in.
+        // The account database PagesTests.SignIn puts in the session (the SQL Server stand-in).
         private const string AccountDb = "Data Source=127.0.0.1;Initial Catalog=GalbeniaTest;Integrated Security=True";
 
         public BasePagesTests()
         {
             StructureMap.ObjectFactory.Container.Configure(x => x.AddRegistry<ModelRegistry>());
             CommandLog.Clear();
-            var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter()));
-            var session = new HttpSessionStateContainer("base-pages-test", new SessionStateItemCollection(),
-                new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
-            SessionStateUtility.AddHttpSessionStateToContext(context, session);
-            HttpContext.Current = context;
-            context.Session[SessionManager.ConnStringKey] = AccountDb;
+            PagesTests.SignIn();
         }
 
         public void Dispose()

@@ -32,7 +32,7 @@ namespace D9.Tests.Web
         /// Signs a user in to the account database: the request's session holds its connection string.
         /// Called after the page is set up, as the framework reads its settings before a request exists.
         /// </summary>
-        private static void SignIn()
+        internal static void SignIn()
         {
             var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter()));
             var session = new HttpSessionStateContainer("pages-test", new SessionStateItemCollection(),
