@@ -34,7 +34,7 @@ namespace D9.OSMgt
             // through GetChildData pass true.
             param["baseType"] = "K";
             param["IsLimit"] = false;
-            base.Context["dataTableTree"] = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.Warehouse).QueryData<IHashObject>(param).CustomData;
+            base.Context["dataTableTree"] = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryData<IHashObject>(param).CustomData;
 
             base.Context["gridDataSource"] = this.DataSource(SessionManager.ConnectionString);
             base.Context["gridUpDataSource"] = this.GridUpDataSource(SessionManager.ConnectionString);

@@ -45,8 +45,8 @@ namespace D9.OSMgt
             settings.Add("DisplayRowCount", 15);
             settings.Add("PagerPageSize", 15);
             settings.Add("LabelStyle", D9Settings.LabelStyle);
-            settings.Add("Ppt1Caption", ConfigData.GeteValue<string>(ConfigKey.ProductProperty, "属性一"));
-            settings.Add("Ppt2Caption", ConfigData.GeteValue<string>(ConfigKey.ProductProperty2, "属性二"));
+            settings.Add("Ppt1Caption", ConfigData.GeteValue<string>(ConfigKey.BDPropertyName1, "属性一"));
+            settings.Add("Ppt2Caption", ConfigData.GeteValue<string>(ConfigKey.BDPropertyName2, "属性二"));
             settings.Add("PropertyM", ConfigData.GeteValue<int>(ConfigKey.PropertyM, 0));
             settings.Add("HasWhsPt", ConfigData.GeteValue<int>(ConfigKey.HasWhsPt, 0));
 
@@ -77,7 +77,7 @@ namespace D9.OSMgt
             queryParam["basetype"] = baseType;
             queryParam["IsLimit"] = true; //用户自定义机构的权限控制
             // Always the warehouse tree manager; baseType reaches it only through queryParam.
-            var result = BaseManager.CreateInstall<D9.Model.BaseInfo.TreeNodeManageModel>(BaseInfoType.Warehouse).QueryTypeChildData(queryParam);
+            var result = BaseManager.CreateInstall<D9.Model.BaseInfo.TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryTypeChildData(queryParam);
             return (IList<D9.Model.BaseInfo.CustomNode>)result.Data;
         }
 
@@ -87,7 +87,7 @@ namespace D9.OSMgt
             if (SessionManager.GetLoginUser().UserId == 1) // 系统最高权限者
                 return true;
 
-            foreach (var key in OperatorLimit.GetLimit(OperatorLimit.LimitKey.Menu, menuID).Keys.ToArray())
+            foreach (var key in OperatorLimit.GetLimit(OperatorLimit.LimitKey.MenuID, menuID).Keys.ToArray())
             {
                 // Grants access when any menu limit key, read from its sixth character on, is
                 // exactly "10". Keys shorter than five characters throw. Example: "12345" followed

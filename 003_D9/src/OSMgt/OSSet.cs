@@ -30,7 +30,7 @@ namespace D9.OSMgt
             info.Remove("IsHasUpload");
             this.Context["info"] = info;
             this.Context["EShopList"] = QueryEShopList();
-            this.Context["IsHasProperty"] = ConfigData.GeteValue(ConfigKey.IsHasProperty, null);
+            this.Context["IsHasProperty"] = ConfigData.GeteValue(ConfigKey.PropertyM, null);
             this.Context["dataSource"] = QuerySyncStockWhs();
             // The sync stock section is shown only for the EShopZT database. The same check gates
             // the warehouse query below.

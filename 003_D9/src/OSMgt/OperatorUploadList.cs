@@ -20,7 +20,7 @@ namespace D9.OSMgt
         public override void Initialize()
         {
             base.Initialize();
-            base.Context["treeDataSource"] = BaseManager.CreateInstall<DeptModel>(BaseInfoType.OperatorGroup).QueryData<int>(1).CustomData;
+            base.Context["treeDataSource"] = BaseManager.CreateInstall<DeptModel>(BaseInfoType.DeptTreeBLL).QueryData<int>(1).CustomData;
             base.Context["gridDataSource"] = this.LeftDataSource(D9.BLL.SessionManager.ConnectionString);
             base.Context["gridUpDataSource"] = this.RightDataSource(D9.BLL.SessionManager.ConnectionString);
         }

@@ -83,7 +83,7 @@ namespace D9.SysSet
             //负库存金额选项
             Context["NegativeTotalEnable"] = hashObj.GetValue<int>("IsNegative") == 0;
             Context["IsAutoDP"] = hashObj.GetValue<int>("AutoDayPaid") == 1;   //是否自动日结
-            Context["CodeRule"] = OSConfigData.GeteValue(OSConfigKey.ValuationCodeRule, null);
+            Context["CodeRule"] = OSConfigData.GeteValue(OSConfigKey.MerchantCodeRule, null);
             Context["IsShowUseServiceGoods"] = hashObj.GetValue<bool>("UseServiceGoods");          //门店商品服务商品是否启用
             Context["IsShowAllowQueryHisData"] = hashObj.GetValue<bool>("AllowQueryHisData");//启用历史数据查询
             Context["IsMustRecordedSubUnit"] = hashObj.GetValue<bool>("MustRecordedSubUnit");//门店商品建档时启用录入副计量单位

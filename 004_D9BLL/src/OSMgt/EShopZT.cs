@@ -1,3 +1,5 @@
+using D9.Common;
+
 namespace D9.BLL.OSMgt
 {
     /// <summary>
@@ -6,6 +8,15 @@ namespace D9.BLL.OSMgt
     /// </summary>
     public static class EShopZT
     {
+        /// <summary>
+        /// 电商平台账套的数据库名: the install's local account database (the Initial Catalog of
+        /// the "D9" connection string), the one account set the platform is connected to.
+        /// </summary>
+        public static string DBName
+        {
+            get { return LoadDataAccess.GetConfigDBName(); }
+        }
+
         /// <summary>
         /// 当前账套是否绑定了电商企业: a stored company with a non-blank name.
         /// </summary>

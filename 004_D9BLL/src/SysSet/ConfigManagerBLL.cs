@@ -1,7 +1,10 @@
+using D9.BLL.OSMgt;
+using D9.DAL.OSMgt;
 using D9.DAL.SysSet;
 using D9.Interface;
 using D9.Interface.Model;
 using D9.Model;
+using D9.Model.OSMgt;
 using Galbenia.Web.Script;
 
 namespace D9.BLL.SysSet
@@ -13,11 +16,28 @@ namespace D9.BLL.SysSet
     public class ConfigManagerBLL : BLLParent<ConfigManagerDAL, ConfigManagerModel>, ISysCfg
     {
         /// <summary>
-        /// 查询: every stored parameter by its ConfigKey name, in Data.
+        /// 查询: every stored parameter by its ConfigKey name, in Data, with what the settings page
+        /// locks or shows by: IsHasProperty1/IsHasProperty2 (the attribute has values),
+        /// IsHasUpload (goods were uploaded to the online shop), IsIDRuleWithoutPpt (the shop's
+        /// merchant code rule 1 leaves the attributes out of the code), IsChangeAT (the settlement
+        /// method may change: the account has not started) and IsWhsPtEnable (the warehouse
+        /// position switch may change: no position exists yet).
         /// </summary>
         public IResultData Query<T>(T model)
         {
-            return ResultOf.Data(this, () => DAL.Query());
+            IResultData result = ResultOf.Data(this, delegate
+            {
+                IHashObject data = DAL.Query();
+                data["IsHasProperty1"] = DAL.HasPropertyValues(1);
+                data["IsHasProperty2"] = DAL.HasPropertyValues(2);
+                data["IsChangeAT"] = !DAL.IsAccountOpen();
+                data["IsWhsPtEnable"] = !DAL.HasWhsPosition();
+                return data;
+            });
+            IHashObject settings = (IHashObject)result.Data;
+            settings["IsHasUpload"] = new OSSetDAL(ConnectionString, SessionManager.DBName).QueryIsHasUploadGoods();
+            settings["IsIDRuleWithoutPpt"] = OSConfigData.GeteValue<int>(OSConfigKey.MerchantCodeRule, 0) == 1;
+            return result;
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System.Data;
 using D9.DAL.SysSet;
 using D9.Interface.BLL;
 using D9.Interface.Model;
@@ -56,6 +57,40 @@ namespace D9.BLL.SysSet
         public IResultData Copy(RoleModel model)
         {
             return ResultOf.Run(this, () => DAL.Copy(model));
+        }
+
+        /// <summary>
+        /// 角色的操作员 (the grid of the role edit page)
+        /// </summary>
+        public DataTable GetFormData(int roleID)
+        {
+            DataTable data = null;
+            CreateDbHelper(db => { data = DAL.GetMembers(roleID); });
+            return data;
+        }
+
+        /// <summary>
+        /// 授予角色全部仓库 (type 1) 或往来单位 (type 2) 的权限
+        /// </summary>
+        public bool AllData(int roleID, int type)
+        {
+            return ResultOf.Run(this, () => DAL.SaveAllDataLimit(roleID, type)).IsSuccess;
+        }
+
+        /// <summary>
+        /// 授予角色所选的仓库或往来单位 (model.EList)
+        /// </summary>
+        public bool SaveData(RoleModel model, int type)
+        {
+            return ResultOf.Run(this, () => DAL.SaveDataLimit("UP_SS_SaveRoleDataLimit", model, type)).IsSuccess;
+        }
+
+        /// <summary>
+        /// 取消角色所选的仓库或往来单位 (model.EList)
+        /// </summary>
+        public bool DeleteData(RoleModel model, int type)
+        {
+            return ResultOf.Run(this, () => DAL.SaveDataLimit("UP_SS_DeleteRoleDataLimit", model, type)).IsSuccess;
         }
     }
 }

@@ -94,6 +94,30 @@ namespace D9.DAL.SysSet
         }
 
         /// <summary>
+        /// 属性 n (1 or 2) 是否已有属性值 (BD_Goods_Ppt1 / BD_Goods_Ppt2)
+        /// </summary>
+        public bool HasPropertyValues(int n)
+        {
+            return Db.ExecuteIntSQL(string.Format("SELECT COUNT(1) FROM dbo.BD_Goods_Ppt{0}", n == 2 ? 2 : 1)) > 0;
+        }
+
+        /// <summary>
+        /// 是否已建立货位 (BD_Whs_Position)
+        /// </summary>
+        public bool HasWhsPosition()
+        {
+            return Db.ExecuteIntSQL("SELECT COUNT(1) FROM dbo.BD_Whs_Position") > 0;
+        }
+
+        /// <summary>
+        /// 是否已开账 (D9ZtInfo.IsOpen); false while the account has no D9ZtInfo row.
+        /// </summary>
+        public bool IsAccountOpen()
+        {
+            return Db.ExecuteIntSQL("SELECT COUNT(1) FROM dbo.D9ZtInfo WHERE IsOpen=1") > 0;
+        }
+
+        /// <summary>
         /// 省市区: the areas in use under ParID (AreaID, AreaName), by number.
         /// </summary>
         public DataTable QueryArea(int parID)

@@ -99,5 +99,56 @@ namespace D9.DAL.SysSet
                 Db.ExecuteNonQueryProcedure("UP_SS_CopyRole");
             }, "角色权限复制失败，请重试！");
         }
+
+        /// <summary>
+        /// 角色的操作员 (its SS_Oper_Role rows with the employee's code and name), by code.
+        /// </summary>
+        public DataTable GetMembers(int roleID)
+        {
+            Db.AddParameter("@RoleID", roleID);
+            return Db.ExecuteSQL(@"SELECT r.OperID AS ElyID, e.ElyCode, e.ElyName
+                                   FROM SS_Oper_Role r INNER JOIN BD_Employee e ON r.OperID = e.ElyID
+                                   WHERE r.RoleID = @RoleID ORDER BY e.ElyCode");
+        }
+
+        /// <summary>
+        /// 角色的数据权限 (type 1 仓库, 2 往来单位): all of them (UP_SS_SaveRoleAllDataLimit).
+        /// </summary>
+        public IResultData SaveAllDataLimit(int roleID, int type)
+        {
+            return SaveTransaction.Run(Db, delegate
+            {
+                Db.AddParameter("@RoleID", roleID);
+                Db.AddParameter("@Type", type);
+                Db.ExecuteNonQueryProcedure("UP_SS_SaveRoleAllDataLimit");
+            }, "权限保存失败，请重试！");
+        }
+
+        /// <summary>
+        /// 角色的数据权限: each chosen row of model.EList is given to (procedureName
+        /// UP_SS_SaveRoleDataLimit) or taken from (UP_SS_DeleteRoleDataLimit) the role, with the
+        /// row's own values, the role and the type; in one transaction.
+        /// </summary>
+        public IResultData SaveDataLimit(string procedureName, RoleModel model, int type)
+        {
+            return SaveTransaction.Run(Db, delegate
+            {
+                if (model.EList == null)
+                {
+                    return;
+                }
+                foreach (object item in model.EList)
+                {
+                    IHashObject row = item as IHashObject;
+                    if (row == null)
+                    {
+                        continue;
+                    }
+                    row["RoleID"] = model.RoleID;
+                    row["Type"] = type;
+                    Db.ExecuteProcedure(procedureName, row);
+                }
+            }, "权限保存失败，请重试！");
+        }
     }
 }

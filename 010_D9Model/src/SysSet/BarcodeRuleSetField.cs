@@ -49,6 +49,21 @@ namespace D9.Model.SysSet
         /// 条码规则设置中可设置的域
         /// </summary>
         [EnumDescription("售价（小数部分）")]
-        PriceDeciaml=9
+        PriceDeciaml=9,
+        /// <summary>
+        /// 单据明细的配送单号2 (shown when delivery numbers are on and it has a display name)
+        /// </summary>
+        [EnumDescription("配送单号2")]
+        配送单号2=10,
+        /// <summary>
+        /// 单据明细的配送单号3 (shown when delivery numbers are on and it has a display name)
+        /// </summary>
+        [EnumDescription("配送单号3")]
+        配送单号3=11,
+        /// <summary>
+        /// 溯源码 (shown when tracing is on)
+        /// </summary>
+        [EnumDescription("溯源码")]
+        溯源码=12
     }
 }
