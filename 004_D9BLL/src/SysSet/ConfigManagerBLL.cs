@@ -25,19 +25,18 @@ namespace D9.BLL.SysSet
         /// </summary>
         public IResultData Query<T>(T model)
         {
-            IResultData result = ResultOf.Data(this, delegate
+            IHashObject data = null;
+            CreateDbHelper(db =>
             {
-                IHashObject data = DAL.Query();
+                data = DAL.Query();
                 data["IsHasProperty1"] = DAL.HasPropertyValues(1);
                 data["IsHasProperty2"] = DAL.HasPropertyValues(2);
                 data["IsChangeAT"] = !DAL.IsAccountOpen();
                 data["IsWhsPtEnable"] = !DAL.HasWhsPosition();
-                return data;
+                data["IsIDRuleWithoutPpt"] = OSConfigData.GeteValue<int>(OSConfigKey.MerchantCodeRule, 0, db) == 1;
             });
-            IHashObject settings = (IHashObject)result.Data;
-            settings["IsHasUpload"] = new OSSetDAL(ConnectionString, SessionManager.DBName).QueryIsHasUploadGoods();
-            settings["IsIDRuleWithoutPpt"] = OSConfigData.GeteValue<int>(OSConfigKey.MerchantCodeRule, 0) == 1;
-            return result;
+            data["IsHasUpload"] = new OSSetDAL(ConnectionString, string.Empty).QueryIsHasUploadGoods();
+            return new ResultData { Data = data, IsSuccess = true };
         }
 
         /// <summary>
