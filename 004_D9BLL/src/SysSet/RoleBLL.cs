@@ -1,4 +1,5 @@
 using System.Data;
+using D9.DAL.Login;
 using D9.DAL.SysSet;
 using D9.Interface.BLL;
 using D9.Interface.Model;
@@ -91,6 +92,96 @@ namespace D9.BLL.SysSet
         public bool DeleteData(RoleModel model, int type)
         {
             return ResultOf.Run(this, () => DAL.SaveDataLimit("UP_SS_DeleteRoleDataLimit", model, type)).IsSuccess;
+        }
+
+        /// <summary>
+        /// 当前操作员的权限 (what he may grant)
+        /// </summary>
+        public IHashObjectList GetUserLimit(int userID)
+        {
+            IHashObjectList data = null;
+            CreateDbHelper(db => { data = new LoginDAL(db).GetOperLimit(userID); });
+            return data;
+        }
+
+        /// <summary>
+        /// 当前操作员的扩展权限
+        /// </summary>
+        public IHashObjectList GetUserExtLimit(int userID)
+        {
+            IHashObjectList data = null;
+            CreateDbHelper(db => { data = DAL.GetUserExtLimit(userID); });
+            return data;
+        }
+
+        /// <summary>
+        /// 其他功能权限
+        /// </summary>
+        public DataTable GetOtherGrid(int roleID, string grid) => LimitGrid("UP_SS_QueryRoleOtherGrid", roleID, grid);
+
+        /// <summary>
+        /// 基础资料其他功能权限
+        /// </summary>
+        public DataTable GetBaseGrid(int roleID, string grid) => LimitGrid("UP_SS_QueryRoleBaseGrid", roleID, grid);
+
+        /// <summary>
+        /// 基础档案权限
+        /// </summary>
+        public DataTable GetBaseInfoGrid(int roleID, string grid) => LimitGrid("UP_SS_QueryRoleBaseInfoGrid", roleID, grid);
+
+        /// <summary>
+        /// 分类档案权限
+        /// </summary>
+        public DataTable GetBaseClaseGrid(int roleID, string grid) => LimitGrid("UP_SS_QueryRoleBaseClassGrid", roleID, grid);
+
+        /// <summary>
+        /// 业务单据权限
+        /// </summary>
+        public DataTable GetBillGrid(int roleID, string grid) => LimitGrid("UP_SS_QueryRoleBillGrid", roleID, grid);
+
+        /// <summary>
+        /// 报表权限
+        /// </summary>
+        public DataTable GetReportGrid(int roleID, string grid) => LimitGrid("UP_SS_QueryRoleReportGrid", roleID, grid);
+
+        /// <summary>
+        /// 扩展单据权限
+        /// </summary>
+        public DataTable GetExtBillGrid(int roleID) => LimitGrid("UP_SS_QueryRoleExtBillGrid", roleID, null);
+
+        /// <summary>
+        /// 扩展报表权限
+        /// </summary>
+        public DataTable GetExtReportGrid(int roleID) => LimitGrid("UP_SS_QueryRoleExtReportGrid", roleID, null);
+
+        /// <summary>
+        /// 扩展其他功能权限
+        /// </summary>
+        public DataTable GetExtOtherGrid(int roleID) => LimitGrid("UP_SS_QueryRoleExtOtherGrid", roleID, null);
+
+        private DataTable LimitGrid(string procedureName, int roleID, string grid)
+        {
+            DataTable data = null;
+            CreateDbHelper(db => { data = DAL.GetLimitGrid(procedureName, roleID, grid); });
+            return data;
+        }
+
+        /// <summary>
+        /// 查询配置权限 (业务草稿, 经营历程)
+        /// </summary>
+        public DataTable GetCfgLimit(int roleID)
+        {
+            DataTable data = null;
+            CreateDbHelper(db => { data = DAL.GetCfgLimit(roleID); });
+            return data;
+        }
+
+        /// <summary>
+        /// 保存角色权限
+        /// </summary>
+        public bool UpDatalimit(IHashObject obj)
+        {
+            return ResultOf.Run(this, () => DAL.SaveLimit(obj)).IsSuccess;
         }
     }
 }

@@ -150,5 +150,51 @@ namespace D9.DAL.SysSet
                 }
             }, "权限保存失败，请重试！");
         }
+
+        /// <summary>
+        /// 操作员的扩展权限 (add-on rights of his active roles, SS_Role_Jur_Ext with opp 1)
+        /// </summary>
+        public IHashObjectList GetUserExtLimit(int userID)
+        {
+            Db.AddParameter("@UserID", userID);
+            return Db.Select(@"SELECT DISTINCT rj.JurID AS jurID FROM dbo.SS_Role_Jur_Ext rj
+                               INNER JOIN dbo.SS_Oper_Role so ON rj.RoleID = so.RoleID
+                               WHERE so.OperID = @UserID AND so.Stt = 1 AND rj.opp = 1");
+        }
+
+        /// <summary>
+        /// 角色的一组权限 (a grid of the user limit page): procedureName (UP_SS_QueryRole*Grid)
+        /// with the role and the grid's right group (the first three digits of its JurIDs; empty
+        /// for the add-on grids).
+        /// </summary>
+        public DataTable GetLimitGrid(string procedureName, int roleID, string grid)
+        {
+            Db.AddParameter("@RoleID", roleID);
+            if (grid != null)
+            {
+                Db.AddParameter("@GridID", grid);
+            }
+            return Db.ExecuteProcedure(procedureName);
+        }
+
+        /// <summary>
+        /// 角色的查询配置权限 (CfgID 4001 业务草稿, 4002 经营历程 with their CfgValue)
+        /// </summary>
+        public DataTable GetCfgLimit(int roleID)
+        {
+            Db.AddParameter("@RoleID", roleID);
+            return Db.ExecuteProcedure("UP_SS_QueryRoleCfgLimit");
+        }
+
+        /// <summary>
+        /// 保存角色权限: the page's values go to UP_SS_SaveRoleLimit (it takes the ones it declares).
+        /// </summary>
+        public IResultData SaveLimit(IHashObject data)
+        {
+            return SaveTransaction.Run(Db, delegate
+            {
+                Db.ExecuteProcedure("UP_SS_SaveRoleLimit", data);
+            }, "权限保存失败，请重试！");
+        }
     }
 }
