@@ -64,6 +64,11 @@ namespace D9.Model.SysSet
         /// 售价低于往来单位预设价
         /// </summary>
         [EnumDescription("商品{0}低于往来单位对应预设价", "200,201")]
-        BelowBPrice = 12
+        BelowBPrice = 12,
+        /// <summary>
+        /// 检验单位: offered on every bill type, not an item of the audit reasons
+        /// </summary>
+        [EnumDescription("检验单位", "")]
+        检验单位 = 13
     }
 }
