@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="D9.Global" Language="C#" %>
