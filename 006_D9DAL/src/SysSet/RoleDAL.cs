@@ -99,5 +99,102 @@ namespace D9.DAL.SysSet
                 Db.ExecuteNonQueryProcedure("UP_SS_CopyRole");
             }, "角色权限复制失败，请重试！");
         }
+
+        /// <summary>
+        /// 角色的操作员 (its SS_Oper_Role rows with the employee's code and name), by code.
+        /// </summary>
+        public DataTable GetMembers(int roleID)
+        {
+            Db.AddParameter("@RoleID", roleID);
+            return Db.ExecuteSQL(@"SELECT r.OperID AS ElyID, e.ElyCode, e.ElyName
+                                   FROM SS_Oper_Role r INNER JOIN BD_Employee e ON r.OperID = e.ElyID
+                                   WHERE r.RoleID = @RoleID ORDER BY e.ElyCode");
+        }
+
+        /// <summary>
+        /// 角色的数据权限 (type 1 仓库, 2 往来单位): all of them (UP_SS_SaveRoleAllDataLimit).
+        /// </summary>
+        public IResultData SaveAllDataLimit(int roleID, int type)
+        {
+            return SaveTransaction.Run(Db, delegate
+            {
+                Db.AddParameter("@RoleID", roleID);
+                Db.AddParameter("@Type", type);
+                Db.ExecuteNonQueryProcedure("UP_SS_SaveRoleAllDataLimit");
+            }, "权限保存失败，请重试！");
+        }
+
+        /// <summary>
+        /// 角色的数据权限: each chosen row of model.EList is given to (procedureName
+        /// UP_SS_SaveRoleDataLimit) or taken from (UP_SS_DeleteRoleDataLimit) the role, with the
+        /// row's own values, the role and the type; in one transaction.
+        /// </summary>
+        public IResultData SaveDataLimit(string procedureName, RoleModel model, int type)
+        {
+            return SaveTransaction.Run(Db, delegate
+            {
+                if (model.EList == null)
+                {
+                    return;
+                }
+                foreach (object item in model.EList)
+                {
+                    IHashObject row = item as IHashObject;
+                    if (row == null)
+                    {
+                        continue;
+                    }
+                    row["RoleID"] = model.RoleID;
+                    row["Type"] = type;
+                    Db.ExecuteProcedure(procedureName, row);
+                }
+            }, "权限保存失败，请重试！");
+        }
+
+        /// <summary>
+        /// 操作员的扩展权限 (add-on rights of his active roles, SS_Role_Jur_Ext with opp 1)
+        /// </summary>
+        public IHashObjectList GetUserExtLimit(int userID)
+        {
+            Db.AddParameter("@UserID", userID);
+            return Db.Select(@"SELECT DISTINCT rj.JurID AS jurID FROM dbo.SS_Role_Jur_Ext rj
+                               INNER JOIN dbo.SS_Oper_Role so ON rj.RoleID = so.RoleID
+                               WHERE so.OperID = @UserID AND so.Stt = 1 AND rj.opp = 1");
+        }
+
+        /// <summary>
+        /// 角色的一组权限 (a grid of the user limit page): procedureName (UP_SS_QueryRole*Grid)
+        /// with the role and the grid's right group (the first three digits of its JurIDs; empty
+        /// for the add-on grids).
+        /// </summary>
+        public DataTable GetLimitGrid(string procedureName, int roleID, string grid)
+        {
+            Db.AddParameter("@RoleID", roleID);
+            if (grid != null)
+            {
+                Db.AddParameter("@GridID", grid);
+            }
+            return Db.ExecuteProcedure(procedureName);
+        }
+
+        /// <summary>
+        /// 角色的查询配置权限 (CfgID 4001 业务草稿, 4002 经营历程 with their CfgValue)
+        /// </summary>
+        public DataTable GetCfgLimit(int roleID)
+        {
+            Db.AddParameter("@RoleID", roleID);
+            return Db.ExecuteProcedure("UP_SS_QueryRoleCfgLimit");
+        }
+
+        /// <summary>
+        /// 保存角色权限: the page's values go to UP_SS_SaveRoleLimit (it takes the ones it declares).
+        /// </summary>
+        public IResultData SaveLimit(IHashObject data)
+        {
+            return SaveTransaction.Run(Db, delegate
+            {
+                Db.ExecuteProcedure("UP_SS_SaveRoleLimit", data);
+            }, "权限保存失败，请重试！");
+        }
     }
 }
