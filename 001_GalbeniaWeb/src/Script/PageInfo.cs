@@ -313,7 +313,7 @@ namespace Galbenia.Web.Script
                 // The configuration switch overrides everything. Otherwise "DebugJs=1" turns
                 // debugging on for the session and "DebugJs=0" turns it off. The session flag then
                 // persists across requests. This branch needs the HttpContext from
-                // Init(HttpContext) and an active session.
+                // Init(HttpContext), else the current request's, and an active session.
                 if (GalbeniaWebSection.ApplicationSettings.EnableDebugJs)
                 {
                     //优先级最高
@@ -321,6 +321,7 @@ namespace Galbenia.Web.Script
                 }
                 else
                 {
+                    HttpContext context = this.context ?? HttpContext.Current;
                     string debug = context.Request.QueryString["DebugJs"];
                     if ("1" == debug)
                     {

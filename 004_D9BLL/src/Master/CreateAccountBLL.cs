@@ -36,6 +36,19 @@ namespace D9.BLL.Master
         }
 
         /// <summary>
+        /// 获取下一个流水号
+        /// </summary>
+        /// <param name="serialName">流水号名称</param>
+        /// <returns></returns>
+        public int GetSerialNumber(string serialName)
+        {
+            using (var db = CreateDB())
+            {
+                return CreateAccountDAL.GetSerialNumber(db, serialName);
+            }
+        }
+
+        /// <summary>
         /// 创建账套
         /// </summary>
         /// <param name="cmodel"></param>

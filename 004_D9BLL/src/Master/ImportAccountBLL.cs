@@ -59,6 +59,18 @@ namespace D9.BLL.Master
         }
 
         /// <summary>
+        /// 获取服务器列表
+        /// </summary>
+        /// <returns></returns>
+        public DataTable GetServiceInfo()
+        {
+            using (var db = CreateDB())
+            {
+                return ImportAccountDAL.GetServiceInfo(db);
+            }
+        }
+
+        /// <summary>
         /// 判断数据库是否已经是D9数据中心的账套
         /// </summary>
         /// <returns></returns>

@@ -46,6 +46,18 @@ namespace D9.BLL.Master
             }
         }
 
+        /// <summary>
+        /// 登录的是系统管理员master（不是渠道商、业务员）
+        /// </summary>
+        public static bool IsMaster
+        {
+            get
+            {
+                AdminLoginModel user = GetLoginUser();
+                return user != null && user.ID > 0 && Key.Equals(user.UserName, StringComparison.OrdinalIgnoreCase);
+            }
+        }
+
         public static int GetMasterID
         {
             get {

@@ -33,6 +33,16 @@ namespace D9.DAL.Master
         }
 
         /// <summary>
+        /// 取下一个流水号（存储过程 OP_GetSerialNumber，按流水号名称计数，返回第一行第一列）；没有返回时为0
+        /// </summary>
+        /// <param name="serialName">流水号名称</param>
+        public static int GetSerialNumber(IDbConnection db, string serialName)
+        {
+            object value = db.ExecuteScalar("OP_GetSerialNumber", new { SerialName = serialName }, commandType: CommandType.StoredProcedure);
+            return value == null || value == DBNull.Value ? 0 : Convert.ToInt32(value);
+        }
+
+        /// <summary>
         /// 新建账套：由备份建账套数据库（存储过程 OP_CreateAccountDB，返回值0为成功），再登记到账套列表
         /// </summary>
         /// <param name="cmodel">账套信息</param>

@@ -71,7 +71,22 @@ namespace D9.DAL.Master
         /// </summary>
         public static DataTable GetDataBase(IDbConnection db)
         {
-            string sql = "SELECT name FROM master.sys.databases WHERE name NOT IN ('master','tempdb','model','msdb','pubs','Northwind')";
+            return LoadTable(db, "SELECT name FROM master.sys.databases WHERE name NOT IN ('master','tempdb','model','msdb','pubs','Northwind')");
+        }
+
+        /// <summary>
+        /// 服务器列表（ServerInfo），供选择账套所在服务器；不取数据库登录信息
+        /// </summary>
+        public static DataTable GetServiceInfo(IDbConnection db)
+        {
+            return LoadTable(db, "SELECT ID,ServerName,ServerPath,IsMasterServer FROM dbo.ServerInfo ORDER BY ID");
+        }
+
+        /// <summary>
+        /// 查询结果装入DataTable
+        /// </summary>
+        private static DataTable LoadTable(IDbConnection db, string sql)
+        {
             DataTable table = new DataTable();
             using (IDataReader reader = db.ExecuteReader(sql))
             {

@@ -65,6 +65,11 @@ namespace D9.Model.D9Master
         public string DealerName { get; set; }
 
         /// <summary>
+        /// 管理员所属服务器ID（ServerInfo.ID），非master管理员的账套记在该服务器；管理员登录查询不取该列，为0
+        /// </summary>
+        public int ServerID { get; set; }
+
+        /// <summary>
         /// 是否显示验证码
         /// </summary>
         public bool ShowVerificationCode { get; set; }
