@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Web;
+using System.Web.SessionState;
 using Galbenia.Web.Script;
 using Xunit;
 
@@ -26,6 +29,31 @@ namespace D9.Tests.GalbeniaWeb
             other.Init("Main.aspx");
             Assert.Equal("D9.Tests.Main", other.ControllerName);
             Assert.Equal("Main.gspx", other.PageName);
+        }
+
+        /// <summary>
+        /// A page asks a fresh ScriptContext's PageInfo for a resource address during its request
+        /// (the login page's style sheet): the debug switch is read from the current request.
+        /// </summary>
+        [Fact]
+        public void GetAssemblyScriptResourceUrl_OfAPageInfoNotInitialised_ReadsTheCurrentRequest()
+        {
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            var context = new HttpContext(new HttpRequest("Login.gspx", "http://127.0.0.1/Login.gspx", "DebugJs=1"), new HttpResponse(new StringWriter()));
+            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s1", new SessionStateItemCollection(),
+                new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            HttpContext.Current = context;
+            try
+            {
+                string url = new ScriptContext().PageInfo.GetAssemblyScriptResourceUrl("Galbenia.Web", "js/galbenia.js", false);
+
+                Assert.Equal("/R.axd?Galbenia.Web/js/galbenia.js", url);
+                Assert.Equal(true, context.Session["__DebugJs"]);
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
         }
     }
 }
