@@ -46,18 +46,6 @@ namespace D9.BLL.Master
             }
         }
 
-        /// <summary>
-        /// 登录的是系统管理员master（不是渠道商、业务员）
-        /// </summary>
-        public static bool IsMaster
-        {
-            get
-            {
-                AdminLoginModel user = GetLoginUser();
-                return user != null && user.ID > 0 && Key.Equals(user.UserName, StringComparison.OrdinalIgnoreCase);
-            }
-        }
-
         public static int GetMasterID
         {
             get {
@@ -94,6 +82,18 @@ namespace D9.BLL.Master
             get
             {
                 return GetLoginUser().AppID;
+            }
+        }
+
+        /// <summary>
+        /// 登录的是总部管理员（不属于经销商，DealerID 为 0；经销商的管理员只管理自己的数据）
+        /// </summary>
+        public static bool IsMaster
+        {
+            get
+            {
+                AdminLoginModel user = GetLoginUser();
+                return user != null && user.ID > 0 && user.DealerID == 0;
             }
         }
 
