@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-namespace D9.BLL
+namespace D9
 {
     /// <summary>
     /// 页面公用方法：报表的默认日期、查询区间的起止时间，登录数据的 Base64 编码。
@@ -58,19 +58,23 @@ namespace D9.BLL
         }
 
         /// <summary>
-        /// 把文本按指定编码转为 Base64（例如登录时在服务器间传递的用户数据）。
+        /// 按指定编码把文本转成Base64（多服务器登录时随地址传递登录信息）
         /// </summary>
+        /// <param name="encoding">文本的编码</param>
+        /// <param name="source">原文</param>
         public static string EncodeBase64(Encoding encoding, string source)
         {
             return Convert.ToBase64String(encoding.GetBytes(source ?? string.Empty));
         }
 
         /// <summary>
-        /// 把 Base64 文本按指定编码还原。
+        /// EncodeBase64的逆运算：Base64还原成指定编码的文本
         /// </summary>
-        public static string DecodeBase64(Encoding encoding, string base64)
+        /// <param name="encoding">文本的编码</param>
+        /// <param name="result">Base64文本</param>
+        public static string DecodeBase64(Encoding encoding, string result)
         {
-            return encoding.GetString(Convert.FromBase64String(base64 ?? string.Empty));
+            return encoding.GetString(Convert.FromBase64String(result ?? string.Empty));
         }
     }
 }
