@@ -1,5 +1,7 @@
 using System.Data;
 using System.Data.SqlClient;
+using System.Data.Common;
+using Galbenia.Web.Script;
 using D9.Common;
 
 namespace D9.BLL
@@ -36,7 +38,10 @@ namespace D9.BLL
             {
                 throw new CustomAbortException("连接字串符不能为空,[CreateDB]");
             }
-            return new SqlConnection(connString);
+            // SQL Server's provider (or the one its connection string is configured with), as DbHelper opens it.
+            DbConnection conn = DbProviderFactories.GetFactory(DbHelper.GetProviderName(connString, DbHelper.GetDbType(connString))).CreateConnection();
+            conn.ConnectionString = connString;
+            return conn;
         }
 
         /// <summary>

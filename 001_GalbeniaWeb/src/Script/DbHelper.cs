@@ -168,7 +168,7 @@ namespace Galbenia.Web.Script
         /// server and login as connectionString (the databases of one server share its provider);
         /// without one, "MySql.Data.MySqlClient" for MySql and "System.Data.SqlClient" otherwise.
         /// </summary>
-        internal static string GetProviderName(string connectionString, DbType type)
+        public static string GetProviderName(string connectionString, DbType type)
         {
             string server = WithoutDatabase(connectionString);
             foreach (ConnectionStringSettings settings in ConfigurationManager.ConnectionStrings)
@@ -198,7 +198,7 @@ namespace Galbenia.Web.Script
         /// MySql when the connection string carries a key only MySql knows (port, charset,
         /// sslmode, uid ...); otherwise SQL Server.
         /// </summary>
-        internal static DbType GetDbType(string connectionString)
+        public static DbType GetDbType(string connectionString)
         {
             DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
             builder.ConnectionString = connectionString;
