@@ -1,5 +1,6 @@
 using Galbenia.Web;
 using Galbenia.Web.Ajax;
+using Galbenia.Task;
 using Galbenia.Web.Script;
 using D9.BLL;
 using D9.BLL.Login;

@@ -11,7 +11,7 @@ using System.Data;
 namespace D9.Report.Sale
 {
     [NeedLogin]
-    public class UnsalableGoods : D9.Report.ReportParent
+    public class UnsalableGoods : ReportParent
     {
         public override void InitializeContext()
         {

@@ -1,0 +1,68 @@
+using System.Collections;
+using System.Linq;
+using Galbenia.Task;
+using Galbenia.Web.Script;
+using D9.DAL.Report.Sale;
+using D9.Interface.Model;
+using D9.Report.Buy;
+using SqlServerStub;
+using Xunit;
+
+namespace D9.Tests.Report
+{
+    public class ReportDataTests
+    {
+        // Named in tests/App.config with the SQL Server stand-in as its provider (it answers no rows).
+        private const string StubConnection = "Data Source=127.0.0.1;Initial Catalog=GalbeniaTest;Integrated Security=True";
+
+        private static bool Has(RecordedCommand command, string name, string value)
+        {
+            return command.Parameters.Any(p => p.Key.TrimStart('@') == name && p.Value != null && p.Value.ToString() == value);
+        }
+
+        private static HashObject Row(string key, object value)
+        {
+            HashObject row = new HashObject();
+            row[key] = value;
+            return row;
+        }
+
+        [Fact]
+        public void GoodsPriceSave_SendsEachGridRowWithTheFormsGoods()
+        {
+            HashObject form = Row("GoodsID", 7);
+            form["gridData"] = new ArrayList { Row("PriceID", 1), Row("PriceID", 2) };
+            CommandLog.Clear();
+
+            IResultData result;
+            using (Task task = new Task(StubConnection))
+            {
+                result = new PriceManager(task).SaveGoodsPrice(form);
+            }
+
+            Assert.True(result.IsSuccess);
+            RecordedCommand[] saves = CommandLog.Commands.Where(c => c.CommandText == "UP_BD_SaveGoodsPrice").ToArray();
+            Assert.Equal(2, saves.Length);
+            Assert.True(Has(saves[0], "PriceID", "1") && Has(saves[0], "GoodsID", "7"));
+            Assert.True(Has(saves[1], "PriceID", "2") && Has(saves[1], "GoodsID", "7"));
+            Assert.DoesNotContain(saves[0].Parameters, p => p.Key.TrimStart('@') == "gridData");
+        }
+
+        [Fact]
+        public void OrderDetailsOfSeveralBills_AllUseTheFirstBillsSerialSetting()
+        {
+            HashObject first = Row("BillNo", 11);
+            first["SerialNoMgt"] = true;
+            CommandLog.Clear();
+
+            IHashObjectList rows = new SelectOrderDAL(StubConnection, string.Empty)
+                .GetDetailDataList(new ArrayList { first, Row("BillNo", 12) });
+
+            Assert.Empty(rows);
+            RecordedCommand[] queries = CommandLog.Commands.Where(c => c.CommandText == "UP_PD_QueryOrderDetail").ToArray();
+            Assert.Equal(2, queries.Length);
+            Assert.True(Has(queries[0], "BillNo", "11") && Has(queries[0], "SerialNoMgt", "True"));
+            Assert.True(Has(queries[1], "BillNo", "12") && Has(queries[1], "SerialNoMgt", "True"));
+        }
+    }
+}
