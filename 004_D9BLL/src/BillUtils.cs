@@ -222,6 +222,18 @@ namespace D9.BLL
             }
         }
 
+        ///单据应用函数-获取单据自定义项（SS_BillDefinedSet），isShow 为 1 时只取显示的项
+        public DataTable GetBillCustomItem(int billType, int definedType, int isShow)
+        {
+            using (DbHelper helper = new DbHelper(SessionManager.ConnectionString))
+            {
+                helper.AddParameter("@BillType", billType);
+                helper.AddParameter("@DefinedType", definedType);
+                helper.AddParameter("@IsShow", isShow);
+                return helper.ExecuteSQL("SELECT BillType,DefinedType,DefinedName,DisplayName,IsShow,IsRequired,DataType FROM dbo.SS_BillDefinedSet WHERE BillType=@BillType AND DefinedType=@DefinedType AND (@IsShow=0 OR IsShow=1)");
+            }
+        }
+
         ///单据应用函数-获取往来户自定义项目
         public IHashObjectList GetBTypeCustomItem()
         {
