@@ -27,7 +27,10 @@ namespace D9.Model
         /// </summary>
         public string Version { get; set; }
 
-        
+        /// <summary>
+        /// 版本类别：1 大师版（批发属性），2 标准版（零售属性），3 工程版
+        /// </summary>
+        public string VersionCategory { get; set; }
 
         /// <summary>
         /// 暴雪收银 0 关闭，1 开启
