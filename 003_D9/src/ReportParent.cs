@@ -146,7 +146,7 @@ namespace D9
                 iList.Add(GetLimitObj("Print", true));
                 return;
             }
-            IHashObject objLimit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.Menu, new int[] { menuID });
+            IHashObject objLimit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.MenuID, new int[] { menuID });
             Context["LimitObj"] = objLimit;
             string[] str = objLimit.Keys.ToArray();
 
@@ -189,7 +189,7 @@ namespace D9
             {
                 return true;
             }
-            IHashObject objLimit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.Menu, new int[] { menuID });
+            IHashObject objLimit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.MenuID, new int[] { menuID });
             string[] str = objLimit.Keys.ToArray();
             foreach (string i in str)
             {
@@ -210,7 +210,7 @@ namespace D9
             {
                 return true;
             }
-            IHashObject objLimit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.Menu, new int[] { menuID });
+            IHashObject objLimit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.MenuID, new int[] { menuID });
             string[] str = objLimit.Keys.ToArray();
             foreach (string i in str)
             {
@@ -232,7 +232,7 @@ namespace D9
             {
                 return true;
             }
-            IHashObject objLimit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.Menu, new int[] { menuID });
+            IHashObject objLimit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.MenuID, new int[] { menuID });
             string[] str = objLimit.Keys.ToArray();
             foreach (string i in str)
             {
@@ -716,7 +716,7 @@ namespace D9
         protected void GetDIYPriceLimit()
         {
             //数组里面表示的是权限的位数，数组的长度表示从第几位开始查起
-            IHashObject limitObj = OperatorLimit.GetLimit(OperatorLimit.LimitKey.Field,
+            IHashObject limitObj = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID,
                 new int[] { 1132010, 1132110, 1132210, 1132310, 1132410, 1132510, 1132610, 1132710, 
                     1132810, 1132910, 1133010, 1133110, 1133210, 1133310, 1133410, 
                 });
