@@ -19,7 +19,7 @@ namespace D9.Base
 
             IBaseInfo<BDFinanceModel> access = BaseManager.CreateInstall<BDFinanceModel>(BaseInfoType.BDFinanceBLL);
             
-            Context["dataTableTree"] = access.QueryData (null).CustomData;
+            Context["dataTableTree"] = access.QueryData<object>(null).CustomData;
 
             TypeDbPagerDataSource gridDataSource = new TypeDbPagerDataSource(SessionManager.ConnectionString, pageParams);
             gridDataSource.DoQuerying += (e) =>

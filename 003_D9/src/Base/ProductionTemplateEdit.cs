@@ -55,7 +55,7 @@ namespace D9.Base
 
         public override D9.Model.Bill.BillType GetBillType()
         {
-            return BillType.颜色分码模板;
+            return BillType.ProduceModelBill;
         }
 
         protected override void LoadBill(LoadBillParams billParams)

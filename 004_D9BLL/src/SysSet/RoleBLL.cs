@@ -57,5 +57,15 @@ namespace D9.BLL.SysSet
         {
             return ResultOf.Run(this, () => DAL.Copy(model));
         }
+
+        /// <summary>
+        /// 角色的成员（修改角色时的表格）
+        /// </summary>
+        public System.Data.DataTable GetFormData(int roleID)
+        {
+            System.Data.DataTable members = null;
+            CreateDbHelper(db => { members = DAL.GetMembers(roleID); });
+            return members;
+        }
     }
 }

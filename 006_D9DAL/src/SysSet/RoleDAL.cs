@@ -45,6 +45,17 @@ namespace D9.DAL.SysSet
             return result;
         }
 
+        /// <summary>
+        /// 角色的成员 (ElyID, ElyCode, ElyName), the operators that SaveMembers made members of it.
+        /// </summary>
+        public DataTable GetMembers(int roleID)
+        {
+            Db.AddParameter("@RoleID", roleID);
+            return Db.ExecuteSQL(@"SELECT e.ElyID, e.ElyCode, e.ElyName FROM SS_Oper_Role r
+                                   INNER JOIN dbo.BD_Employee e ON e.ElyID = r.OperID
+                                   WHERE r.RoleID = @RoleID ORDER BY e.ElyCode");
+        }
+
         private void SaveMembers(int roleID, IList members)
         {
             if (members == null)

@@ -64,7 +64,7 @@ namespace D9.Base.TCSelector
             param["typeid"] = typeid;
             param["basetype"] = "K";
             param["IsLimit"] = isLimit;
-            return BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryTypeChildData(param).Data;
+            return (IList<CustomNode>)BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryTypeChildData(param).Data;
         }
 
         protected override int GetMenuId()
