@@ -24,6 +24,7 @@ using WeiXinGraspSdk;
 using System.Reflection;
 using D9.BLL.SysConfig;
 using D9.BLL.Login;
+using OperatorLimit = D9.BLL.Login.OperatorLimit;
 using D9.SysSet;
 using D9.BLL.BaseInfo;
 using D9.BLL.BaseInfo.Attachment;
@@ -730,9 +731,9 @@ namespace D9.Bill
             //列表类型存储
             var billType = (int)this.GetBillType();
             //客户商品编码客户名称赋值
-            if (Array.IndexOf(new int[] { (int)BillType.SaleOrder, (int)BillType.Sale, (int)BillType.SaleReturn, (int)BillType.Asport, (int)BillType.SaleRetails, (int)BillType.SaleRetailsReturn
+            if (Array.IndexOf(new int[] { (int)BillType.SaleOrderBill, (int)BillType.SaleBill, (int)BillType.SaleBackBill, (int)BillType.Asport, (int)BillType.SaleRetails, (int)BillType.SaleRetailsReturn
                 ,(int)BillType.BumAssembly,(int)BillType.BumAssemblyRet,(int)BillType.BatchUpdate,(int)BillType.HandUpdate,(int)BillType.CompleteReceipt,(int)BillType.Receipt,(int)BillType.ReceiptRet
-                ,(int)BillType.SalesOutboundOrder, (int)BillType.SalesOutbound, (int)BillType.OtherOut, (int)BillType.IssueReturn
+                ,(int)BillType.SalesOutboundOrder, (int)BillType.SalesOutbound, (int)BillType.OtherOutBill, (int)BillType.IssueReturn
             }, billType) >= 0)
             {
                 GetGoodsCustInfo(tableSource[1]);
@@ -855,7 +856,7 @@ namespace D9.Bill
         void LoadNeedInvoiceR(IHashObject data)
         {
             var billType = this.GetBillType();
-            if (billType != BillType.Sale && billType != BillType.SaleReturn
+            if (billType != BillType.SaleBill && billType != BillType.SaleBackBill
                 && billType != BillType.SaleRetails && billType != BillType.SaleRetailsReturn)
                 return;
 
@@ -1498,11 +1499,11 @@ namespace D9.Bill
                 D9.UserDefined.BillDefinedInitialize definedInitialize = new D9.UserDefined.BillDefinedInitialize();
                 switch (this.GetBillType())
                 {
-                    case BillType.Sale:
+                    case BillType.SaleBill:
                     case BillType.SaleRetails:
-                    case BillType.SaleOrder:
+                    case BillType.SaleOrderBill:
                     case BillType.Asport:
-                    case BillType.SaleReturn:
+                    case BillType.SaleBackBill:
                     case BillType.SaleRetailsReturn:
                     case BillType.BatchUpdate:
                     case BillType.HandUpdate:

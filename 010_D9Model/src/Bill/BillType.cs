@@ -127,6 +127,49 @@ namespace D9.Model.Bill
         InitARBill = 998,
         #endregion
 
+        #region ---其它行业的单据---
+        /// <summary>
+        /// Kinds the bill page tells apart (retail, assembly, receipt, processing) that this edition
+        /// has no bill or posting class for; numbered in the hundreds of their group.
+        /// </summary>
+        [EnumDescription("", "零售单", 203)]
+        SaleRetails = 203,
+        [EnumDescription("", "零售退货单", 204)]
+        SaleRetailsReturn = 204,
+        [EnumDescription("", "调出单", 205)]
+        Asport = 205,
+        [EnumDescription("", "销售出库通知单", 206)]
+        SalesOutboundOrder = 206,
+        [EnumDescription("", "销售出库", 207)]
+        SalesOutbound = 207,
+        [EnumDescription("", "批量修改单", 208)]
+        BatchUpdate = 208,
+        [EnumDescription("", "手工修改单", 209)]
+        HandUpdate = 209,
+        [EnumDescription("", "组装单", 312)]
+        BumAssembly = 312,
+        [EnumDescription("", "组装退回单", 313)]
+        BumAssemblyRet = 313,
+        [EnumDescription("", "完工入库单", 314)]
+        CompleteReceipt = 314,
+        [EnumDescription("", "入库单", 315)]
+        Receipt = 315,
+        [EnumDescription("", "入库退回单", 316)]
+        ReceiptRet = 316,
+        [EnumDescription("", "领料退回单", 317)]
+        IssueReturn = 317,
+        [EnumDescription("", "受托加工单", 318)]
+        受托加工单 = 318,
+        [EnumDescription("", "受托加工验收单", 319)]
+        受托加工验收单 = 319,
+        [EnumDescription("", "受托加工领料单", 320)]
+        受托加工领料单 = 320,
+        [EnumDescription("", "材料出库单", 321)]
+        材料出库单 = 321,
+        [EnumDescription("", "金料回收单", 322)]
+        金料回收单 = 322,
+        #endregion
+
         /// <summary>
         /// 扩展单据编号始终要从1000开始
         /// </summary>
