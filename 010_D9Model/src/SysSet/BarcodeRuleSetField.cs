@@ -49,6 +49,21 @@ namespace D9.Model.SysSet
         /// 条码规则设置中可设置的域
         /// </summary>
         [EnumDescription("售价（小数部分）")]
-        PriceDeciaml=9
+        PriceDeciaml=9,
+        /// <summary>
+        /// 单据明细的配送单号2（启用单据配送单号并设了显示名称时可选）
+        /// </summary>
+        [EnumDescription("配送单号2")]
+        配送单号2=10,
+        /// <summary>
+        /// 单据明细的配送单号3（启用单据配送单号并设了显示名称时可选）
+        /// </summary>
+        [EnumDescription("配送单号3")]
+        配送单号3=11,
+        /// <summary>
+        /// 溯源码（启用溯源功能时可选）
+        /// </summary>
+        [EnumDescription("溯源码")]
+        溯源码=12
     }
 }
