@@ -38,7 +38,7 @@ namespace D9.Report.Sale
             }
             _lst.Add(1130710);
          
-            var permission = OperatorLimit.GetLimit(OperatorLimit.LimitKey.F1981, _lst.ToArray());
+            var permission = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID, _lst.ToArray());
             System.Text.StringBuilder _sb = new System.Text.StringBuilder();
             foreach (int _key in _lst)
             {

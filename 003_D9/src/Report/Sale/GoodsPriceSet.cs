@@ -40,7 +40,7 @@ namespace D9.Report.Sale
                             keys.Add(LimitKey);
                         LimitKey += 100;
                     }
-                    var checker = BLL.Login.OperatorLimit.GetLimit(BLL.Login.OperatorLimit.LimitKey.FB_Basic, keys.ToArray());
+                    var checker = BLL.Login.OperatorLimit.GetLimit(BLL.Login.OperatorLimit.LimitKey.jurID, keys.ToArray());
                     var cals = new HashObjectList();
                     foreach (var obj in list)
                     {

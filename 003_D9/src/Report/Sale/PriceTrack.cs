@@ -24,7 +24,7 @@ namespace D9.Report.Sale
         /// </summary>
         private void ColumnVisible()
         {
-            var permission  = OperatorLimit.GetLimit(OperatorLimit.LimitKey.F1981,
+            var permission  = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID,
                                                  new int[] { 1130910
             });
          

@@ -130,7 +130,7 @@ namespace D9.Report.Stock
             }
             else
             {
-                IHashObject hash = OperatorLimit.GetLimit(OperatorLimit.LimitKey.BillItem, new int[] { 1430010
+                IHashObject hash = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID, new int[] { 1430010
                     , 1430110, 1430210, 1430310 });
                 Context["Create"] = Convert.ToBoolean(hash["1430010"]);
                 Context["Modify"] = Convert.ToBoolean(hash["1430110"]);

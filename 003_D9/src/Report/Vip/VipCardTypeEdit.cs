@@ -116,7 +116,7 @@ namespace D9.Report.Vip
             Context["IsDeduction"] = DataSource.GetValue<int>("IsDeduction", 0) == 1 ? true : false; //是否允许兑换积分
             Context["GoodsDataSource"] = DataSource["GoodsDataSource"]; //其他商品积分折扣
             Context["DataSource"] = DataSource;                 //需要修改的数据
-            IHashObject Limit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.用户, 5002);
+            IHashObject Limit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.MenuID, 5002);
             if (BLL.SessionManager.GetLoginUser().UserId == 1)
             {
                 Context["ModifyLimit"] = true;
