@@ -55,7 +55,7 @@ namespace D9.Base.TCSelector
         [NeedSyncProxy]
         public string GetWhsName(int whsID)
         {
-            TCPTtypeBLL.TCPTtypeBLL tcpTtypeBLL = new TCPTtypeBLL.TCPTtypeBLL();
+            D9.BLL.BaseInfo.TCSelector.TCPTtypeBLL.TCPTtypeBLL tcpTtypeBLL = new D9.BLL.BaseInfo.TCSelector.TCPTtypeBLL.TCPTtypeBLL();
             return tcpTtypeBLL.GetWhsName(whsID);
         }
 
