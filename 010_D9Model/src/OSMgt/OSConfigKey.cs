@@ -146,7 +146,12 @@ namespace D9.Model.OSMgt
         /// 自动同步单据间隔时间
         /// </summary>
         [EnumDescription("OS_OtherConfig", "自动同步单据间隔时间", 16)]
-        AutoSyncTime = 27
+        AutoSyncTime = 27,
+        /// <summary>
+        /// 计价编码规则（进销存设置页面显示）
+        /// </summary>
+        [EnumDescription("OS_OtherConfig", "计价编码规则", 17)]
+        ValuationCodeRule = 28
     }
 
     /// <summary>
