@@ -112,17 +112,6 @@ namespace D9.DAL.SysSet
         }
 
         /// <summary>
-        /// 角色的操作员 (its SS_Oper_Role rows with the employee's code and name), by code.
-        /// </summary>
-        public DataTable GetMembers(int roleID)
-        {
-            Db.AddParameter("@RoleID", roleID);
-            return Db.ExecuteSQL(@"SELECT r.OperID AS ElyID, e.ElyCode, e.ElyName
-                                   FROM SS_Oper_Role r INNER JOIN BD_Employee e ON r.OperID = e.ElyID
-                                   WHERE r.RoleID = @RoleID ORDER BY e.ElyCode");
-        }
-
-        /// <summary>
         /// 角色的数据权限 (type 1 仓库, 2 往来单位): all of them (UP_SS_SaveRoleAllDataLimit).
         /// </summary>
         public IResultData SaveAllDataLimit(int roleID, int type)
