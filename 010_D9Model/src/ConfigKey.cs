@@ -488,6 +488,10 @@ namespace D9.Model
         [EnumDescription("SS_SysCfg", "开启文件材料管理", 531)]
         开启文件材料管理 = 531,
         [EnumDescription("SS_SysCfg", "启用物流详细进销存", 532)]
-        启用物流详细进销存 = 532
+        启用物流详细进销存 = 532,
+        [EnumDescription("SS_SysCfg", "成本查档", 533)]
+        IsCostBase = 533,
+        [EnumDescription("SS_SysCfg", "启用串号", 534)]
+        IsOpenIMEI = 534
     }
 }
