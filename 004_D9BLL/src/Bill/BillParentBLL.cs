@@ -392,6 +392,22 @@ namespace D9.BLL.Bill
 
         #endregion
 
+        #region 价格权限
+
+        /// <summary>
+        /// 是否有修改商品价格的权限：超级管理员（UserID 1）总有；其他操作员要有单据商品档案明细修改权限
+        /// </summary>
+        public bool CheckPriceLimit()
+        {
+            if (SessionManager.UserID == 1)
+            {
+                return true;
+            }
+            return D9.BLL.Login.OperatorLimit.GetLimit((int)D9.Model.LimitID.商品参数.单据商品档案明细修改);
+        }
+
+        #endregion
+
         #region 最后选择的基本资料、默认仓库
 
         /// <summary>
