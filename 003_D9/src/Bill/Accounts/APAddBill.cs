@@ -25,7 +25,7 @@ namespace D9.Bill.Accounts
 
          public override BillType GetBillType()
          {
-             return BillType.APAdd;
+             return BillType.APAddBill;
          }
 
         protected override IResultData SaveBillPost(ARAPBillModel bill)

@@ -19,7 +19,7 @@ namespace D9.Bill.Accounts
 
         public override D9.Model.Bill.BillType GetBillType()
         {
-            return Model.Bill.BillType.APMinus;
+            return Model.Bill.BillType.APMinusBill;
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace D9.Bill.Accounts
 
         public override BillType GetBillType()
         {
-            return BillType.ARAdd;
+            return BillType.ARAddBill;
         }
 
         protected override D9.Interface.Model.IResultData SaveBillPost(ARAPBillModel bill)

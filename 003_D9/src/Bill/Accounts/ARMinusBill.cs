@@ -20,7 +20,7 @@ namespace D9.Bill.Accounts
 
         public override BillType GetBillType()
         {
-            return BillType.ARMinus;
+            return BillType.ARMinusBill;
         }
 
         /// <summary>

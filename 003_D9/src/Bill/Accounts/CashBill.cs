@@ -29,7 +29,7 @@ namespace D9.Bill.Accounts
             billParams.ProcedureName = "UP_PD_CashBill";
 
             //处理数据
-            billParams.OwnerLoadBilled += new D9.BLL.Bill.LoadBillEventHandler(billParams_OwnerLoadBilled);
+            billParams.OwnerLoadBilled += new LoadBillEventHandler(billParams_OwnerLoadBilled);
         }
 
         internal void billParams_OwnerLoadBilled(LoadBilledEventArgs e)

@@ -57,7 +57,7 @@ namespace D9.Bill.Accounts
 
         public override BillType GetBillType()
         {
-            return BillType.收款单;
+            return BillType.GatheringBill;
         }
 
         protected override IResultData SaveBillPost(PayRecBillModel bill)
@@ -100,7 +100,7 @@ namespace D9.Bill.Accounts
         [WebMethod]
         public DataTable LoadNoPaidBill(IHashObject param)
         {
-            param[@"PayRecType"] = BillType.收款单;
+            param[@"PayRecType"] = BillType.GatheringBill;
             return new PayRecBillPostBLL().LoadNoPaidBill(param);
         }
 

@@ -26,7 +26,7 @@ namespace D9.Bill.Accounts
 
         public override BillType GetBillType()
         {
-            return BillType.其他应收应付款单;
+            return BillType.OtherMoneyBill;
         }
 
         protected override void LoadBill(LoadBillParams billParams)

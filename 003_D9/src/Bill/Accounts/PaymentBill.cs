@@ -62,7 +62,7 @@ namespace D9.Bill.Accounts
 
         public override BillType GetBillType()
         {
-            return BillType.付款单;
+            return BillType.PaymentBill;
         }
 
         protected override IResultData SaveBillPost(PayRecBillModel bill)
@@ -105,7 +105,7 @@ namespace D9.Bill.Accounts
         [WebMethod]
         public DataTable LoadNoPaidBill(IHashObject param)
         {
-            param[@"PayRecType"] = BillType.付款单;
+            param[@"PayRecType"] = BillType.PaymentBill;
             return new PayRecBillPostBLL().LoadNoPaidBill(param);
         }
 

@@ -23,7 +23,7 @@ namespace D9.Bill.Accounts
 
         public override BillType GetBillType()
         {
-            return BillType.转账单;
+            return BillType.TransfersBill;
         }
 
         protected override void LoadBill(LoadBillParams billParams)

@@ -24,7 +24,7 @@ namespace D9.Bill.Accounts
 
         public override BillType GetBillType()
         {
-            return BillType.一帮费用单;            
+            return BillType.GeneralBill;            
         }
 
         protected override void LoadBill(LoadBillParams billParams)

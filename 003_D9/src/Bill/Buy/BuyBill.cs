@@ -40,7 +40,7 @@ namespace D9.Bill.Buy
             billParams.ProcedureName = "UP_PD_QueryBuyBillData";
 
             //处理数据
-            billParams.OwnerLoadBilled += new D9.BLL.Bill.LoadBillEventHandler((data) =>
+            billParams.OwnerLoadBilled += new LoadBillEventHandler((data) =>
             {
                 if (!HasBtypeLimit(SessionManager.GetLoginUser().UserId, data.BillData.GetValue<int>("LogistBtypeID")) && data.BillData.GetValue<int>("LogistBtypeID") != 0)
                 {

@@ -27,7 +27,7 @@ namespace D9.Bill.Buy
 
         public override BillType GetBillType()
         {
-            return BillType.BuyInvoice;
+            return BillType.PchInvoiceBill;
         }
         protected override Int32 GetMenuId()
         {
@@ -44,7 +44,7 @@ namespace D9.Bill.Buy
         protected override void LoadBill(LoadBillParams billParams)
         {
             billParams.ProcedureName = "UP_PD_QueryBuyInvoiceData";
-            billParams.OwnerLoadBilled += new D9.BLL.Bill.LoadBillEventHandler(billParams_OwnerLoadBilled);
+            billParams.OwnerLoadBilled += new LoadBillEventHandler(billParams_OwnerLoadBilled);
         }
 
         internal void billParams_OwnerLoadBilled(LoadBilledEventArgs e)
@@ -77,7 +77,7 @@ namespace D9.Bill.Buy
         [WebMethod]
         public DataTable GetInvoiceBillData(IHashObject param)
         {
-            param["InvoiceBillType"] = BillType.BuyInvoice;
+            param["InvoiceBillType"] = BillType.PchInvoiceBill;
             return new BuyInvoiceBLL().GetInvoiceBillData(param);
         }
 

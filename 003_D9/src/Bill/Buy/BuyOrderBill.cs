@@ -45,7 +45,7 @@ namespace D9.Bill.Buy
         protected override void LoadBill(LoadBillParams billParams)
         {
             billParams.ProcedureName = "UP_PD_QueryPchOrdBill";
-            billParams.OwnerLoadBilled += new D9.BLL.Bill.LoadBillEventHandler(billParams_OwnerLoadBilled);
+            billParams.OwnerLoadBilled += new LoadBillEventHandler(billParams_OwnerLoadBilled);
         }
 
         internal void billParams_OwnerLoadBilled(LoadBilledEventArgs e)

@@ -50,7 +50,7 @@ namespace D9.Bill.Sale
         
         public override D9.Model.Bill.BillType GetBillType()
         {
-            return BillType.PD_SaleBack;
+            return BillType.SaleBackBill;
         }
  
         protected override void LoadBill(LoadBillParams billParams)

@@ -61,7 +61,7 @@ namespace D9.Bill.Sale
         /**获取当前Bill的类型id*/
         public override BillType GetBillType()
         {
-            return BillType.SalBill;
+            return BillType.SaleBill;
         }
 
         protected override void LoadBill(LoadBillParams billParams)
@@ -313,7 +313,7 @@ namespace D9.Bill.Sale
         }
         public override BillType GetBillType()
         {
-            return BillType.SalOrder;
+            return BillType.SaleOrderBill;
         }
 
         public override IResultData NewBill()

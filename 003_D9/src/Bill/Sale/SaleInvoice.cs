@@ -28,7 +28,7 @@ namespace D9.Bill.Sale
         
         public override BillType GetBillType()
         {
-            return BillType.BS_SALEINVOICE;
+            return BillType.SellInvoiceBill;
         }
 
         protected override int GetMenuId()
@@ -79,7 +79,7 @@ namespace D9.Bill.Sale
         [WebMethod]
         public DataTable GetInvoiceBillData(IHashObject param)
         {
-            param["InvoiceBillType"] = BillType.BS_SALEINVOICE;
+            param["InvoiceBillType"] = BillType.SellInvoiceBill;
             var bllSaleInvoice = new SaleInvoiceBLL();
             return bllSaleInvoice.GetInvoiceBillData(param);
         }

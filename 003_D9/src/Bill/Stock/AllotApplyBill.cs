@@ -28,7 +28,7 @@ namespace D9.Bill.Stock
 
         public override BillType GetBillType()
         {
-            return BillType.StkAllotApply;
+            return BillType.AllotReqBill;
         }
 
         protected override int GetMenuId()

@@ -40,7 +40,7 @@ namespace D9.Bill.Stock
 
         public override BillType GetBillType()
         {
-            return BillType.StkAssembly;
+            return BillType.AssemblyBill;
         }
 
         protected override int GetMenuId()

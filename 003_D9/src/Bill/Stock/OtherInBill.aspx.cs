@@ -30,7 +30,7 @@ namespace D9.Bill.Stock
 
         public override BillType GetBillType()
         {
-            return BillType.OtherInWhsBill;
+            return BillType.OtherInBill;
         }
 
         public override Interface.Model.IResultData NewBill()

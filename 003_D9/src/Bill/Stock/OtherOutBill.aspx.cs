@@ -28,7 +28,7 @@ namespace D9.Bill.Stock
 
         public override BillType GetBillType()
         {
-            return BillType.OtherOutWhsBill;
+            return BillType.OtherOutBill;
         }
 
         protected override void LoadBill(LoadBillParams billParams)

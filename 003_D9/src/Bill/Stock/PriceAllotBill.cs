@@ -38,7 +38,7 @@ namespace D9.Bill.Stock
         /// <returns>单据类型</returns>
         public override BillType GetBillType()
         {
-            return BillType.StkAllot;
+            return BillType.AllotDifBill;
         }
         protected override int GetMenuId()
         {

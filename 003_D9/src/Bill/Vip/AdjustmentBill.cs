@@ -69,7 +69,7 @@ namespace D9.Bill.Vip
                         task.AddParameter("@CreateTime", DateTime.Now);
                         task.ExecuteIntSQL(sql1);
 
-                        new VipCardService().UpdateType(task, new BillVipCard() { VipCardID = Convert.ToInt32(data["VipCardID"]), BillType = BillType.调整单 });
+                        new VipCardService().UpdateType(task, new BillVipCard() { VipCardID = Convert.ToInt32(data["VipCardID"]), BillType = BillType.AdjustBill });
                         result.IsSuccess = true;
                     }
                     else

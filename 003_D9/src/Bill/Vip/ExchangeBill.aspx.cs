@@ -30,7 +30,7 @@ namespace D9.Bill.Vip
         public override BillType GetBillType()
         {
             // Exchange bills post as sale-out bills.
-            return BillType.SaleOut;
+            return BillType.SaleBill;
         }
 
         public override IResultData NewBill()

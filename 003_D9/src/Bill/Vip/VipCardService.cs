@@ -168,13 +168,13 @@ namespace D9.Bill.Vip
             // None, but a reversed one still goes through. Sale-out and sale-back never re-rate
             // types that level by top-up. Other bill types pass for either level-up type.
             if (card.VipCardTypeID == 0 ||
-                (card.BillType == BillType.SaleOut &&
+                (card.BillType == BillType.SaleBill &&
                  (
                      (!card.IsRed && card.CentUpType == CentUpTypes.None)
                      ||
                      card.LevelUpType == LevelUpTypes.Charge)
                 ) ||
-                (card.BillType == BillType.SaleBack &&
+                (card.BillType == BillType.SaleBackBill &&
                  (
                      card.LevelUpType == LevelUpTypes.Charge)))
             {

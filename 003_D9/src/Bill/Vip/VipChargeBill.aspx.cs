@@ -31,7 +31,7 @@ namespace D9.Bill.Vip
 
         public override BillType GetBillType()
         {
-            return BillType.VipCharge;
+            return BillType.VipChargeBill;
         }
 
         public override IResultData NewBill()
