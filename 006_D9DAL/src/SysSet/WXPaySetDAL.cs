@@ -62,6 +62,27 @@ namespace D9.DAL.SysSet
         }
         #endregion
 
+        #region 查询一项微信参数
+        /// <summary>
+        /// 一项微信参数：OT_OtherConfig 中 ConfigID 为 configID 的 ConfigValue；没有或为空时为 null
+        /// </summary>
+        /// <param name="configID"></param>
+        /// <returns></returns>
+        public object QueryConfigValue(int configID)
+        {
+            using (Task db = new Task(ConnString))
+            {
+                db.AddParameter("@ConfigID", configID);
+                DataTable dt = db.ExecuteSQL("SELECT ConfigValue FROM OT_OtherConfig WHERE ConfigID = @ConfigID");
+                if (dt.Rows.Count == 0 || dt.Rows[0]["ConfigValue"] == DBNull.Value)
+                {
+                    return null;
+                }
+                return dt.Rows[0]["ConfigValue"];
+            }
+        }
+        #endregion
+
         #region 保存微信参数
         /// <summary>
         /// 保存微信参数

@@ -36,7 +36,7 @@ namespace D9.Bill.Sale
                             ? Convert.ToInt32(this.Context["DefaultWidth"].ToString()) - 570
                             : Convert.ToInt32(this.Context["DefaultWidth"].ToString()) - 655;
 
-            this.Context["SubMchID"] = D9.BLL.SysSet.WXConfigData.GeteValue(D9.Model.SysSet.WXConfigKey.sub_mch_id, "");
+            this.Context["SubMchID"] = D9.BLL.SysSet.WXConfigData.GeteValue(D9.Model.SysSet.WXConfigKey.SubMchID, "");
             bool hasDlg = OperatorLimit.GetLimit(1711310);
             this.Context["ShowBeforeArTotal"] = hasDlg;
             this.Context["ShowCurArTotal"] = hasDlg;
