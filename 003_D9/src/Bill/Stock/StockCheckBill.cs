@@ -29,7 +29,7 @@ namespace D9.Bill.Stock
 
         public override D9.Model.Bill.BillType GetBillType()
         {
-            return D9.Model.Bill.BillType.BS_CHECK;
+            return D9.Model.Bill.BillType.StockCheckBill;
         }
 
 
