@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Text.RegularExpressions;
 
 namespace XspHost
 {
@@ -13,6 +14,8 @@ namespace XspHost
         public string Method;
         public string RawUrl;
         public string Path;
+        public string FilePath;
+        public string PathInfo;
         public string Query;
         public string Version;
         public string[] HeaderNames;
@@ -32,11 +35,17 @@ namespace XspHost
             }
             string rawUrl = request.RawUrl;
             int q = rawUrl.IndexOf('?');
+            string path = Uri.UnescapeDataString(q < 0 ? rawUrl : rawUrl.Substring(0, q));
+            // As xsp4 does: the first path segment with an extension ends the file path, the rest is
+            // the path info (/D9/D9.Login.ajax/js).
+            Match file = Regex.Match(path, @"^(.*?/[^/]*\.[^/]*)(/.*)$");
             return new RequestData
             {
+                FilePath = file.Success ? file.Groups[1].Value : path,
+                PathInfo = file.Success ? file.Groups[2].Value : string.Empty,
                 Method = request.HttpMethod,
                 RawUrl = rawUrl,
-                Path = Uri.UnescapeDataString(q < 0 ? rawUrl : rawUrl.Substring(0, q)),
+                Path = path,
                 Query = q < 0 ? string.Empty : rawUrl.Substring(q + 1),
                 Version = "HTTP/" + request.ProtocolVersion,
                 HeaderNames = request.Headers.AllKeys,

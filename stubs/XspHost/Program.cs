@@ -110,8 +110,15 @@ namespace XspHost
             catch (Exception ex)
             {
                 Console.Error.WriteLine(ex);
-                context.Response.StatusCode = 500;
-                context.Response.Close();
+                try
+                {
+                    context.Response.StatusCode = 500;
+                    context.Response.Close();
+                }
+                catch (ObjectDisposedException)
+                {
+                    // The listener already answered and closed this request (e.g. 411 for a POST without a length).
+                }
             }
         }
     }

@@ -24,8 +24,8 @@ namespace XspHost
         public ManualResetEvent Done { get; private set; }
 
         public override string GetUriPath() { return request.Path; }
-        public override string GetFilePath() { return request.Path; }
-        public override string GetPathInfo() { return string.Empty; }
+        public override string GetFilePath() { return request.FilePath; }
+        public override string GetPathInfo() { return request.PathInfo; }
         public override string GetQueryString() { return request.Query; }
         public override string GetRawUrl() { return request.RawUrl; }
         public override string GetHttpVerbName() { return request.Method; }

@@ -16,7 +16,7 @@ namespace D9.Tests.Web
     public class SiteStartTests
     {
         [Fact]
-        public void StartedSiteServesLoginSendsProtectedPagesToItAndAnswersTheApiEntry()
+        public void StartedSiteServesLoginRefusesAnUnknownAccountSendsProtectedPagesToLoginAndAnswersTheApiEntry()
         {
             string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", ".."));
             int port = FreePort();
@@ -40,16 +40,14 @@ namespace D9.Tests.Web
                     Assert.Equal(HttpStatusCode.Found, main.StatusCode);
                     Assert.Contains("Login.gspx?Redir=", main.Headers["Location"]);
 
+                    // The login page's script proxy and its login call: an unknown account is refused.
+                    Assert.Contains("UserLogin", Read(Get(url + "D9/D9.Login.ajax/js")));
+                    string refused = Post(url + "D9/D9.Login.ajax/UserLogin", "application/json; charset=utf-8",
+                        "{\"user\":{\"ZTName\":\"D9Data\",\"UserCode\":\"admin\",\"PassWord\":\"x\"}}");
+                    Assert.Contains("\"Code\":-2", refused);
+
                     // ApiConfig registers the methods: an unregistered one would answer code 30 before the sign check.
-                    var request = (HttpWebRequest)WebRequest.Create(url + "Api/Entrance.gspx");
-                    request.Method = "POST";
-                    request.ContentType = "application/x-www-form-urlencoded";
-                    byte[] body = Encoding.UTF8.GetBytes("method=d9.customer.bindzt");
-                    using (Stream stream = request.GetRequestStream())
-                    {
-                        stream.Write(body, 0, body.Length);
-                    }
-                    Assert.Contains("\"code\":20", Read((HttpWebResponse)request.GetResponse()));
+                    Assert.Contains("\"code\":20", Post(url + "Api/Entrance.gspx", "application/x-www-form-urlencoded", "method=d9.customer.bindzt"));
                 }
                 finally
                 {
@@ -73,6 +71,19 @@ namespace D9.Tests.Web
                     Thread.Sleep(500);
                 }
             }
+        }
+
+        private static string Post(string url, string contentType, string text)
+        {
+            var request = (HttpWebRequest)WebRequest.Create(url);
+            request.Method = "POST";
+            request.ContentType = contentType;
+            byte[] body = Encoding.UTF8.GetBytes(text);
+            using (Stream stream = request.GetRequestStream())
+            {
+                stream.Write(body, 0, body.Length);
+            }
+            return Read((HttpWebResponse)request.GetResponse());
         }
 
         private static string Read(HttpWebResponse response)
