@@ -183,6 +183,22 @@ namespace D9.Model.Bill
         /// </summary>
         public string WhsPtNO = string.Empty;
         /// <summary>
+        /// 明细仓库编号（导入时填写，检查后得到 WhsID）
+        /// </summary>
+        public string DetailWhsNO = string.Empty;
+        /// <summary>
+        /// 属性1的值（导入时填写，检查后得到 Ppt1ID）
+        /// </summary>
+        public string Ppt1Value = string.Empty;
+        /// <summary>
+        /// 属性2的值（导入时填写，检查后得到 Ppt2ID）
+        /// </summary>
+        public string Ppt2Value = string.Empty;
+        /// <summary>
+        /// 是否赠品：是、否（导入时填写，检查后得到 Gift）
+        /// </summary>
+        public string GiftStr = string.Empty;
+        /// <summary>
         /// 批次
         /// </summary>
         public string BatchNumber = string.Empty;

@@ -174,6 +174,12 @@ namespace D9.Model.Bill
         /// 扩展单据编号始终要从1000开始
         /// </summary>
         [EnumDescription("", "扩展单据", 1000)]
-        ExtBill = 1000
+        ExtBill = 1000,
+
+        /// <summary>
+        /// 销售预估毛利（ERP）：单据导入拒绝这一种；编号随销售单据（2xx）
+        /// </summary>
+        [EnumDescription("", "销售预估毛利", 210)]
+        销售预估毛利ByERP = 210
     }
 }

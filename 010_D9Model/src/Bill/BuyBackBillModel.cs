@@ -70,6 +70,11 @@ namespace D9.Model.Bill
         /// The invoice flag defaults to 1, not 0.
         /// </summary>
         public int IsInvoice = 1;
+
+        /// <summary>
+        /// 是否开票：是、否（导入时填写，检查后得到 IsInvoice）
+        /// </summary>
+        public string IsInvoiceStr = string.Empty;
     }
     /// <summary>
     /// 采购退货单明细

@@ -8,6 +8,7 @@ using System.Reflection;
 using Galbenia.Task;
 using D9.BLL;
 using D9.DAL;
+using D9.DAL.Bill;
 using D9.Interface.BLL;
 using D9.BLL.Bill;
 using D9.Model.BaseInfo;

@@ -36,6 +36,11 @@ namespace D9.Model.Bill.Sale
         /// </summary>
         public int IsInvoice = 1;
 
+        /// <summary>
+        /// 是否开票：是、否（导入时填写，检查后得到 IsInvoice）
+        /// </summary>
+        public string IsInvoiceStr = string.Empty;
+
         public string CentRule = string.Empty;
 
         public int IsDeduction = default(int);
