@@ -492,6 +492,22 @@ namespace D9.Model
         [EnumDescription("SS_SysCfg", "成本查档", 533)]
         IsCostBase = 533,
         [EnumDescription("SS_SysCfg", "启用串号", 534)]
-        IsOpenIMEI = 534
+        IsOpenIMEI = 534,
+        /// <summary>
+        /// 报表允许查询历史数据（已结存到 _His 表的单据）. From 700 on, the options that only the
+        /// report pages read.
+        /// </summary>
+        [EnumDescription("SS_SysCfg", "允许查询历史数据", 700)]
+        AllowQueryHisData = 700,
+        /// <summary>
+        /// 调拨申请单启用审核
+        /// </summary>
+        [EnumDescription("SS_SysCfg", "调拨申请单启用审核", 701)]
+        DocumentAuditStatus = 701,
+        /// <summary>
+        /// 价格跟踪按仓库过滤
+        /// </summary>
+        [EnumDescription("SS_SysCfg", "价格跟踪按仓库过滤", 702)]
+        TerminalFilterByWhs = 702
     }
 }

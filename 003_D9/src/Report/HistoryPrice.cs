@@ -16,11 +16,11 @@ namespace D9.Report
 
         private void BindDiscount()
         {
-            Model.ConfigKey configKey = Model.ConfigKey.CustomerHistorySalePriceSwicth;
+            Model.ConfigKey configKey = Model.ConfigKey.UseSaleDiscount;
             string fieldName = "历史售价";
             if (pageParams.GetValue<int>("Tag", 0) == 1)
             {
-                configKey = Model.ConfigKey.CustomerHistoryBuyPriceSwicth;
+                configKey = Model.ConfigKey.UseBuyDiscount;
                 fieldName = "历史进价";
             }
 

@@ -218,7 +218,7 @@ namespace D9.Report
             //提高运行效率
             if (SessionManager.GetLoginUser().UserId == 1) return 0;
             if (!OperatorLimit.GetLimit(1710110)) return 1;
-            var data = OperatorLimit.GetLimit(OperatorLimit.LimitKey.MenuId, new int[] { menuid });
+            var data = OperatorLimit.GetLimit(OperatorLimit.LimitKey.MenuID, new int[] { menuid });
             foreach (var a in data.Keys.ToArray())
             {
                 if (a.Substring(5) == "11") return 0;

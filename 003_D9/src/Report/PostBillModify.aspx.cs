@@ -36,7 +36,7 @@ namespace D9.Report
             Context["LabelStyle"] = D9.Common.D9Settings.LabelStyle;
             Context["ModifyBillDate"] = SessionManager.GetLoginUser().UserId == 1 || D9.BLL.Login.OperatorLimit.GetLimit(ePrivilege.PostBillModifyBillDate);
             Context["IsInvoiceEnable"] = isEnable;
-            Context["ElyDeptStrictMatch"] = SysSet.ConfigData.GeteValue(ConfigKey.ElyDeptStrictMatch);
+            Context["ElyDeptStrictMatch"] = D9.BLL.SysSet.ConfigData.GeteValue(ConfigKey.ElyDeptStrictMatch);
         }
 
         /// <summary>
@@ -200,12 +200,12 @@ namespace D9.Report
         {
             string sTableName = string.Empty;
             string sBillFeild = string.Empty;
-            if (billType == (int)BillType.Purchase || billType == (int)BillType.PurchaseRet)
+            if (billType == (int)BillType.BuyBill || billType == (int)BillType.BuyBackBill)
             {
                 sTableName = "MF_PchInvoiceDetail";
                 sBillFeild = "PchBillNo";
             }
-            else if (billType == (int)BillType.Sell || billType == (int)BillType.SellRet)
+            else if (billType == (int)BillType.SaleBill || billType == (int)BillType.SaleBackBill)
             {
                 sTableName = "MF_SellInvoiceDetail";
                 sBillFeild = "SellBillNo";
@@ -262,10 +262,10 @@ namespace D9.Report
         private bool GetIsNeedInvoice(int billType)
         {
             //采购、采购退、销售、销售退
-            return billType == (int) BillType.Purchase
-                   || billType == (int) BillType.PurchaseRet
-                   || billType == (int) BillType.Sell
-                   || billType == (int) BillType.SellRet;
+            return billType == (int) BillType.BuyBill
+                   || billType == (int) BillType.BuyBackBill
+                   || billType == (int) BillType.SaleBill
+                   || billType == (int) BillType.SaleBackBill;
         }
 
 

@@ -41,7 +41,7 @@ namespace D9.Report
             Context["title"] = isExistPageType ? (cType == 2 ? "业务日期选择" : "条件选择") : "日期范围选择";
             Context["ActiveCtl"] = beginDate;
 
-            Context["HistoryLimit"] = ConfigData.GeteValue<bool>(ConfigKey.HistoryLimit, false, null);
+            Context["HistoryLimit"] = ConfigData.GeteValue<bool>(ConfigKey.AllowQueryHisData, false, null);
         }
 
         [WebMethod]

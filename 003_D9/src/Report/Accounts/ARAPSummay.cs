@@ -18,7 +18,7 @@ namespace D9.Report.Accounts
         {
             // The same HZBBYZB setting gates the totals query, so the footer is shown only when
             // totals are fetched.
-            Context["ShowFooter"] = SysSet.ConfigData.GeteValue<bool>(ConfigKey.HZBBYZB, false);
+            Context["ShowFooter"] = D9.BLL.SysSet.ConfigData.GeteValue<bool>(ConfigKey.ReportSum, false);
         }
 
         public override IPagerDataSource DataSource(string conString)
@@ -52,7 +52,7 @@ namespace D9.Report.Accounts
             }), new QueryFun<IHashObject>((queryParam, task) =>
             {
                 IHashObject gridTotal = new HashObject();
-                if (SysSet.ConfigData.GeteValue<bool>(ConfigKey.HZBBYZB, false))
+                if (D9.BLL.SysSet.ConfigData.GeteValue<bool>(ConfigKey.ReportSum, false))
                 {
                     string order = queryParam.GetValue<string>("Order", string.Empty);
                     string orderSeq = queryParam.GetValue<int>("OrderSeq", 0) == 2 && !string.IsNullOrWhiteSpace(order) ? "Desc" : string.Empty;
@@ -96,7 +96,7 @@ namespace D9.Report.Accounts
             else
             {
                 int[] limits = new int[] { 1620110, 1620310 };
-                IHashObject limit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.BillNo, limits);
+                IHashObject limit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID, limits);
                 Context["ARAPDetail"] = Convert.ToBoolean(limit["1620110"]);
                 Context["WLDZ"] = Convert.ToBoolean(limit["1620310"]);
             }

@@ -24,7 +24,7 @@ namespace D9.Report.Accounts
         public override void InitializeContext()
         {
             //是否显示余额信息
-            Context["ShowFooter"] = ConfigData.GeteValue(ConfigKey.ConsoleShowBal, false);
+            Context["ShowFooter"] = ConfigData.GeteValue(ConfigKey.ReportSum, false);
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace D9.Report.Accounts
                 HashObject sum = new HashObject();
 
                 //判断是否显示截止日期余额信息
-                if (ConfigData.GeteValue(ConfigKey.ConsoleShowBal, false))
+                if (ConfigData.GeteValue(ConfigKey.ReportSum, false))
                 {
                     string order = queryParam.GetValue<string>("Order", string.Empty);
                     string orderSeq = queryParam.GetValue<int>("OrderSeq", 0) == 2 && !string.IsNullOrWhiteSpace(order) ? "Desc" : string.Empty;
@@ -146,7 +146,7 @@ namespace D9.Report.Accounts
             else
             {
                 int[] limitList = new int[] { 1620110, 1620310 };//收付款汇总表、往来对帐汇总表
-                var siteLimits = OperatorLimit.GetLimit(OperatorLimit.LimitKey.Site, limitList);
+                var siteLimits = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID, limitList);
 
                 // The site limit result is keyed by the limit number as a string.
                 Context["ARAPDetail"] = Convert.ToBoolean(siteLimits["1620110"]);

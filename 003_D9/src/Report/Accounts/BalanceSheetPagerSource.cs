@@ -141,7 +141,7 @@ namespace D9.Report.Accounts
             IHashObject dr3 = new HashObject();
 
             //判断是否显示合计
-            if (ConfigData.GeteValue<int>(ConfigKey.BALANCESHEET进项是否启用合计, 0, null) == 0)
+            if (ConfigData.GeteValue<int>(ConfigKey.ReportSum, 0, null) == 0)
             {
                 return dr3;
             }

@@ -61,7 +61,7 @@ namespace D9.Report.Accounts
                              JurID,
                              1611111,
                              1611112 };
-                IHashObject buyLimits = OperatorLimit.GetLimit(OperatorLimit.LimitKey.PchInvoiceBill, keys);
+                IHashObject buyLimits = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID, keys);
                 Context["View"] = Convert.ToBoolean(buyLimits[JurID.ToString()]);
                 Context["Edit"] = Convert.ToBoolean(buyLimits["1611111"]);
                 Context["Delete"] = Convert.ToBoolean(buyLimits["1611112"]);

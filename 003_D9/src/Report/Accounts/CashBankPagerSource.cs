@@ -60,7 +60,7 @@ namespace D9.Report.Accounts
 
             // When the setting is 0, which is also the default when it is unset, the summary stays
             // empty even though itemCount is already set.
-            if (SysSet.ConfigData.GeteValue(ConfigKey.KMYEFXLQSSFBQ, 0) == 0)
+            if (D9.BLL.SysSet.ConfigData.GeteValue(ConfigKey.ReportSum, 0) == 0)
             {
                 return info;
             }

@@ -104,7 +104,7 @@ namespace D9.Report.Accounts
             IHashObject sumResults = new HashObject();
 
             // This reads ConsoleShowBal as an integer; 0 leaves the summary empty.
-            if (ConfigData.GeteValue<Int32>(ConfigKey.ConsoleShowBal, 0) == 0)
+            if (ConfigData.GeteValue<Int32>(ConfigKey.ReportSum, 0) == 0)
             {
                 return sumResults;
             }

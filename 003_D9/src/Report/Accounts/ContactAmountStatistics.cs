@@ -18,7 +18,7 @@ namespace D9.Report.Accounts
         public override void InitializeContext()
         {
             // Details show for user 1 or for anyone holding permission 1620610.
-            Context["ShowDetail"] = SessionManager.GetLoginUser().UserId == 1 || Login.OperatorLimit.GetLimit(1620610);
+            Context["ShowDetail"] = SessionManager.GetLoginUser().UserId == 1 || D9.BLL.Login.OperatorLimit.GetLimit(1620610);
         }
 
         public override IHashObject GetSysPlan()

@@ -161,7 +161,7 @@ namespace D9.Report.Accounts
 
                 // Totals are fetched only when the setting is exactly 1. Any other value leaves
                 // the summary empty.
-                if (SysSet.ConfigData.GeteValue(ConfigKey.KMYEFXLQSSFBQ, 0) == 1)
+                if (D9.BLL.SysSet.ConfigData.GeteValue(ConfigKey.ReportSum, 0) == 1)
                 {
                     // This Task relies on the TaskConfig connection set by GetReportData during
                     // DoQuery.

@@ -21,8 +21,8 @@ namespace D9.Report.Accounts
             Context["DataSource"] = dataSource;
             // Details show for user 1 or permission 1620610; the comparison shows for user 1 or
             // permission 1620710.
-            Context["ShowDetail"] = SessionManager.GetLoginUser().UserId == 1 || Login.OperatorLimit.GetLimit(1620610);
-            Context["ShowCompare"] = SessionManager.GetLoginUser().UserId == 1 || Login.OperatorLimit.GetLimit(1620710);
+            Context["ShowDetail"] = SessionManager.GetLoginUser().UserId == 1 || D9.BLL.Login.OperatorLimit.GetLimit(1620610);
+            Context["ShowCompare"] = SessionManager.GetLoginUser().UserId == 1 || D9.BLL.Login.OperatorLimit.GetLimit(1620710);
         }
 
         public override IHashObject GetSysPlan()

@@ -80,7 +80,7 @@ namespace D9.Report.Accounts
 
             // When the setting is 0 or unset, no totals are given, though itemCount still holds
             // the number of rows on hand.
-            if (SysSet.ConfigData.GeteValue(ConfigKey.KMYEFXLQSSFBQ, 0) == 0)
+            if (D9.BLL.SysSet.ConfigData.GeteValue(ConfigKey.ReportSum, 0) == 0)
             {
                 return info;
             }

@@ -110,7 +110,7 @@ namespace D9.Report.Accounts
             else
             {
                 int[] ids = { 1620610, 1620710 };
-                IHashObject limits = OperatorLimit.GetLimit(OperatorLimit.LimitKey.MenuId, ids);
+                IHashObject limits = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID, ids);
                 Context["FDetail"] = Convert.ToBoolean(limits["1620610"]);
                 Context["FHis"] = Convert.ToBoolean(limits["1620710"]);
             }

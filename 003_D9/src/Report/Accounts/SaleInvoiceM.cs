@@ -74,7 +74,7 @@ namespace D9.Report.Accounts
             {
 
                 int[] limits = { JurID, 1611011, 1611012 };
-                var tempLimit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.Menu, limits);
+                var tempLimit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID, limits);
                 Context[LimitKey.View] = Convert.ToBoolean(tempLimit[JurID + ""]);
                 Context[LimitKey.Edit] = Convert.ToBoolean(tempLimit["1611011"]);
                 Context[LimitKey.Delete] = Convert.ToBoolean(tempLimit["1611012"]);

@@ -28,7 +28,7 @@ namespace D9.Report.Accounts
             base.BindLimit();
             base.Context["SaleInvoiceMLimit"] = OperatorLimit.GetLimit(1621410);
             base.Context["SaleInvoiceQueryMLimit"] = OperatorLimit.GetLimit(1621610);
-            base.Context["AllowQueryHisData"] = ConfigData.GeteValue<bool>(ConfigKey.IsCwQueryHisData);
+            base.Context["AllowQueryHisData"] = ConfigData.GeteValue<bool>(ConfigKey.AllowQueryHisData);
         }
 
         protected override int GetMenuId()

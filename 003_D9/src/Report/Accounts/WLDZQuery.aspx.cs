@@ -30,7 +30,7 @@ namespace D9.Report.Accounts
         {
             Context["Ppt1Caption"] = D9.BLL.SysSet.ConfigData.GeteValue<string>(D9.Model.ConfigKey.Ppt1Name, "属性一");
             Context["Ppt2Caption"] = D9.BLL.SysSet.ConfigData.GeteValue<string>(D9.Model.ConfigKey.Ppt2Name, "属性二");
-            Context["PropertyM"] = D9.BLL.SysSet.ConfigData.GeteValue<int>(D9.Model.ConfigKey.EnablePpt, 0) == 1;
+            Context["PropertyM"] = D9.BLL.SysSet.ConfigData.GeteValue<int>(D9.Model.ConfigKey.PropertyM, 0) == 1;
             Context["FilterReport"] = true;
 
             // ClickFlag marks a drill-down from the account query. The opening balance is stored

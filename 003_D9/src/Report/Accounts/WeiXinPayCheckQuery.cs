@@ -4,6 +4,7 @@ using Galbenia.Web.Ajax;
 using Galbenia.Web.Script;
 using D9.Model;
 using D9.BLL;
+using D9.Interface.Model;
 
 namespace D9.Report.Accounts
 {

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using Galbenia.Web.Script;
 using D9.BLL;
+using D9.Model;
 using D9.Interface.Model;
 using D9.BLL.SysSet;
 using StructureMap;
@@ -26,9 +27,9 @@ namespace D9.Report.Buy
             // Half the client height after taking off 110, using integer division. With the
             // default 1000 this gives (1000 - 110) / 2 = 445.
             Context["ClientHeight"] = (Context.GetClientHeight(1000)-110)/2;
-            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.PPTAtt1, "属性一");
-            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.PPTAtt2, "属性二");
-            Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.HyperlinkPdt);
+            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt1Caption, "属性一");
+            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt2Caption, "属性二");
+            Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.PropertyM);
             Context["ChildGridData"] = this.ChildDataSource(SessionManager.ConnectionString);//同个菜单拖出多个报表需要指定编号        
         }
 
@@ -36,7 +37,7 @@ namespace D9.Report.Buy
         {
             base.BindLimit();
             // The base limits are bound first, then BuyInvoiceMLimit is added from limit 1621710.
-            Context["BuyInvoiceMLimit"] = Login.OperatorLimit.GetLimit(1621710);
+            Context["BuyInvoiceMLimit"] = D9.BLL.Login.OperatorLimit.GetLimit(1621710);
         }
 
         protected override int GetMenuId()

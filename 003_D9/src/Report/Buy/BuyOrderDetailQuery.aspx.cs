@@ -30,8 +30,8 @@ namespace D9.Report.Buy
         {
             Context["Info"] = InitQueryParam();
             //属性1-2
-            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.Property1, "属性一");
-            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.Property2, "属性二");
+            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt1Caption, "属性一");
+            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt2Caption, "属性二");
             Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.PropertyM);
 
             //是否加载报表，第一次进入的时候不加载

@@ -22,14 +22,14 @@ namespace D9.Report.Buy
         public override void InitializeContext()
         {
             Context["ClientHeight"] = (Context.GetClientHeight(1000) - 135) / 2;
-            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.S_0001, "属性一");
-            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.S_0002, "属性二");
-            Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.S_0103);
+            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt1Caption, "属性一");
+            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt2Caption, "属性二");
+            Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.PropertyM);
             Context["ViewDetailLimit"] = OperatorLimit.GetLimit(1220410);
             Context["ReductionLimit"] = OperatorLimit.GetLimit(1710910);
             Context["ChildGridData"] = ChildDataSource(SessionManager.ConnectionString);
-            Context["UseBtypeCode"] = ConfigData.GeteValue<bool>(ConfigKey.S_0113, false);
-            Context["AllowQueryHisData"] = ConfigData.GeteValue<bool>(ConfigKey.S_0124, false);
+            Context["UseBtypeCode"] = ConfigData.GeteValue<bool>(ConfigKey.UseBtypeCode, false);
+            Context["AllowQueryHisData"] = ConfigData.GeteValue<bool>(ConfigKey.AllowQueryHisData, false);
 
             //获取业务选项
             IHashObject f = GetFormula(10011);

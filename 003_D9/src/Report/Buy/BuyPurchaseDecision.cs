@@ -173,11 +173,11 @@ namespace D9.Report.Buy
         public override void InitializeContext()
         {
             // The captions fall back to the given defaults when the configuration has no value.
-            string ppt1Caption = ConfigData.GeteValue<string>(ConfigKey.PPTAtt1, "属性一");
-            string ppt2Caption = ConfigData.GeteValue<string>(ConfigKey.PPTAtt2, "属性二");
+            string ppt1Caption = ConfigData.GeteValue<string>(ConfigKey.Ppt1Caption, "属性一");
+            string ppt2Caption = ConfigData.GeteValue<string>(ConfigKey.Ppt2Caption, "属性二");
             Context["Ppt1Caption"] = ppt1Caption;
             Context["Ppt2Caption"] = ppt2Caption;
-            Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.HyperlinkPdt);
+            Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.PropertyM);
         }
 
         /// <summary>

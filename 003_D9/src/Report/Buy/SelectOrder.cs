@@ -141,7 +141,7 @@ namespace D9.Report.Buy
             switch (pageParams.GetValue("BillType", 0))
             {
                 case 101:
-                    Context["UseDiscount"] = ConfigData.GeteValue(ConfigKey.UseDiscount);
+                    Context["UseDiscount"] = ConfigData.GeteValue(ConfigKey.UseBuyDiscount);
                     Context["title"] = "采购订单";
                     Context["colName"] = "到货";
                     Context["opColName"] = "未到货";
@@ -149,7 +149,7 @@ namespace D9.Report.Buy
                     Context["isShowImportQty"] = true;
                     break;
                 case 201:
-                    Context["UseDiscount"] = ConfigData.GeteValue(ConfigKey.SaleUseDiscount);
+                    Context["UseDiscount"] = ConfigData.GeteValue(ConfigKey.UseSaleDiscount);
                     Context["title"] = "销售订单";
                     Context["colName"] = "发货";
                     Context["opColName"] = "未发货";
@@ -157,7 +157,7 @@ namespace D9.Report.Buy
                     Context["isShowImportQty"] = true;
                     break;
                 case 102:
-                    Context["UseDiscount"] = ConfigData.GeteValue(ConfigKey.UseDiscount);
+                    Context["UseDiscount"] = ConfigData.GeteValue(ConfigKey.UseBuyDiscount);
 
                     Context["title"] = "采购入库单";
                     Context["colName"] = "已退货";
@@ -167,7 +167,7 @@ namespace D9.Report.Buy
                     Context["DlvDateVisible"] = false;
                     break;
                 case 202:
-                    Context["UseDiscount"] = ConfigData.GeteValue(ConfigKey.SaleUseDiscount);
+                    Context["UseDiscount"] = ConfigData.GeteValue(ConfigKey.UseSaleDiscount);
                     Context["title"] = "销售出库单";
                     Context["colName"] = "已退货";
                     Context["opColName"] = "可退";
@@ -176,7 +176,7 @@ namespace D9.Report.Buy
                     Context["DlvDateVisible"] = false;
                     break;
                 case 100:
-                    Context["UseDiscount"] = ConfigData.GeteValue(ConfigKey.UseDiscount);
+                    Context["UseDiscount"] = ConfigData.GeteValue(ConfigKey.UseBuyDiscount);
                     Context["title"] = "销售订单";
                     Context["colName"] = "发货";
                     Context["opColName"] = "未发货";

@@ -31,7 +31,7 @@ namespace D9.Report.Draft
         public override void InitializeContext()
         {
             IniForm();
-            this.Context["AllowQueryHisData"] = ConfigData.GeteValue<bool>(ConfigKey.历史数据查询检索模式, false);
+            this.Context["AllowQueryHisData"] = ConfigData.GeteValue<bool>(ConfigKey.AllowQueryHisData, false);
         }
 
         private void IniForm()

@@ -32,10 +32,10 @@ namespace D9.Report.Sale
         }
         private void IniForm()
         {
-            Context["Ppt1Caption"] = SysSet.ConfigData.GeteValue<string>(ConfigKey.GoodsColor, "属性一");
-            Context["Ppt2Caption"] = SysSet.ConfigData.GeteValue<string>(ConfigKey.GoodsSize, "属性二");
+            Context["Ppt1Caption"] = D9.BLL.SysSet.ConfigData.GeteValue<string>(ConfigKey.Ppt1Caption, "属性一");
+            Context["Ppt2Caption"] = D9.BLL.SysSet.ConfigData.GeteValue<string>(ConfigKey.Ppt2Caption, "属性二");
             // This is true only when the configured value equals 1.
-            Context["PropertyM"] =  SysSet.ConfigData.GeteValue<int>(ConfigKey.GoodsProperty) == 1;
+            Context["PropertyM"] =  D9.BLL.SysSet.ConfigData.GeteValue<int>(ConfigKey.PropertyM) == 1;
             // QueryFlag is the inverse of whether ClickFlag is present in the request.
             if (pageParams.ContainsKey("ClickFlag"))
             {
@@ -51,8 +51,8 @@ namespace D9.Report.Sale
             }
             Context["CostLimit"] = D9.BLL.Login.OperatorLimit.GetLimit(1131610);
             Context["Title"] = pageParams.GetValue("Title", "销售明细查询");
-            Context["UseBtypeCode"] = SysSet.ConfigData.GeteValue<bool>(ConfigKey.SysUseBtypeCode, false);
-            Context["AllowQueryHisData"] = SysSet.ConfigData.GeteValue<bool>(ConfigKey.ReportSearchHistoryData, false);
+            Context["UseBtypeCode"] = D9.BLL.SysSet.ConfigData.GeteValue<bool>(ConfigKey.UseBtypeCode, false);
+            Context["AllowQueryHisData"] = D9.BLL.SysSet.ConfigData.GeteValue<bool>(ConfigKey.AllowQueryHisData, false);
             CustomBillType();
         }
         public void CustomBillType()
@@ -123,7 +123,7 @@ namespace D9.Report.Sale
                     // the same rule.
                     if (param.GetValue("AuQtyFlag", (int)0) == 1)
                     {
-                        data = D9.BLL.Utils.ConvfactorData(task.ExecuteProcedure("UP_PD_QueryOrdSaleDetails"));
+                        data = D9.Utils.ConvfactorData(task.ExecuteProcedure("UP_PD_QueryOrdSaleDetails"));
                     }
                     else
                     {
@@ -237,7 +237,7 @@ namespace D9.Report.Sale
                 task.AddParameter("@CustomBody",param.GetValue("CustomBody", ""));
                 if (param.GetValue("AuQtyFlag", (int)0) == 1)
                     {
-                        data = D9.BLL.Utils.ConvfactorData(task.ExecuteProcedure("UP_PD_QuerySaleDetails"));
+                        data = D9.Utils.ConvfactorData(task.ExecuteProcedure("UP_PD_QuerySaleDetails"));
                     }
                     else
                     {

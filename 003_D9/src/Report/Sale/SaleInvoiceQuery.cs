@@ -25,9 +25,9 @@ namespace D9.Report.Sale
             // Half of the client height minus 110, so the master and detail grids share the space.
             // The fallback 1000 gives (1000 - 110) / 2 = 445.
             Context["ClientHeight"] = (Context.GetClientHeight(1000) - 110) / 2;
-            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.商品属性1, "属性一");
-            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.商品属性2, "属性二");
-            Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.商品属性1和2显示的位置);
+            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt1Caption, "属性一");
+            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt2Caption, "属性二");
+            Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.PropertyM);
             // The detail grid source is built here at load. Its row delegate returns an empty
             // table until a BillNo is given.
             Context["ChildGridData"] = ChildDataSource(SessionManager.ConnectionString);

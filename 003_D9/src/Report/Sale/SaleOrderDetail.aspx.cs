@@ -12,7 +12,7 @@ using Galbenia.Web.Script;
 using D9.BLL;
 using D9.BLL.Login;
 using D9.BLL.SysSet;
-using Utils = D9.BLL.Utils;
+using Utils = D9.Utils;
 using D9.Interface.Model;
 using D9.Model;
 using StructureMap;
@@ -23,8 +23,8 @@ namespace D9.Report.Sale
         public override void InitializeContext()
         {
             var isClik = pageParams.ContainsKey("ClickFlag");
-            String ppt1Cpt = ConfigData.GeteValue<String>(ConfigKey.Property1, "属性一");
-            String ppt2Cpt = ConfigData.GeteValue<String>(ConfigKey.Property2, "属性二");
+            String ppt1Cpt = ConfigData.GeteValue<String>(ConfigKey.Ppt1Caption, "属性一");
+            String ppt2Cpt = ConfigData.GeteValue<String>(ConfigKey.Ppt2Caption, "属性二");
             Context["Ppt1Caption"] = ppt1Cpt;
             Context["Ppt2Caption"] = ppt2Cpt;
 
@@ -39,7 +39,7 @@ namespace D9.Report.Sale
             //限制权限
             Context["ShowLimit"] = OperatorLimit.GetLimit((int)D9.BLL.Login.Limit.BaseLimit.SaleOrderSumDetail.SaleInsideSelect);
             // Missing configuration means false.
-            Context["UseBtypeCode"] = ConfigData.GeteValue<bool>(ConfigKey.BillOrderReport, false);
+            Context["UseBtypeCode"] = ConfigData.GeteValue<bool>(ConfigKey.UseBtypeCode, false);
         }
         protected override List<int> GetConfigModuleID()
         {

@@ -14,7 +14,7 @@ namespace D9.Report.Sale
     {
         public override void InitializeContext()
         {
-            Context["ViewLimit"] = Login.OperatorLimit.GetLimit(1320210);
+            Context["ViewLimit"] = D9.BLL.Login.OperatorLimit.GetLimit(1320210);
         }
 
         /// <summary> 初始化查询参数</summary>

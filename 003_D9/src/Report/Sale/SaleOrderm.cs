@@ -19,13 +19,13 @@ namespace D9.Report.Sale
         public override void InitializeContext()
         {
             Context["ClientHeight"] = (Context.GetClientHeight(1000) - 135) / 2;
-            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt1, "属性一");
-            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt2, "属性二");
+            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt1Caption, "属性一");
+            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt2Caption, "属性二");
             Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.PropertyM);
             Context["ViewDetailLimit"] = OperatorLimit.GetLimit(1320410);
             Context["ReductionLimit"] = OperatorLimit.GetLimit(1710910);
             Context["ChildGridData"] = ChildDataSource(SessionManager.ConnectionString);
-            Context["UseBtypeCode"] = ConfigData.GeteValue<bool>(ConfigKey.BtypeCode);
+            Context["UseBtypeCode"] = ConfigData.GeteValue<bool>(ConfigKey.UseBtypeCode);
             Context["AllowQueryHisData"] = ConfigData.GeteValue<bool>(ConfigKey.AllowQueryHisData);
             
             var formula = GetFormula(20011);
@@ -56,7 +56,7 @@ namespace D9.Report.Sale
 
         public override IPagerDataSource DataSource(string conString)
         {
-            IPagerDataSource data = new GridSpPagerSource(pageParams, re => re.GetValue("IsContinueFirst", false), (re, task) =>
+            IPagerDataSource data = new GridSpPagerSource(pageParams, (re, task) => re.GetValue("IsContinueFirst", false), (re, task) =>
             {
                 var result = ObjectFactory.GetInstance<IResultData>();
                 task.AddParameter("@PageNo", re.GetValue("PageNo", 1));

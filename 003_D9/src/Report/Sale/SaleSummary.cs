@@ -26,8 +26,8 @@ namespace D9.Report.Sale
         /// </summary>
         public override void InitializeContext()
         {
-            Context["Ppt1Caption"] = ConfigData.GeteValue<String>(ConfigKey.Property1, "属性一", null);
-            Context["Ppt2Caption"] = ConfigData.GeteValue<String>(ConfigKey.Property2, "属性二", null);
+            Context["Ppt1Caption"] = ConfigData.GeteValue<String>(ConfigKey.Ppt1Caption, "属性一", null);
+            Context["Ppt2Caption"] = ConfigData.GeteValue<String>(ConfigKey.Ppt2Caption, "属性二", null);
             Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.PropertyM, null);
 
             // Keys and defaults here must match the names read back below. A key the map lacks

@@ -334,11 +334,11 @@ namespace D9.Report.Sale
         /// </summary>
         public override void InitializeContext()
         {
-            var pro1Caption = ConfigData.GeteValue<string>(ConfigKey.商品属性1, "属性一");
-            var pro2Caption = ConfigData.GeteValue<string>(ConfigKey.商品属性2, "属性二");
+            var pro1Caption = ConfigData.GeteValue<string>(ConfigKey.Ppt1Caption, "属性一");
+            var pro2Caption = ConfigData.GeteValue<string>(ConfigKey.Ppt2Caption, "属性二");
             Context["Ppt1Caption"] = pro1Caption;
             Context["Ppt2Caption"] = pro2Caption;
-            Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.商品属性1和2显示的位置);
+            Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.PropertyM);
             Context["ShowLimit"] = OperatorLimit.GetLimit(1310010);
 
         }

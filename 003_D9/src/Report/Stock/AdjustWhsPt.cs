@@ -25,22 +25,22 @@ namespace D9.Report.Stock
 
         private void IniForm()
         {
-            Context["Ppt1Caption"] = SysSet.ConfigData.GeteValue(ConfigKey.SP_CFG_Ppt1名称, "属性一");
-            Context["Ppt2Caption"] = SysSet.ConfigData.GeteValue(ConfigKey.SP_CFG_Ppt2名称, "属性二");
-            Context["PropertyM"] = SysSet.ConfigData.GeteValue(ConfigKey.SP_CFG_是否启动属性管理, 0) == 1;
-            Context["HasWhsPt"] = SysSet.ConfigData.GeteValue(ConfigKey.SP_CFG_是否存在货位管理, 0) == 1;
+            Context["Ppt1Caption"] = D9.BLL.SysSet.ConfigData.GeteValue(ConfigKey.Ppt1Caption, "属性一");
+            Context["Ppt2Caption"] = D9.BLL.SysSet.ConfigData.GeteValue(ConfigKey.Ppt2Caption, "属性二");
+            Context["PropertyM"] = D9.BLL.SysSet.ConfigData.GeteValue(ConfigKey.PropertyM, 0) == 1;
+            Context["HasWhsPt"] = D9.BLL.SysSet.ConfigData.GeteValue(ConfigKey.HasWhsPt, 0) == 1;
 
-            if (SysSet.ConfigData.GeteValue(ConfigKey.SP_CFG_是否启动属性管理, 0) == 1 && SysSet.ConfigData.GeteValue(ConfigKey.SP_CFG_是否存在货位管理, 0) == 1)
+            if (D9.BLL.SysSet.ConfigData.GeteValue(ConfigKey.PropertyM, 0) == 1 && D9.BLL.SysSet.ConfigData.GeteValue(ConfigKey.HasWhsPt, 0) == 1)
             {
                 Context["ButtonText"] = "属性货位调整";
                 Context["CaptionText"] = "货位及属性调整";
             }
-            else if (SysSet.ConfigData.GeteValue(ConfigKey.SP_CFG_是否启动属性管理, 0) == 1 && SysSet.ConfigData.GeteValue(ConfigKey.SP_CFG_是否存在货位管理, 0) == 0)
+            else if (D9.BLL.SysSet.ConfigData.GeteValue(ConfigKey.PropertyM, 0) == 1 && D9.BLL.SysSet.ConfigData.GeteValue(ConfigKey.HasWhsPt, 0) == 0)
             {
                 Context["ButtonText"] = "属性调整";
                 Context["CaptionText"] = "属性库存调整";
             }
-            else if (SysSet.ConfigData.GeteValue(ConfigKey.SP_CFG_是否启动属性管理, 0) == 0 && SysSet.ConfigData.GeteValue(ConfigKey.SP_CFG_是否存在货位管理, 0) == 1)
+            else if (D9.BLL.SysSet.ConfigData.GeteValue(ConfigKey.PropertyM, 0) == 0 && D9.BLL.SysSet.ConfigData.GeteValue(ConfigKey.HasWhsPt, 0) == 1)
             {
                 Context["ButtonText"] = "货位调整";
                 Context["CaptionText"] = "货位库存调整";

@@ -61,18 +61,18 @@ namespace D9.Report.Stock
             Context["GridDataSource"] =  awpb.GetGridData(Convert.ToInt32(pageParams["WhsID"].ToString()),
                                                    Convert.ToInt32(pageParams["GoodsID"].ToString()));
             // Both property flags come from the same switch and are narrowed per item below.
-            Context["HasPpt1Limit"] = ConfigData.GeteValue<int>(ConfigKey.PropertyLimit, 0) == 1;
-            Context["HasPpt2Limit"] = ConfigData.GeteValue<int>(ConfigKey.PropertyLimit, 0) == 1;
-            Context["HasWhsPt"] = ConfigData.GeteValue<int>(ConfigKey.IsUseWhsWithPpt, 0) == 1;
-            if (ConfigData.GeteValue<int>(ConfigKey.PropertyLimit, 0) == 1 && ConfigData.GeteValue<int>(ConfigKey.IsUseWhsWithPpt, 0) == 1)
+            Context["HasPpt1Limit"] = ConfigData.GeteValue<int>(ConfigKey.PropertyM, 0) == 1;
+            Context["HasPpt2Limit"] = ConfigData.GeteValue<int>(ConfigKey.PropertyM, 0) == 1;
+            Context["HasWhsPt"] = ConfigData.GeteValue<int>(ConfigKey.HasWhsPt, 0) == 1;
+            if (ConfigData.GeteValue<int>(ConfigKey.PropertyM, 0) == 1 && ConfigData.GeteValue<int>(ConfigKey.HasWhsPt, 0) == 1)
             {
                 Context["CaptionText"] = "属性货位调整";
             }
-            else if (ConfigData.GeteValue<int>(ConfigKey.PropertyLimit, 0) == 1 && ConfigData.GeteValue<int>(ConfigKey.IsUseWhsWithPpt, 0) == 0)
+            else if (ConfigData.GeteValue<int>(ConfigKey.PropertyM, 0) == 1 && ConfigData.GeteValue<int>(ConfigKey.HasWhsPt, 0) == 0)
             {
                 Context["CaptionText"] = "属性调整";
             }
-            else if (ConfigData.GeteValue<int>(ConfigKey.PropertyLimit, 0) == 0 && ConfigData.GeteValue<int>(ConfigKey.IsUseWhsWithPpt, 0) == 1)
+            else if (ConfigData.GeteValue<int>(ConfigKey.PropertyM, 0) == 0 && ConfigData.GeteValue<int>(ConfigKey.HasWhsPt, 0) == 1)
             {
                 Context["CaptionText"] = "货位调整";
             }

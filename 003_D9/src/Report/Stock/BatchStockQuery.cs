@@ -17,10 +17,10 @@ namespace D9.Report.Stock
     {
         public override void InitializeContext()
         {
-            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.InventoryAttributeCaption1, "属性一");
-            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.InventoryAttributeCaption2, "属性二");
-            this.Context["PropertyM"] = ConfigData.GeteValue<int>(ConfigKey.InventoryAttributeMutli, 0);
-            this.Context["HasWhsPt"] = ConfigData.GeteValue<int>(ConfigKey.WarehousePassageActive, 0);
+            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt1Caption, "属性一");
+            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt2Caption, "属性二");
+            this.Context["PropertyM"] = ConfigData.GeteValue<int>(ConfigKey.PropertyM, 0);
+            this.Context["HasWhsPt"] = ConfigData.GeteValue<int>(ConfigKey.HasWhsPt, 0);
             // When ClickFlag is present the query panel is hidden, columns widen to 120 and the
             // grid gets the full DefaultWidth. Otherwise 240 is taken off, so a DefaultWidth of
             // 1000 gives a GridWidth of 760.
@@ -42,7 +42,7 @@ namespace D9.Report.Stock
         {
             // A single GetLimit call covers all five IDs. An ID added here only reaches the page
             // if a matching Context line is added below.
-            var limitData = OperatorLimit.GetLimit(OperatorLimit.LimitKey.DataToLimitID, new[] { 1131010, 1131110, 1131210, 1131310, 1131410 });
+            var limitData = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID, new[] { 1131010, 1131110, 1131210, 1131310, 1131410 });
             Context["V1131010"] = GetAllowLimit(limitData, 1131010);
             Context["V1131110"] = GetAllowLimit(limitData, 1131110);
             Context["V1131210"] = GetAllowLimit(limitData, 1131210);

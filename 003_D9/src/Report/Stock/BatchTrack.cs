@@ -20,11 +20,11 @@ namespace D9.Report.Stock
     {
         public override void InitializeContext()
         {
-            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.InventoryAttributeCaption1, "属性一");
-            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.InventoryAttributeCaption2, "属性二");
+            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt1Caption, "属性一");
+            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt2Caption, "属性二");
             // Unlike BatchStockQuery, these reads pass no fallback value.
-            Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.InventoryAttributeMutli);
-            Context["HasWhsPt"] = ConfigData.GeteValue(ConfigKey.WarehousePassageActive);
+            Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.PropertyM);
+            Context["HasWhsPt"] = ConfigData.GeteValue(ConfigKey.HasWhsPt);
             // With no ClickFlag, 256 is taken off the width, so a DefaultWidth of 1000 gives a
             // GridWidth of 744.
             bool queryFlag = !pageParams.ContainsKey("ClickFlag");

@@ -50,8 +50,8 @@ namespace D9.Report.Stock
             }
             Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.PropertyOneName, "属性一");
             Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.PropertyTwoName, "属性二");
-            Context["PropertyM"] = ConfigData.GeteValue<int>(ConfigKey.PropertyLimit, 0) == 1 ? true : false;
-            Context["UseSerial"] = (ConfigData.GeteValue<int>(ConfigKey.SerialNumberEnabled, 0) == 1) ? true : false;
+            Context["PropertyM"] = ConfigData.GeteValue<int>(ConfigKey.PropertyM, 0) == 1 ? true : false;
+            Context["UseSerial"] = (ConfigData.GeteValue<int>(ConfigKey.SerialNoMgt, 0) == 1) ? true : false;
 
             Context["UserID"] = D9.BLL.SessionManager.GetLoginUser().UserId;
 

@@ -11,7 +11,6 @@ using D9.BLL;
 using D9.BLL.Report;
 using D9.BLL.SysSet;
 using D9.Model;
-using BD = D9.BLL.BD;
 
 namespace D9.Report.Stock
 {
@@ -215,8 +214,8 @@ namespace D9.Report.Stock
         /// </summary>
         private void GetConfig()
         {
-            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.Property1, "属性一");
-            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.Property2, "属性二");
+            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt1Caption, "属性一");
+            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt2Caption, "属性二");
             Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.PropertyM);
             Context["MaxRowCount"] = 500;
         }

@@ -19,10 +19,10 @@ namespace D9.Report.Stock
     {
         public override void InitializeContext()
         {
-            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt1, "属性一");
-            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt2, "属性二");
-            Context["PropertyM"] = ConfigData.GeteValue<int>(ConfigKey.perfectMode, 0);
-            Context["HasWhsPt"] = ConfigData.GeteValue<int>(ConfigKey.perfectModel, 0);
+            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt1Caption, "属性一");
+            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt2Caption, "属性二");
+            Context["PropertyM"] = ConfigData.GeteValue<int>(ConfigKey.PropertyM, 0);
+            Context["HasWhsPt"] = ConfigData.GeteValue<int>(ConfigKey.HasWhsPt, 0);
             Context["IsShowQuery"] = !pageParams.ContainsKey("ClickFlag");
             Context["DefaultColWidth"] = !pageParams.ContainsKey("ClickFlag") ? 80 : 110;
 
@@ -32,10 +32,10 @@ namespace D9.Report.Stock
 
 		public override Galbenia.Web.Script.IPagerDataSource DataSource(string conString)
 		{
-            return new GridSpPagerSource(pageParams, new ContinueFirstCheck((HashObject param, DbHelper task) =>
+            return new GridSpPagerSource(pageParams, new ContinueFirstCheck((IHashObject param, DbHelper task) =>
             {
                 return param.ContainsKey("ClickFlag");
-            }), (HashObject param, DbHelper task) =>
+            }), (IHashObject param, DbHelper task) =>
             {
                 IResultData result = ObjectFactory.GetInstance<IResultData>();
 

@@ -19,9 +19,9 @@ namespace D9.Report.Stock
         public override void InitializeContext()
         {
             Context["ClientHeight"] = (Context.GetClientHeight(1000) - 135) / 2;
-            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt1, "属性一");
-            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt2, "属性二");
-            Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.perfectMode);
+            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt1Caption, "属性一");
+            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt2Caption, "属性二");
+            Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.PropertyM);
             Context["ChildGridData"] = ChildDataSource(SessionManager.ConnectionString);
             Context["AllowQueryHisData"] = ConfigData.GeteValue<bool>(ConfigKey.AllowQueryHisData, false);
         }
@@ -118,7 +118,7 @@ namespace D9.Report.Stock
         [WebMethod]
         public int CheckIn(IHashObject data)
         {
-            if (ConfigData.GeteValue<int>(ConfigKey.OneTrip, 0) == 0)
+            if (ConfigData.GeteValue<int>(ConfigKey.AllotInspect, 0) == 0)
             {
                 return 3;
             }

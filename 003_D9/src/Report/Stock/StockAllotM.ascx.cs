@@ -23,8 +23,8 @@ namespace D9.Report.Stock
         public override void InitializeContext()
         {
             Context["ClientHeight"] = (Context.GetClientHeight(1000) - 135) / 2;
-            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.Property1, "属性一", null);
-            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.Property2, "属性二", null);
+            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt1Caption, "属性一", null);
+            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt2Caption, "属性二", null);
             Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.PropertyM, null);
 
             Context["ViewDetailLimit"] = OperatorLimit.GetLimit(1420310);//窗口浏览:查看明细

@@ -176,7 +176,7 @@ namespace D9.Report.Stock
                 try
                 {
                     obj["CreatorID"] = SessionManager.UserID;
-                    obj["AutoRemark"] = ConfigData.GeteValue(ConfigKey.StockCheckRemark);
+                    obj["AutoRemark"] = ConfigData.GeteValue(ConfigKey.AutoRemark);
                     string logMsg = string.Empty;
                     foreach (var bill in dal.GetBill(task, obj))
                     {

@@ -24,9 +24,9 @@ namespace D9.Report.Stock
     {
         public override void InitializeContext()
         {
-            Context["HasWhsPt"] = ConfigData.GeteValue(ConfigKey.Setuped_WhsPt, null);
-            Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.Setuped_Property, null);
-            Context["SerialNoMgt"] = ConfigData.GeteValue(ConfigKey.Setuped_SerialNoMgt, null);
+            Context["HasWhsPt"] = ConfigData.GeteValue(ConfigKey.HasWhsPt, null);
+            Context["PropertyM"] = ConfigData.GeteValue(ConfigKey.PropertyM, null);
+            Context["SerialNoMgt"] = ConfigData.GeteValue(ConfigKey.SerialNoMgt, null);
 
             Context["IsBatchLimit"] = OperatorLimit.GetLimit(1421410);
 
@@ -198,7 +198,7 @@ namespace D9.Report.Stock
                     1131610, //成本价权限
                     1421210//是否启用串号跟踪
                 };
-                IHashObject limit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.Function, lims);
+                IHashObject limit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID, lims);
                 Context["WhsPtD"] = Convert.ToBoolean(limit["1420510"]);
                 Context["StockD"] = Convert.ToBoolean(limit["1420110"]);
                 Context["CostPrice"] = Convert.ToBoolean(limit["1131610"]);
@@ -251,7 +251,7 @@ namespace D9.Report.Stock
         /// </summary>
         private void IniPriceColumn()
         {
-            IHashObject limit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.Function, new int[] { 1131010, 1131110, 1131210, 1131310, 1131410 });
+            IHashObject limit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID, new int[] { 1131010, 1131110, 1131210, 1131310, 1131410 });
 
             Context["V1131010"] = GetAllowLimit(limit, 1131010);
             Context["V1131110"] = GetAllowLimit(limit, 1131110);

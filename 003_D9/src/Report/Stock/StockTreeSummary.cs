@@ -178,7 +178,7 @@ namespace D9.Report.Stock
                 // Four IDs are fetched, but only 1131610 decides CostPrice. The result is read by
                 // the ID's string form.
                 int[] limits = new int[] { 1420510, 1420110, 1131610, 1421210 };
-                var limitData = OperatorLimit.GetLimit(OperatorLimit.LimitKey.DataToLimitID, limits);
+                var limitData = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID, limits);
                 Context["CostPrice"] = Convert.ToBoolean(limitData[1131610.ToString()]);
             }
             // The flag is written both to Context and into the Limits hash, and the hash is stored

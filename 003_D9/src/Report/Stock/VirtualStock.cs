@@ -17,9 +17,9 @@ namespace D9.Report.Stock
         public override void InitializeContext()
         {
             //是否显示分区
-            Context["HasWhsPt"] = ConfigData.GeteValue(D9.Model.ConfigKey.IsOpenWhsPt);
+            Context["HasWhsPt"] = ConfigData.GeteValue(D9.Model.ConfigKey.HasWhsPt);
             //键盘序列值
-            Context["PropertyM"] = ConfigData.GeteValue(D9.Model.ConfigKey.KeyBoardSeq);
+            Context["PropertyM"] = ConfigData.GeteValue(D9.Model.ConfigKey.PropertyM);
             //辅助属性1名称
             Context["Ppt1Caption"] = ConfigData.GeteValue(D9.Model.ConfigKey.Ppt1Caption, "属性一");
             //辅助属性2名称

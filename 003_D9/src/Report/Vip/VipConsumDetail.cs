@@ -208,9 +208,9 @@ namespace D9.Report.Vip
 
         private void IniForm()
         {  
-            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.S1__SALEBILLMSG, "属性一");
-            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.S2__SALEBILLMSG, "属性二");
-            Context["PropertyM"] = ConfigData.GeteValue<int>(ConfigKey.S103__ISUSEMENUSHOW, 0) == 1;
+            Context["Ppt1Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt1Caption, "属性一");
+            Context["Ppt2Caption"] = ConfigData.GeteValue<string>(ConfigKey.Ppt2Caption, "属性二");
+            Context["PropertyM"] = ConfigData.GeteValue<int>(ConfigKey.PropertyM, 0) == 1;
 
             // 是否有成本明细查看权限
             Context["CostLimit"] = OperatorLimit.GetLimit(1131610);

@@ -22,8 +22,8 @@ namespace D9.Report.Vip
         public override void InitializeContext()
         {
             //属性字段
-            Context["Ppt1Caption"] = D9.BLL.SysSet.ConfigData.GeteValue<string>(D9.Model.ConfigKey.PPT1, "属性一");
-            Context["Ppt2Caption"] = D9.BLL.SysSet.ConfigData.GeteValue<string>(D9.Model.ConfigKey.PPT2, "属性二");
+            Context["Ppt1Caption"] = D9.BLL.SysSet.ConfigData.GeteValue<string>(D9.Model.ConfigKey.Ppt1Caption, "属性一");
+            Context["Ppt2Caption"] = D9.BLL.SysSet.ConfigData.GeteValue<string>(D9.Model.ConfigKey.Ppt2Caption, "属性二");
             Context["PropertyM"] = D9.BLL.SysSet.ConfigData.GeteValue(D9.Model.ConfigKey.PropertyM);
             IHashObject Limit = GetCustom();
             //是否显示自定义字段
