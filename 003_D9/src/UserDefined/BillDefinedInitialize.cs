@@ -85,6 +85,18 @@ namespace D9.UserDefined
             return all;
         }
         /// <summary>
+        /// 获取一种单据的用户自定义字段
+        /// </summary>
+        /// <param name="billType">单据类型</param>
+        /// <returns></returns>
+        public List<UserDefinedModel> GetUserDefine(int billType)
+        {
+            using (IDbConnection conn = new SqlConnection(SessionManager.ConnectionString))
+            {
+                return conn.Query<UserDefinedModel>("SELECT BillType,DefinedType,DataType,DefinedName,DefinedID,DefinedDataField,DisplayName,IsShow,IsRequired,REPLACE(dropdownitems,char(10),'※') DropDownItems FROM SS_BillDefinedSet WHERE BillType = @billType", new { billType }).ToList();
+            }
+        }
+        /// <summary>
         /// 获取所有公式扩展
         /// </summary>
         /// <param name="modellist">modellist中包含billType和definedID 如果是200111 直接生成转换模板124
