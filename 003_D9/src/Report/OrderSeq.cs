@@ -1,11 +1,10 @@
 namespace D9.Report
 {
     /// <summary>
-    /// 报表排序方向（@OrderSeq 参数）：1 升序，其他为降序
+    /// 报表排序方向（@OrderSeq 参数）：1 升序，其他值为降序
     /// </summary>
     public enum OrderSeq
     {
-        Asc = 1,
-        Desc = 2
+        Asc = 1
     }
 }

@@ -29,14 +29,14 @@ namespace D9.Report.Accounts
         {
             int tempBeginBillType = 101;
             int tempEndBillType = 102;
-            string beginBillTypeDesc = EnumDescription.GetFieldCaption(BillType.SellBill);
-            string endBillTypeDesc = EnumDescription.GetFieldCaption(BillType.SellCheckBill);
+            string beginBillTypeDesc = EnumDescription.GetFieldCaption(BillType.BuyBill);
+            string endBillTypeDesc = EnumDescription.GetFieldCaption(BillType.BuyBackBill);
             if (System.Convert.ToInt32(pageParams["BillType"]) == 508)//为开票提醒=》明细页面进入页面
             {
                 tempBeginBillType = 201;
                 tempEndBillType = 202;
-                beginBillTypeDesc = EnumDescription.GetFieldCaption(BillType.PchBill);
-                endBillTypeDesc = EnumDescription.GetFieldCaption(BillType.PchCheckBill);
+                beginBillTypeDesc = EnumDescription.GetFieldCaption(BillType.SaleBill);
+                endBillTypeDesc = EnumDescription.GetFieldCaption(BillType.SaleBackBill);
             }
             utils.ReportFilterDataBind().CopyTo(pageParams);
             Context["Info"] = pageParams;
@@ -213,8 +213,8 @@ namespace D9.Report.Accounts
                 string billTable = string.Empty;
                 string billDetail = string.Empty;
                 string bakTableAddition = "_His";
-                bool isBeginBill = (billType == (int)BillType.SellBill) || (billType == (int)BillType.SellCheckBill);
-                int modifiedBillType = isBeginBill ? (int)BillType.GZSellInvoBill : (int)BillType.GZPchInvoBill;
+                bool isBeginBill = (billType == (int)BillType.BuyBill) || (billType == (int)BillType.BuyBackBill);
+                int modifiedBillType = isBeginBill ? (int)BillType.PchInvoiceBill : (int)BillType.SellInvoiceBill;
                 task.AddParameter("@BillType", modifiedBillType);
                 DataRow row = task.ExecuteFirstRowSQL("SELECT BillTable, BillDetail FROM PD_BillType WHERE BillTypeID = @Billtype");
                 if (row != null)
@@ -264,7 +264,7 @@ namespace D9.Report.Accounts
                     if (Math.Abs(tmpTaxTotal) > Math.Abs(tmpInvoiceTotal))
                     {
                         int tempBillType = Convert.ToInt32(dr["BillType"]);
-                        if (tempBillType == (int)BillType.SellCheckBill || tempBillType == (int)BillType.PchCheckBill)
+                        if (tempBillType == (int)BillType.BuyBackBill || tempBillType == (int)BillType.SaleBackBill)
                         {
                             tmpQty = -tmpQty;
                             tmpTaxTotal = -tmpTaxTotal;

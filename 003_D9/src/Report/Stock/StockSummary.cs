@@ -31,7 +31,7 @@ namespace D9.Report.Stock
             Context["IsBatchLimit"] = OperatorLimit.GetLimit(1421410);
 
 
-            Context["dataTableTree"] = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.SQL_BD_GoodScort).QueryData<object>("P").CustomData; //类别
+            Context["dataTableTree"] = BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage).QueryData<object>("P").CustomData; //类别
 
             IniPriceColumn();
 
@@ -228,7 +228,7 @@ namespace D9.Report.Stock
             re["SumParam2"] = (int)SumParam.Single;
             re["SumLevel2"] = (int)SumLevel.GoodsNo;
             re["Order2"] = "GoodsNo";
-            re["OrderSeq2"] = (int)OrderType.Ascending;
+            re["OrderSeq2"] = (int)OrderSeq.Asc;
 
             re["StockStt"] = (int)StockStt.All;
 
