@@ -611,9 +611,9 @@ namespace Galbenia.Web.Script
         /// <summary>
         /// 执行存储过程，返回第一个结果表（没有结果集时为空表）。
         /// </summary>
-        public DataTable ExecuteProcedure(string procedureName)
+        public DataTable ExecuteProcedure(string pname)
         {
-            DataTable[] tables = ExecuteProcedureEx(procedureName);
+            DataTable[] tables = ExecuteProcedureEx(pname);
             return tables.Length > 0 ? tables[0] : new DataTable();
         }
 
