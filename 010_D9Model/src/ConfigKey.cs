@@ -492,6 +492,14 @@ namespace D9.Model
         [EnumDescription("SS_SysCfg", "成本查档", 533)]
         IsCostBase = 533,
         [EnumDescription("SS_SysCfg", "启用串号", 534)]
-        IsOpenIMEI = 534
+        IsOpenIMEI = 534,
+        [EnumDescription("SS_SysCfg", "主页显示注册名称", 800)]
+        PANY_SHOW_REGISTERNAME = 800,
+        [EnumDescription("SS_SysCfg", "主页显示到期日期", 801)]
+        PANY_SHOW_EXPIRINGDATE = 801,
+        [EnumDescription("SS_SysCfg", "主页显示当前账套名称", 802)]
+        PANY_SHOW_CURRZTNAME = 802,
+        [EnumDescription("SS_SysCfg", "主页显示云到期日期", 803)]
+        PANY_SHOW_CLOUDDATE = 803
     }
 }

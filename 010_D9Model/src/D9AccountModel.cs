@@ -155,6 +155,10 @@ namespace D9.Model
         /// 云服务到期日期
         /// </summary>
         public string CloudExpiringDate { get; set; }
+        /// <summary>
+        /// 云服务加密锁号：非空时云到期日取自该加密锁的服务到期日
+        /// </summary>
+        public string CloudDogNumber { get; set; }
 
         /// <summary>
         /// Kept as a string like ExpiringDate and CloudExpiringDate, while RegDate is a DateTime;

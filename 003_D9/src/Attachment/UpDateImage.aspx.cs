@@ -39,7 +39,7 @@ namespace D9.Attachment
             // A missing GraphID converts to 0. A non-numeric GraphID throws.
             int id = Convert.ToInt32(Request.QueryString["GraphID"]);
             ProductInfo productInfo = new ProductInfo();
-            HashObject graphItem = productInfo.GetGraph(id);
+            IHashObject graphItem = productInfo.GetGraph(id);
             byte[] array = graphItem.GetValue<byte[]>("Graph");
 
             Response.ContentType = "image/jpeg,gif";

@@ -326,7 +326,7 @@ namespace D9.Base
         private List<PtypeEntity> ConvertPtypeEntity(int pptGroupID)
         {
             DataTable dt = new AttributeGroupBLL().getGoodsDetail(pptGroupID);
-            int priceType = OSConfigData.GeteValue<int>(OSConfigKey.xcode_type, 0, null);
+            int priceType = OSConfigData.GeteValue<int>(OSConfigKey.MerchantCodeRule, 0, null);
             List<PtypeEntity> list = new List<PtypeEntity>();//商品列表
             foreach (DataRow row in dt.Rows)
             {
@@ -388,7 +388,7 @@ namespace D9.Base
                     IHashObject attirHobj = new HashObject();
                     attirHobj["outerid"] = row["OuterId"].ToString();
                     attirHobj["isdelete"] = 1;
-                    IHashObjectList attirResult = new PtypeUpLoadList().GetAttribute(attirHobj, -1);
+                    var attirResult = new PtypeUpLoadList().GetAttribute(attirHobj, -1);
                     foreach (IHashObject item in attirResult)
                     {
                         PtypeProps attribute = new PtypeProps();
@@ -409,7 +409,7 @@ namespace D9.Base
         private List<PtypeEntity> ConvertPtypeNewEntity(int pptGroupID, IList colorData, IList sizeData)
         {
             DataTable dt = new AttributeGroupBLL().getGoodsDetail(pptGroupID);
-            int priceType = OSConfigData.GeteValue<int>(OSConfigKey.xcode_type, 0, null);
+            int priceType = OSConfigData.GeteValue<int>(OSConfigKey.MerchantCodeRule, 0, null);
             List<PtypeEntity> list = new List<PtypeEntity>();//商品列表
             foreach (DataRow row in dt.Rows)
             {

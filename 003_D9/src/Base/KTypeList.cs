@@ -48,7 +48,7 @@ namespace D9.Base
             StringHelper.ConvertFields(data, model);
             // When no platform company is bound, the delete is local only and no platform call is
             // made.
-            if (OSMgt.EShopZT.DBName != BLL.SessionManager.DBName || !OSMgt.EShopZT.IsBindCompany())
+            if (BLL.OSMgt.EShopZT.DBName != BLL.SessionManager.DBName || !BLL.OSMgt.EShopZT.IsBindCompany())
             {
                 return ktype.Delete(model);
 
@@ -136,7 +136,7 @@ namespace D9.Base
         {
             // A category that already holds warehouses cannot get subcategories. The exception
             // text is what the client sees; otherwise the result is always false.
-            if (TreeNodeManage.CheckSon(typeID, baseType))
+            if (BLL.BaseInfo.TreeNodeManage.CheckSon(typeID, baseType))
                 throw new Exception("该分类下已经存在仓库基本信息，不能添加子类");
             else
                 return false;
@@ -231,7 +231,7 @@ namespace D9.Base
         {
             // Only pushes the stop state to the platform and changes nothing locally. It does
             // nothing unless a company is bound.
-            if (OSMgt.EShopZT.DBName != BLL.SessionManager.DBName || !OSMgt.EShopZT.IsBindCompany())
+            if (BLL.OSMgt.EShopZT.DBName != BLL.SessionManager.DBName || !BLL.OSMgt.EShopZT.IsBindCompany())
             {
                 return;
 
@@ -275,7 +275,7 @@ namespace D9.Base
         public void UpdateImportEly()
         {
             // This checks only the database name, not IsBindCompany.
-            if (OSMgt.EShopZT.DBName != BLL.SessionManager.DBName)
+            if (BLL.OSMgt.EShopZT.DBName != BLL.SessionManager.DBName)
             {
                 return;
 

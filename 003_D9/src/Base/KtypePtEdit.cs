@@ -79,7 +79,7 @@ namespace D9.Base
                     Parm["WhsID"] = item["WhsID"].ToString();
                 }
 
-                if (OSMgt.EShopZT.DBName == BLL.SessionManager.DBName && OSMgt.EShopZT.IsBindCompany())
+                if (BLL.OSMgt.EShopZT.DBName == BLL.SessionManager.DBName && BLL.OSMgt.EShopZT.IsBindCompany())
                 {
                     // Uploads all positions of the matching warehouse, not just the named one.
                     KtypePtUpLoad(Parm["WhsID"].ToString(), cMode);

@@ -451,7 +451,7 @@ namespace D9.Base
             ProductInfo productHander = new ProductInfo();
             // GoodsPushMode 0 means no goods code rule is chosen, so the product is not pushed
             // (see the message added below). Mode 2 also sends the auxiliary units and SKUs.
-            int upLoadFlag = OSConfigData.GeteValue<int>(OSConfigKey.GoodsPushMode);
+            int upLoadFlag = OSConfigData.GeteValue<int>(OSConfigKey.MerchantCodeRule);
             bool isOS = obj.GetValue<bool>("IsOS");
             bool hasOSLimit = EShopZT.DBName == SessionManager.DBName && EShopZT.IsBindCompany();
             if (model.Type == "New" || model.Type == "Copy")
@@ -754,7 +754,7 @@ namespace D9.Base
             List<PtypeEntity> ptypeEntityList = new List<PtypeEntity>();
             PtypeEntity ptypeEntity = new PtypeEntity();
 
-            int upLoadFlag = OSConfigData.GeteValue<int>(OSConfigKey.GoodsPushMode);
+            int upLoadFlag = OSConfigData.GeteValue<int>(OSConfigKey.MerchantCodeRule);
             ptypeEntity.FullName = obj["fullname"].ToString();
             ptypeEntity.Name = obj["name"].ToString();
             // An isstop of -1 means the value is taken from obj, defaulting to 0.

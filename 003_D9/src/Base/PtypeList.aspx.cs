@@ -121,7 +121,7 @@ namespace D9.Base
         {
             // A category that already holds products cannot get child classes. The exception
             // message goes back to the client.
-            if (TreeNodeManage.CheckSon(typeID, baseType))
+            if (BLL.BaseInfo.TreeNodeManage.CheckSon(typeID, baseType))
             {
                 throw new Exception("该分类下已经存在商品基本信息，不能添加子类");
             }

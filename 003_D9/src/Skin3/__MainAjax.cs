@@ -67,7 +67,7 @@ namespace D9.Skin3
             string encryptd9valuestr = "{UserID:" + SessionManager.UserID.ToString() + ",DbName:" + SessionManager.DBName.ToString() + "}";
             Context["d9phoneValue"] = AppUtils.posOmEncrypt(encryptd9valuestr, "YOUR-ENCRYPTION-KEY");
 
-            LoginUserModel loginuser = SessionManager.GetLoginUser();
+            LoginUser loginuser = SessionManager.GetLoginUser();
             
             Context["IsShowTel"] = Context.Browser.IsPC;
             var startpage = MyManagerPage.getStartPage();
@@ -118,9 +118,9 @@ namespace D9.Skin3
             var registerInfo = aboutsoft.getregistresult(SessionManager.ZTName, SessionManager.DBName, LoadDataAccess.GetConnection("d9master"));
             Context["RegisterName"] = registerInfo == null ? "" : registerInfo.RegisterName;
             // A missing expiry date is shown as 2999-12-31, so the display reads as no expiry.
-            Context["ExpiringDate"] = registerInfo == null || string.IsNullOrEmpty(registerInfo.ExpiringDate) ? "2999-12-31" : DateTime.Parse(registerInfo.ExpiringDate).Format("yyyy-MM-dd");
+            Context["ExpiringDate"] = registerInfo == null || string.IsNullOrEmpty(registerInfo.ExpiringDate) ? "2999-12-31" : DateTime.Parse(registerInfo.ExpiringDate).ToString("yyyy-MM-dd");
             // Unlike ExpiringDate, a missing cloud expiry date is left blank.
-            Context["CloudExpiringDate"] = registerInfo == null || string.IsNullOrEmpty(registerInfo.CloudExpiringDate) ? "" : DateTime.Parse(registerInfo.CloudExpiringDate).Format("yyyy-MM-dd");
+            Context["CloudExpiringDate"] = registerInfo == null || string.IsNullOrEmpty(registerInfo.CloudExpiringDate) ? "" : DateTime.Parse(registerInfo.CloudExpiringDate).ToString("yyyy-MM-dd");
             var info = SessionManager.GetSession<AcProductInfoModel>("AcProductInfo");
             // The current time is added to the logo URL so each page load asks for a new URL and
             // does not reuse a cached image.
@@ -150,7 +150,7 @@ namespace D9.Skin3
 				return true;
 			}
 			// Access is granted when any returned limit key has "10" from character 5 onward.
-			return OperatorLimit.GetLimit(OperatorLimit.LimitKey.Menu, new[] { menuID }).Keys.ToArray<string>().Any((item) => item.Substring(5) == "10");
+			return OperatorLimit.GetLimit(OperatorLimit.LimitKey.MenuID, new[] { menuID }).Keys.ToArray<string>().Any((item) => item.Substring(5) == "10");
 		}
 
 		private void AgentSet()
@@ -311,7 +311,7 @@ namespace D9.Skin3
 
             string sessionID = Session.SessionID;
             IHashObject users = (IHashObject)HttpContext.Current.Application["Users"] ?? new HashObject();
-            var serializer = new JavaScriptSerializer();
+            var serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
             
             // Only a session that is already listed gets its timestamp refreshed. This call never
             // adds a session that is missing from the table.

@@ -47,7 +47,7 @@ namespace D9.SysSet
             item1["packdate"] = bll.getPackDate(conString);
             item1["comName"] = acc.FullName;
             // A null RegDate shows as empty. Any other value must parse as a date or this throws.
-            item1["regtime"] = acc.RegDate == null ? "" : DateTime.Parse(acc.RegDate).ToString("yyyy-MM-dd");
+            item1["regtime"] = acc.RegDate == null ? "" : acc.RegDate.ToString("yyyy-MM-dd");
             item1["endtime"] = acc.ExpiringDate;
             // An empty user number is displayed as 1.
             item1["usercount"] = string.IsNullOrEmpty(acc.UserNumber) ? "1" : acc.UserNumber;

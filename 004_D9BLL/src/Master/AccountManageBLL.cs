@@ -134,6 +134,15 @@ namespace D9.BLL.Master
         }
 
         /// <summary>
+        /// 修改云到期日
+        /// </summary>
+        /// <param name="isMultiServer">配置 IsMultiServer（账套列表在主库，不因服务器而不同）</param>
+        public IResultData doModifyCloudExDate(D9.Model.D9AccountModel model, int isMultiServer)
+        {
+            return doModifyCloudExDate(model);
+        }
+
+        /// <summary>
         /// 修改到期提醒天数
         /// </summary>
         /// <param name="isMultiServer">配置 IsMultiServer（账套列表在主库，不因服务器而不同）</param>

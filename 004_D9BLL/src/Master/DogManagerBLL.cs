@@ -14,6 +14,9 @@ using System.Data.SqlClient;
 using System.Data;
 using System.Configuration;
 using Galbenia.Configuration;
+using D9.Common;
+using D9.DAL.Login;
+using D9.Model.D9Master;
 
 namespace D9.BLL.Master
 {
@@ -160,6 +163,55 @@ namespace D9.BLL.Master
             }
 
             return strUuid;
+        }
+
+        /// <summary>
+        /// 获取服务器的uuid：serverID 为0（本服务器）时为本机的uuid，否则为服务器列表（ServerInfo）中
+        /// 该服务器地址所在机器的uuid
+        /// </summary>
+        /// <param name="serverID">服务器ID（ServerInfo.ID）</param>
+        public string GetHardWareInfoHash(int serverID)
+        {
+            if (serverID <= 0)
+            {
+                return GetHardWareInfoHash();
+            }
+            ServerInfoModel server;
+            using (Galbenia.Task.Task task = new Galbenia.Task.Task(LoadDataAccess.D9MasterConnectionString))
+            {
+                server = new LoginDAL(task).GetServerInfo(serverID);
+            }
+            if (server == null)
+            {
+                throw new CustomAbortException("服务器" + serverID + "不存在");
+            }
+            string path = server.ServerPath;
+            if (!path.ToLower().Contains("http://") && !path.ToLower().Contains("https://"))
+            {
+                path = "http://" + path;
+            }
+            ManagementScope scope = new ManagementScope(@"\\" + new Uri(path).Host + @"\root\cimv2");
+            string strUuid = string.Empty;
+            ManagementClass recmc = new ManagementClass(scope, new ManagementPath("Win32_ComputerSystemProduct"), null);
+            foreach (ManagementObject moelement in recmc.GetInstances())
+            {
+                strUuid = moelement["uuid"].ToString();
+            }
+            return strUuid;
+        }
+
+        /// <summary>
+        /// 向加密锁服务器查询加密锁（DogNumber、RegistionCode、RegisterName，绑定服务器 ServerID）的信息，
+        /// 返回服务器的回答（DogErrorCode 为0时有 enddate、desd9enddate、dognumber、saasserverexpireddate 等）
+        /// </summary>
+        public Dictionary<string, object> getValidDseriesDogData(IHashObject data)
+        {
+            Dictionary<string, object> param = new Dictionary<string, object>();
+            param.Add("dogNumber", data.GetValue<string>("DogNumber", "").Trim());
+            param.Add("registerCode", data.GetValue<string>("RegistionCode", "").Trim());
+            param.Add("registerName", data.GetValue<string>("RegisterName", ""));
+            param.Add("uuid", GetHardWareInfoHash(data.GetValue<int>("ServerID", 0)));
+            return (Dictionary<string, object>)GarveVio.GarveVio.getVerificaDogInfo(param, wsd);
         }
 
 

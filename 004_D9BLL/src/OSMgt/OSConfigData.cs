@@ -175,6 +175,14 @@ namespace D9.BLL.OSMgt
         }
         
         /// <summary>
+        /// 取网店参数，没有时为 T 的默认值
+        /// </summary>
+        public static T GeteValue<T>(D9.Model.OSMgt.OSConfigKey key)
+        {
+            return GeteValue<T>(key, default(T), null);
+        }
+
+        /// <summary>
         /// オーダー設定のデータを取得します。指定DB
         /// </summary>
         /// <returns></returns>

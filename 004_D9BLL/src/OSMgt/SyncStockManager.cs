@@ -62,14 +62,14 @@ namespace D9.BLL.OSMgt
 
         public static bool IsStockRelatedBill(BillType billType)
         {
-            return billType == BillType.采购入库单 ||
-                   billType == BillType.采购退货单 ||
-                   billType == BillType.销售出库单 ||
-                   billType == BillType.销售退货单 ||
-                   billType == BillType.调拨单 ||
-                   billType == BillType.盘点单 ||
-                   billType == BillType.组装单 ||
-                   billType == BillType.拆卸单 ||
+            return billType == BillType.BuyBill ||
+                   billType == BillType.BuyBackBill ||
+                   billType == BillType.SaleBill ||
+                   billType == BillType.SaleBackBill ||
+                   billType == BillType.AllotBill ||
+                   billType == BillType.StockCheckBill ||
+                   billType == BillType.BumAssembly ||
+                   billType == BillType.AssemblyBill ||
                    billType == BillType.库存调整单 ||
                    billType == BillType.采购款到发货 ||
                    billType == BillType.调拨退货单;
@@ -77,7 +77,7 @@ namespace D9.BLL.OSMgt
 
         public static bool IsMultiWhsBill(BillType billType)
         {
-            return billType == BillType.调拨单 || billType == BillType.调拨退货单;
+            return billType == BillType.AllotBill || billType == BillType.调拨退货单;
         }
     }
 }

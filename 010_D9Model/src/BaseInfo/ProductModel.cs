@@ -115,6 +115,13 @@ namespace D9.Model.BaseInfo
         public System.Collections.IList WhsList;
         #endregion
 
+        #region 往来单位商品编号
+        /// <summary>
+        /// 商品在各往来单位的编号（往来单位商品编号页签的行），与 WhsList 一样开始为 null
+        /// </summary>
+        public System.Collections.IList BtypeList;
+        #endregion
+
 
         #region ShowPIC2
         /// <summary>

@@ -174,6 +174,19 @@ namespace D9.Model.Bill
         /// 扩展单据编号始终要从1000开始
         /// </summary>
         [EnumDescription("", "扩展单据", 1000)]
-        ExtBill = 1000
+        ExtBill = 1000,
+
+        #region ---库存同步用到的单据---
+        /// <summary>
+        /// Kinds the online-shop stock sync counts as stock bills that no other bill kind stands for;
+        /// numbered in the hundreds of their group (1xx purchase, 3xx stock), not in 8xx, which is no group.
+        /// </summary>
+        [EnumDescription("", "采购款到发货", 103)]
+        采购款到发货 = 103,
+        [EnumDescription("", "库存调整单", 323)]
+        库存调整单 = 323,
+        [EnumDescription("", "调拨退货单", 324)]
+        调拨退货单 = 324
+        #endregion
     }
 }

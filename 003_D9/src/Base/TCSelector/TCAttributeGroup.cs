@@ -63,7 +63,7 @@ namespace D9.Base.TCSelector
                    string sql = String.Format("select (select PptName from BD_Ppt_Name where PptID=1)+ '\\'"+ 
                                              "+ (select PptName from BD_Ppt_Name where PptID=2) as name");
 
-                   IHashObject r = task.ExecuteFirstRowSQL(sql);
+                   IHashObject r = task.SelectFirstRow(sql);
                    return r["name"].ToString();
                }
         }

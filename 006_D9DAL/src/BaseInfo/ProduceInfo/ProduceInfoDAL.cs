@@ -58,6 +58,7 @@ namespace D9.DAL.BaseInfo.ProduceInfo
             model.GoodsID = (int)BaseInfoSql.ReturnedID(dt, "GoodsID", model.GoodsID);
             BaseInfoSql.SaveItems(Db, model.PriceList, "GoodsID", model.GoodsID, "UP_BD_SaveGoodsPrice");
             BaseInfoSql.SaveItems(Db, model.WhsList, "GoodsID", model.GoodsID, "UP_BD_SaveGoodsDftWhs");
+            BaseInfoSql.SaveItems(Db, model.BtypeList, "GoodsID", model.GoodsID, "UP_BD_SaveGoodsBtype");
             result.IsSuccess = true;
             return result;
         }
