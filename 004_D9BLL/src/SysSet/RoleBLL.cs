@@ -1,4 +1,6 @@
+using System;
 using System.Data;
+using D9.DAL.BaseInfo.ProduceInfo;
 using D9.DAL.Login;
 using D9.DAL.SysSet;
 using D9.Interface.BLL;
@@ -182,6 +184,127 @@ namespace D9.BLL.SysSet
         public bool UpDatalimit(IHashObject obj)
         {
             return ResultOf.Run(this, () => DAL.SaveLimit(obj)).IsSuccess;
+        }
+
+        /// <summary>
+        /// 角色的数据权限类型 (RightType_KT, RightType_BT, RightType_F)；角色没有时为 null
+        /// </summary>
+        public DataRow GetRightType(int roleID)
+        {
+            return FirstRow(() => DAL.GetRightType(roleID));
+        }
+
+        /// <summary>
+        /// 当前操作员的数据权限类型，列与 GetRightType 相同
+        /// </summary>
+        public DataRow GetOperatorRightType()
+        {
+            return FirstRow(() => DAL.GetOperatorRightType(SessionManager.UserID));
+        }
+
+        /// <summary>
+        /// 角色一类数据 (type 1 仓库, 2 往来单位, 3 财务项目) 的权限类型：0 无, 1 部分, 2 全部
+        /// </summary>
+        public int GetRightType_BI(int roleID, int type)
+        {
+            DataRow row = GetRightType(roleID);
+            return row == null ? 0 : Convert.ToInt32(row[RightTypeColumns[type - 1]]);
+        }
+
+        private static readonly string[] RightTypeColumns = { "RightType_KT", "RightType_BT", "RightType_F" };
+
+        /// <summary>
+        /// 保存部分权限：半选的分类 (modelHC)、全选的分类 (modelT) 和所选的行 (model)
+        /// </summary>
+        public bool SaveData_BI(RoleModel modelHC, RoleModel modelT, RoleModel model, int rightType, int roleID, int type)
+        {
+            return ResultOf.Run(this, () => DAL.SavePartDataLimit(modelHC, modelT, model, rightType, roleID, type)).IsSuccess;
+        }
+
+        /// <summary>
+        /// 保存权限类型（全部或无权限时不用逐项选择）
+        /// </summary>
+        public bool SaveRight_BI(int rightType, int roleID, int type)
+        {
+            return ResultOf.Run(this, () => DAL.SaveRightType(rightType, roleID, type)).IsSuccess;
+        }
+
+        /// <summary>
+        /// 角色该类数据没有已选的行
+        /// </summary>
+        public bool IsNULL_0_BI(int roleID, int type)
+        {
+            return GetInitData_BI(roleID, type).Rows.Count == 0;
+        }
+
+        /// <summary>
+        /// 没有选行 (model.EList 为空)
+        /// </summary>
+        public bool IsNULL_1_BI(RoleModel model, int type)
+        {
+            return model == null || model.EList == null || model.EList.Count == 0;
+        }
+
+        /// <summary>
+        /// 既没有选分类也没有选行
+        /// </summary>
+        public bool IsNULL_2_BI(RoleModel modelT, RoleModel model, int type)
+        {
+            return IsNULL_1_BI(modelT, type) && IsNULL_1_BI(model, type);
+        }
+
+        /// <summary>
+        /// 角色该类数据已选的行
+        /// </summary>
+        public DataTable GetInitData_BI(int roleID, int type)
+        {
+            return Query(() => DAL.GetDataLimit(roleID, type));
+        }
+
+        /// <summary>
+        /// 角色该类数据权限树中半选的分类
+        /// </summary>
+        public DataTable GetHalfCheck_BI(int roleID, int type)
+        {
+            return Query(() => DAL.GetHalfCheck(roleID, type));
+        }
+
+        /// <summary>
+        /// 权限树中分类 typeid 的下级分类（带角色的选择状态）
+        /// </summary>
+        public DataTable GetTreeData_ByID_BI(long typeid, int roleID, int type)
+        {
+            DataTable data = null;
+            CreateDbHelper(db =>
+            {
+                TreeNodeManageDAL tree = new TreeNodeManageDAL(db);
+                int userID = SessionManager.UserID;
+                data = type == 1 ? tree.GetData_BI_KT(typeid, roleID, userID)
+                    : type == 2 ? tree.GetData_BI_BT(typeid, roleID, userID)
+                    : tree.GetData_BI_F(typeid, roleID, userID);
+            });
+            return data;
+        }
+
+        /// <summary>
+        /// 分类 typeid 下的行，标出角色已选的
+        /// </summary>
+        public DataTable GetData_ByID_BI(long typeid, int roleID, int type)
+        {
+            return Query(() => DAL.GetDataLimitByType(typeid, roleID, type, SessionManager.UserID));
+        }
+
+        private DataTable Query(Func<DataTable> query)
+        {
+            DataTable data = null;
+            CreateDbHelper(db => { data = query(); });
+            return data;
+        }
+
+        private DataRow FirstRow(Func<DataTable> query)
+        {
+            DataTable data = Query(query);
+            return data == null || data.Rows.Count == 0 ? null : data.Rows[0];
         }
     }
 }

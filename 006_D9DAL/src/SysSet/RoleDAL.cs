@@ -133,22 +133,116 @@ namespace D9.DAL.SysSet
         {
             return SaveTransaction.Run(Db, delegate
             {
-                if (model.EList == null)
-                {
-                    return;
-                }
-                foreach (object item in model.EList)
-                {
-                    IHashObject row = item as IHashObject;
-                    if (row == null)
-                    {
-                        continue;
-                    }
-                    row["RoleID"] = model.RoleID;
-                    row["Type"] = type;
-                    Db.ExecuteProcedure(procedureName, row);
-                }
+                SaveRows(procedureName, model, model.RoleID, type);
             }, "权限保存失败，请重试！");
+        }
+
+        private void SaveRows(string procedureName, RoleModel model, int roleID, int type)
+        {
+            if (model == null || model.EList == null)
+            {
+                return;
+            }
+            foreach (object item in model.EList)
+            {
+                IHashObject row = item as IHashObject;
+                if (row == null)
+                {
+                    continue;
+                }
+                row["RoleID"] = roleID;
+                row["Type"] = type;
+                Db.ExecuteProcedure(procedureName, row);
+            }
+        }
+
+        /// <summary>
+        /// 角色的数据权限类型 (RightType_KT 仓库, RightType_BT 往来单位, RightType_F 财务项目:
+        /// 0 无, 1 部分, 2 全部)
+        /// </summary>
+        public DataTable GetRightType(int roleID)
+        {
+            Db.AddParameter("@RoleID", roleID);
+            return Db.ExecuteProcedure("UP_SS_QueryRoleRightType");
+        }
+
+        /// <summary>
+        /// 操作员（他的角色）的数据权限类型，列与 GetRightType 相同
+        /// </summary>
+        public DataTable GetOperatorRightType(int userID)
+        {
+            Db.AddParameter("@OperatorID", userID);
+            return Db.ExecuteProcedure("UP_SS_QueryOperatorRightType");
+        }
+
+        /// <summary>
+        /// 保存角色一类数据 (type 1 仓库, 2 往来单位, 3 财务项目) 的权限类型
+        /// </summary>
+        public IResultData SaveRightType(int rightType, int roleID, int type)
+        {
+            return SaveTransaction.Run(Db, delegate
+            {
+                SaveRightTypeRow(rightType, roleID, type);
+            }, "权限保存失败，请重试！");
+        }
+
+        private void SaveRightTypeRow(int rightType, int roleID, int type)
+        {
+            Db.AddParameter("@RoleID", roleID);
+            Db.AddParameter("@Type", type);
+            Db.AddParameter("@RightType", rightType);
+            Db.ExecuteNonQueryProcedure("UP_SS_SaveRoleRightType");
+        }
+
+        /// <summary>
+        /// 部分权限：保存权限类型，清除角色该类数据原有的选择，再保存半选的分类 (halfChecked)、
+        /// 全选的分类 (checkedTypes) 和所选的行 (items)，在一个事务中
+        /// </summary>
+        public IResultData SavePartDataLimit(RoleModel halfChecked, RoleModel checkedTypes, RoleModel items, int rightType, int roleID, int type)
+        {
+            return SaveTransaction.Run(Db, delegate
+            {
+                SaveRightTypeRow(rightType, roleID, type);
+                Db.AddParameter("@RoleID", roleID);
+                Db.AddParameter("@Type", type);
+                Db.ExecuteNonQueryProcedure("UP_SS_ClearRoleDataLimit");
+                SaveRows("UP_SS_SaveRoleHalfCheck", halfChecked, roleID, type);
+                SaveRows("UP_SS_SaveRoleTypeLimit", checkedTypes, roleID, type);
+                SaveRows("UP_SS_SaveRoleDataLimit", items, roleID, type);
+            }, "权限保存失败，请重试！");
+        }
+
+        /// <summary>
+        /// 角色一类数据已选的行
+        /// </summary>
+        public DataTable GetDataLimit(int roleID, int type)
+        {
+            return RoleTypeQuery("UP_SS_QueryRoleDataLimit", roleID, type);
+        }
+
+        /// <summary>
+        /// 角色一类数据权限树中半选的分类
+        /// </summary>
+        public DataTable GetHalfCheck(int roleID, int type)
+        {
+            return RoleTypeQuery("UP_SS_QueryRoleHalfCheck", roleID, type);
+        }
+
+        private DataTable RoleTypeQuery(string procedureName, int roleID, int type)
+        {
+            Db.AddParameter("@RoleID", roleID);
+            Db.AddParameter("@Type", type);
+            return Db.ExecuteProcedure(procedureName);
+        }
+
+        /// <summary>
+        /// 分类 typeID 下操作员可授予的行，标出角色已选的
+        /// </summary>
+        public DataTable GetDataLimitByType(long typeID, int roleID, int type, int userID)
+        {
+            Db.AddParameter("@TypeID", typeID);
+            Db.AddParameter("@OperatorID", userID);
+            return RoleTypeQuery("UP_SS_QueryRoleDataLimitByType", roleID, type);
         }
 
         /// <summary>
