@@ -508,6 +508,14 @@ namespace D9.Model
         /// 价格跟踪按仓库过滤
         /// </summary>
         [EnumDescription("SS_SysCfg", "价格跟踪按仓库过滤", 702)]
-        TerminalFilterByWhs = 702
+        TerminalFilterByWhs = 702,
+        [EnumDescription("SS_SysCfg", "主页显示注册名称", 800)]
+        PANY_SHOW_REGISTERNAME = 800,
+        [EnumDescription("SS_SysCfg", "主页显示到期日期", 801)]
+        PANY_SHOW_EXPIRINGDATE = 801,
+        [EnumDescription("SS_SysCfg", "主页显示当前账套名称", 802)]
+        PANY_SHOW_CURRZTNAME = 802,
+        [EnumDescription("SS_SysCfg", "主页显示云到期日期", 803)]
+        PANY_SHOW_CLOUDDATE = 803
     }
 }
