@@ -605,6 +605,28 @@ namespace D9.BLL.Bill
         }
 
         /// <summary>
+        /// 检查单据的会员卡：存在、未过期（只比较日期，当天到期仍可用）、状态为 1（正常）
+        /// </summary>
+        protected void CheckVipCard(int vipCardID)
+        {
+            IHashObject vipInfo = DAL.GetVipInfo(vipCardID);
+            if (vipInfo == null)
+            {
+                throw new Exception("会员卡不存在！");
+            }
+            if (Convert.ToDateTime(vipInfo["EndDate"]).Date < DateTime.Now.Date)
+            {
+                throw new Exception("会员卡已过期！");
+            }
+            if (vipInfo["Status"].ToString() != "1")
+            {
+                // Any status other than "1" is rejected; "2" is reported as disabled and every
+                // other value as lost.
+                throw new Exception("会员卡" + (vipInfo["Status"].ToString() == "2" ? "停用！" : "挂失！"));
+            }
+        }
+
+        /// <summary>
         /// 检查与其他数据的关联（原单据、会员卡等）；返回 false 时拒绝保存
         /// </summary>
         public virtual bool CheckRelation()

@@ -6,6 +6,7 @@ using Galbenia.Task;
 using Galbenia.Web.Script;
 using D9.Model.Bill;
 using D9.Model.Bill.Accounts;
+using D9.Model.Vip;
 
 namespace D9.DAL.Bill
 {
@@ -178,6 +179,46 @@ namespace D9.DAL.Bill
                 Db.AddParameter("@FinanceID", account.FinanceID);
                 Db.AddParameter("@Total", account.Total);
                 Db.ExecuteNonQuerySQL("INSERT INTO PD_MulAccounts (BillTypeID, BillNo, FinanceID, Total) VALUES (@BillTypeID, @BillNo, @FinanceID, @Total)");
+            }
+        }
+
+        /// <summary>
+        /// 以存储过程保存一个明细行上的序列号（明细已取得 DID）
+        /// </summary>
+        protected void SaveSerials(string procedureName, int billType, long billNo, long did, int goodsID, int whsID, List<BillSerial> serials)
+        {
+            foreach (BillSerial serial in serials)
+            {
+                Db.AddParameter("@BillTypeID", billType);
+                Db.AddParameter("@BillNo", billNo);
+                Db.AddParameter("@BillDID", did);
+                Db.AddParameter("@GoodsID", goodsID);
+                Db.AddParameter("@WhsID", whsID);
+                Db.AddParameter("@Serial", serial.Serial);
+                Db.AddParameter("@Remark", serial.Remark);
+                Db.ExecuteProcedure(procedureName);
+            }
+        }
+
+        /// <summary>
+        /// 保存单据的会员积分记录（PD_VipCardBillScore）：先删后插，每个积分明细一行
+        /// </summary>
+        protected void SaveBillScore(BillScore score, int billType, long billNo, DateTime billDate)
+        {
+            Db.AddParameter("@BillTypeID", billType);
+            Db.AddParameter("@BillNo", billNo);
+            Db.ExecuteNonQuerySQL("DELETE FROM PD_VipCardBillScore WHERE BillTypeID = @BillTypeID AND BillNo = @BillNo");
+            foreach (VipCardScoreDetail detail in score.listScoreDetail)
+            {
+                Db.AddParameter("@BillTypeID", billType);
+                Db.AddParameter("@BillNo", billNo);
+                Db.AddParameter("@GoodsID", detail.GoodsID);
+                Db.AddParameter("@Type", (int)detail.RecordType);
+                Db.AddParameter("@Cent", detail.Cent);
+                Db.AddParameter("@BillDate", billDate);
+                Db.AddParameter("@ScoreRemark", detail.ScoreRemark ?? string.Empty);
+                Db.ExecuteNonQuerySQL(@"INSERT INTO PD_VipCardBillScore (BillTypeID, BillNo, GoodsID, Type, Cent, BillDate, ScoreRemark)
+                                        VALUES (@BillTypeID, @BillNo, @GoodsID, @Type, @Cent, @BillDate, @ScoreRemark)");
             }
         }
 

@@ -352,7 +352,7 @@ namespace D9.Bill.Sale
             else
             {
                 int[] jurIDs = { 1610112, 1610113 };   // 删除 回收站
-                IHashObject canOper = OperatorLimit.GetLimit(OperatorLimit.LimitKey.部门类别, jurIDs);
+                IHashObject canOper = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID, jurIDs);
                 Context["Rec"] = Convert.ToBoolean(canOper["1610112"]) || Convert.ToBoolean(canOper["1610113"]);
             }
             limits["Rec"] = Context["Rec"];

@@ -90,25 +90,10 @@ namespace D9.BLL.Bill.Sale
             // set.
             if (bill.IsDraft == 0 && bill.VipCardID != 0)
             {
-                Galbenia.Web.Script.IHashObject vipInfo = DAL.GetVipInfo(bill.VipCardID);
-                // The return value is not used here; only the member-card checks below decide the
+                // The points worked out are not used here; only the member-card checks decide the
                 // outcome.
                 ScoreWayManager.GetIntegral<Model.Bill.Sale.SaleBackBillModel>(bill.VipCardID, bill);
-                if (vipInfo == null)
-                {
-                    throw new Exception("会员卡不存在！");
-                }
-                // Only the dates are compared, so a card ending today still passes.
-                if (Convert.ToDateTime(vipInfo["EndDate"]).Date < DateTime.Now.Date)
-                {
-                    throw new Exception("会员卡已过期！");
-                }
-                if (vipInfo["Status"].ToString() != "1")
-                {
-                    // Any status other than "1" is rejected; "2" is reported as disabled and every
-                    // other value as lost.
-                    throw new Exception("会员卡" + (vipInfo["Status"].ToString() == "2" ? "停用！" : "挂失！"));
-                }
+                CheckVipCard(bill.VipCardID);
             }
             return base.CheckRelation();
         }

@@ -32,17 +32,7 @@ namespace D9.DAL.Bill.Sale
         {
             foreach (SaleBackBillDetail detail in bill.Details)
             {
-                foreach (BillSerial serial in detail.Serials)
-                {
-                    Db.AddParameter("@BillTypeID", bill.BillType);
-                    Db.AddParameter("@BillNo", bill.BillNo);
-                    Db.AddParameter("@BillDID", detail.DID);
-                    Db.AddParameter("@GoodsID", detail.GoodsID);
-                    Db.AddParameter("@WhsID", detail.WhsID);
-                    Db.AddParameter("@Serial", serial.Serial);
-                    Db.AddParameter("@Remark", serial.Remark);
-                    Db.ExecuteProcedure("UP_PD_SaveSellRetSerial");
-                }
+                SaveSerials("UP_PD_SaveSellRetSerial", bill.BillType, bill.BillNo, detail.DID, detail.GoodsID, detail.WhsID, detail.Serials);
             }
         }
 
@@ -59,21 +49,7 @@ namespace D9.DAL.Bill.Sale
         /// </summary>
         public void SaveBillScore(BillScore score, SaleBackBillModel bill)
         {
-            Db.AddParameter("@BillTypeID", bill.BillType);
-            Db.AddParameter("@BillNo", bill.BillNo);
-            Db.ExecuteNonQuerySQL("DELETE FROM PD_VipCardBillScore WHERE BillTypeID = @BillTypeID AND BillNo = @BillNo");
-            foreach (VipCardScoreDetail detail in score.listScoreDetail)
-            {
-                Db.AddParameter("@BillTypeID", bill.BillType);
-                Db.AddParameter("@BillNo", bill.BillNo);
-                Db.AddParameter("@GoodsID", detail.GoodsID);
-                Db.AddParameter("@Type", (int)detail.RecordType);
-                Db.AddParameter("@Cent", detail.Cent);
-                Db.AddParameter("@BillDate", bill.BillDate);
-                Db.AddParameter("@ScoreRemark", detail.ScoreRemark ?? string.Empty);
-                Db.ExecuteNonQuerySQL(@"INSERT INTO PD_VipCardBillScore (BillTypeID, BillNo, GoodsID, Type, Cent, BillDate, ScoreRemark)
-                                        VALUES (@BillTypeID, @BillNo, @GoodsID, @Type, @Cent, @BillDate, @ScoreRemark)");
-            }
+            SaveBillScore(score, bill.BillType, bill.BillNo, bill.BillDate);
         }
     }
 }
