@@ -61,6 +61,16 @@ namespace D9
         }
 
         /// <summary>
+        /// 查询的结束时间：日期类型 0（正常日期）原样传递，其它（实时日期）加一秒。
+        /// </summary>
+        /// <param name="date">结束时间</param>
+        /// <param name="dateType">日期类型</param>
+        public static DateTime DoEndDate(DateTime date, int dateType)
+        {
+            return dateType == 0 ? date : date.AddSeconds(1);
+        }
+
+        /// <summary>
         /// 按指定编码把文本转成Base64（多服务器登录时随地址传递登录信息）
         /// </summary>
         /// <param name="encoding">文本的编码</param>

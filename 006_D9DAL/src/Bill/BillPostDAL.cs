@@ -1,6 +1,8 @@
 using System;
 using System.Data;
 using Galbenia.Task;
+using D9.Common;
+using GarveVio;
 
 namespace D9.DAL.Bill
 {
@@ -33,6 +35,31 @@ namespace D9.DAL.Bill
             DataRow row = master.ExecuteFirstRowSQL(@"SELECT COUNT(1) FROM D9AccountList
                     WHERE (FullName = @ztname OR UserCode = @ztname) AND ISNULL(DogNumber, '') <> '' AND regflag = 1");
             return row == null || row[0] is DBNull || Convert.ToInt32(row[0]) == 0;
+        }
+
+        /// <summary>
+        /// 账套加密锁的到期检查，交给 GarveVio 的 dataBaseOper.getDogRemainDays（按加密锁服务器的验证日期）：
+        /// 0 尚余 30 天以上，1 未注册，2 无限期，3 已过期，4 30 天内到期；取不到验证日期时按已过期（3）。
+        /// </summary>
+        /// <param name="dbName">账套的数据库名（主库 D9AccountList 的 DbName）</param>
+        public int getDogRemainDays(string dbName)
+        {
+            string verifyDate = GarveVio.GarveVio.getVerificaDate(Galbenia.Configuration.AppSettings.GetString("DebugWsd"));
+            DateTime date;
+            if (string.IsNullOrEmpty(verifyDate) || !DateTime.TryParse(verifyDate, out date))
+            {
+                return 3;
+            }
+            string master = LoadDataAccess.D9MasterConnectionString;
+            string dogNumber;
+            using (Task masterDb = new Task(master))
+            {
+                masterDb.AddParameter("@dbname", dbName);
+                DataRow row = masterDb.ExecuteFirstRowSQL("SELECT DogNumber FROM D9AccountList WHERE DbName = @dbname");
+                dogNumber = row == null || row[0] is DBNull ? string.Empty : row[0].ToString();
+            }
+            string message = string.Empty;
+            return dataBaseOper.getDogRemainDays(dogNumber, "D9", master, Db.ConnectionString, verifyDate, ref message);
         }
     }
 }

@@ -7,6 +7,7 @@ using Galbenia.Web.Script;
 using D9.BLL;
 using D9.BLL.Login;
 using D9.BLL.SysSet;
+using D9.DAL.Report.Sale;
 using D9.Interface.Model;
 using D9.Model;
 using D9.Report;

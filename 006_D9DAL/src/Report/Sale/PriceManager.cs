@@ -38,14 +38,7 @@ namespace D9.DAL.Report.Sale
             {
                 foreach (IHashObject row in rows)
                 {
-                    IHashObject values = new HashObject();
-                    foreach (KeyValuePair<string, object> pair in param)
-                    {
-                        if (!(pair.Value is IList))
-                        {
-                            values[pair.Key] = pair.Value;
-                        }
-                    }
+                    IHashObject values = FormValues(param);
                     foreach (KeyValuePair<string, object> pair in row)
                     {
                         values[pair.Key] = pair.Value;
@@ -63,6 +56,40 @@ namespace D9.DAL.Report.Sale
                 result.CustomData = ex.Message;
             }
             return result;
+        }
+
+        /// <summary>
+        /// 批量调价：按表单的价格公式（Fumula，由页面从价格列表生成）和表单的条件更新商品价格，结果写入 result
+        /// </summary>
+        public void UpdateAll(IHashObject data, ref IResultData result)
+        {
+            try
+            {
+                Db.ExecuteProcedure("UP_BD_UpdateAllGoodsPrice", FormValues(data));
+                result.IsSuccess = true;
+                result.CustomData = "更新成功";
+            }
+            catch (Exception ex)
+            {
+                result.IsSuccess = false;
+                result.CustomData = ex.Message;
+            }
+        }
+
+        /// <summary>
+        /// 表单中不是列表的项（过程参数）
+        /// </summary>
+        private static IHashObject FormValues(IHashObject form)
+        {
+            IHashObject values = new HashObject();
+            foreach (KeyValuePair<string, object> pair in form)
+            {
+                if (!(pair.Value is IList))
+                {
+                    values[pair.Key] = pair.Value;
+                }
+            }
+            return values;
         }
 
         /// <summary>
