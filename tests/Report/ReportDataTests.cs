@@ -49,6 +49,25 @@ namespace D9.Tests.Report
         }
 
         [Fact]
+        public void GoodsPriceUpdateAll_SendsTheFormulaButNotThePriceList()
+        {
+            HashObject data = Row("Fumula", "1,2,*,1.1,2");
+            data["priceList"] = new ArrayList { Row("priceid", 1) };
+            CommandLog.Clear();
+
+            IResultData result = new ResultData();
+            using (Task task = new Task(StubConnection))
+            {
+                new PriceManager(task).UpdateAll(data, ref result);
+            }
+
+            Assert.True(result.IsSuccess);
+            RecordedCommand update = Assert.Single(CommandLog.Commands.Where(c => c.CommandText == "UP_BD_UpdateAllGoodsPrice"));
+            Assert.True(Has(update, "Fumula", "1,2,*,1.1,2"));
+            Assert.DoesNotContain(update.Parameters, p => p.Key.TrimStart('@') == "priceList");
+        }
+
+        [Fact]
         public void OrderDetailsOfSeveralBills_AllUseTheFirstBillsSerialSetting()
         {
             HashObject first = Row("BillNo", 11);
