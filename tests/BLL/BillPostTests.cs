@@ -8,13 +8,14 @@ using D9.Interface.Model;
 using D9.Model.Bill.Accounts;
 using SqlServerStub;
 using Xunit;
+using D9.Tests.Hosting;
 
 namespace D9.Tests.BLL
 {
     public class BillPostTests
     {
         // Named in tests/App.config with the SQL Server stand-in as its provider.
-        private const string StubConnection = "Data Source=127.0.0.1;Initial Catalog=GalbeniaTest;Integrated Security=True";
+        private const string StubConnection = TestRequests.StubDb;
 
         /// <summary>
         /// A voucher poster shaped like the business-voucher class: the header save hands out a

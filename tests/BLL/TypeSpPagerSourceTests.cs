@@ -6,6 +6,7 @@ using D9.BLL;
 using D9.Interface.Model;
 using Galbenia.Web.Script;
 using Xunit;
+using D9.Tests.Hosting;
 
 namespace D9.Tests.BLL
 {
@@ -52,9 +53,7 @@ namespace D9.Tests.BLL
         /// </summary>
         private static HttpContext InSession(string connectionString)
         {
-            var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter()));
-            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("test", new SessionStateItemCollection(),
-                new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseUri, SessionStateMode.InProc, false));
+            var context = TestRequests.NewSessionContext();
             context.Session[SessionManager.ConnStringKey] = connectionString;
             return context;
         }

@@ -6,13 +6,14 @@ using D9.Model;
 using D9.Model.BaseInfo;
 using SqlServerStub;
 using Xunit;
+using D9.Tests.Hosting;
 
 namespace D9.Tests.BaseInfo
 {
     public class BaseInfoSaveTests
     {
         // Named in tests/App.config with the SQL Server stand-in as its provider.
-        private const string StubConnection = "Data Source=127.0.0.1;Initial Catalog=GalbeniaTest;Integrated Security=True";
+        private const string StubConnection = TestRequests.StubDb;
 
         public BaseInfoSaveTests()
         {

@@ -5,13 +5,14 @@ using D9.Interface.Model;
 using D9.Model.Bill.Vip;
 using SqlServerStub;
 using Xunit;
+using D9.Tests.Hosting;
 
 namespace D9.Tests.Bill
 {
     public class BillPostingTests
     {
         // Named in tests/App.config with the SQL Server stand-in as its provider (it answers no rows).
-        private const string StubConnection = "Data Source=127.0.0.1;Initial Catalog=GalbeniaTest;Integrated Security=True";
+        private const string StubConnection = TestRequests.StubDb;
 
         private static VipChargeBillModel Charge(long billNo, int financeID)
         {

@@ -3,13 +3,14 @@ using System.Linq;
 using Galbenia.Task;
 using SqlServerStub;
 using Xunit;
+using D9.Tests.Hosting;
 
 namespace D9.Tests.GalbeniaCore
 {
     public class TaskTests
     {
         // Named in tests/App.config with the SQL Server stand-in as its provider.
-        private const string StubConnection = "Data Source=127.0.0.1;Initial Catalog=GalbeniaTest;Integrated Security=True";
+        private const string StubConnection = TestRequests.StubDb;
 
         [Fact]
         public void ParameterlessTask_RunsOnTheTaskConfigConnectionAndRefusesWithoutOne()

@@ -4,6 +4,7 @@ using System.Web;
 using System.Web.SessionState;
 using Galbenia.Web.Script;
 using Xunit;
+using D9.Tests.Hosting;
 
 namespace D9.Tests.GalbeniaWeb
 {
@@ -39,9 +40,7 @@ namespace D9.Tests.GalbeniaWeb
         public void GetAssemblyScriptResourceUrl_OfAPageInfoNotInitialised_ReadsTheCurrentRequest()
         {
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
-            var context = new HttpContext(new HttpRequest("Login.gspx", "http://127.0.0.1/Login.gspx", "DebugJs=1"), new HttpResponse(new StringWriter()));
-            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s1", new SessionStateItemCollection(),
-                new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            var context = TestRequests.NewSessionContext("Login.gspx", "DebugJs=1");
             HttpContext.Current = context;
             try
             {

@@ -4,6 +4,7 @@ using System.Web.SessionState;
 using D9.BLL;
 using D9.Model;
 using Xunit;
+using D9.Tests.Hosting;
 
 namespace D9.Tests.Layers
 {
@@ -12,9 +13,7 @@ namespace D9.Tests.Layers
         [Fact]
         public void LoginPutsUserConnectionAndAccountDatabaseUnderTheirSessionKeys()
         {
-            var context = new HttpContext(new HttpRequest("Main.gspx", "http://127.0.0.1/Main.gspx", ""), new HttpResponse(new StringWriter()));
-            var session = new HttpSessionStateContainer("s1", new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
-            SessionStateUtility.AddHttpSessionStateToContext(context, session);
+            var context = TestRequests.NewSessionContext("Main.gspx");
             var user = new LoginUser { UserId = 7, DBName = "ZT000123", ConnectionString = "Data Source=127.0.0.1;Initial Catalog=ZT000123" };
 
             SessionManager.SetSessionValue(context, user);

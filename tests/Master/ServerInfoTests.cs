@@ -4,13 +4,14 @@ using D9.Interface.Model;
 using Galbenia.Web.Script;
 using SqlServerStub;
 using Xunit;
+using D9.Tests.Hosting;
 
 namespace D9.Tests.Master
 {
     public class ServerInfoTests
     {
         // Named in tests/App.config with the SQL Server stand-in as its provider.
-        private const string StubConnection = "Data Source=127.0.0.1;Initial Catalog=GalbeniaTest;Integrated Security=True";
+        private const string StubConnection = TestRequests.StubDb;
 
         [Fact]
         public void SavingAKnownServerUpdatesOnlyTheSentColumnsOfItsRowAndReportsAMissingRow()

@@ -8,13 +8,14 @@ using D9.Model.OpeningData;
 using SqlServerStub;
 using StructureMap;
 using Xunit;
+using D9.Tests.Hosting;
 
 namespace D9.Tests.OpeningData
 {
     public class OpeningDataTests
     {
         // Named in tests/App.config with the SQL Server stand-in as its provider.
-        private const string StubConnection = "Data Source=127.0.0.1;Initial Catalog=GalbeniaTest;Integrated Security=True";
+        private const string StubConnection = TestRequests.StubDb;
 
         public OpeningDataTests()
         {

@@ -7,13 +7,14 @@ using D9.Interface.Model;
 using D9.Report.Buy;
 using SqlServerStub;
 using Xunit;
+using D9.Tests.Hosting;
 
 namespace D9.Tests.Report
 {
     public class ReportDataTests
     {
         // Named in tests/App.config with the SQL Server stand-in as its provider (it answers no rows).
-        private const string StubConnection = "Data Source=127.0.0.1;Initial Catalog=GalbeniaTest;Integrated Security=True";
+        private const string StubConnection = TestRequests.StubDb;
 
         private static bool Has(RecordedCommand command, string name, string value)
         {

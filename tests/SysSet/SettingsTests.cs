@@ -7,13 +7,14 @@ using D9.Model.SysSet;
 using Galbenia.Web.Script;
 using SqlServerStub;
 using Xunit;
+using D9.Tests.Hosting;
 
 namespace D9.Tests.SysSet
 {
     public class SettingsTests
     {
         // Named in tests/App.config with the SQL Server stand-in as its provider.
-        private const string StubConnection = "Data Source=127.0.0.1;Initial Catalog=GalbeniaTest;Integrated Security=True";
+        private const string StubConnection = TestRequests.StubDb;
 
         public SettingsTests()
         {

@@ -7,13 +7,14 @@ using D9.Model;
 using D9.Model.BaseInfo;
 using SqlServerStub;
 using Xunit;
+using D9.Tests.Hosting;
 
 namespace D9.Tests.Web
 {
     public class BasePagesTests : IDisposable
     {
         // The account database PagesTests.SignIn puts in the session (the SQL Server stand-in).
-        private const string AccountDb = "Data Source=127.0.0.1;Initial Catalog=GalbeniaTest;Integrated Security=True";
+        private const string AccountDb = TestRequests.StubDb;
 
         public BasePagesTests()
         {

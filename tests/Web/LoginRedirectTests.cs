@@ -5,6 +5,7 @@ using D9.BLL;
 using D9.Model;
 using Galbenia.Web.Script;
 using Xunit;
+using D9.Tests.Hosting;
 
 namespace D9.Tests.Web
 {
@@ -15,7 +16,7 @@ namespace D9.Tests.Web
         {
             // As Application_Start registers it.
             Page.RegisterLoginPage("~/Login.gspx", SessionManager.LoginUserKey, new LoginBeforeCheck(), new BusinessLoginValidate());
-            HttpContext context = NewContext("MainFrame.gspx");
+            HttpContext context = TestRequests.NewSessionContext("MainFrame.gspx");
             bool needLogin = typeof(MainFrame).IsDefined(typeof(NeedLoginAttribute), true);
 
             BusinessLoginInfo before = Settings.ILoginChecker.CheckHasLogin(context, needLogin, false);
@@ -23,14 +24,6 @@ namespace D9.Tests.Web
 
             SessionManager.SetSessionValue(context, new LoginUser { UserId = 1, UserName = "admin", ConnectionString = "Data Source=127.0.0.1" });
             Assert.Null(Settings.ILoginChecker.CheckHasLogin(context, needLogin, false));
-        }
-
-        private static HttpContext NewContext(string page)
-        {
-            var context = new HttpContext(new HttpRequest(page, "http://127.0.0.1/" + page, string.Empty), new HttpResponse(new StringWriter()));
-            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s1", new SessionStateItemCollection(),
-                new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-            return context;
         }
     }
 }

@@ -15,13 +15,14 @@ using Galbenia.Web.Script;
 using SqlServerStub;
 using StructureMap;
 using Xunit;
+using D9.Tests.Hosting;
 
 namespace D9.Tests.Web
 {
     public class PagesTests : IDisposable
     {
         // The account database of the signed-in user; tests/App.config maps it to the SQL Server stand-in.
-        private const string AccountDb = "Data Source=127.0.0.1;Initial Catalog=GalbeniaTest;Integrated Security=True";
+        private const string AccountDb = TestRequests.StubDb;
 
         public PagesTests()
         {
@@ -34,10 +35,7 @@ namespace D9.Tests.Web
         /// </summary>
         internal static void SignIn()
         {
-            var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter()));
-            var session = new HttpSessionStateContainer("pages-test", new SessionStateItemCollection(),
-                new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
-            SessionStateUtility.AddHttpSessionStateToContext(context, session);
+            var context = TestRequests.NewSessionContext();
             HttpContext.Current = context;
             context.Session[SessionManager.ConnStringKey] = AccountDb;
         }

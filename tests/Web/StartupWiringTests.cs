@@ -11,12 +11,13 @@ using Galbenia.Web.Script;
 using Galbenia.Web.Script.UI;
 using SqlServerStub;
 using Xunit;
+using D9.Tests.Hosting;
 
 namespace D9.Tests.Web
 {
     public class StartupWiringTests : IDisposable
     {
-        private const string AccountDb = "Data Source=127.0.0.1;Initial Catalog=GalbeniaTest;Integrated Security=True";
+        private const string AccountDb = TestRequests.StubDb;
 
         public void Dispose()
         {
@@ -40,9 +41,7 @@ namespace D9.Tests.Web
         {
             // As Application_Start registers it.
             GridConfig.RegisterStoreProvider(new GridCustomConfig());
-            var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(new StringWriter()));
-            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("grid", new SessionStateItemCollection(),
-                new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            var context = TestRequests.NewSessionContext();
             HttpContext.Current = context;
             SessionManager.SetSessionValue(context, new LoginUser { UserId = 7, DBName = "GalbeniaTest", ConnectionString = AccountDb });
             CommandLog.Clear();
