@@ -75,7 +75,14 @@ namespace D9.DAL.BaseInfo
         {
             db.AddParameter("@TypeID", typeID);
             db.AddParameter("@Type", type);
-            DataTable dt = db.ExecuteProcedure("UP_BD_CheckUsed");
+            return FirstCell(db.ExecuteProcedure("UP_BD_CheckUsed"));
+        }
+
+        /// <summary>
+        /// 结果表第一格的文本，没有或为空值时为空串
+        /// </summary>
+        internal static string FirstCell(DataTable dt)
+        {
             if (dt.Rows.Count == 0 || dt.Columns.Count == 0 || dt.Rows[0][0] is DBNull)
             {
                 return "";

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using Galbenia.Web.Script;
+using D9.DAL.BaseInfo;
 using D9.Model.Bill;
 
 namespace D9.DAL.Bill
@@ -96,7 +97,7 @@ namespace D9.DAL.Bill
         /// </summary>
         public long GetPageBillNo(PageBillNoModel model)
         {
-            DataTable table = Db.ExecuteProcedure("UP_PD_GetPageBillNo", ModelValues(model));
+            DataTable table = Db.ExecuteProcedure("UP_PD_GetPageBillNo", BaseInfoSql.ToParams(model));
             if (table.Rows.Count == 0 || table.Rows[0][0] is DBNull)
             {
                 return 0;

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Reflection;
 using Galbenia.Task;
 using Galbenia.Web.Script;
+using D9.DAL.BaseInfo;
 using D9.Model.Bill;
 using D9.Model.Bill.Accounts;
 using D9.Model.Vip;
@@ -227,7 +227,7 @@ namespace D9.DAL.Bill
         /// </summary>
         protected void SaveBillIndex<Tdetail>(string procedureName, BillModel<Tdetail> bill) where Tdetail : BillDetail
         {
-            DataTable table = Db.ExecuteProcedure(procedureName, ModelValues(bill));
+            DataTable table = Db.ExecuteProcedure(procedureName, BaseInfoSql.ToParams(bill));
             if (table.Rows.Count > 0 && !(table.Rows[0][0] is DBNull))
             {
                 bill.BillNo = Convert.ToInt64(table.Rows[0][0]);
@@ -242,7 +242,7 @@ namespace D9.DAL.Bill
             for (int i = 0; i < bill.Details.Count; i++)
             {
                 Tdetail detail = bill.Details[i];
-                IHashObject values = ModelValues(detail);
+                IHashObject values = BaseInfoSql.ToParams(detail);
                 values["BillNo"] = bill.BillNo;
                 values["BillTypeID"] = bill.BillType;
                 values["RowNo"] = i + 1;
@@ -252,35 +252,6 @@ namespace D9.DAL.Bill
                     detail.DID = Convert.ToInt64(table.Rows[0][0]);
                 }
             }
-        }
-
-        /// <summary>
-        /// 模型中简单类型（数值、文本、日期、枚举）的公共字段和属性，按名称
-        /// </summary>
-        protected static IHashObject ModelValues(object model)
-        {
-            IHashObject values = new HashObject();
-            foreach (FieldInfo field in model.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-            {
-                if (IsSimple(field.FieldType))
-                {
-                    values[field.Name] = field.GetValue(model);
-                }
-            }
-            foreach (PropertyInfo property in model.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
-            {
-                if (property.CanRead && property.GetIndexParameters().Length == 0 && IsSimple(property.PropertyType))
-                {
-                    values[property.Name] = property.GetValue(model, null);
-                }
-            }
-            return values;
-        }
-
-        private static bool IsSimple(Type type)
-        {
-            Type t = Nullable.GetUnderlyingType(type) ?? type;
-            return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime);
         }
 
         #endregion

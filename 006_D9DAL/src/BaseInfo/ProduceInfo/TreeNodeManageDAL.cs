@@ -24,7 +24,7 @@ namespace D9.DAL.BaseInfo.ProduceInfo
         /// </summary>
         public void SaveData(TreeNodeManageModel model, IResultData re)
         {
-            string message = FirstCell(Db.ExecuteProcedure("UP_BD_SaveTypeNode", BaseInfoSql.ToParams(model)));
+            string message = BaseInfoSql.FirstCell(Db.ExecuteProcedure("UP_BD_SaveTypeNode", BaseInfoSql.ToParams(model)));
             re.IsSuccess = message == "";
             re.CustomData = message;
         }
@@ -34,7 +34,7 @@ namespace D9.DAL.BaseInfo.ProduceInfo
         /// </summary>
         public bool UpdateData(TreeNodeManageModel model)
         {
-            return FirstCell(Db.ExecuteProcedure("UP_BD_UpdateTypeNode", BaseInfoSql.ToParams(model))) == "";
+            return BaseInfoSql.FirstCell(Db.ExecuteProcedure("UP_BD_UpdateTypeNode", BaseInfoSql.ToParams(model))) == "";
         }
 
         /// <summary>
@@ -42,18 +42,9 @@ namespace D9.DAL.BaseInfo.ProduceInfo
         /// </summary>
         public void DelNode(TreeNodeManageModel model, IResultData result)
         {
-            string message = FirstCell(Db.ExecuteProcedure("UP_BD_DeleteTypeNode", BaseInfoSql.ToParams(model)));
+            string message = BaseInfoSql.FirstCell(Db.ExecuteProcedure("UP_BD_DeleteTypeNode", BaseInfoSql.ToParams(model)));
             result.IsSuccess = message == "";
             result.CustomData = message == "" ? "删除成功" : message;
-        }
-
-        private static string FirstCell(DataTable dt)
-        {
-            if (dt.Rows.Count == 0 || dt.Columns.Count == 0 || dt.Rows[0][0] is System.DBNull)
-            {
-                return "";
-            }
-            return dt.Rows[0][0].ToString();
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using Galbenia.Web.Script;
+using D9.DAL.BaseInfo;
 using D9.Interface.Model;
 using D9.Model.Bill.Buy;
 
@@ -27,7 +28,7 @@ namespace D9.DAL.Bill.Buy
             SaveBillDetails("UP_MF_SavePchInvoiceDetail", bill);
             for (int i = 0; i < bill.BillDetails.Count; i++)
             {
-                IHashObject values = ModelValues(bill.BillDetails[i]);
+                IHashObject values = BaseInfoSql.ToParams(bill.BillDetails[i]);
                 values["BillNo"] = bill.BillNo;
                 values["RowNo"] = i + 1;
                 Db.ExecuteProcedure("UP_MF_SavePchInvoiceContent", values);
