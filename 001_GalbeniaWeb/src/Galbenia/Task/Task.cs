@@ -36,19 +36,8 @@ namespace Galbenia.Task
         /// </summary>
         public object[] ExecuteSingleRowSQL(string sql)
         {
-            DataTable table = ExecuteSQL(sql);
-            return table.Rows.Count > 0 ? table.Rows[0].ItemArray : null;
-        }
-
-        /// <summary>
-        /// 执行 SQL 批，返回它的全部结果表（字段名按 FieldNameToLower 处理）。
-        /// </summary>
-        public DataTable[] ExecuteSQLEx(string sql)
-        {
-            DataTable[] tables = Run(sql, CommandType.Text, FillAll);
-            foreach (DataTable table in tables)
-                Lower(table);
-            return tables;
+            DataRow row = ExecuteFirstRowSQL(sql);
+            return row == null ? null : row.ItemArray;
         }
 
         /// <summary>
