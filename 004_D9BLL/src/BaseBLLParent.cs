@@ -39,7 +39,7 @@ namespace D9.BLL
                 throw new CustomAbortException("连接字串符不能为空,[CreateDB]");
             }
             // SQL Server's provider (or the one its connection string is configured with), as DbHelper opens it.
-            DbConnection conn = DbProviderFactories.GetFactory(DbHelper.GetProviderName(connString, DbHelper.GetDbType(connString))).CreateConnection();
+            DbConnection conn = DbHelper.GetProviderFactory(connString).CreateConnection();
             conn.ConnectionString = connString;
             return conn;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
@@ -158,9 +159,21 @@ namespace Galbenia.Web.Script
             get
             {
                 if (factory == null)
-                    factory = DbProviderFactories.GetFactory(GetProviderName(originalConnectionString, initialDbType));
+                    factory = GetProviderFactory(originalConnectionString);
                 return factory;
             }
+        }
+
+        private static readonly ConcurrentDictionary<string, DbProviderFactory> providerFactories = new ConcurrentDictionary<string, DbProviderFactory>();
+
+        /// <summary>
+        /// The provider factory of a connection string (see GetProviderName), looked up once per
+        /// connection string: the configured connection strings do not change while the application runs.
+        /// </summary>
+        public static DbProviderFactory GetProviderFactory(string connectionString)
+        {
+            return providerFactories.GetOrAdd(connectionString,
+                cs => DbProviderFactories.GetFactory(GetProviderName(cs, GetDbType(cs))));
         }
 
         /// <summary>
@@ -168,7 +181,7 @@ namespace Galbenia.Web.Script
         /// server and login as connectionString (the databases of one server share its provider);
         /// without one, "MySql.Data.MySqlClient" for MySql and "System.Data.SqlClient" otherwise.
         /// </summary>
-        public static string GetProviderName(string connectionString, DbType type)
+        internal static string GetProviderName(string connectionString, DbType type)
         {
             string server = WithoutDatabase(connectionString);
             foreach (ConnectionStringSettings settings in ConfigurationManager.ConnectionStrings)
@@ -198,7 +211,7 @@ namespace Galbenia.Web.Script
         /// MySql when the connection string carries a key only MySql knows (port, charset,
         /// sslmode, uid ...); otherwise SQL Server.
         /// </summary>
-        public static DbType GetDbType(string connectionString)
+        internal static DbType GetDbType(string connectionString)
         {
             DbConnectionStringBuilder builder = new DbConnectionStringBuilder();
             builder.ConnectionString = connectionString;
@@ -351,13 +364,14 @@ namespace Galbenia.Web.Script
         /// Runs action on a command for text; the pending parameters are used once and cleared,
         /// also when the command fails.
         /// </summary>
-        internal T Run<T>(string text, CommandType type, Func<DbCommand, T> action)
+        private T Run<T>(string text, CommandType type, Func<DbCommand, T> action)
         {
             if (string.IsNullOrEmpty(text))
                 throw new ArgumentNullException("text");
             DateTime startTime = DateTime.Now;
             Stopwatch watch = Stopwatch.StartNew();
-            string paramsText = FormatParameters();
+            // Only the SQL log and the MySql connection log read the parameters' text.
+            string paramsText = isLoggingSql || initialDbType == DbType.MySql ? FormatParameters() : null;
             try
             {
                 long connectElapsed = 0;
@@ -493,7 +507,7 @@ namespace Galbenia.Web.Script
             return table;
         }
 
-        internal static DataTable[] FillAll(DbCommand command)
+        private static DataTable[] FillAll(DbCommand command)
         {
             List<DataTable> tables = new List<DataTable>();
             using (DbDataReader reader = command.ExecuteReader())
@@ -509,7 +523,7 @@ namespace Galbenia.Web.Script
             return tables.ToArray();
         }
 
-        internal DataTable Lower(DataTable table)
+        private DataTable Lower(DataTable table)
         {
             if (fieldNameToLower)
             {
