@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Text;
 using System.Web;
 
@@ -32,16 +31,7 @@ namespace D9.ApiUtils
                 query.Append(secret);
             }
 
-            using (MD5 md5 = MD5.Create())
-            {
-                byte[] bytes = md5.ComputeHash(Encoding.UTF8.GetBytes(query.ToString()));
-                StringBuilder result = new StringBuilder(bytes.Length * 2);
-                foreach (byte b in bytes)
-                {
-                    result.Append(b.ToString("X2"));
-                }
-                return result.ToString();
-            }
+            return Galbenia.Common.StringUtils.MD5(query.ToString()).ToUpperInvariant();
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;
 
@@ -26,15 +25,7 @@ namespace D9.Cache
         /// </summary>
         internal static string FileNameOf(string key)
         {
-            using (MD5 md5 = MD5.Create())
-            {
-                StringBuilder sb = new StringBuilder();
-                foreach (byte b in md5.ComputeHash(Encoding.UTF8.GetBytes(key)))
-                {
-                    sb.Append(b.ToString("x2"));
-                }
-                return sb.Append(".json").ToString();
-            }
+            return Galbenia.Common.StringUtils.MD5(key) + ".json";
         }
 
         public T GetData<T>()
