@@ -97,18 +97,6 @@ namespace D9.Common
         }
 
         /// <summary>
-        /// 清除会话中的设置（参数修改后下次重新读库）
-        /// </summary>
-        public static void Clear()
-        {
-            HttpContext context = HttpContext.Current;
-            if (context != null && context.Session != null)
-            {
-                context.Session.Remove(SessionKeyPrefix + SessionManager.DBName);
-            }
-        }
-
-        /// <summary>
         /// 从账套库读设置：位数不是 0 到 10 的整数时为 DefaultDit，补零为 1 或 true 时启用
         /// </summary>
         internal static NewD9Settings Read(SysConfigBLL config)
