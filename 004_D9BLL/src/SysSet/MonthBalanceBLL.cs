@@ -10,10 +10,9 @@ namespace D9.BLL.SysSet
     /// <summary>
     /// 月结存: the closed periods of SS_MonthProc and the open current period ('本期').
     /// </summary>
+    [AutoCreateDAL]
     public class MonthBalanceBLL : BLLParent<MonthBalanceDAL, Interface.Model.IModel>
     {
-        MonthBalanceDAL dal = new MonthBalanceDAL();
-
         /// <summary>
         /// 月结存数据: the periods newest first ("details"), and the start date and period number of
         /// the open current period ('本期'), where the next close begins.
@@ -24,8 +23,7 @@ namespace D9.BLL.SysSet
             DataTable resultDt = new DataTable();
             CreateDbHelper(delegate(Task db)
             {
-                dal.Db = db;
-                resultDt = dal.GetMonthBalance();
+                resultDt = DAL.GetMonthBalance();
             });
             foreach (DataRow row in resultDt.Rows)
             {
@@ -47,8 +45,7 @@ namespace D9.BLL.SysSet
             IResultData result = null;
             CreateDbHelper(delegate(Task db)
             {
-                dal.Db = db;
-                result = dal.StartMB(param);
+                result = DAL.StartMB(param);
             });
             return result;
         }
@@ -61,11 +58,10 @@ namespace D9.BLL.SysSet
             IResultData result = null;
             CreateDbHelper(delegate(Task db)
             {
-                dal.Db = db;
                 db.BeginTransaction();
                 try
                 {
-                    result = dal.DeleteMB(param);
+                    result = DAL.DeleteMB(param);
                     if (result.IsSuccess)
                     {
                         db.CommitTransaction();
@@ -92,8 +88,7 @@ namespace D9.BLL.SysSet
             bool isExist = false;
             CreateDbHelper(delegate(Task db)
             {
-                dal.Db = db;
-                isExist = dal.CheckExistDraft(startDate, endDate);
+                isExist = DAL.CheckExistDraft(startDate, endDate);
             });
             return isExist;
         }
