@@ -101,6 +101,16 @@ namespace D9.BLL
                 fun.Invoke(dbhelper);
             }
         }
+        /// <summary>
+        /// 数据库操作，返回 fun 的结果（DAL 同样指向这次的连接）
+        /// </summary>
+        public T CreateDbHelper<T>(Func<T> fun)
+        {
+            T result = default(T);
+            CreateDbHelper(db => { result = fun(); });
+            return result;
+        }
+
         #endregion
 
     }

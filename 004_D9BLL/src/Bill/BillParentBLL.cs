@@ -24,9 +24,7 @@ namespace D9.BLL.Bill
 
         private T Query<T>(Func<BillParentDAL, T> query)
         {
-            T result = default(T);
-            CreateDbHelper(db => result = query(DAL));
-            return result;
+            return CreateDbHelper(() => query(DAL));
         }
 
         #region 精确查找基本资料

@@ -13,12 +13,7 @@ namespace D9.BLL.SysSet
             where Tdal : IDataContext
             where Tmodel : IModel
         {
-            IResultData result = null;
-            bll.CreateDbHelper(db =>
-            {
-                result = work();
-            });
-            return result;
+            return bll.CreateDbHelper(work);
         }
 
         /// <summary>

@@ -67,9 +67,7 @@ namespace D9.BLL.SysSet
         /// </summary>
         public DataTable GetFormData(int roleID)
         {
-            DataTable data = null;
-            CreateDbHelper(db => { data = DAL.GetMembers(roleID); });
-            return data;
+            return CreateDbHelper(() => DAL.GetMembers(roleID));
         }
 
         /// <summary>
@@ -111,9 +109,7 @@ namespace D9.BLL.SysSet
         /// </summary>
         public IHashObjectList GetUserExtLimit(int userID)
         {
-            IHashObjectList data = null;
-            CreateDbHelper(db => { data = DAL.GetUserExtLimit(userID); });
-            return data;
+            return CreateDbHelper(() => DAL.GetUserExtLimit(userID));
         }
 
         /// <summary>
@@ -163,9 +159,7 @@ namespace D9.BLL.SysSet
 
         private DataTable LimitGrid(string procedureName, int roleID, string grid)
         {
-            DataTable data = null;
-            CreateDbHelper(db => { data = DAL.GetLimitGrid(procedureName, roleID, grid); });
-            return data;
+            return CreateDbHelper(() => DAL.GetLimitGrid(procedureName, roleID, grid));
         }
 
         /// <summary>
@@ -173,9 +167,7 @@ namespace D9.BLL.SysSet
         /// </summary>
         public DataTable GetCfgLimit(int roleID)
         {
-            DataTable data = null;
-            CreateDbHelper(db => { data = DAL.GetCfgLimit(roleID); });
-            return data;
+            return CreateDbHelper(() => DAL.GetCfgLimit(roleID));
         }
 
         /// <summary>
@@ -258,7 +250,7 @@ namespace D9.BLL.SysSet
         /// </summary>
         public DataTable GetInitData_BI(int roleID, int type)
         {
-            return Query(() => DAL.GetDataLimit(roleID, type));
+            return CreateDbHelper(() => DAL.GetDataLimit(roleID, type));
         }
 
         /// <summary>
@@ -266,7 +258,7 @@ namespace D9.BLL.SysSet
         /// </summary>
         public DataTable GetHalfCheck_BI(int roleID, int type)
         {
-            return Query(() => DAL.GetHalfCheck(roleID, type));
+            return CreateDbHelper(() => DAL.GetHalfCheck(roleID, type));
         }
 
         /// <summary>
@@ -291,19 +283,12 @@ namespace D9.BLL.SysSet
         /// </summary>
         public DataTable GetData_ByID_BI(long typeid, int roleID, int type)
         {
-            return Query(() => DAL.GetDataLimitByType(typeid, roleID, type, SessionManager.UserID));
-        }
-
-        private DataTable Query(Func<DataTable> query)
-        {
-            DataTable data = null;
-            CreateDbHelper(db => { data = query(); });
-            return data;
+            return CreateDbHelper(() => DAL.GetDataLimitByType(typeid, roleID, type, SessionManager.UserID));
         }
 
         private DataRow FirstRow(Func<DataTable> query)
         {
-            DataTable data = Query(query);
+            DataTable data = CreateDbHelper(query);
             return data == null || data.Rows.Count == 0 ? null : data.Rows[0];
         }
     }

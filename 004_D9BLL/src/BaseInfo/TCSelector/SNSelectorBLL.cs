@@ -18,38 +18,31 @@ namespace D9.BLL.BaseInfo.TCSelector
         /// 库存中的序列号
         /// </summary>
         /// <param name="param">页面参数（商品、仓库、仓位、属性、批次）</param>
-        public DataTable GetStockSnData(IHashObject param) => Query(() => DAL.GetStockSnData(param));
+        public DataTable GetStockSnData(IHashObject param) => CreateDbHelper(() => DAL.GetStockSnData(param));
 
         /// <summary>
         /// 序列号信息
         /// </summary>
-        public IHashObject QuerySerialData(string snNumber) => Query(() => DAL.QuerySerialData(snNumber));
+        public IHashObject QuerySerialData(string snNumber) => CreateDbHelper(() => DAL.QuerySerialData(snNumber));
 
         /// <summary>
         /// 序列号是否在途
         /// </summary>
-        public bool CheckIsOnWay(string snNumber, int flag) => Query(() => DAL.CheckIsOnWay(snNumber, flag));
+        public bool CheckIsOnWay(string snNumber, int flag) => CreateDbHelper(() => DAL.CheckIsOnWay(snNumber, flag));
 
         /// <summary>
         /// 删除的序列号是否已被再次使用
         /// </summary>
-        public bool CheckAgain(int dId, int billType, string snNumber, int flag) => Query(() => DAL.CheckAgain(dId, billType, snNumber, flag));
+        public bool CheckAgain(int dId, int billType, string snNumber, int flag) => CreateDbHelper(() => DAL.CheckAgain(dId, billType, snNumber, flag));
 
         /// <summary>
         /// 序列号的销售记录
         /// </summary>
-        public DataTable QuerySerialSaleData(string snNumber, int btypeID) => Query(() => DAL.QuerySerialSaleData(snNumber, btypeID));
+        public DataTable QuerySerialSaleData(string snNumber, int btypeID) => CreateDbHelper(() => DAL.QuerySerialSaleData(snNumber, btypeID));
 
         /// <summary>
         /// 序列号的采购记录
         /// </summary>
-        public DataTable QuerySerialBuyData(string snNumber, int btypeID) => Query(() => DAL.QuerySerialBuyData(snNumber, btypeID));
-
-        private T Query<T>(Func<T> query)
-        {
-            T result = default(T);
-            CreateDbHelper(db => { result = query(); });
-            return result;
-        }
+        public DataTable QuerySerialBuyData(string snNumber, int btypeID) => CreateDbHelper(() => DAL.QuerySerialBuyData(snNumber, btypeID));
     }
 }
