@@ -2,6 +2,7 @@ using System;
 using System.Web;
 using D9.BLL;
 using D9.BLL.SysConfig;
+using D9.DAL.SysConfig;
 
 namespace D9.Common
 {
@@ -101,35 +102,37 @@ namespace D9.Common
         /// </summary>
         internal static NewD9Settings Read(SysConfigBLL config)
         {
-            return new NewD9Settings
+            // All ten settings are read over one connection.
+            SysConfigDAL dal = config.DAL;
+            return config.CreateDbHelper(() => new NewD9Settings
             {
-                PriceDit = ReadDit(config, "PriceDit"),
-                QtyDit = ReadDit(config, "QtyDit"),
-                TotalDit = ReadDit(config, "TotalDit"),
-                DiscountDit = ReadDit(config, "DiscountDit"),
-                TaxRateDit = ReadDit(config, "TaxRateDit"),
-                IsPriceZeroFill = ReadFlag(config, "IsPriceZeroFill"),
-                IsQtyZeroFill = ReadFlag(config, "IsQtyZeroFill"),
-                IsTotalZeroFill = ReadFlag(config, "IsTotalZeroFill"),
-                IsDiscountZeroFill = ReadFlag(config, "IsDiscountZeroFill"),
-                IsTaxRateZeroFill = ReadFlag(config, "IsTaxRateZeroFill")
-            };
+                PriceDit = ReadDit(dal, "PriceDit"),
+                QtyDit = ReadDit(dal, "QtyDit"),
+                TotalDit = ReadDit(dal, "TotalDit"),
+                DiscountDit = ReadDit(dal, "DiscountDit"),
+                TaxRateDit = ReadDit(dal, "TaxRateDit"),
+                IsPriceZeroFill = ReadFlag(dal, "IsPriceZeroFill"),
+                IsQtyZeroFill = ReadFlag(dal, "IsQtyZeroFill"),
+                IsTotalZeroFill = ReadFlag(dal, "IsTotalZeroFill"),
+                IsDiscountZeroFill = ReadFlag(dal, "IsDiscountZeroFill"),
+                IsTaxRateZeroFill = ReadFlag(dal, "IsTaxRateZeroFill")
+            });
         }
 
-        private static int ReadDit(SysConfigBLL config, string name)
+        private static int ReadDit(SysConfigDAL dal, string name)
         {
             int dit;
             // Math.Round accepts at most 15 digits; the settings page offers far fewer.
-            if (int.TryParse((config.GetSS_OtherCfgValue(name) ?? string.Empty).Trim(), out dit) && dit >= 0 && dit <= 10)
+            if (int.TryParse((dal.GetSS_OtherCfgValue(name) ?? string.Empty).Trim(), out dit) && dit >= 0 && dit <= 10)
             {
                 return dit;
             }
             return DefaultDit;
         }
 
-        private static bool ReadFlag(SysConfigBLL config, string name)
+        private static bool ReadFlag(SysConfigDAL dal, string name)
         {
-            string value = (config.GetSS_OtherCfgValue(name) ?? string.Empty).Trim();
+            string value = (dal.GetSS_OtherCfgValue(name) ?? string.Empty).Trim();
             bool flag;
             return value == "1" || (bool.TryParse(value, out flag) && flag);
         }
