@@ -119,14 +119,7 @@ namespace D9.DAL.Bill
         /// </summary>
         public int RedBackBill(int billType, long billNo, int operatorID, out string msg)
         {
-            Db.AddParameter("@BillTypeID", billType);
-            Db.AddParameter("@BillNo", billNo);
-            Db.AddParameter("@OperatorID", operatorID);
-            Db.AddOutputParameter("@ErrMsg", string.Empty);
-            IHashObject outputs;
-            int errCode = Db.ExecuteOutputParameterProcedureAndReturnValue("UP_PD_RedBackBill", out outputs);
-            msg = outputs == null ? null : Convert.ToString(outputs["@ErrMsg"]);
-            return errCode;
+            return BillProcedure("UP_PD_RedBackBill", billType, billNo, operatorID, out msg);
         }
 
         /// <summary>

@@ -130,12 +130,28 @@ namespace D9.DAL.Bill
         /// </summary>
         public int PostingBill(int billType, long billNo, int operatorID, bool again, out string msg)
         {
+            return BillProcedure(again ? "UP_PD_AgainPostingBill" : "UP_PD_PostingBill", billType, billNo, operatorID, out msg);
+        }
+
+        /// <summary>
+        /// 对一张单据执行过程（@BillTypeID, @BillNo, @OperatorID）：返回过程的返回值，msg 为 @ErrMsg
+        /// </summary>
+        private int BillProcedure(string procedureName, int billType, long billNo, int operatorID, out string msg)
+        {
             Db.AddParameter("@BillTypeID", billType);
             Db.AddParameter("@BillNo", billNo);
             Db.AddParameter("@OperatorID", operatorID);
+            return ExecuteWithErrMsg(procedureName, out msg);
+        }
+
+        /// <summary>
+        /// 执行带输出参数 @ErrMsg 的过程：返回过程的返回值，msg 为 @ErrMsg
+        /// </summary>
+        protected int ExecuteWithErrMsg(string procedureName, out string msg)
+        {
             Db.AddOutputParameter("@ErrMsg", string.Empty);
             IHashObject outputs;
-            int errCode = Db.ExecuteOutputParameterProcedureAndReturnValue(again ? "UP_PD_AgainPostingBill" : "UP_PD_PostingBill", out outputs);
+            int errCode = Db.ExecuteOutputParameterProcedureAndReturnValue(procedureName, out outputs);
             msg = outputs == null ? null : Convert.ToString(outputs["@ErrMsg"]);
             return errCode;
         }

@@ -133,15 +133,13 @@ namespace D9.DAL.Bill.Buy
         /// </summary>
         private IResultData CheckResult(string procedureName)
         {
-            Db.AddOutputParameter("@ErrMsg", string.Empty);
-            IHashObject outputs;
-            int errCode = Db.ExecuteOutputParameterProcedureAndReturnValue(procedureName, out outputs);
+            string msg;
+            int errCode = ExecuteWithErrMsg(procedureName, out msg);
             IResultData result = new ResultData();
             result.IsSuccess = errCode == 0;
             result.ErrorCode = errCode;
             if (!result.IsSuccess)
             {
-                string msg = outputs == null ? null : Convert.ToString(outputs["@ErrMsg"]);
                 result.CustomData = string.IsNullOrEmpty(msg) ? string.Format("引入的单据检查未通过（错误码{0}）", errCode) : msg;
             }
             return result;
