@@ -13,6 +13,12 @@ namespace SqlServerStub
         public CommandType CommandType { get; internal set; }
         /// <summary>Parameter name (as given, with or without '@') to value, in the order added.</summary>
         public IList<KeyValuePair<string, object>> Parameters { get; internal set; }
+
+        /// <summary>The value of the one parameter of that name ('@' or not, on either side).</summary>
+        public object this[string name]
+        {
+            get { return Parameters.Single(p => p.Key.TrimStart('@') == name.TrimStart('@')).Value; }
+        }
     }
 
     public static class CommandLog

@@ -24,11 +24,6 @@ namespace D9.Tests.OpeningData
             CommandLog.Clear();
         }
 
-        private static object Param(RecordedCommand command, string name)
-        {
-            return command.Parameters.First(p => p.Key == name).Value;
-        }
-
         [Fact]
         public void ArapSaveAsksWhetherTheAccountHasStartedBeforeWritingTheOpeningAmounts()
         {
@@ -40,9 +35,9 @@ namespace D9.Tests.OpeningData
             IList<RecordedCommand> sent = CommandLog.Commands;
             Assert.Contains("D9ZtInfo", sent[0].CommandText);
             RecordedCommand save = Assert.Single(sent, c => c.CommandText.Contains("BD_ARAP"));
-            Assert.Equal(7, Param(save, "@BTypeID"));
-            Assert.Equal(100m, Param(save, "@QcAR"));
-            Assert.Equal(20m, Param(save, "@QcBP"));
+            Assert.Equal(7, save["@BTypeID"]);
+            Assert.Equal(100m, save["@QcAR"]);
+            Assert.Equal(20m, save["@QcBP"]);
         }
 
         [Fact]
@@ -58,12 +53,12 @@ namespace D9.Tests.OpeningData
             Assert.True(result.IsSuccess);
             IList<RecordedCommand> sent = CommandLog.Commands;
             RecordedCommand detail = Assert.Single(sent, c => c.CommandText == "UP_BD_SaveOpeningGoodsStockDetail");
-            Assert.Equal(2m, Param(detail, "@Qty"));
-            Assert.Equal(5m, Param(detail, "@CostPrice"));
-            Assert.Equal(10m, Param(detail, "@CostTotal"));
+            Assert.Equal(2m, detail["@Qty"]);
+            Assert.Equal(5m, detail["@CostPrice"]);
+            Assert.Equal(10m, detail["@CostTotal"]);
             RecordedCommand serials = Assert.Single(sent, c => c.CommandText.Contains("BD_OpeningSerial"));
-            Assert.Equal("SN-1", Param(serials, "@Serial0"));
-            Assert.Equal("SN-2", Param(serials, "@Serial1"));
+            Assert.Equal("SN-1", serials["@Serial0"]);
+            Assert.Equal("SN-2", serials["@Serial1"]);
         }
     }
 }

@@ -1,11 +1,12 @@
 using System.Linq;
+using SqlServerStub;
 using Xunit;
 
 namespace D9.Tests.SoltaVel
 {
     public class D9PhoneReportClassTests
     {
-        private static PhoneApiRun.Sent[] Run(string method, string json)
+        private static RecordedCommand[] Run(string method, string json)
         {
             return PhoneApiRun.Call("D9PhoneReportClass", method, json).Commands.ToArray();
         }

@@ -13,19 +13,7 @@ namespace D9.Tests.SoltaVel
     public sealed class PhoneApiRun
     {
         public JObject Response { get; private set; }
-        public List<Sent> Commands { get; private set; }
-
-        public sealed class Sent
-        {
-            public string ConnectionString { get; set; }
-            public string CommandText { get; set; }
-            public List<KeyValuePair<string, object>> Parameters { get; set; }
-
-            public object this[string name]
-            {
-                get { return Parameters.Single(p => p.Key.TrimStart('@') == name.TrimStart('@')).Value; }
-            }
-        }
+        public IList<RecordedCommand> Commands { get; private set; }
 
         public static PhoneApiRun Call(string phoneClass, string method, string json)
         {
@@ -34,7 +22,7 @@ namespace D9.Tests.SoltaVel
             return new PhoneApiRun
             {
                 Response = JObject.Parse(response.Content.ReadAsStringAsync().Result),
-                Commands = CommandLog.Commands.Select(c => new Sent { ConnectionString = c.ConnectionString, CommandText = c.CommandText, Parameters = c.Parameters.ToList() }).ToList()
+                Commands = CommandLog.Commands
             };
         }
     }

@@ -55,18 +55,13 @@ namespace D9.Tests.Web
             var columns = CommandLog.Commands.Where(c => c.CommandText.Contains("INSERT INTO dbo.OT_GridColumnConfig")).ToList();
             Assert.Equal(2, columns.Count);
             Assert.All(columns, c => Assert.Equal(AccountDb, c.ConnectionString));
-            var qty = columns.Single(c => Value(c, "ColumnField").Equals("Qty"));
-            Assert.Equal(7, Convert.ToInt32(Value(qty, "ElyID")));
-            Assert.Equal("SaleBillGrid", Value(qty, "GridID"));
-            Assert.Equal(1, Convert.ToInt32(Value(qty, "Order")));
-            Assert.Equal(80m, Convert.ToDecimal(Value(qty, "ColumnsWidth")));
+            var qty = columns.Single(c => c["ColumnField"].Equals("Qty"));
+            Assert.Equal(7, Convert.ToInt32(qty["ElyID"]));
+            Assert.Equal("SaleBillGrid", qty["GridID"]);
+            Assert.Equal(1, Convert.ToInt32(qty["Order"]));
+            Assert.Equal(80m, Convert.ToDecimal(qty["ColumnsWidth"]));
             var caption = CommandLog.Commands.Single(c => c.CommandText.Contains("INSERT INTO dbo.OT_GridColumnNewName"));
-            Assert.Equal("品名", Value(caption, "NewName"));
-        }
-
-        private static object Value(RecordedCommand command, string name)
-        {
-            return command.Parameters.Single(p => p.Key.TrimStart('@') == name).Value;
+            Assert.Equal("品名", caption["NewName"]);
         }
     }
 }
