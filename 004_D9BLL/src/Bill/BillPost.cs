@@ -142,10 +142,7 @@ namespace D9.BLL.Bill
             }
             return Execute(bill, result =>
             {
-                this.Db = task;
-                this.OSDb = task;
-                DAL.Db = task;
-                SetDbHelper();
+                Bind(task, task);
                 Check();
                 Save();
                 if (bill.IsDraft == 0 && !PostAndChangeVipCard(false))
@@ -172,10 +169,7 @@ namespace D9.BLL.Bill
             {
                 using (Task db = new Task(ConnectionString))
                 {
-                    this.Db = db;
-                    this.OSDb = null;
-                    DAL.Db = db;
-                    SetDbHelper();
+                    Bind(db, null);
                     // 检查在事务外、用同一个连接（子类的检查经 DAL 读数据）；不通过时什么也不写
                     Check();
                     db.BeginTransaction();
@@ -314,11 +308,21 @@ namespace D9.BLL.Bill
         #region 子类实现
 
         /// <summary>
-        /// 把 Db 交给 DAL；子类覆盖时交给自己的 DAL（基类的 DAL 在流程中已取得 Db，子类不调用本方法也可以）
+        /// 子类把 Db 交给自己的 DAL（基类的 DAL 已由 Bind 取得 Db）
         /// </summary>
         protected virtual void SetDbHelper()
         {
-            DAL.Db = Db;
+        }
+
+        /// <summary>
+        /// 流程的连接交给单据、基类的 DAL 和子类的 DAL
+        /// </summary>
+        private void Bind(Task db, Task osDb)
+        {
+            this.Db = db;
+            this.OSDb = osDb;
+            DAL.Db = db;
+            SetDbHelper();
         }
 
         /// <summary>
