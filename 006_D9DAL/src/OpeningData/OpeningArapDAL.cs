@@ -47,7 +47,7 @@ namespace D9.DAL.OpeningData
                            IF @@ROWCOUNT = 0
                                INSERT INTO BD_ARAP(BTypeID, QcAR, QcAP, QcBR, QcBP, QmAR, QmAP, QmBR, QmBP)
                                VALUES(@BTypeID, @QcAR, @QcAP, @QcBR, @QcBP, @QcAR, @QcAP, @QcBR, @QcBP)";
-            return SaveInTransaction(delegate
+            return SaveTransaction.Run(Db, delegate
             {
                 Db.AddParameter("@BTypeID", model.BTypeID);
                 Db.AddParameter("@QcAR", model.QcAR);

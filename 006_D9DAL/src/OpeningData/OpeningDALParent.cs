@@ -33,13 +33,5 @@ namespace D9.DAL.OpeningData
             result.CustomData = "系统已开账，不能修改期初数据";
             return result;
         }
-
-        /// <summary>
-        /// Runs save in a transaction; a failure rolls back and is reported as failed.
-        /// </summary>
-        protected IResultData SaveInTransaction(Action save, string failMessage)
-        {
-            return SaveTransaction.Run(Db, save, failMessage);
-        }
     }
 }

@@ -55,7 +55,7 @@ namespace D9.DAL.OpeningData
                            WHERE FinanceID = @FinanceID
                            IF @@ROWCOUNT = 0
                                INSERT INTO BD_Funds(FinanceID, QcBalances, QmBalances) VALUES(@FinanceID, @QcBalances, @QcBalances)";
-            return SaveInTransaction(delegate
+            return SaveTransaction.Run(Db, delegate
             {
                 Db.AddParameter("@FinanceID", model.FinanceID);
                 Db.AddParameter("@QcBalances", model.QcBalances);

@@ -103,7 +103,7 @@ namespace D9.DAL.OpeningData
             {
                 return refused;
             }
-            return SaveInTransaction(delegate
+            return SaveTransaction.Run(Db, delegate
             {
                 // The stock row is saved first (its old details and their serials go with it);
                 // the procedure hands back the row's StockID.
