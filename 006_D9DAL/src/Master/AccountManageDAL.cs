@@ -840,12 +840,10 @@ namespace D9.DAL.Master
         public static IResultData doSaveProductInfo(IDbConnection db, D9.Model.D9Master.AcProductInfoModel data)
         {
             DynamicParameters param = new DynamicParameters(data);
-            param.Add("ReturnValue", dbType: System.Data.DbType.Int32, direction: ParameterDirection.ReturnValue);
             D9AccountModel account = new D9AccountModel { AId = data.AId, UserCode = data.UserCode };
             return RunAccountUpdate(account, "产品信息保存", "失败！", () =>
             {
-                db.Execute("UP_SS_SaveAcProductInfo", param, commandType: CommandType.StoredProcedure);
-                return param.Get<int?>("ReturnValue") == 0 ? 1 : 0;
+                return CreateAccountDAL.ExecuteReturnValue(db, "UP_SS_SaveAcProductInfo", param) == 0 ? 1 : 0;
             });
         }
     }

@@ -70,9 +70,7 @@ namespace D9.DAL.Master
                 param.Add("FullName", cmodel.FullName);
                 param.Add("pwd", cmodel.pwd);
                 param.Add("VersionNo", cmodel.VersionNo);
-                param.Add("ReturnValue", dbType: DbType.Int32, direction: ParameterDirection.ReturnValue);
-                db.Execute("OP_CreateAccountDB", param, commandType: CommandType.StoredProcedure);
-                int ret = param.Get<int?>("ReturnValue") ?? -1;
+                int ret = ExecuteReturnValue(db, "OP_CreateAccountDB", param) ?? -1;
                 if (ret != 0)
                 {
                     Refuse(result, "账套数据库创建失败（" + ret + "）");
@@ -137,6 +135,16 @@ namespace D9.DAL.Master
         }
 
         /// <summary>
+        /// 执行过程，返回它的返回值（没有返回值时为 null）
+        /// </summary>
+        internal static int? ExecuteReturnValue(IDbConnection db, string procedureName, DynamicParameters param)
+        {
+            param.Add("ReturnValue", dbType: DbType.Int32, direction: ParameterDirection.ReturnValue);
+            db.Execute(procedureName, param, commandType: CommandType.StoredProcedure);
+            return param.Get<int?>("ReturnValue");
+        }
+
+        /// <summary>
         /// 执行 body；异常时返回失败结果（异常信息为提示）
         /// </summary>
         internal static IResultData Guarded(Func<IResultData, IResultData> body)
@@ -189,9 +197,7 @@ namespace D9.DAL.Master
                     DbName = dbName,
                     IsMultiServer = isMultiServer
                 });
-                param.Add("ReturnValue", dbType: DbType.Int32, direction: ParameterDirection.ReturnValue);
-                db.Execute("OP_AccountUpgrade", param, commandType: CommandType.StoredProcedure);
-                int ret = param.Get<int?>("ReturnValue") ?? -1;
+                int ret = ExecuteReturnValue(db, "OP_AccountUpgrade", param) ?? -1;
                 return ret == 0 ? Succeed(result) : Refuse(result, "账套" + dbName + "升级失败（" + ret + "）");
             });
         }

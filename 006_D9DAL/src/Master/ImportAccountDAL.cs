@@ -34,9 +34,7 @@ namespace D9.DAL.Master
                 param.Add("RTime", smodel.RTime);
                 param.Add("ZTSecret", smodel.ZTSecret);
                 param.Add("SignData", smodel.SignData);
-                param.Add("ReturnValue", dbType: System.Data.DbType.Int32, direction: ParameterDirection.ReturnValue);
-                db.Execute("OP_UpdateOtherConfig", param, commandType: CommandType.StoredProcedure);
-                int ret = param.Get<int?>("ReturnValue") ?? -1;
+                int ret = CreateAccountDAL.ExecuteReturnValue(db, "OP_UpdateOtherConfig", param) ?? -1;
                 return ret == 0 ? CreateAccountDAL.Succeed(result) : CreateAccountDAL.Refuse(result, "授权信息更新失败（" + ret + "）");
             });
         }
