@@ -1,5 +1,6 @@
 // Stand-in for SQL Server: a command that records itself in CommandLog when run and answers
-// with no rows (no result columns, nothing affected, a null scalar).
+// with no rows (a plain SELECT's columns, nothing affected, a null scalar), or with the rows that a
+// test put in place for it (StubAnswers).
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
@@ -46,13 +47,15 @@ namespace SqlServerStub
         public override object ExecuteScalar()
         {
             Record();
-            return null;
+            DataTable rows = StubAnswers.For(CommandText);
+            return rows != null && rows.Rows.Count > 0 ? rows.Rows[0][0] : null;
         }
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
         {
             Record();
-            return new StubDataReader();
+            DataTable rows = StubAnswers.For(CommandText);
+            return rows != null ? (DbDataReader)rows.CreateDataReader() : new StubDataReader(CommandType == CommandType.Text ? CommandText : null);
         }
 
         private void Record()

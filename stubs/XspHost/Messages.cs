@@ -3,8 +3,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
-using System.Text.RegularExpressions;
+using System.Reflection;
+using System.Xml.Linq;
 
 namespace XspHost
 {
@@ -26,7 +28,50 @@ namespace XspHost
         public string LocalAddress;
         public int LocalPort;
 
-        public static RequestData From(HttpListenerRequest request)
+        /// <summary>
+        /// The extensions that a handler serves: ASP.NET's own and those of the handlers that the
+        /// site's Web.config registers (path="*.gspx", path="R.axd").
+        /// </summary>
+        public static string[] HandlerExtensions(string siteRoot)
+        {
+            var extensions = new List<string> { ".aspx", ".ashx", ".asmx", ".axd", ".svc", ".rem", ".soap" };
+            string config = System.IO.Path.Combine(siteRoot, "Web.config");
+            if (File.Exists(config))
+            {
+                foreach (XElement add in XDocument.Load(config).Descendants().Where(e => e.Name.LocalName == "add"
+                    && (e.Parent.Name.LocalName == "httpHandlers" || e.Parent.Name.LocalName == "handlers")))
+                {
+                    string extension = System.IO.Path.GetExtension((string)add.Attribute("path") ?? string.Empty);
+                    if (extension.Length > 1 && !extensions.Contains(extension, StringComparer.OrdinalIgnoreCase))
+                    {
+                        extensions.Add(extension);
+                    }
+                }
+            }
+            return extensions.ToArray();
+        }
+
+        /// <summary>
+        /// As IIS does, the file path ends at the first segment whose extension a handler serves; the
+        /// rest is the path info (/D9/D9.Login.ajax/js,
+        /// /Galbenia.Web/Galbenia.Web.Script.DataService.ajax/GetPagerData).
+        /// </summary>
+        public static void SplitPath(string path, string[] handlerExtensions, out string filePath, out string pathInfo)
+        {
+            for (int end = path.IndexOf('/', 1); end > 0; end = path.IndexOf('/', end + 1))
+            {
+                if (handlerExtensions.Contains(System.IO.Path.GetExtension(path.Substring(0, end)), StringComparer.OrdinalIgnoreCase))
+                {
+                    filePath = path.Substring(0, end);
+                    pathInfo = path.Substring(end);
+                    return;
+                }
+            }
+            filePath = path;
+            pathInfo = string.Empty;
+        }
+
+        public static RequestData From(HttpListenerRequest request, string[] handlerExtensions)
         {
             var body = new MemoryStream();
             if (request.HasEntityBody)
@@ -36,13 +81,12 @@ namespace XspHost
             string rawUrl = request.RawUrl;
             int q = rawUrl.IndexOf('?');
             string path = Uri.UnescapeDataString(q < 0 ? rawUrl : rawUrl.Substring(0, q));
-            // As xsp4 does: the first path segment with an extension ends the file path, the rest is
-            // the path info (/D9/D9.Login.ajax/js).
-            Match file = Regex.Match(path, @"^(.*?/[^/]*\.[^/]*)(/.*)$");
+            string filePath, pathInfo;
+            SplitPath(path, handlerExtensions, out filePath, out pathInfo);
             return new RequestData
             {
-                FilePath = file.Success ? file.Groups[1].Value : path,
-                PathInfo = file.Success ? file.Groups[2].Value : string.Empty,
+                FilePath = filePath,
+                PathInfo = pathInfo,
                 Method = request.HttpMethod,
                 RawUrl = rawUrl,
                 Path = path,
@@ -79,6 +123,9 @@ namespace XspHost
         public List<KeyValuePair<string, string>> Headers = new List<KeyValuePair<string, string>>();
         public byte[] Body = new byte[0];
 
+        private static readonly MethodInfo ChangeWithoutCheck =
+            typeof(WebHeaderCollection).GetMethod("ChangeInternal", BindingFlags.NonPublic | BindingFlags.Instance);
+
         public void WriteTo(HttpListenerResponse response)
         {
             response.StatusCode = Status;
@@ -99,7 +146,18 @@ namespace XspHost
                         response.ContentType = header.Value;
                         break;
                     default:
-                        response.AppendHeader(header.Key, header.Value);
+                        try
+                        {
+                            response.AppendHeader(header.Key, header.Value);
+                        }
+                        catch (ArgumentException)
+                        {
+                            // The listener's check reads each character's low byte and refuses text
+                            // such as an error's jsonmessage in Chinese; IIS sends such a value as
+                            // its UTF-8 bytes, and so does the listener once the value is set
+                            // without the check.
+                            ChangeWithoutCheck.Invoke(response.Headers, new object[] { header.Key, header.Value });
+                        }
                         break;
                 }
             }

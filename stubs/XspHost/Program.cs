@@ -44,6 +44,7 @@ namespace XspHost
             }
 
             siteRoot = root;
+            handlerExtensions = RequestData.HandlerExtensions(root);
             host = StartSite();
             var listener = new HttpListener();
             listener.Prefixes.Add("http://" + address + ":" + port + "/");
@@ -82,6 +83,7 @@ namespace XspHost
         }
 
         private static string siteRoot;
+        private static string[] handlerExtensions;
         private static volatile SiteHost host;
 
         private static SiteHost StartSite()
@@ -93,7 +95,7 @@ namespace XspHost
         {
             try
             {
-                RequestData request = RequestData.From(context.Request);
+                RequestData request = RequestData.From(context.Request, handlerExtensions);
                 ResponseData response;
                 try
                 {
