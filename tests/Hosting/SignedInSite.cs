@@ -44,7 +44,7 @@ namespace D9.Tests.Hosting
             {
                 if (site == null)
                 {
-                    string tests = AppDomain.CurrentDomain.BaseDirectory;
+                    string tests = Path.GetDirectoryName(typeof(SignedInSite).Assembly.Location);
                     string root = Path.GetFullPath(Path.Combine(tests, "..", "..", "003_D9", "src"));
                     // The site's domain loads this class and the host's worker request from its bin/.
                     foreach (string file in new[] { typeof(SignedInSite).Assembly.Location, typeof(WorkerRequest).Assembly.Location })
@@ -52,7 +52,7 @@ namespace D9.Tests.Hosting
                         File.Copy(file, Path.Combine(root, "bin", Path.GetFileName(file)), true);
                     }
                     site = (SignedInSite)ApplicationHost.CreateApplicationHost(typeof(SignedInSite), "/", root);
-                    site.Start(Path.Combine(tests, "..", "Hosting", "AccountRows"));
+                    site.Start(Path.GetFullPath(Path.Combine(tests, "..", "Hosting", "AccountRows")));
                 }
                 return site;
             }
@@ -164,7 +164,8 @@ namespace D9.Tests.Hosting
             return commands;
         }
 
-        private Answer Send(string method, string pathAndQuery, string contentType, string body, string[] headers)
+        /// <summary>Any request, as a browser sends it ("X-GalbeniaAjax: Delta=true" for a dialog).</summary>
+        public Answer Send(string method, string pathAndQuery, string contentType, string body, string[] headers)
         {
             int q = pathAndQuery.IndexOf('?');
             string path = q < 0 ? pathAndQuery : pathAndQuery.Substring(0, q);
@@ -199,6 +200,8 @@ namespace D9.Tests.Hosting
             {
                 Status = response.Status,
                 Location = response.Headers.Where(h => h.Key == "Location").Select(h => h.Value).FirstOrDefault(),
+                ContentType = response.Headers.Where(h => h.Key == "Content-Type").Select(h => h.Value).FirstOrDefault(),
+                JsonError = response.Headers.Any(h => h.Key == "jsonerror"),
                 Body = Encoding.UTF8.GetString(response.Body)
             };
         }
@@ -253,6 +256,8 @@ namespace D9.Tests.Hosting
     {
         public int Status;
         public string Location;
+        public string ContentType;
+        public bool JsonError;
         public string Body;
     }
 }

@@ -1,0 +1,1 @@
+// Galbenia.Web: the default skin needs no script of its own.
