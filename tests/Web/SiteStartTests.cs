@@ -18,6 +18,58 @@ namespace D9.Tests.Web
         [Fact]
         public void StartedSiteServesLoginRefusesAnUnknownAccountSendsProtectedPagesToLoginAndAnswersTheApiEntry()
         {
+            RunSite(url =>
+            {
+                HttpWebResponse login = Get(url + "Login.gspx");
+                Assert.Equal(HttpStatusCode.OK, login.StatusCode);
+                Assert.Contains("<html", Read(login));
+
+                HttpWebResponse main = Get(url + "Main.gspx");
+                Assert.Equal(HttpStatusCode.Found, main.StatusCode);
+                Assert.Contains("Login.gspx?Redir=", main.Headers["Location"]);
+
+                // The login page's script proxy and its login call: an unknown account is refused.
+                Assert.Contains("UserLogin", Read(Get(url + "D9/D9.Login.ajax/js")));
+                string refused = Post(url + "D9/D9.Login.ajax/UserLogin", "application/json; charset=utf-8",
+                    "{\"user\":{\"ZTName\":\"D9Data\",\"UserCode\":\"admin\",\"PassWord\":\"x\"}}");
+                Assert.Contains("\"Code\":-2", refused);
+
+                // ApiConfig registers the methods: an unregistered one would answer code 30 before the sign check.
+                Assert.Contains("\"code\":20", Post(url + "Api/Entrance.gspx", "application/x-www-form-urlencoded", "method=d9.customer.bindzt"));
+            });
+        }
+
+        [Fact]
+        public void HostEndsTheFilePathAtTheHandlersExtensionAndSendsAnErrorInChineseWithItsMessage()
+        {
+            RunSite(url =>
+            {
+                // The grid's data service lives under a folder whose name holds dots.
+                Assert.Contains("GetPagerData", Read(Get(url + "Galbenia.Web/Galbenia.Web.Script.DataService.ajax/js")));
+                string noPager = Post(url + "Galbenia.Web/Galbenia.Web.Script.DataService.ajax/GetPagerData", "application/json; charset=utf-8",
+                    "{\"pagerId\":\"none\",\"queryParams\":{},\"orders\":null,\"filter\":null,\"first\":0,\"count\":10}");
+                Assert.Contains("\"Message\"", noPager);
+
+                // A signed-out call of a signed-in page's web method: the error object, and its message in the header.
+                var request = (HttpWebRequest)WebRequest.Create(url + "D9/D9.Base.AreaEdit.ajax/Save");
+                request.Method = "POST";
+                request.ContentType = "application/json; charset=utf-8";
+                byte[] body = Encoding.UTF8.GetBytes("{\"model\":{}}");
+                using (Stream stream = request.GetRequestStream())
+                {
+                    stream.Write(body, 0, body.Length);
+                }
+                WebException error = Assert.Throws<WebException>(() => request.GetResponse());
+                var response = (HttpWebResponse)error.Response;
+                Assert.Equal("true", response.Headers["jsonerror"]);
+                Assert.Equal("会话已失效，请重新登录！", Encoding.UTF8.GetString(Encoding.GetEncoding("ISO-8859-1").GetBytes(response.Headers["jsonmessage"])));
+                Assert.Contains("\"Message\":\"会话已失效，请重新登录！\"", Read(response));
+            });
+        }
+
+        /// <summary>Starts the site root 003_D9/src under the host of the README and hands its address to the checks.</summary>
+        private static void RunSite(Action<string> check)
+        {
             string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", ".."));
             int port = FreePort();
             var start = new ProcessStartInfo("mono", "stubs/XspHost/bin/XspHost.exe --root 003_D9/src --address 127.0.0.1 --port " + port + " --nonstop")
@@ -31,23 +83,7 @@ namespace D9.Tests.Web
             {
                 try
                 {
-                    string url = "http://127.0.0.1:" + port + "/";
-                    HttpWebResponse login = Get(url + "Login.gspx");
-                    Assert.Equal(HttpStatusCode.OK, login.StatusCode);
-                    Assert.Contains("<html", Read(login));
-
-                    HttpWebResponse main = Get(url + "Main.gspx");
-                    Assert.Equal(HttpStatusCode.Found, main.StatusCode);
-                    Assert.Contains("Login.gspx?Redir=", main.Headers["Location"]);
-
-                    // The login page's script proxy and its login call: an unknown account is refused.
-                    Assert.Contains("UserLogin", Read(Get(url + "D9/D9.Login.ajax/js")));
-                    string refused = Post(url + "D9/D9.Login.ajax/UserLogin", "application/json; charset=utf-8",
-                        "{\"user\":{\"ZTName\":\"D9Data\",\"UserCode\":\"admin\",\"PassWord\":\"x\"}}");
-                    Assert.Contains("\"Code\":-2", refused);
-
-                    // ApiConfig registers the methods: an unregistered one would answer code 30 before the sign check.
-                    Assert.Contains("\"code\":20", Post(url + "Api/Entrance.gspx", "application/x-www-form-urlencoded", "method=d9.customer.bindzt"));
+                    check("http://127.0.0.1:" + port + "/");
                 }
                 finally
                 {
@@ -83,7 +119,15 @@ namespace D9.Tests.Web
             {
                 stream.Write(body, 0, body.Length);
             }
-            return Read((HttpWebResponse)request.GetResponse());
+            try
+            {
+                return Read((HttpWebResponse)request.GetResponse());
+            }
+            catch (WebException e) when (e.Response != null)
+            {
+                // An error answer (a web method's error object) is read as well.
+                return Read((HttpWebResponse)e.Response);
+            }
         }
 
         private static string Read(HttpWebResponse response)
