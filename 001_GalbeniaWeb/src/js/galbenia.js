@@ -465,16 +465,17 @@ Sys.Net.WebServiceProxy.prototype = {
     get_timeout: function () { return this._timeout; },
     set_timeout: function (value) { this._timeout = value; },
     // POST <path>/<method> with the named arguments as JSON; the answer is the method's value as
-    // script text (dates as new Date(ms)), or the error object with the header jsonerror.
-    _invoke: function (path, methodName, useGet, params, onSuccess, onFailure, userContext) {
+    // script text (dates as new Date(ms)), or the error object with the header jsonerror. The
+    // synchronous form (a proxy's Name_Sync) returns the value and throws the error.
+    _invoke: function (path, methodName, useGet, params, onSuccess, onFailure, userContext, sync) {
         var request = new XMLHttpRequest();
-        request.open('POST', path + '/' + methodName, true);
+        request.open('POST', path + '/' + methodName, !sync);
         request.setRequestHeader('Content-Type', 'application/json; charset=utf-8');
         var timeout = this._timeout || Sys.Application.get_settings().defaultWebRequestTimeout || 0;
-        if (timeout) {
+        if (timeout && !sync) {
             request.timeout = timeout;
         }
-        request.onload = function () {
+        var answer = function () {
             var value = null;
             var text = request.responseText;
             try {
@@ -484,10 +485,24 @@ Sys.Net.WebServiceProxy.prototype = {
             }
             if (request.getResponseHeader('jsonerror') === 'true' || request.status >= 400) {
                 var message = value && value.Message ? value.Message : request.status + ' ' + request.statusText;
-                Sys.Net.WebServiceProxy._fail(onFailure, new Sys.Net.WebServiceError(message, request.status,
-                    value && value.StackTrace, value && value.ExceptionType), userContext, methodName);
+                return { error: new Sys.Net.WebServiceError(message, request.status, value && value.StackTrace, value && value.ExceptionType) };
+            }
+            return { value: value };
+        };
+        if (sync) {
+            request.send(JSON.stringify(params || {}, Sys.Net.WebServiceProxy._dateReplacer));
+            var result = answer();
+            if (result.error) {
+                throw result.error;
+            }
+            return result.value;
+        }
+        request.onload = function () {
+            var result = answer();
+            if (result.error) {
+                Sys.Net.WebServiceProxy._fail(onFailure, result.error, userContext, methodName);
             } else if (onSuccess) {
-                onSuccess(value, userContext, methodName);
+                onSuccess(result.value, userContext, methodName);
             }
         };
         request.onerror = request.ontimeout = function () {
