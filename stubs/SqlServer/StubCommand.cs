@@ -48,6 +48,7 @@ namespace SqlServerStub
         {
             Record();
             DataTable rows = StubAnswers.For(CommandText);
+            rows = rows == null ? null : Selected(rows);
             return rows != null && rows.Rows.Count > 0 ? rows.Rows[0][0] : null;
         }
 
@@ -55,7 +56,18 @@ namespace SqlServerStub
         {
             Record();
             DataTable rows = StubAnswers.For(CommandText);
-            return rows != null ? (DbDataReader)rows.CreateDataReader() : new StubDataReader(CommandType == CommandType.Text ? CommandText : null);
+            return rows != null ? (DbDataReader)Selected(rows).CreateDataReader() : new StubDataReader(CommandType == CommandType.Text ? CommandText : null);
+        }
+
+        /// <summary>
+        /// As a server answers, a plain SELECT's rows hold the columns of its select list, in its
+        /// order (those that the rows hold); any other command's rows are answered whole.
+        /// </summary>
+        private DataTable Selected(DataTable rows)
+        {
+            string[] names = CommandType == CommandType.Text ? StubDataReader.SelectListNames(CommandText ?? string.Empty) : new string[0];
+            names = names.Where(n => rows.Columns.Contains(n)).ToArray();
+            return names.Length == 0 ? rows : new DataView(rows).ToTable(false, names);
         }
 
         private void Record()
