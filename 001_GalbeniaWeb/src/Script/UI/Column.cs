@@ -85,9 +85,15 @@ namespace Galbenia.Web.Script.UI
 		/// </summary>
 		public override void DoTag(HtmlTextWriter writer)
 		{
-			// A column tag is only accepted directly inside a Grid or inside another Column;
-			// anything else is a markup error raised before any state is changed.
-			if (parent == null || !(parent is Grid || parent is Column))
+			// A column tag is only accepted inside a Grid or inside another Column, also across flow
+			// tags (ForEach, If) that generate columns; anything else is a markup error raised before
+			// any state is changed.
+			ITag owner = parent;
+			while (owner != null && !(owner is Grid || owner is Column))
+			{
+				owner = owner.Parent;
+			}
+			if (owner == null)
 			{
 				throw new ScriptTagException("请把 <Column> 标签放到 <Grid> 标签内");
 			}
@@ -95,9 +101,9 @@ namespace Galbenia.Web.Script.UI
 			// A nested column registers with its parent first so it can take the parent's grid and
 			// sit one level deeper; the grid's maximum level then drives the header row spans of
 			// leaf columns.
-			if (parent is Column)
+			if (owner is Column)
 			{
-				Column pColumn = (Column)parent;
+				Column pColumn = (Column)owner;
 				pColumn.AddChild(this);
 				this.grid = pColumn.Grid;
 				this.level = pColumn.Level + 1;
@@ -105,7 +111,7 @@ namespace Galbenia.Web.Script.UI
 			}
 			else
 			{
-				grid = (Grid)parent;
+				grid = (Grid)owner;
 				this.level = 1;
 			}
 			// Every column, leaf or band, is added to the grid's flat list, in tag order, before
