@@ -99,12 +99,13 @@ namespace D9.Tests.Views
             SignedInSite site = SignedInSite.Site;
             site.SignIn();
 
-            // The form's values: the list's row (obj) with the detail grid's rows, which also hold the
-            // names that the grid shows.
+            // The form's values: the list's row (obj) with the detail grid's rows as DbHelper names their
+            // columns (in lower case), which also hold the names that the grid shows, and the serials of
+            // SNSelector (Serial) or of the account (serial).
             Answer answer = site.Call("/D9/D9.OpeningData.OpeningStockEdit.ajax/Save",
                 "{\"model\":{\"StockID\":0,\"GoodsID\":3,\"WhsID\":2,\"GoodsName\":\"商品甲\",\"Qty\":2,\"Price\":5,\"Total\":10,\"Serials\":[],"
-                + "\"details\":[{\"WhsPtID\":4,\"WhsPtName\":\"A-1\",\"Ppt1ID\":0,\"Ppt2ID\":0,\"BatchNumber\":\"B1\",\"ProductDate\":\"2024-01-05\",\"EndDate\":\"\","
-                + "\"Qty\":2,\"CostPrice\":5,\"CostTotal\":10,\"Serials\":[{\"Serial\":\"SN-1\"},{\"Serial\":\"SN-2\"}]}]}}");
+                + "\"details\":[{\"whsptid\":4,\"whsptname\":\"A-1\",\"ppt1id\":0,\"ppt2id\":0,\"batchnumber\":\"B1\",\"productdate\":\"2024-01-05\",\"enddate\":\"\","
+                + "\"qty\":2,\"costprice\":5,\"costtotal\":10,\"Serials\":[{\"Serial\":\"SN-1\"},{\"serial\":\"SN-2\"}]}]}}");
 
             Assert.True(answer.Status == 200, answer.Body);
             Assert.True(answer.Body.Contains("\"IsSuccess\":true"), answer.Body);
