@@ -175,6 +175,11 @@ namespace D9.Tests.Hosting
             {
                 headerList.Add("Content-Type: " + contentType);
             }
+            // A browser names itself, and the pager's data service reads the name (PagerInfo.GetPagerData).
+            if (!headerList.Any(h => h.StartsWith("User-Agent:", StringComparison.OrdinalIgnoreCase)))
+            {
+                headerList.Add("User-Agent: Mozilla/5.0 (X11; Linux x86_64) Chrome");
+            }
             var worker = new WorkerRequest(NewRequest(method, path, query, headerList, body));
             WithSession(worker, context =>
             {
