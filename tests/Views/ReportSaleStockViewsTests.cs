@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using D9.Tests.Hosting;
 using Xunit;
 
@@ -24,6 +25,67 @@ namespace D9.Tests.Views
         {
             var screens = Screens.Of("Report/Sale").Concat(Screens.Of("Report/Stock")).Concat(Screens.Of("Report/Vip"));
             Assert.Empty(Screens.NotRendering(screens, PageParams));
+        }
+
+        [Fact]
+        public void QueryRefreshesTheGridWithTheQueryFieldsThroughTheReportsProcedure()
+        {
+            SignedInSite site = SignedInSite.Site;
+            site.SignIn();
+            Answer page = site.Get("/Report/Sale/GoodsPrice.gspx");
+            string pager = Regex.Match(page.Body, @"Controls\.Pager, \{[^}]*\}, ""([^""]+)""").Groups[1].Value;
+            site.TakeCommands();
+
+            // As a browser sends it: the data service reads the user agent.
+            Answer answer = site.Send("POST", "/Galbenia.Web/Galbenia.Web.Script.DataService.ajax/GetPagerData", "application/json; charset=utf-8",
+                "{\"pagerId\":\"" + pager + "\",\"queryParams\":{\"FullName\":\"螺丝\",\"FullNameMatch\":1,\"GoodsTypeID\":\"3\",\"PriceIndex\":2,"
+                + "\"PriceMin\":null,\"showStopped\":true,\"QueryF2\":1},\"orders\":null,\"filter\":null,\"first\":0,\"count\":15}",
+                new[] { "User-Agent: Mozilla/5.0" });
+
+            Assert.True(answer.Status == 200, answer.Body);
+            string query = Assert.Single(site.TakeCommands(), c => c.StartsWith("UP_BD_GoodsPriceList |"));
+            Assert.Contains("fullName=螺丝, fullNameMatch=1", query);
+            Assert.Contains("GoodsTypeID=3", query);
+            Assert.Contains("PriceIndex=2, PriceMin=-1, PriceMax=-1", query);
+            Assert.Contains("showStopped=True", query);
+        }
+
+        [Fact]
+        public void SaveOfAReportRowSendsTheRowToItsProcedure()
+        {
+            SignedInSite site = SignedInSite.Site;
+            site.SignIn();
+
+            Answer answer = site.Call("/D9/D9.Report.Sale.GoodsPrice.ajax/SaveRowData", "{\"data\":{\"GoodsID\":7,\"Price1\":12.5}}");
+
+            Assert.Contains("\"CustomData\":\"保存成功\",\"IsSuccess\":true", answer.Body);
+            Assert.Contains("UP_BD_UpdateGoodsPrice | GoodsID=7, Price1=12.5", site.TakeCommands());
+        }
+
+        [Fact]
+        public void BatchChangeDialogSendsItsConditionsAndFormula()
+        {
+            SignedInSite site = SignedInSite.Site;
+            site.SignIn();
+
+            Answer answer = site.Call("/D9/D9.Report.Sale.PriceTrackModifyAll.ajax/UpdateAll",
+                "{\"_params\":{\"BTypeID\":3,\"priceid\":\"SellPrice\",\"CurrPrice\":\"PchPrice\",\"Opera\":2,\"OperaValue\":1.1}}");
+
+            Assert.Contains("\"CustomData\":\"更新成功\",\"IsSuccess\":true", answer.Body);
+            Assert.Contains("UP_PD_UpdateAllPriceTrail | BTypeID=3, priceid=SellPrice, CurrPrice=PchPrice, Opera=2, OperaValue=1.1, OperaString=*",
+                site.TakeCommands());
+        }
+
+        [Fact]
+        public void CardTypeListMakesTheChosenTypeTheDefault()
+        {
+            SignedInSite site = SignedInSite.Site;
+            site.SignIn();
+
+            Answer answer = site.Call("/D9/D9.Report.Vip.VipCardTypeList.ajax/SetDefult", "{\"VipCardTypeID\":4}");
+
+            Assert.EndsWith("true", answer.Body.Trim());
+            Assert.Contains(site.TakeCommands(), c => c.StartsWith("UPDATE VS_VipCardType SET IsDefault") && c.EndsWith("| VipCardTypeID=4"));
         }
     }
 }
