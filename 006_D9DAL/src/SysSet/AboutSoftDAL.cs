@@ -63,13 +63,13 @@ namespace D9.DAL.SysSet
         }
 
         /// <summary>
-        /// SS_OtherCfg 的全部配置（ID、CfgName、CfgValue、Remark）
+        /// SS_OtherCfg 的全部配置（CfgName、CfgValue、ID、Remark）：值在第二列，页面按位置读它（ItemArray[1]）
         /// </summary>
         public DataTable getOtherCfg(string connstring)
         {
             using (Task db = new Task(connstring))
             {
-                return db.ExecuteSQL("SELECT [ID], [CfgName], [CfgValue], [Remark] FROM [dbo].[SS_OtherCfg]");
+                return db.ExecuteSQL("SELECT [CfgName], [CfgValue], [ID], [Remark] FROM [dbo].[SS_OtherCfg]");
             }
         }
     }
