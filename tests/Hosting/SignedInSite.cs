@@ -34,6 +34,8 @@ namespace D9.Tests.Hosting
         internal const string AccountDb = "Data Source=127.0.0.1;Initial Catalog=D9Data;User ID=d9;Password=d9;Connect Timeout=1";
 
         private static SignedInSite site;
+        private static readonly System.Reflection.MethodInfo FinalFlush = typeof(HttpResponse).GetMethod("Flush",
+            System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new[] { typeof(bool) }, null);
         private HttpSessionStateContainer session;
         private string accountRows;
 
@@ -192,7 +194,10 @@ namespace D9.Tests.Hosting
                     context.Response.StatusCode = e.GetHttpCode();
                     context.Response.Write(e.Message);
                 }
-                context.Response.Flush();
+                // The last flush, as the runtime ends a request: the whole body with its length. A
+                // plain Flush() sends what is written so far in chunks of HTTP/1.1, whose framing
+                // then stands in the answer's body.
+                FinalFlush.Invoke(context.Response, new object[] { true });
             });
             worker.EndOfRequest();
             ResponseData response = worker.Response;
