@@ -20,13 +20,18 @@ namespace D9.DAL.BaseInfo.ProduceInfo
         }
 
         /// <summary>
-        /// 新增分类：存储过程返回的第一格不为空时是拒绝的原因（如编号重复）
+        /// 新增分类：存储过程返回的第一格不为空时是拒绝的原因（如编号重复），同一行的 typeid 是新分类的ID，
+        /// 放在结果的 Data 里（页面按它记操作日志）
         /// </summary>
         public void SaveData(TreeNodeManageModel model, IResultData re)
         {
-            string message = BaseInfoSql.FirstCell(Db.ExecuteProcedure("UP_BD_SaveTypeNode", BaseInfoSql.ToParams(model)));
+            DataTable answer = Db.ExecuteProcedure("UP_BD_SaveTypeNode", BaseInfoSql.ToParams(model));
+            string message = BaseInfoSql.FirstCell(answer);
             re.IsSuccess = message == "";
             re.CustomData = message;
+            HashObject node = new HashObject();
+            node["typeid"] = answer.Rows.Count > 0 && answer.Columns.Contains("typeid") ? answer.Rows[0]["typeid"] : 0;
+            re.Data = node;
         }
 
         /// <summary>
