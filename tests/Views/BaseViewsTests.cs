@@ -120,6 +120,20 @@ namespace D9.Tests.Views
         }
 
         [Fact]
+        public void TreeNodeEdit_SaveData_AddsTheCategoryUnderItsParentAndRecordsANewCategory()
+        {
+            SignedInSite site = SignedIn();
+
+            Answer answer = site.Call("/D9/D9.Base.TreeNodeEdit.ajax/SaveData",
+                "{\"obj\":{\"basetype\":\"B\",\"parid\":\"3\",\"Leveal\":\"2\",\"typeid\":\"\",\"edittype\":\"New\",\"typecode\":\"B02\",\"typename\":\"批发客户\"}}");
+
+            Assert.Contains("\"IsSuccess\":true", answer.Body);
+            string[] commands = site.TakeCommands().Where(c => !c.Contains("sys.parameters")).ToArray();
+            Assert.Equal("UP_BD_SaveTypeNode | Typeid=0, Parid=3, BaseType=B, TypeCode=B02, TypeName=批发客户, Leveal=2", commands[0]);
+            Assert.Equal("UP_BD_WriteOperatedRecord | BaseType=B, BaseInfoID=0, IfParentClass=1, OperateType=New", commands[1]);
+        }
+
+        [Fact]
         public void BtypeMultiEdit_Save_PrefixesTheRemarkOfEveryChosenUnit()
         {
             SignedInSite site = SignedIn();
