@@ -212,33 +212,8 @@ namespace D9.Tests.Hosting
                 Location = response.Headers.Where(h => h.Key == "Location").Select(h => h.Value).FirstOrDefault(),
                 ContentType = response.Headers.Where(h => h.Key == "Content-Type").Select(h => h.Value).FirstOrDefault(),
                 JsonError = response.Headers.Any(h => h.Key == "jsonerror"),
-                Body = Encoding.UTF8.GetString(response.Headers.Any(h => h.Key == "Transfer-Encoding" && h.Value == "chunked")
-                    ? Unchunked(response.Body) : response.Body)
+                Body = Encoding.UTF8.GetString(response.Body)
             };
-        }
-
-        // The response flushed above goes out in chunks ("size CRLF data CRLF ... 0 CRLF CRLF"), which
-        // a browser reads as the one body they frame.
-        private static byte[] Unchunked(byte[] body)
-        {
-            var data = new MemoryStream();
-            int i = 0;
-            while (i < body.Length)
-            {
-                int lineEnd = i;
-                while (lineEnd + 1 < body.Length && !(body[lineEnd] == '\r' && body[lineEnd + 1] == '\n'))
-                {
-                    lineEnd++;
-                }
-                int size = Convert.ToInt32(Encoding.ASCII.GetString(body, i, lineEnd - i).Split(';')[0].Trim(), 16);
-                if (size == 0)
-                {
-                    break;
-                }
-                data.Write(body, lineEnd + 2, size);
-                i = lineEnd + 2 + size + 2;
-            }
-            return data.ToArray();
         }
 
         private void WithSession(WorkerRequest worker, Action<HttpContext> work)
