@@ -142,6 +142,7 @@ Sys.UI.Controls.ButtonEdit.prototype = {
             button.className = 'EditButton';
             button.textContent = '…';
             button.disabled = !this._enabled;
+            button.style.display = this._visible ? '' : 'none';
             button.onclick = function () { edit._onButtonClick(); };
             this._element.parentNode.insertBefore(button, this._element.nextSibling);
         }

@@ -160,12 +160,14 @@ Sys.UI.Control.prototype = {
     get_visible: function () { return this._visible; },
     set_visible: function (value) {
         this._visible = value !== false;
-        var element = this._labelCell() || this._element;
+        var display = this._visible ? '' : 'none';
         if (this._element) {
-            this._element.style.display = this._visible ? '' : 'none';
+            this._element.style.display = display;
         }
-        if (element !== this._element && element) {
-            element.style.display = this._visible ? '' : 'none';
+        var label = this._element && document.getElementById(this._element.id + '_label');
+        if (label) {
+            // A layout panel's label stands in a cell of its own; a label written here stands beside the element.
+            (label.className === 'ControlLabel' ? label : label.parentNode.parentNode).style.display = display;
         }
     },
     set_readOnly: function (value) {
@@ -177,11 +179,6 @@ Sys.UI.Control.prototype = {
         if (this._element && this._element.focus) {
             this._element.focus();
         }
-    },
-    // The label cell that a layout panel renders beside the control ("<id>_label").
-    _labelCell: function () {
-        var label = this._element && document.getElementById(this._element.id + '_label');
-        return label ? label.parentNode.parentNode : null;
     },
     // A label that no layout panel rendered is written before the element.
     _writeLabel: function () {
@@ -196,6 +193,10 @@ Sys.UI.Control.prototype = {
     },
     initialize: function () {
         this._writeLabel();
+        // A control that the server writes hidden (Visible="false") hides its label too.
+        if (this._element && this._element.style.display === 'none') {
+            this.set_visible(false);
+        }
         if (this._element && !this._enabled) {
             this.set_enabled(false);
         }
