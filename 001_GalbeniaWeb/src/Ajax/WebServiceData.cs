@@ -32,9 +32,13 @@ namespace Galbenia.Web.Ajax
                 WebMethodAttribute attribute = (WebMethodAttribute)Attribute.GetCustomAttribute(method, typeof(WebMethodAttribute), true);
                 if (attribute == null)
                     continue;
-                if (methods.ContainsKey(method.Name))
+                // A page's method that hides (new) an inherited one of the same name stands for it.
+                WebServiceMethodData known;
+                if (methods.TryGetValue(method.Name, out known) && known.MethodInfo.DeclaringType.IsSubclassOf(method.DeclaringType))
+                    continue;
+                if (known != null && !method.DeclaringType.IsSubclassOf(known.MethodInfo.DeclaringType))
                     throw new InvalidOperationException(string.Format("{0} 中有多个名为 {1} 的 WebMethod", type.FullName, method.Name));
-                methods.Add(method.Name, new WebServiceMethodData(this, method, attribute));
+                methods[method.Name] = new WebServiceMethodData(this, method, attribute);
             }
         }
 
