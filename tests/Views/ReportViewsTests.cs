@@ -1,0 +1,150 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using D9.Tests.Hosting;
+using Xunit;
+
+namespace D9.Tests.Views
+{
+    /// <summary>
+    /// The report screens of Report (namespace D9.Report itself), Report/Accounts, Report/Draft and
+    /// Report/Buy and their dialogs, opened by the signed-in user; their queries and web methods
+    /// through the SQL Server stand-in.
+    /// </summary>
+    public class ReportViewsTests
+    {
+        // The dialogs and drill-down pages that their openers open with params.
+        private static readonly Dictionary<string, string> OpenedWith = new Dictionary<string, string>
+        {
+            { "/Report/HistoryPrice.gspx", "{\"Tag\":1,\"BtypeID\":7,\"BtypeName\":\"华东商贸\",\"GoodsID\":3}" },
+            { "/Report/MonthSaleStatus.gspx", "{\"GoodsID\":3,\"GoodsName\":\"打印纸\",\"Unit1\":\"箱\",\"BTypeID\":\"7\",\"BTypeName\":\"华东商贸\"}" },
+            { "/Report/StockDistribution.gspx", "{\"GoodsID\":3,\"GoodsName\":\"打印纸\"}" },
+            { "/Report/RedBackBill.gspx", "{\"BillNo\":5,\"BillTypeID\":201,\"BillCode\":\"XS-2026-005\"}" },
+            { "/Report/SelectDateRange.gspx", "{\"PageType\":1}" },
+            { "/Report/Accounts/ARAPDetail.gspx", "{\"BTypeID\":7,\"BTypeName\":\"华东商贸\",\"StartDate\":\"2026-05-01\",\"EndDate\":\"2026-05-31\",\"RecDetail\":true}" },
+            { "/Report/Accounts/DzDescription.gspx", "{\"Type\":0,\"BillCode\":\"XS-2026-005\",\"DzDescription\":\"\"}" },
+            { "/Report/Accounts/SelectCXDetail.gspx", "{\"BillType\":508}" },
+            { "/Report/Accounts/SelectDetailType.gspx", "{\"Type\":\"RS\"}" },
+            { "/Report/Buy/SelectOrder.gspx", "{\"BillType\":101,\"isBuyOrder\":1,\"BTypeID\":7,\"WhsID\":\"2\",\"WhsName\":\"总仓\"}" }
+        };
+
+        private static IEnumerable<string> ReportScreens()
+        {
+            return Screens.Of("Report").Where(url => url.Count(c => c == '/') == 2)
+                .Concat(Screens.Of("Report/Accounts"))
+                .Concat(Screens.Of("Report/Draft"))
+                .Concat(Screens.Of("Report/Buy"));
+        }
+
+        // Opens the page and asks the data service for the first page of one of its grids with the
+        // query params, as the grid's refresh does.
+        private static Answer Query(string url, string gridId, string queryParams)
+        {
+            SignedInSite site = SignedInSite.Site;
+            site.SignIn();
+            Answer page = site.Get(url);
+            string pagerId = Regex.Match(page.Body, "Controls\\.Pager, \\{\"target\":\"" + gridId + "\"[^}]*\\}, \"([^\"]+)\"").Groups[1].Value;
+            Assert.NotEqual(string.Empty, pagerId);
+            site.TakeCommands();
+            return site.Send("POST", "/Galbenia.Web/Galbenia.Web.Script.DataService.ajax/GetPagerData", "application/json; charset=utf-8",
+                "{\"pagerId\":\"" + pagerId + "\",\"queryParams\":" + queryParams + ",\"orders\":null,\"filter\":null,\"first\":0,\"count\":10}",
+                new[] { "User-Agent: Mozilla/5.0" });
+        }
+
+        private static Answer Call(string path, string json)
+        {
+            SignedInSite.Site.SignIn();
+            SignedInSite.Site.TakeCommands();
+            return SignedInSite.Site.Call(path, json);
+        }
+
+        private static string Command(string name)
+        {
+            return Assert.Single(SignedInSite.Site.TakeCommands(), c => c.StartsWith(name + " |"));
+        }
+
+        [Fact]
+        public void EveryReportScreenRenders()
+        {
+            Assert.Empty(Screens.NotRendering(ReportScreens(), OpenedWith));
+        }
+
+        [Fact]
+        public void ReportQuery_SendsTheFormsWholeSetToTheProcedure()
+        {
+            Answer answer = Query("/Report/Buy/BuySummary.gspx", "grid",
+                "{\"QueryF2\":1,\"BillStartDate\":\"2026-05-01\",\"BillEndDate\":\"2026-05-31\",\"BTypeID\":\"7\",\"GiftState\":9,\"CollectType1\":1,\"Layer1\":6,\"GoodsName\":\"纸\",\"GoodsNameMatch\":\"1\"}");
+
+            Assert.Equal(200, answer.Status);
+            Assert.Contains("\"itemList\"", answer.Body);
+            string command = Command("UP_PD_QueryBuySummaryList");
+            Assert.Contains("BillStartDate=05/01/2026", command);
+            Assert.Contains("BTypeID=7,", command);
+            Assert.Contains("GoodsName=纸, ", command);
+            Assert.Contains("GoodsNameMatch=1,", command);
+            Assert.Contains("Layer1=6,", command);
+            Assert.Contains("SumOrNot=0", command);
+        }
+
+        [Fact]
+        public void ColumnExpandingReport_QueriesTheSourceItKeepsInItsList()
+        {
+            Answer answer = Query("/Report/Accounts/MoneyDistributedQuery.gspx", "grid",
+                "{\"QueryF2\":1,\"BillStartDate\":\"2026-05-01\",\"BillEndDate\":\"2026-05-31\",\"BTypeID\":\"7\",\"Summary\":true}");
+
+            Assert.Equal(200, answer.Status);
+            string command = Command("UP_MF_MoneyDistributedQuery");
+            Assert.Contains("BillStartDate=2026-05-01", command);
+            Assert.Contains("BtypeID=7,", command);
+            Assert.Contains("Summary=1,", command);
+        }
+
+        [Fact]
+        public void EditNotice_SavesANewNoticeWithTheFormsValues()
+        {
+            Answer answer = Call("/D9/D9.Report.EditNotice.ajax/SaveNoticeInfo",
+                "{\"NoticeInfo\":{\"NoticeID\":\"\",\"NoticeTitle\":\"月末盘点\",\"NoticeDate\":\"2026-05-02\",\"NoticeUrl\":\"\",\"NoticeDescription\":\"周六盘点\"}}");
+
+            Assert.Equal(200, answer.Status);
+            string insert = Assert.Single(SignedInSite.Site.TakeCommands(), c => c.StartsWith("insert into SS_NoticeInfo"));
+            Assert.Contains("NoticeTitle=月末盘点,", insert);
+            Assert.Contains("NoticeDate=2026-05-02,", insert);
+            Assert.Contains("NoticeDescription=周六盘点", insert);
+        }
+
+        [Fact]
+        public void RedBackBill_MakesTheRedBillOfTheBillItWasOpenedWith()
+        {
+            Answer answer = Call("/D9/D9.Report.RedBackBill.ajax/RedBack", "{\"data\":{\"BillNo\":5,\"BillTypeID\":201,\"BillCode\":\"XS-2026-005\"}}");
+
+            Assert.Contains("\"IsSuccess\":true", answer.Body);
+            string command = Command("UP_PD_RedBackBill");
+            Assert.Contains("BillTypeID=201, BillNo=5,", command);
+        }
+
+        [Fact]
+        public void AuditCenter_AuditsTheChosenStepAndShowsTheAnswer()
+        {
+            Answer answer = Call("/D9/D9.Report.Draft.BillAuditCenter.ajax/AuditBill",
+                "{\"param\":{\"BillStepID\":12,\"AuditResult\":1,\"Explain\":\"同意\",\"IsAudit\":1}}");
+
+            Assert.Contains("\"CustomData\":\"审核成功\"", answer.Body);
+            string command = Command("UP_PD_AuditBill");
+            Assert.Contains("BillStepID=12, AuditResult=1, Explain=同意,", command);
+            Assert.Contains("IsAudit=1", command);
+        }
+
+        [Fact]
+        public void SelectCXDetail_TakesTheLinesOfEachCheckedBill()
+        {
+            Answer answer = Call("/D9/D9.Report.Accounts.SelectCXDetail.ajax/GetDetailDataList",
+                "{\"listParam\":[{\"BillNo\":11,\"BillType\":101,\"BillCode\":\"JH-11\"},{\"BillNo\":12,\"BillType\":101,\"BillCode\":\"JH-12\"}]}");
+
+            Assert.Equal(200, answer.Status);
+            string[] lines = SignedInSite.Site.TakeCommands().Where(c => c.StartsWith("UP_PD_QueryCXDetailList |")).ToArray();
+            Assert.Equal(2, lines.Length);
+            Assert.Contains("BillNo=11, BillType=101,", lines[0]);
+            Assert.Contains("BillNo=12, BillType=101,", lines[1]);
+        }
+    }
+}
