@@ -175,6 +175,11 @@ namespace D9.Tests.Hosting
             {
                 headerList.Add("Content-Type: " + contentType);
             }
+            // A browser names itself, and the pager's data service reads the name (PagerInfo.GetPagerData).
+            if (!headerList.Any(h => h.StartsWith("User-Agent:", StringComparison.OrdinalIgnoreCase)))
+            {
+                headerList.Add("User-Agent: Mozilla/5.0 (X11; Linux x86_64) Chrome");
+            }
             var worker = new WorkerRequest(NewRequest(method, path, query, headerList, body));
             WithSession(worker, context =>
             {
@@ -202,8 +207,33 @@ namespace D9.Tests.Hosting
                 Location = response.Headers.Where(h => h.Key == "Location").Select(h => h.Value).FirstOrDefault(),
                 ContentType = response.Headers.Where(h => h.Key == "Content-Type").Select(h => h.Value).FirstOrDefault(),
                 JsonError = response.Headers.Any(h => h.Key == "jsonerror"),
-                Body = Encoding.UTF8.GetString(response.Body)
+                Body = Encoding.UTF8.GetString(response.Headers.Any(h => h.Key == "Transfer-Encoding" && h.Value == "chunked")
+                    ? Unchunked(response.Body) : response.Body)
             };
+        }
+
+        // The response flushed above goes out in chunks ("size CRLF data CRLF ... 0 CRLF CRLF"), which
+        // a browser reads as the one body they frame.
+        private static byte[] Unchunked(byte[] body)
+        {
+            var data = new MemoryStream();
+            int i = 0;
+            while (i < body.Length)
+            {
+                int lineEnd = i;
+                while (lineEnd + 1 < body.Length && !(body[lineEnd] == '\r' && body[lineEnd + 1] == '\n'))
+                {
+                    lineEnd++;
+                }
+                int size = Convert.ToInt32(Encoding.ASCII.GetString(body, i, lineEnd - i).Split(';')[0].Trim(), 16);
+                if (size == 0)
+                {
+                    break;
+                }
+                data.Write(body, lineEnd + 2, size);
+                i = lineEnd + 2 + size + 2;
+            }
+            return data.ToArray();
         }
 
         private void WithSession(WorkerRequest worker, Action<HttpContext> work)
