@@ -13,7 +13,8 @@ namespace Galbenia.Web.Script.UI
         public override void DoTag(HtmlTextWriter writer)
         {
             node = new TreeNodeData(text, value);
-            TreeNode parentNode = Parent as TreeNode;
+            // The enclosing node, also across flow tags (ForEach, If) that generate nodes.
+            TreeNode parentNode = FindAncestorWithType(typeof(TreeNode)) as TreeNode;
             if (parentNode != null)
             {
                 parentNode.node.AddChild(node);
