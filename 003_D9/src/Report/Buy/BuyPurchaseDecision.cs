@@ -157,7 +157,7 @@ namespace D9.Report.Buy
         void BindContext()
         {
             // CostText is true for user id 1 or for holders of limit 1131610.
-            bool filter = SessionManager.GetLoginUser().UserId == 1 || Login.OperatorLimit.GetLimit(1131610);
+            bool filter = SessionManager.GetLoginUser().UserId == 1 || D9.BLL.Login.OperatorLimit.GetLimit(1131610);
             Context["CostText"] = filter;
         }
 
@@ -189,6 +189,14 @@ namespace D9.Report.Buy
         protected override int GetMenuId()
         {
             return 1512;
+        }
+
+        /// <summary>
+        /// 获取系统方案: the report has no system plan of its own.
+        /// </summary>
+        public override IHashObject GetSysPlan()
+        {
+            return new HashObject();
         }
     }
 }
