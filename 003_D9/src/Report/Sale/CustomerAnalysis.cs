@@ -242,5 +242,13 @@ namespace D9.Report.Sale
             //客户分析
             return 1013;
         }
+
+        /// <summary>
+        /// 获取系统方案: the report has no system plan of its own.
+        /// </summary>
+        public override IHashObject GetSysPlan()
+        {
+            return new HashObject();
+        }
     }
 }
