@@ -67,12 +67,13 @@ namespace D9.Report.Stock
                     task.AddParameter("@BarCodeMatch", queryParam.GetValue("BarCodeMatch", 0));//商品条码匹配方式
                     task.AddParameter("@ShowStop", queryParam.GetValue("ShowStop", false));//是否显示停用
                     task.AddParameter("@ShowPpt", queryParam.GetValue("ShowPpt", false));//是否显示辅助属性信息
-                    // The second-level defaults match the grouping GetSysPlan sets. The first
-                    // level defaults to GridSumParam1.No with SumLevel1.Total.
-                    task.AddParameter("@SumParam1", queryParam.GetValue("SumParam1", (int)GridSumParam1.No));//第一级分组对象
-                    task.AddParameter("@SumLevel1", queryParam.GetValue("SumLevel1", (int)SumLevel1.Total));//第一级分组统计级别
-                    task.AddParameter("@SumParam2", queryParam.GetValue("SumParam2", (int)GridSumParam.GoodsNo));//第二级分组
-                    task.AddParameter("@SumLevel2", queryParam.GetValue("SumLevel2", (int)SumLevel.Goods));//第二级分组统计级别
+                    // The grouping parameters default as the stock summary's (the same four
+                    // parameters): no first level (0, 0), the second level grouped Single at the
+                    // GoodsNo level, the grouping GetSysPlan sets.
+                    task.AddParameter("@SumParam1", queryParam.GetValue("SumParam1", 0));//第一级分组对象
+                    task.AddParameter("@SumLevel1", queryParam.GetValue("SumLevel1", 0));//第一级分组统计级别
+                    task.AddParameter("@SumParam2", queryParam.GetValue("SumParam2", (int)SumParam.Single));//第二级分组
+                    task.AddParameter("@SumLevel2", queryParam.GetValue("SumLevel2", (int)SumLevel.GoodsNo));//第二级分组统计级别
                     task.AddParameter("@OperatorID", SessionManager.UserID);//操作人
                     task.AddParameter("@OrderStr", orderSequence);//排序
 
@@ -150,15 +151,16 @@ namespace D9.Report.Stock
             base.BindLimit();
         }
         /// <summary>
-        /// Default plan: group by goods at the second level and sort by GoodsNo ascending, because
-        /// OrderSeq2 is 1 rather than the descending value 2.
+        /// Default plan: group by goods at the second level (Single at the GoodsNo level, as the
+        /// stock summary's plan) and sort by GoodsNo ascending, because OrderSeq2 is 1 rather than
+        /// the descending value 2.
         /// </summary>
         public override IHashObject GetSysPlan()
         {
             var r = new HashObject();
             r["GoodsNoMatch"] = 1;
-            r["SumParam2"] = (int)GridSumParam.GoodsNo;
-            r["SumLevel2"] = (int)SumLevel.Goods;
+            r["SumParam2"] = (int)SumParam.Single;
+            r["SumLevel2"] = (int)SumLevel.GoodsNo;
             r["Order2"] = "GoodsNo";
             r["OrderSeq2"] = 1;
 
