@@ -84,18 +84,18 @@ namespace D9.Bill.Stock
             }
             else
             {
-                int[] limitkeys = new int[] { (int)OperatorLimit.LimitKey.盘点单_新建, (int)OperatorLimit.LimitKey.盘点单_修改, (int)OperatorLimit.LimitKey.盘点单_修改制单日期 };
-                IHashObject limit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.盘点单_新建,limitkeys);
-                Context["Create"] = Convert.ToBoolean(limit[((int)OperatorLimit.LimitKey.盘点单_新建).ToString()]);
-                Context["Modify"] = Convert.ToBoolean(limit[((int)OperatorLimit.LimitKey.盘点单_修改).ToString()]);
-                Context["ModifyDate"] = Convert.ToBoolean(limit[((int)OperatorLimit.LimitKey.盘点单_修改制单日期).ToString()]);
+                int[] limitkeys = new int[] { (int)LimitID.盘点单.新建, (int)LimitID.盘点单.修改, (int)LimitID.盘点单.修改制单日期 };
+                IHashObject limit = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID,limitkeys);
+                Context["Create"] = Convert.ToBoolean(limit[((int)LimitID.盘点单.新建).ToString()]);
+                Context["Modify"] = Convert.ToBoolean(limit[((int)LimitID.盘点单.修改).ToString()]);
+                Context["ModifyDate"] = Convert.ToBoolean(limit[((int)LimitID.盘点单.修改制单日期).ToString()]);
             
             }
             Limit["Create"] = Context["Create"];
             Limit["Modify"] = Context["Modify"];
             Limit["ModifyDate"] = Context["ModifyDate"];
             Context["Limits"] = Limit;
-            AddClientContext("IsQueryPringLog", SessionManager.GetLoginUser().UserId == 1 || OperatorLimit.GetLimit((int)OperatorLimit.LimitKey.盘点单_查询打印记录), true);
+            AddClientContext("IsQueryPringLog", SessionManager.GetLoginUser().UserId == 1 || OperatorLimit.GetLimit((int)LimitID.盘点单.查询打印记录), true);
         }
 
         /// <summary>
