@@ -125,7 +125,7 @@ namespace D9.Tests.Views
             Answer answer = site.Call("/D9/D9.Skin3.Flowchart.ajax/GetGuideInfoByMenuType", "{\"menutype\":0}");
 
             Assert.Equal(new[] { "UP_WS_GetGuideMenu | UserID=1" }, site.TakeCommands());
-            Assert.Contains("\r\n[]\r\n", answer.Body);
+            Assert.Equal("[]", answer.Body);
         }
 
         [Fact]
