@@ -222,6 +222,12 @@ namespace D9.Tests.Hosting
         private static RequestData NewRequest(string method, string path, string query, IList<string> headers, string body)
         {
             headers = headers ?? new List<string>();
+            byte[] bytes = body == null ? new byte[0] : Encoding.UTF8.GetBytes(body);
+            if (bytes.Length > 0)
+            {
+                // HttpRequest reads as much of the body as the header says, as with a client's request.
+                headers = headers.Concat(new[] { "Content-Length: " + bytes.Length }).ToList();
+            }
             return new RequestData
             {
                 Method = method,
@@ -233,7 +239,7 @@ namespace D9.Tests.Hosting
                 Version = "HTTP/1.1",
                 HeaderNames = headers.Select(h => h.Substring(0, h.IndexOf(':'))).Concat(new[] { "Host" }).ToArray(),
                 HeaderValues = headers.Select(h => h.Substring(h.IndexOf(':') + 1).Trim()).Concat(new[] { "127.0.0.1" }).ToArray(),
-                Body = body == null ? new byte[0] : Encoding.UTF8.GetBytes(body),
+                Body = bytes,
                 RemoteAddress = "127.0.0.1",
                 LocalAddress = "127.0.0.1",
                 LocalPort = 80
