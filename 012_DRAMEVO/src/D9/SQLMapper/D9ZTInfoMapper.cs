@@ -68,8 +68,9 @@ namespace D9.SQLMapper
 
         public D9ZTInfoModel GetAccountInfo()
         {
-            // Only the first row is read; an empty table gives null.
-            string sql = "SELECT TOP 1 ztcode,ztname,frozen,[version],isopen,readonly,ztnumber,ztsecret,authorkey,exprtime,usercount,createtime,istryout,isstop,exprtime FROM D9ZTInfo";
+            // Only the first row is read; an empty table gives null. VersionCategory is read
+            // as well: the frame and the report pages parse it as a number.
+            string sql = "SELECT TOP 1 ztcode,ztname,frozen,[version],versioncategory,isopen,readonly,ztnumber,ztsecret,authorkey,exprtime,usercount,createtime,istryout,isstop,exprtime FROM D9ZTInfo";
             return DBHelper.Query<D9ZTInfoModel>(sql).FirstOrDefault();
         }
 
