@@ -196,9 +196,24 @@ namespace Galbenia.Web.Script
                 }
 
             }
+            else if (dbHelper.DbType == DbType.SqlServer)
+            {
+                // SQL Server 2005 and later number the rows in the order clause's order (any order
+                // when there is none) and keep those after first, up to count of them.
+                String orderClause = String.IsNullOrEmpty(pagerParams.OrderClause) ? "order by (select 0)" : pagerParams.OrderClause;
+                if (showAll || count < 0)
+                {
+                    sql = pagerParams.SelectClause + "\r\n" + pagerParams.OrderClause;
+                }
+                else
+                {
+                    sql = "select * from (select row_number() over (" + orderClause + ") __rowno, __src.* from (\r\n"
+                        + pagerParams.SelectClause + "\r\n) __src) __result where __rowno > " + first
+                        + " and __rowno <= " + (first + count) + " order by __rowno";
+                }
+            }
             else
             {
-                // Only MySQL and SQL Server 2000 are handled; any other database type throws.
                 throw new InvalidOperationException();
             }
             return sql;
