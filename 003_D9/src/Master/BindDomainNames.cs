@@ -15,7 +15,7 @@ namespace D9.Master
             base.Initialize();
 
             string parentdomain = System.Web.HttpContext.Current.Request.Url.Host;
-            DomainNameModel domain = bll.GetDomainName(MasterSessionManager.GetMasterServerKey.ToString());
+            DomainNameModel domain = bll.GetDomainName(MasterSessionManager.GetMasterServerKey ?? string.Empty);
             Context["domainname"] = parentdomain;
             Context["domainname1"] = domain.domainname1;
             Context["domainname2"] = domain.domainname2;
@@ -30,7 +30,7 @@ namespace D9.Master
         {
             IResultData idata = new ResultData();
 
-            domainnames.serverkey = MasterSessionManager.GetMasterServerKey.ToString();
+            domainnames.serverkey = MasterSessionManager.GetMasterServerKey ?? string.Empty;
 
             return bll.DoBind(domainnames);
         }
