@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using System.Data.SqlClient;
 using System.Data;
 using D9.BLL;
 using Dapper;
@@ -68,6 +67,16 @@ namespace D9.UserDefined
             }
         }
         /// <summary>
+        /// 账套数据库的连接（按连接字符串所配置的数据提供程序）
+        /// </summary>
+        private static IDbConnection AccountConnection()
+        {
+            IDbConnection conn = Galbenia.Web.Script.DbHelper.GetProviderFactory(SessionManager.ConnectionString).CreateConnection();
+            conn.ConnectionString = SessionManager.ConnectionString;
+            return conn;
+        }
+
+        /// <summary>
         /// 获取所有的用户自定义字段
         /// </summary>
         /// <param name="configModuleIDs">配置菜单模块ID List </param>
@@ -75,7 +84,7 @@ namespace D9.UserDefined
         public List<UserDefinedModel> GetUserDefine(List<int> configModuleIDs)
         {
             List<UserDefinedModel> all = new List<UserDefinedModel>();
-            using (IDbConnection conn = new SqlConnection(SessionManager.ConnectionString))
+            using (IDbConnection conn = AccountConnection())
             {
                 DynamicParameters param = new DynamicParameters();
                 param.Add("@configModuleID", configModuleIDs);
@@ -91,7 +100,7 @@ namespace D9.UserDefined
         /// <returns></returns>
         public List<UserDefinedModel> GetUserDefine(int billType)
         {
-            using (IDbConnection conn = new SqlConnection(SessionManager.ConnectionString))
+            using (IDbConnection conn = AccountConnection())
             {
                 return conn.Query<UserDefinedModel>("SELECT BillType,DefinedType,DataType,DefinedName,DefinedID,DefinedDataField,DisplayName,IsShow,IsRequired,REPLACE(dropdownitems,char(10),'※') DropDownItems FROM SS_BillDefinedSet WHERE BillType = @billType", new { billType }).ToList();
             }
@@ -117,7 +126,7 @@ namespace D9.UserDefined
                 {
                     str = "10011,10012";
                 }
-                using (IDbConnection conn = new SqlConnection(SessionManager.ConnectionString))
+                using (IDbConnection conn = AccountConnection())
                 {
                     string sql = @"SELECT BillType,1 as DefinedType,1 as DataType,ColumnName as DefinedName,BillType AS DefinedID,ColumnDataField AS DefinedDataField,ColumnName AS DisplayName,1 AS IsShow,0 AS IsRequired, '' AS DropDownItems FROM SS_BillFormula
   WHERE BillType IN (" + str + ") and ColumnDataField NOT IN ('total','qty','price','DeputyUnitQty','DiscTotal','DiscPrice','TaxPrice','TaxTotal','GoodsCostTotal')";
@@ -126,7 +135,7 @@ namespace D9.UserDefined
             }
             else
             {
-                using (IDbConnection conn = new SqlConnection(SessionManager.ConnectionString))
+                using (IDbConnection conn = AccountConnection())
                 {
                     DynamicParameters param = new DynamicParameters();
                     param.Add("@BillType", billType);
@@ -152,7 +161,7 @@ namespace D9.UserDefined
         public List<UserDefinedModel> GetFormulaExpandData(int billType, int definedId)
         {
             List<UserDefinedModel> list = new List<UserDefinedModel>();
-            using (IDbConnection conn = new SqlConnection(SessionManager.ConnectionString))
+            using (IDbConnection conn = AccountConnection())
             {
                 DynamicParameters param = new DynamicParameters();
                 param.Add("@BillType", billType);
