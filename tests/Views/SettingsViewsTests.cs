@@ -84,6 +84,7 @@ namespace D9.Tests.Views
         {
             SignedInSite site = SignedInSite.Site;
             site.SignIn();
+            Assert.Equal(200, site.Get("/Master/AdminLogin.gspx").Status);
             Answer refused = site.Get("/Master/Manager.gspx");
             Assert.Equal(302, refused.Status);
             Assert.Contains("Login.gspx", refused.Location);
