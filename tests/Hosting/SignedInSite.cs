@@ -34,6 +34,8 @@ namespace D9.Tests.Hosting
         internal const string AccountDb = "Data Source=127.0.0.1;Initial Catalog=D9Data;User ID=d9;Password=d9;Connect Timeout=1";
 
         private static SignedInSite site;
+        private static readonly System.Reflection.MethodInfo FinalFlush = typeof(HttpResponse).GetMethod("Flush",
+            System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new[] { typeof(bool) }, null);
         private HttpSessionStateContainer session;
         private string accountRows;
 
@@ -197,7 +199,10 @@ namespace D9.Tests.Hosting
                     context.Response.StatusCode = e.GetHttpCode();
                     context.Response.Write(e.Message);
                 }
-                context.Response.Flush();
+                // The last flush, as the runtime ends a request: the whole body with its length. A
+                // plain Flush() sends what is written so far in chunks of HTTP/1.1, whose framing
+                // then stands in the answer's body.
+                FinalFlush.Invoke(context.Response, new object[] { true });
             });
             worker.EndOfRequest();
             ResponseData response = worker.Response;
@@ -207,33 +212,8 @@ namespace D9.Tests.Hosting
                 Location = response.Headers.Where(h => h.Key == "Location").Select(h => h.Value).FirstOrDefault(),
                 ContentType = response.Headers.Where(h => h.Key == "Content-Type").Select(h => h.Value).FirstOrDefault(),
                 JsonError = response.Headers.Any(h => h.Key == "jsonerror"),
-                Body = Encoding.UTF8.GetString(response.Headers.Any(h => h.Key == "Transfer-Encoding" && h.Value == "chunked")
-                    ? Unchunked(response.Body) : response.Body)
+                Body = Encoding.UTF8.GetString(response.Body)
             };
-        }
-
-        // The response flushed above goes out in chunks ("size CRLF data CRLF ... 0 CRLF CRLF"), which
-        // a browser reads as the one body they frame.
-        private static byte[] Unchunked(byte[] body)
-        {
-            var data = new MemoryStream();
-            int i = 0;
-            while (i < body.Length)
-            {
-                int lineEnd = i;
-                while (lineEnd + 1 < body.Length && !(body[lineEnd] == '\r' && body[lineEnd + 1] == '\n'))
-                {
-                    lineEnd++;
-                }
-                int size = Convert.ToInt32(Encoding.ASCII.GetString(body, i, lineEnd - i).Split(';')[0].Trim(), 16);
-                if (size == 0)
-                {
-                    break;
-                }
-                data.Write(body, lineEnd + 2, size);
-                i = lineEnd + 2 + size + 2;
-            }
-            return data.ToArray();
         }
 
         private void WithSession(WorkerRequest worker, Action<HttpContext> work)
