@@ -1,6 +1,6 @@
 // Galbenia.Web client: the controls that a page's editors and buttons are, over the html that the
 // server writes for them (Label, TextEdit, PasswordEdit, MemoEdit, HiddenField, NumberEdit,
-// DateEdit, ButtonEdit, SelectorEdit, DropDownEdit, CheckBox, Button).
+// DateEdit, ButtonEdit, SelectorEdit, DropDownEdit, CheckBox, Button, VerificationCode).
 
 // ---- Label: a span ----
 Sys.UI.Controls.Label = function (element) {
@@ -362,3 +362,23 @@ Sys.UI.Controls.Button.prototype = {
     }
 };
 Sys.UI.Controls.Button.registerClass('Sys.UI.Controls.Button', Sys.UI.Control);
+
+// ---- VerificationCode: the code's image; a click draws a new code ----
+Sys.UI.Controls.VerificationCode = function (element) {
+    Sys.UI.Controls.VerificationCode.initializeBase(this, [element]);
+};
+Sys.UI.Controls.VerificationCode.prototype = {
+    refresh: function () {
+        if (this._element && this._imageSrc) {
+            this._element.src = this._imageSrc + '&t=' + new Date().getTime();
+        }
+    },
+    initialize: function () {
+        Sys.UI.Controls.VerificationCode.callBaseMethod(this, 'initialize');
+        var code = this;
+        if (this._element) {
+            this._element.addEventListener('click', function () { code.refresh(); });
+        }
+    }
+};
+Sys.UI.Controls.VerificationCode.registerClass('Sys.UI.Controls.VerificationCode', Sys.UI.Control);
