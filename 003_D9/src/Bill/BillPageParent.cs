@@ -319,7 +319,7 @@ namespace D9.Bill
 
             //{获取版本类型和NoLogo是否显示Format自定义按钮逻辑
             D9ZTInfoModel ztInfo = LoginHelper.GetD9ZtInfo(SessionManager.ConnectionString);
-            Context["ShowFormat"] = (int)D9.BLL.SysSet.ConfigData.GeteValue(ConfigKey.NoLogoNotShowFormat) == 1 && ztInfo.VersionCategory == "2";
+            Context["ShowFormat"] = D9.BLL.SysSet.ConfigData.GeteValue<int>(ConfigKey.NoLogoNotShowFormat) == 1 && ztInfo.VersionCategory == "2";
 
             SysConfig["UseTax"] = 0;
             AddClientContext("VersionCategory", ztInfo.VersionCategory, true);
