@@ -32,7 +32,7 @@ namespace D9.Bill.Sale
                 D9.Model.ConfigKey.SalSet_AccountingType, 1);
 
             this.Context["LastLineWidth"] = (this.Context["IsPosted"].ToString() == "True" //已审核
-                            || this.Context["IsOS"].ToString() == "True") //商城单据
+                            || ("" + this.Context["IsOS"]) == "True") //商城单据
                             ? Convert.ToInt32(this.Context["DefaultWidth"].ToString()) - 570
                             : Convert.ToInt32(this.Context["DefaultWidth"].ToString()) - 655;
 
