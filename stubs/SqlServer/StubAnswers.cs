@@ -8,14 +8,17 @@ namespace SqlServerStub
 {
     public static class StubAnswers
     {
-        private static readonly List<KeyValuePair<string, DataTable>> answers = new List<KeyValuePair<string, DataTable>>();
+        private static readonly List<KeyValuePair<string, DataTable[]>> answers = new List<KeyValuePair<string, DataTable[]>>();
 
-        /// <summary>The rows of each command whose text holds commandTextPart (the first such part added wins).</summary>
-        public static void Add(string commandTextPart, DataTable rows)
+        /// <summary>
+        /// The result sets of each command whose text holds commandTextPart (the first such part added
+        /// wins): one table of rows, or several for a procedure that answers several.
+        /// </summary>
+        public static void Add(string commandTextPart, params DataTable[] results)
         {
             lock (answers)
             {
-                answers.Add(new KeyValuePair<string, DataTable>(commandTextPart, rows));
+                answers.Add(new KeyValuePair<string, DataTable[]>(commandTextPart, results));
             }
         }
 
@@ -27,7 +30,7 @@ namespace SqlServerStub
             }
         }
 
-        internal static DataTable For(string commandText)
+        internal static DataTable[] For(string commandText)
         {
             lock (answers)
             {
@@ -35,7 +38,7 @@ namespace SqlServerStub
                 {
                     if (commandText != null && commandText.IndexOf(answer.Key, StringComparison.OrdinalIgnoreCase) >= 0)
                     {
-                        return answer.Value.Copy();
+                        return Array.ConvertAll(answer.Value, table => table.Copy());
                     }
                 }
             }

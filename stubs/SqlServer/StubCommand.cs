@@ -47,16 +47,15 @@ namespace SqlServerStub
         public override object ExecuteScalar()
         {
             Record();
-            DataTable rows = StubAnswers.For(CommandText);
-            rows = rows == null ? null : Selected(rows);
-            return rows != null && rows.Rows.Count > 0 ? rows.Rows[0][0] : null;
+            DataTable[] results = StubAnswers.For(CommandText);
+            return results != null && results.Length > 0 && results[0].Rows.Count > 0 ? Selected(results[0]).Rows[0][0] : null;
         }
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
         {
             Record();
-            DataTable rows = StubAnswers.For(CommandText);
-            return rows != null ? (DbDataReader)Selected(rows).CreateDataReader() : new StubDataReader(CommandType == CommandType.Text ? CommandText : null);
+            DataTable[] results = StubAnswers.For(CommandText);
+            return results != null ? (DbDataReader)new DataTableReader(results.Select(Selected).ToArray()) : new StubDataReader(CommandType == CommandType.Text ? CommandText : null);
         }
 
         /// <summary>

@@ -100,7 +100,9 @@ namespace D9.Tests.Hosting
             }
             foreach (var command in rows)
             {
-                StubAnswers.Add(command.Key, Table(command.Value));
+                // An array of arrays is several result sets, one table each.
+                StubAnswers.Add(command.Key, command.Value.Count > 0 && command.Value.All(row => row is JArray)
+                    ? command.Value.Select(rows => Table((JArray)rows)).ToArray() : new[] { Table(command.Value) });
             }
             WithSession(null, context => SessionManager.SetSessionValue(context, new LoginUser
             {
