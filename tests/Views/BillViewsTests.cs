@@ -14,7 +14,7 @@ namespace D9.Tests.Views
             { "/Bill/AuQtySet.gspx", "{\"GoodsID\":7}" },
             { "/Bill/ChoosePrice.gspx", "{\"GoodsID\":7,\"UnitID\":1,\"BTypeID\":5,\"BillType\":201}" },
             { "/Bill/PayRecList.gspx", "{\"isPay\":\"1\",\"BillNo\":5}" },
-            { "/Bill/QueryAtype.gspx", "{\"AtypeList\":[{\"FinanceID\":3,\"FinanceName\":\"现金\",\"Total\":50}]}" },
+            { "/Bill/QueryAtype.gspx", "{\"AtypeList\":[{\"financeid\":3,\"financename\":\"现金\",\"total\":50}]}" },
             { "/Bill/QueryWXPayLog.gspx", "{\"WXPayLog\":[]}" },
             { "/Bill/BillFormula/SetFormula.gspx", "{\"billtype\":201,\"ColumnDataField\":\"CustomerColumn1\",\"ColumnName\":\"毛利\",\"setColumnDataField\":\"Qty,Total\",\"setColumnName\":\"数量,金额\"}" },
             { "/Bill/Accounts/RetSettle.gspx", "{\"BillType\":401,\"BillNo\":5,\"PayRecBillCode\":\"FK-001\",\"PayRecTotal\":100}" },
