@@ -111,7 +111,17 @@ namespace D9.DAL.Bill
         public DataTable[] LoadBill(long billNo, string procedureName)
         {
             Db.AddParameter("@BillNo", billNo);
-            return Db.ExecuteProcedureEx(procedureName);
+            // The bill page binds its fields (BillCode, a line's GoodsID ...) by the names the procedure gives.
+            bool lower = Db.FieldNameToLower;
+            Db.FieldNameToLower = false;
+            try
+            {
+                return Db.ExecuteProcedureEx(procedureName);
+            }
+            finally
+            {
+                Db.FieldNameToLower = lower;
+            }
         }
 
         /// <summary>
