@@ -62,7 +62,7 @@ namespace D9.Tests.Views
         }
 
         [Fact]
-        public void SaleBill_OpenedWithItsBillNo_ShowsTheSavedBillAndItsGoods()
+        public void SaleBill_OpenedWithItsBillNo_BindsTheSavedBillAndItsGoodsUnderTheirFieldNames()
         {
             SignedInSite site = SignedIn();
 
@@ -70,8 +70,9 @@ namespace D9.Tests.Views
 
             Assert.Contains("UP_PD_SellLoadBill | BillNo=9", site.TakeCommands());
             string data = answer.Body.Substring(answer.Body.IndexOf("dataBind('", StringComparison.Ordinal));
-            Assert.Contains("\"billcode\":\"XC-009\"", data, StringComparison.OrdinalIgnoreCase);
-            Assert.Contains("\"goodsname\":\"水杯\"", data, StringComparison.OrdinalIgnoreCase);
+            // Under the names its fields bind (the procedure's), not lower-cased.
+            Assert.Contains("\"BillCode\":\"XC-009\"", data);
+            Assert.Contains("\"GoodsName\":\"水杯\"", data);
         }
 
         [Fact]
