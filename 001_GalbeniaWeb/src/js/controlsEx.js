@@ -1,5 +1,5 @@
 // Galbenia.Web client: the controls whose server tags ask for this file (ToolBar with its buttons,
-// PageControl with its tab pages, TreeView).
+// PageControl with its tab pages, TreeView, Chart).
 
 // ---- ToolBar and its buttons: a cell each; a click raises the button's click ----
 Sys.UI.Controls.ToolBar = function (element) {
@@ -201,3 +201,18 @@ Sys.UI.Controls.TreeView.prototype = {
 };
 Sys.UI.Controls.TreeView.registerClass('Sys.UI.Controls.TreeView', Sys.UI.Control);
 Sys.Component.defineEvents(Sys.UI.Controls.TreeView, ['nodeClick', 'nodeDblClick']);
+
+// ---- Chart: the image that the server draws from the chart's data source ----
+Sys.UI.Controls.Chart = function (element) {
+    Sys.UI.Controls.Chart.initializeBase(this, [element]);
+};
+Sys.UI.Controls.Chart.prototype = {
+    // Asks the server to draw the chart again (after a new query).
+    refresh: function () {
+        if (this._element) {
+            var src = this._element.src.replace(/&t=\d+$/, '');
+            this._element.src = src + '&t=' + new Date().getTime();
+        }
+    }
+};
+Sys.UI.Controls.Chart.registerClass('Sys.UI.Controls.Chart', Sys.UI.Control);
