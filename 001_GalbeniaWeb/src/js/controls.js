@@ -197,9 +197,10 @@ Sys.UI.Controls.SelectorEdit.prototype = {
             }
             var item = Array.isArray(row) ? row[0] : row;
             if (item && typeof item === 'object') {
-                var field = edit._dataField;
+                var field = $member(item, edit._dataField);
+                var text = item[$member(item, 'FullName')] !== undefined ? item[$member(item, 'FullName')] : item[$member(item, 'Name')];
                 edit._selectedValue = field && Object.prototype.hasOwnProperty.call(item, field) ? item[field] : item;
-                edit.set_text(item.FullName !== undefined ? item.FullName : item.Name !== undefined ? item.Name : edit._selectedValue);
+                edit.set_text(text !== undefined ? text : edit._selectedValue);
             } else {
                 edit.set_value(item);
             }

@@ -240,6 +240,21 @@ function $create(type, properties, elementId, events, form) {
     return control;
 }
 
+// The name of obj's member that is name, also when only its case differs (the data helper writes
+// column names in lower case unless a source keeps them); name itself when there is none.
+function $member(obj, name) {
+    if (!obj || name === null || name === undefined || Object.prototype.hasOwnProperty.call(obj, name)) {
+        return name;
+    }
+    var lower = String(name).toLowerCase();
+    for (var key in obj) {
+        if (key.toLowerCase() === lower) {
+            return key;
+        }
+    }
+    return name;
+}
+
 function $createDelegate(instance, method) {
     return function () {
         return instance[method].apply(instance, arguments);
@@ -382,8 +397,10 @@ Sys.UI.Form.prototype = {
         }
         for (var i = 0; i < this._list.length; i++) {
             var control = this._list[i];
-            if (control.get_dataField && control.get_dataField() && control.get_value) {
-                data[control.get_dataField()] = control.get_value();
+            var field = control.get_dataField && control.get_dataField();
+            if (field && control.get_value) {
+                delete data[$member(data, field)];
+                data[field] = control.get_value();
             }
         }
         return data;
@@ -396,7 +413,7 @@ Sys.UI.Form.prototype = {
         this._data = data || {};
         for (var i = 0; i < this._list.length; i++) {
             var control = this._list[i];
-            var field = control.get_dataField && control.get_dataField();
+            var field = $member(this._data, control.get_dataField && control.get_dataField());
             if (field && Object.prototype.hasOwnProperty.call(this._data, field)) {
                 control.set_value(this._data[field]);
                 control.raiseEvent('dataBind', { value: this._data[field] });

@@ -59,7 +59,7 @@ Sys.UI.Controls.Column.prototype = {
         return value instanceof Date ? Sys.UI.Controls.DateEdit.format(value) : value === null || value === undefined ? '' : String(value);
     },
     _value: function (item) {
-        return this._dataField ? item[this._dataField] : undefined;
+        return this._dataField ? item[$member(item, this._dataField)] : undefined;
     },
     _fill: function (cell, item, isNew) {
         if (this._editable()) {
@@ -250,13 +250,14 @@ Sys.UI.Controls.SelectorColumn.prototype = {
                 item[member] = chosen[member];
             }
             var field = column._dataField;
-            if (field && !Object.prototype.hasOwnProperty.call(chosen, field)) {
-                item[field] = chosen.FullName !== undefined ? chosen.FullName : chosen.Name;
+            if (field && !Object.prototype.hasOwnProperty.call(chosen, $member(chosen, field))) {
+                var fullName = chosen[$member(chosen, 'FullName')];
+                item[$member(item, field)] = fullName !== undefined ? fullName : chosen[$member(chosen, 'Name')];
             }
             var index = grid._added(item);
             grid._redrawRow(item);
             column.raiseEvent('selected', { item: chosen, row: item, index: index });
-            grid.raiseEvent('change', { item: item, index: index, column: column, dataField: field, value: item[field] });
+            grid.raiseEvent('change', { item: item, index: index, column: column, dataField: field, value: item[$member(item, field)] });
         });
     }
 };
@@ -516,7 +517,7 @@ Sys.UI.Controls.Grid.prototype = {
         return this._items.indexOf(item);
     },
     _cellChanged: function (column, item, value) {
-        item[column._dataField] = value;
+        item[$member(item, column._dataField)] = value;
         var index = this._added(item);
         var args = { item: item, index: index, column: column, dataField: column._dataField, value: value };
         column.raiseEvent('change', args);
