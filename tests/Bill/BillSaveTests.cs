@@ -10,13 +10,6 @@ namespace D9.Tests.Bill
     /// </summary>
     public class BillSaveTests
     {
-        private static SignedInSite SignedIn()
-        {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
-            site.TakeCommands();
-            return site;
-        }
 
         private static string[] Save(SignedInSite site, string page, string bill, string saved)
         {
@@ -44,7 +37,7 @@ namespace D9.Tests.Bill
         [InlineData("Accounts.APMinusBill", 504)]
         public void ARAPBill_SavesTheHeaderOfItsOwnTypeAndItsAccountLines(string page, int billType)
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             string[] commands = Save(site, page, "{\"BillNo\":0,\"BillType\":\"" + billType + "\",\"BillCode\":\"RZ-001\",\"BillDate\":\"2026-12-13\",\"BTypeID\":5,"
                 + "\"BTypeName\":\"华联超市\",\"ElyID\":3,\"ElyName\":\"张三\",\"DeptID\":\"\",\"Summary\":\"\",\"Description\":\"\",\"IsDraft\":1,\"AuditStatus\":2,\"Total\":120,"
@@ -57,7 +50,7 @@ namespace D9.Tests.Bill
         [Fact]
         public void CashBill_SavesTheHeaderTheExpenseLinesAndThePayingAccounts()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             string[] commands = Save(site, "Accounts.CashBill", "{\"BillNo\":0,\"BillType\":\"403\",\"BillCode\":\"XF-001\",\"BillDate\":\"2026-12-13\",\"FinanceID\":4,"
                 + "\"FinanceName\":\"现金\",\"ElyID\":3,\"ElyName\":\"张三\",\"DeptID\":\"\",\"PayRecTotal\":\"\",\"Summary\":\"\",\"Description\":\"\",\"IsDraft\":1,\"Total\":80,"
@@ -76,7 +69,7 @@ namespace D9.Tests.Bill
         [InlineData("Buy.BuyBackBill", 102, "UP_PD_SavePchRet")]
         public void BuyBills_SaveTheHeaderTheGoodsLinesAndTheirSerials(string page, int billType, string procedure)
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             string[] commands = Save(site, page, "{\"BillNo\":0,\"BillType\":\"" + billType + "\",\"BillCode\":\"CR-001\",\"BillDate\":\"2026-12-13\",\"BTypeID\":5,"
                 + "\"BTypeName\":\"华联超市\",\"WhsID\":2,\"ElyID\":3,\"ElyName\":\"张三\",\"DeptID\":\"\",\"FinanceID\":\"\",\"PayRecTotal\":null,\"Privilege\":0,"
@@ -92,7 +85,7 @@ namespace D9.Tests.Bill
         [Fact]
         public void SaleOrderBill_Confirm_SavesTheOrderAndPostsItAsASaleOrder()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             string[] commands = Save(site, "Sale.SaleOrderBill", "{\"BillNo\":0,\"BillType\":\"200\",\"BillCode\":\"XD-001\",\"BillDate\":\"2026-12-13\",\"BTypeID\":5,"
                 + "\"BTypeName\":\"华联超市\",\"WhsID\":2,\"ElyID\":3,\"ElyName\":\"张三\",\"DeptID\":\"\",\"DlvDate\":\"2026-12-20\",\"Summary\":\"\",\"Description\":\"\","
@@ -108,7 +101,7 @@ namespace D9.Tests.Bill
         [Fact]
         public void AllotApplyBill_SavesTheRequestWithBothWarehousesOnEachLine()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             string[] commands = Save(site, "Stock.AllotApplyBill", "{\"BillNo\":0,\"BillType\":\"308\",\"BillCode\":\"DS-001\",\"BillDate\":\"2026-12-13\",\"OutWhsID\":2,"
                 + "\"InWhsID\":4,\"InWhsName\":\"分仓\",\"ElyID\":3,\"ElyName\":\"张三\",\"DeptID\":\"\",\"DlvDate\":\"2026-12-20\",\"Summary\":\"\",\"Description\":\"\","
@@ -122,7 +115,7 @@ namespace D9.Tests.Bill
         [Fact]
         public void PriceAllotBill_SavesTheTransferPricesAndTheSerialsLeavingTheOutgoingWarehouse()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             string[] commands = Save(site, "Stock.PriceAllotBill", "{\"BillNo\":0,\"BillType\":\"309\",\"BillCode\":\"CB-001\",\"BillDate\":\"2026-12-13\",\"OutWhsID\":2,"
                 + "\"InWhsID\":4,\"InWhsName\":\"分仓\",\"ElyID\":3,\"ElyName\":\"张三\",\"DeptID\":\"\",\"Summary\":\"\",\"Description\":\"\",\"IsDraft\":1,\"BillQty\":2,\"Total\":9,"
@@ -137,7 +130,7 @@ namespace D9.Tests.Bill
         [Fact]
         public void DismantleBill_SavesTheGoodsGoingOutAndTheGoodsComingInEachAsItsKindOfLine()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             string[] commands = Save(site, "Stock.DismantleBill", "{\"BillNo\":0,\"BillType\":\"310\",\"BillCode\":\"CZ-001\",\"BillDate\":\"2026-12-13\",\"OutWhsID\":2,"
                 + "\"InWhsID\":4,\"ElyID\":3,\"ElyName\":\"张三\",\"DeptID\":\"\",\"AssemblyType\":\"0\",\"AssemblyCalcCost\":false,\"Summary\":\"\",\"Description\":\"\",\"IsDraft\":1,"
@@ -160,7 +153,7 @@ namespace D9.Tests.Bill
         [Fact]
         public void ExchangeBill_Post_SavesTheExchangeAsTheSaleTypeAndTakesItsPointsOffTheCard()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             string[] commands = Save(site, "Vip.ExchangeBill", "{\"BillNo\":0,\"BillType\":\"201\",\"BillCode\":\"XC-002\",\"BillDate\":\"2026-12-13\",\"BTypeID\":5,"
                 + "\"BTypeName\":\"华联超市\",\"WhsID\":2,\"ElyID\":3,\"ElyName\":\"张三\",\"DeptID\":\"\",\"VipCardID\":\"8\",\"ExchangeCent\":50,\"Summary\":\"\",\"Description\":\"\","

@@ -78,11 +78,12 @@ namespace D9.Tests.Hosting
 
         /// <summary>
         /// Signs the user in (again): the login user of the account database, with no limits
-        /// loaded, and what the login puts beside it in the session.
+        /// loaded, and what the login puts beside it in the session; the command log starts empty.
         /// </summary>
         public void SignIn()
         {
             session.Clear();
+            CommandLog.Clear();
             StubAnswers.Clear();
             // The rows of a command that several files answer stand together.
             var rows = new Dictionary<string, JArray>();
@@ -145,6 +146,13 @@ namespace D9.Tests.Hosting
             object value = token.Type == JTokenType.Null ? null : ((JValue)token).Value;
             return value is long number && number >= int.MinValue && number <= int.MaxValue ? (int)number
                 : value is double real ? (decimal)real : value;
+        }
+
+        /// <summary>The site with its user signed in afresh, and no command recorded yet.</summary>
+        internal static SignedInSite SignedIn()
+        {
+            Site.SignIn();
+            return Site;
         }
 
         /// <summary>A GET of a page or resource: the status and the body.</summary>

@@ -46,13 +46,6 @@ namespace D9.Tests.Views
             { "/Base/UnitCommonEdit.gspx", "{\"Id\":0,\"edittype\":\"New\"}" },
         };
 
-        private static SignedInSite SignedIn()
-        {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
-            site.TakeCommands();
-            return site;
-        }
 
         /// <summary>
         /// A grid's refresh as the client sends it: the page is opened (which puts its paged source into
@@ -82,7 +75,7 @@ namespace D9.Tests.Views
         [Fact]
         public void AreaEdit_Save_AddsTheAreaUnderItsParentAndRecordsANewArea()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.Base.AreaEdit.ajax/Save",
                 "{\"model\":{\"AreaID\":\"\",\"ParID\":\"3\",\"Path\":\"\",\"AreaNO\":\"A1\",\"AreaName\":\"华东\",\"AreaAbbName\":\"\",\"Spell\":\"hd\",\"Remark\":\"\"}}");
@@ -97,7 +90,7 @@ namespace D9.Tests.Views
         [Fact]
         public void DeptList_DelData_DeletesTheChosenDepartmentOnceNoChildAndNothingUsesIt()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             site.Call("/D9/D9.Base.DeptList.ajax/DelData", "{\"obj\":{\"DeptID\":7,\"ParID\":2}}");
 
@@ -111,7 +104,7 @@ namespace D9.Tests.Views
         [Fact]
         public void DeptList_ChosenDepartment_RefreshesTheGridWithTheDepartmentsUnderIt()
         {
-            string[] commands = Refresh(SignedIn(), "/Base/DeptList.gspx", "{\"type\":1,\"Style\":\"Next\",\"ParID\":4}");
+            string[] commands = Refresh(SignedInSite.SignedIn(), "/Base/DeptList.gspx", "{\"type\":1,\"Style\":\"Next\",\"ParID\":4}");
 
             string query = Assert.Single(commands, c => c.StartsWith("UP_BD_QueryDeptList | "));
             Assert.Contains("type=1", query);
@@ -122,7 +115,7 @@ namespace D9.Tests.Views
         [Fact]
         public void TreeNodeEdit_SaveData_AddsTheCategoryUnderItsParentAndRecordsANewCategory()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.Base.TreeNodeEdit.ajax/SaveData",
                 "{\"obj\":{\"basetype\":\"B\",\"parid\":\"3\",\"Leveal\":\"2\",\"typeid\":\"\",\"edittype\":\"New\",\"typecode\":\"B02\",\"typename\":\"批发客户\"}}");
@@ -136,7 +129,7 @@ namespace D9.Tests.Views
         [Fact]
         public void BtypeMultiEdit_Save_PrefixesTheRemarkOfEveryChosenUnit()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.Base.BtypeMultiEdit.ajax/Save",
                 "{\"obj\":{\"DataType\":\"6\",\"Radio1\":true,\"Radio1Text\":\"VIP-\",\"Radio2\":false,\"Radio2Text\":\"\",\"Radio3Text\":\"\",\"paramsData\":[{\"BTypeID\":3},{\"BTypeID\":5}]}}");
@@ -148,7 +141,7 @@ namespace D9.Tests.Views
         [Fact]
         public void PtypeEdit_Save_AddsTheGoodsWithItsUnitsAndPrices()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             site.Call("/D9/D9.Base.PtypeEdit.ajax/Save",
                 "{\"obj\":{\"GoodsID\":\"\",\"GoodsTypeID\":\"1\",\"Type\":\"New\",\"GoodsNo\":\"P01\",\"GoodsName\":\"衬衫\",\"CostMethod\":\"1\",\"DateType\":\"1\","
@@ -165,7 +158,7 @@ namespace D9.Tests.Views
         [Fact]
         public void ProductionTemplate_Query_SendsTheTemplateFilterToItsListProcedure()
         {
-            string[] commands = Refresh(SignedIn(), "/Base/ProductionTemplate.gspx", "{\"ModelName\":\"组装\",\"GoodsID\":\"5\",\"Spec\":\"\",\"Model\":\"\",\"QueryF2\":1}");
+            string[] commands = Refresh(SignedInSite.SignedIn(), "/Base/ProductionTemplate.gspx", "{\"ModelName\":\"组装\",\"GoodsID\":\"5\",\"Spec\":\"\",\"Model\":\"\",\"QueryF2\":1}");
 
             string query = Assert.Single(commands, c => c.StartsWith("UP_BD_QueryProTempList | "));
             Assert.Contains("ModelName=组装", query);
@@ -175,7 +168,7 @@ namespace D9.Tests.Views
         [Fact]
         public void ProductionTemplateEdit_SaveData_SavesTheTemplateThenEachOfItsMaterials()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.Base.ProductionTemplateEdit.ajax/SaveData",
                 "{\"obj\":{\"BillNo\":\"0\",\"ModelName\":\"组装一\",\"GoodsID\":\"5\",\"Qty\":2,\"AssemblyCost\":10,\"OutWhsID\":\"1\",\"InWhsID\":\"2\",\"Ppt1ID\":\"\",\"Ppt2ID\":\"\","
@@ -191,7 +184,7 @@ namespace D9.Tests.Views
         [Fact]
         public void SaveAs_HasName_AsksWhetherATemplateHasTheName()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.Base.SaveAs.ajax/hasName", "{\"ModelName\":\"组装二\"}");
 
@@ -202,7 +195,7 @@ namespace D9.Tests.Views
         [Fact]
         public void BaseInfoCustomItem_SaveData_ReplacesTheCustomItemsOfGoodsAndUnits()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.Base.BaseInfoCustomItem.ajax/SaveData",
                 "{\"data1\":[{\"CustItemID\":1,\"CustItemName\":\"颜色\",\"IsShow\":true,\"Source\":0,\"SourceType\":1}],"

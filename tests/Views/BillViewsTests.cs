@@ -20,13 +20,6 @@ namespace D9.Tests.Views
             { "/Bill/Accounts/RetSettle.gspx", "{\"BillType\":401,\"BillNo\":5,\"PayRecBillCode\":\"FK-001\",\"PayRecTotal\":100}" },
         };
 
-        private static SignedInSite SignedIn()
-        {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
-            site.TakeCommands();
-            return site;
-        }
 
         [Fact]
         public void EveryBillScreen_Renders()
@@ -37,7 +30,7 @@ namespace D9.Tests.Views
         [Fact]
         public void SaleBill_SaveAsDraft_SavesTheHeaderAndEachGoodsLineWithTheBillsWarehouse()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             // As the view sends it: the hidden fields' text, the selectors' ids, the grid's rows.
             Answer answer = site.Call("/D9/D9.Bill.Sale.SaleBill.ajax/SaveBill", "{\"bill\":{\"BillNo\":\"\",\"BillType\":\"201\",\"BillCode\":\"XC-001\","
@@ -64,7 +57,7 @@ namespace D9.Tests.Views
         [Fact]
         public void SaleBill_OpenedWithItsBillNo_BindsTheSavedBillAndItsGoodsUnderTheirFieldNames()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Get("/Bill/Sale/SaleBill.gspx?pageParams=" + Uri.EscapeDataString("{\"BillNo\":9}"));
 
@@ -78,7 +71,7 @@ namespace D9.Tests.Views
         [Fact]
         public void SaleOrderBill_CancelConfirm_PutsTheOrderOfItsCodeBackToDraft()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.Bill.Sale.SaleOrderBill.ajax/CancelConfirmStatus", "{\"billCode\":\"XD-001\"}");
 
@@ -89,7 +82,7 @@ namespace D9.Tests.Views
         [Fact]
         public void VipCardInput_Find_AsksForTheCardsOfTheKeywordWithinTheOperatorsCustomers()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.Bill.Vip.VipCardInput.ajax/Save", "{\"VipInfo\":\"13800001111\"}");
 
@@ -103,7 +96,7 @@ namespace D9.Tests.Views
         [Fact]
         public void SetFormula_Ok_ChecksTheFormulaOverItsColumnsThenSavesItForTheColumn()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer check = site.Call("/D9/D9.Bill.BillFormula.SetFormula.ajax/CheckFormula", "{\"formulaStr\":\"[Total]-[Qty]*2\"}");
             Answer save = site.Call("/D9/D9.Bill.BillFormula.SetFormula.ajax/SaveData", "{\"data\":{\"billtype\":201,\"columndatafield\":\"CustomerColumn1\","
@@ -121,7 +114,7 @@ namespace D9.Tests.Views
         [Fact]
         public void RetSettle_Settle_SavesTheChosenBillAgainstThePayment()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.Bill.Accounts.RetSettle.ajax/RetSettleBill",
                 "{\"param\":{\"PayRecBillNo\":5,\"PayRecType\":401,\"BillNo\":12,\"BillTypeID\":101,\"Total\":30}}");
@@ -133,7 +126,7 @@ namespace D9.Tests.Views
         [Fact]
         public void GoodsPriceModifyAll_Save_UpdatesThePricesByTheRowsFormulas()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.Bill.Sale.GoodsPriceModifyAll.ajax/UpdateAll", "{\"data\":{\"priceList\":["
                 + "{\"priceid\":2,\"displayname\":\"新批发价\",\"NowPrePrice\":1,\"Opera\":2,\"NumberValue\":0.9,\"DigitLen\":2},"

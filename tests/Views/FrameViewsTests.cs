@@ -31,25 +31,18 @@ namespace D9.Tests.Views
             { "/OperationLog/OperationLogDetail.gspx", "{\"BillTypeID\":101,\"logid\":3}" },
         };
 
-        private static SignedInSite SignedIn()
-        {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
-            site.TakeCommands();
-            return site;
-        }
 
         [Fact]
         public void EveryFrameScreenRenders()
         {
             Assert.Empty(Screens.NotRendering(FrameScreens.Except(new[] { NoAccount }), PageParams));
-            Assert.Equal("/Login.gspx", SignedIn().Get(NoAccount).Location);
+            Assert.Equal("/Login.gspx", SignedInSite.SignedIn().Get(NoAccount).Location);
         }
 
         [Fact]
         public void TheMainPageShowsTheMenusThatMenuDALReadsForTheUserEachUnderItsParentWithItsPage()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Get("/Main.gspx");
 
@@ -61,7 +54,7 @@ namespace D9.Tests.Views
         [Fact]
         public void SigningOutEndsTheSessionSoThatTheFrameSendsToTheLoginPage()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Assert.Equal(200, site.Call("/D9/D9.Main.ajax/LoginOut", "{}").Status);
 
@@ -71,7 +64,7 @@ namespace D9.Tests.Views
         [Fact]
         public void TheSkinLoginLooksTheAccountUpByTheNameAndCodeSent()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.Skin3.Login.ajax/UserLogin",
                 "{\"user\":{\"ZTName\":\"D9Data\",\"ZTCode\":\"000001\",\"UserCode\":\"001\",\"Password\":\"p\"}}");
@@ -84,7 +77,7 @@ namespace D9.Tests.Views
         [Fact]
         public void BindingWeChatWithoutTheWeChatUserIsRefusedBeforeTheLogin()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.WeChatLogin.WeChatBind.ajax/doBindWeChat",
                 "{\"user\":{\"ZTName\":\"D9Data\",\"UserCode\":\"001\",\"Password\":\"p\",\"nickname\":\"n\",\"openid\":\"\"}}");
@@ -96,7 +89,7 @@ namespace D9.Tests.Views
         [Fact]
         public void ActivatingTheAccountChecksItsVersionThenRefusesACompanyNumberOfFewerThanSixCharacters()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.install.First.ajax/AccountActive",
                 "{\"data\":{\"AccountCode\":\"12345\",\"AccountName\":\"ACME\",\"LincenseID\":\"\",\"LincenseKey\":\"\",\"IsTryout\":true}}");
@@ -108,7 +101,7 @@ namespace D9.Tests.Views
         [Fact]
         public void TheOperationLogListsTheEntriesOfTheBillOfItsPageParams()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Get("/OperationLog/OperationLog.gspx?pageParams=" + Uri.EscapeDataString(PageParams["/OperationLog/OperationLog.gspx"]));
 
@@ -120,7 +113,7 @@ namespace D9.Tests.Views
         [Fact]
         public void TheFlowChartReadsTheGuideMenusOfTheUser()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.Skin3.Flowchart.ajax/GetGuideInfoByMenuType", "{\"menutype\":0}");
 
@@ -131,7 +124,7 @@ namespace D9.Tests.Views
         [Fact]
         public void TheServiceChatWritesItsScriptTagWithTheQQUrlEncoded()
         {
-            Answer answer = SignedIn().Get("/QQChart.gspx?pageParams=" + Uri.EscapeDataString("{\"QQUrl\":\"http://qq/chat?a=1&b=\\\"2\"}"));
+            Answer answer = SignedInSite.SignedIn().Get("/QQChart.gspx?pageParams=" + Uri.EscapeDataString("{\"QQUrl\":\"http://qq/chat?a=1&b=\\\"2\"}"));
 
             Assert.Contains("<script charset=\"utf-8\" type=\"text/javascript\" src=\"http://qq/chat?a=1&amp;b=&quot;2\"></script>", answer.Body);
         }

@@ -16,8 +16,7 @@ namespace D9.Tests.Views
         [Fact]
         public void LaterPageOfAReportReachesItsProcedureWithTheQueryAndThePagersPageSize()
         {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
+            SignedInSite site = SignedInSite.SignedIn();
             Answer page = site.Get("/Report/Sale/GoodsPrice.gspx");
             Match pager = Regex.Match(page.Body, @"\$create\(Sys\.UI\.Controls\.Pager, (\{[^}]*\}), ""([^""]+)""");
             Assert.True(pager.Success, page.Body);

@@ -17,17 +17,11 @@ namespace D9.Tests.Views
             "/Report/Buy/BuyPurchaseDecision.gspx", "/Report/Sale/CustomerAnalysis.gspx", "/Report/Stock/VirtualStock.gspx", "/Bill/Stock/StockCheckBill.gspx"
         };
 
-        private static SignedInSite SignedIn()
-        {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
-            return site;
-        }
 
         /// <summary>Opens the report and sends a query of the grid's pager with the fields given (and QueryF2), as 查询 does.</summary>
         private static string Query(string page, string queryParams, string procedure)
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
             Answer opened = site.Get(page);
             string pager = Regex.Match(opened.Body, @"Controls\.Pager, \{[^}]*\}, ""([^""]+)""").Groups[1].Value;
             site.TakeCommands();
@@ -82,7 +76,7 @@ namespace D9.Tests.Views
         [Fact]
         public void TheStockCheckBillSavesItsHeaderAndItsLinesWithTheirBookAndCountedQuantities()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.Bill.Stock.StockCheckBill.ajax/SaveBill",
                 "{\"bill\":{\"BillNo\":0,\"BillType\":307,\"BillCode\":\"PD-0001\",\"BillDate\":\"2024-05-06\",\"IsDraft\":1,\"WhsID\":3,\"ElyID\":4,\"Summary\":\"月末盘点\","
@@ -103,7 +97,7 @@ namespace D9.Tests.Views
         [Fact]
         public void RefreshingTheStockCheckReadsEachLinesBookStockInItsWarehouse()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.Bill.Stock.StockCheckBill.ajax/FreshStock",
                 "{\"goodsInfo\":[{\"GoodsID\":5,\"WhsID\":3,\"WhsPtID\":0,\"Ppt1ID\":2,\"Ppt2ID\":0,\"IsSelectBatch\":true,\"BatchNumber\":\"B1\",\"CheckQty\":3}]}");

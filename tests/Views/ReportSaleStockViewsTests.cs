@@ -30,8 +30,7 @@ namespace D9.Tests.Views
         [Fact]
         public void QueryRefreshesTheGridWithTheQueryFieldsThroughTheReportsProcedure()
         {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
+            SignedInSite site = SignedInSite.SignedIn();
             Answer page = site.Get("/Report/Sale/GoodsPrice.gspx");
             string pager = Regex.Match(page.Body, @"Controls\.Pager, \{[^}]*\}, ""([^""]+)""").Groups[1].Value;
             site.TakeCommands();
@@ -53,8 +52,7 @@ namespace D9.Tests.Views
         [Fact]
         public void SaveOfAReportRowSendsTheRowToItsProcedure()
         {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.Report.Sale.GoodsPrice.ajax/SaveRowData", "{\"data\":{\"GoodsID\":7,\"Price1\":12.5}}");
 
@@ -65,8 +63,7 @@ namespace D9.Tests.Views
         [Fact]
         public void BatchChangeDialogSendsItsConditionsAndFormula()
         {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.Report.Sale.PriceTrackModifyAll.ajax/UpdateAll",
                 "{\"_params\":{\"BTypeID\":3,\"priceid\":\"SellPrice\",\"CurrPrice\":\"PchPrice\",\"Opera\":2,\"OperaValue\":1.1}}");
@@ -79,8 +76,7 @@ namespace D9.Tests.Views
         [Fact]
         public void CardTypeListMakesTheChosenTypeTheDefault()
         {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.Report.Vip.VipCardTypeList.ajax/SetDefult", "{\"VipCardTypeID\":4}");
 

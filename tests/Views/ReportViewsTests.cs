@@ -40,8 +40,7 @@ namespace D9.Tests.Views
         // query params, as the grid's refresh does.
         private static Answer Query(string url, string gridId, string queryParams)
         {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
+            SignedInSite site = SignedInSite.SignedIn();
             Answer page = site.Get(url);
             string pagerId = Regex.Match(page.Body, "Controls\\.Pager, \\{\"target\":\"" + gridId + "\"[^}]*\\}, \"([^\"]+)\"").Groups[1].Value;
             Assert.NotEqual(string.Empty, pagerId);

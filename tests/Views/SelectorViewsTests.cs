@@ -55,8 +55,7 @@ namespace D9.Tests.Views
         [Fact]
         public void GoodsSelectorAsksThePageOfTheGoodsOfTheClickedTypeThatHoldTheSearchText()
         {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
+            SignedInSite site = SignedInSite.SignedIn();
             string pagerId = PagerId(site.Get("/Base/TCSelector/TCPtype.gspx"));
             site.TakeCommands();
 
@@ -80,8 +79,7 @@ namespace D9.Tests.Views
         [Fact]
         public void OperatorSelectorMakesTheChosenEmployeesOperators()
         {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.Base.TCSelector.TCOperator.ajax/AddList",
                 "{\"objList\":[{\"ElyID\":5,\"ElyName\":\"张三\"},{\"ElyID\":6,\"ElyName\":\"李四\"}]}");
@@ -96,8 +94,7 @@ namespace D9.Tests.Views
         [Fact]
         public void OpeningStockEditSavesTheStockWithEachDetailAndItsSerialsAsTheGridHoldsThem()
         {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             // The form's values: the list's row (obj) with the detail grid's rows as DbHelper names their
             // columns (in lower case), which also hold the names that the grid shows, and the serials of

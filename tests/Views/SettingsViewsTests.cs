@@ -82,8 +82,7 @@ namespace D9.Tests.Views
         [Fact]
         public void TheAdministratorsSignInOpensTheAdministrationThatOtherwiseSendsToTheLogin()
         {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
+            SignedInSite site = SignedInSite.SignedIn();
             Assert.Equal(200, site.Get("/Master/AdminLogin.gspx").Status);
             Answer refused = site.Get("/Master/Manager.gspx");
             Assert.Equal(302, refused.Status);
@@ -104,8 +103,7 @@ namespace D9.Tests.Views
         [Fact]
         public void TheMacAddressDialogChecksTheAddressIsNewAndInsertsIt()
         {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.SysSet.MacAddrEdit.ajax/Save", "{\"obj\":{\"ID\":0,\"MacAddr\":\"00-1A-2B-3C-4D-5E\",\"Remark\":\"前台\"}}");
 
@@ -120,8 +118,7 @@ namespace D9.Tests.Views
         [Fact]
         public void DeletingARoleDeletesItsRightsAndTheRole()
         {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.SysSet.RoleList.ajax/DelData", "{\"model\":{\"RoleID\":5,\"RoleName\":\"库管\"}}");
 
@@ -135,8 +132,7 @@ namespace D9.Tests.Views
         [Fact]
         public void TheParametersPageStoresEachSettingInItsTable()
         {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.SysSet.JXCSet.ajax/SaveData", "{\"hashObj\":{\"CompanyName\":\"华东商贸\",\"IsNegative\":true,\"CostMethod\":\"2\",\"OldCM\":\"1\"}}");
 
@@ -151,8 +147,7 @@ namespace D9.Tests.Views
         [Fact]
         public void StoppingAnAccountStopsItsDatabaseAndMarksItInTheAccountList()
         {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
+            SignedInSite site = SignedInSite.SignedIn();
             SignInAdministrator(site);
 
             Answer answer = site.Call("/D9/D9.Master.AccountList.ajax/doStopAccount", "{\"model\":" + Account + "}");
@@ -166,8 +161,7 @@ namespace D9.Tests.Views
         [Fact]
         public void TheAdministratorsNewPasswordIsCheckedAndStoredAsItsHash()
         {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
+            SignedInSite site = SignedInSite.SignedIn();
             SignInAdministrator(site);
 
             Answer weak = site.Call("/D9/D9.Master.ChangePassWord.ajax/Save", "{\"paramsInfo\":{\"OldPwd\":\"123456\",\"Pwd\":\"abc\",\"CPwd\":\"abc\"}}");
@@ -185,8 +179,7 @@ namespace D9.Tests.Views
         [Fact]
         public void TheShopSettingsStoreOrderSettingsByRankAndPostingSettingsInTheShopsRow()
         {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = site.Call("/D9/D9.OSMgt.OSSet.ajax/SaveCfg", "{\"data\":{\"EShopID\":3,\"BuyerMsg\":true,\"SaleBTypeID\":12}}");
 

@@ -15,13 +15,6 @@ namespace D9.Tests.Views
         // A picture of one dot (GIF), whose bytes all lie below 0x80, so that it goes up as text.
         private const string Dot = "GIF89a\u0001\0\u0001\0\0\0\0,\0\0\0\0\u0001\0\u0001\0\0\u0002\u0002D\u0001\0;";
 
-        private static SignedInSite SignedIn()
-        {
-            SignedInSite site = SignedInSite.Site;
-            site.SignIn();
-            site.TakeCommands();
-            return site;
-        }
 
         /// <summary>The browser's form post: the values (JSON) as _dataField, when given, and the file.</summary>
         private static Answer Upload(SignedInSite site, string path, string json, string field, string fileName, string contentType, string content)
@@ -52,7 +45,7 @@ namespace D9.Tests.Views
         [Fact]
         public void AttachmentEdit_SaveData_InsertsTheFileWithItsRemarkAndBillTypeNotYetLinkedToTheBill()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = Upload(site, "/D9/D9.Base.AttachmentEdit.ajax/SaveData", "{\"Remark\":\"合同扫描件\",\"BillNo\":7,\"BillType\":201}",
                 "file1", "note.txt", "text/plain", "first attachment line\n");
@@ -68,7 +61,7 @@ namespace D9.Tests.Views
         [Fact]
         public void PtypeEdit_SaveData_PutsThePictureIntoItsSlotOfTheDraftThatTheGoodsAreSavedWith()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = Upload(site, "/D9/D9.Base.PtypeEdit.ajax/SaveData", "{\"id\":2}", "imageFile2", "dot.gif", "image/gif", Dot);
 
@@ -84,7 +77,7 @@ namespace D9.Tests.Views
         [Fact]
         public void ModifyProduct_SaveData_KeepsTheLogoThatTheProductInfoIsSavedWith()
         {
-            SignedInSite site = SignedIn();
+            SignedInSite site = SignedInSite.SignedIn();
 
             Answer answer = Upload(site, "/D9/D9.Master.ModifyProduct.ajax/SaveData", null, "LogoFile", "logo.gif", "image/gif", Dot);
 
