@@ -49,10 +49,9 @@ namespace D9.Tests.Views
         // administration and the online shop pages, and the QR code picture, which answers without a view.
         private static readonly string[] NoView = { "/SysSet/MakeQRCode.gspx", "/Master/BaseMasterPage.gspx", "/OSMgt/OSMgtParent.gspx" };
 
-        // Screens that need what is not here: the goods matching lists the shops of the online shop
-        // platform, whose stand-in refuses every call; the order statistics read the shipped area list
-        // bin/Area.xml, which is not part of the code.
-        private static readonly string[] NeedOutside = { "/OSMgt/PtypeRelationship.gspx", "/OSMgt/OSOrderBillReport.gspx" };
+        // A screen that needs what is not here: the goods matching lists the shops of the online shop
+        // platform, whose stand-in refuses every call.
+        private static readonly string[] NeedOutside = { "/OSMgt/PtypeRelationship.gspx" };
 
         [Fact]
         public void EverySettingsAndOnlineShopScreenOpens()
