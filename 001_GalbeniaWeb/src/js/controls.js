@@ -158,12 +158,9 @@ Sys.Component.defineEvents(Sys.UI.Controls.ButtonEdit, ['buttonClick', 'selected
 // value (the row's member named like the DataField) and the text shown ----
 Sys.UI.Controls.SelectorEdit = function (element) {
     Sys.UI.Controls.SelectorEdit.initializeBase(this, [element]);
-    this._selectorParams = {};
     this._selectedValue = null;
 };
 Sys.UI.Controls.SelectorEdit.prototype = {
-    get_selectorParams: function () { return this._selectorParams; },
-    set_selectorParams: function (value) { this._selectorParams = value || {}; },
     get_value: function () {
         return this._selectedValue !== null ? this._selectedValue : Sys.UI.Controls.SelectorEdit.callBaseMethod(this, 'get_value');
     },
@@ -191,7 +188,7 @@ Sys.UI.Controls.SelectorEdit.prototype = {
             return;
         }
         var edit = this;
-        this._form.openDialog(this._selectorPage, this._selectorParams, function (row) {
+        this._form.openDialog(this._selectorPage, {}, function (row) {
             if (row === undefined || row === null) {
                 return;
             }
@@ -323,7 +320,6 @@ Sys.UI.Controls.CheckBox.prototype = {
             this._element.checked = value === true || value === 1 || value === '1' || String(value).toLowerCase() === 'true';
         }
     },
-    get_checked: function () { return this.get_value(); },
     set_checked: function (value) { this.set_value(value); },
     initialize: function () {
         Sys.UI.Controls.CheckBox.callBaseMethod(this, 'initialize');

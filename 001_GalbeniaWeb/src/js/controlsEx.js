@@ -61,7 +61,6 @@ Sys.UI.Controls.PageControl.prototype = {
         }
         this._show();
     },
-    get_tabs: function () { return this._tabs; },
     get_selectedTabIndex: function () { return this._selectedTabIndex; },
     set_selectedTabIndex: function (value) {
         var changed = value !== this._selectedTabIndex;
@@ -139,7 +138,6 @@ Sys.UI.Controls.TreeView._node = function (item) {
     return node;
 };
 Sys.UI.Controls.TreeView.prototype = {
-    get_nodes: function () { return this._nodes; },
     set_nodes: function (items) {
         this._nodes = [];
         for (var i = 0; i < (items || []).length; i++) {

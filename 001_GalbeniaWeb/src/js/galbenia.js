@@ -45,14 +45,6 @@ Function.prototype.registerClass = function (typeName, baseType) {
     return this;
 };
 
-Function.prototype.getName = function () {
-    return this.__typeName;
-};
-
-Function.prototype.getBaseType = function () {
-    return this.__baseType;
-};
-
 Function.prototype.initializeBase = function (instance, args) {
     this._resolveInheritance();
     if (this.__baseType) {
@@ -105,8 +97,7 @@ Sys.Component.prototype = {
     hasHandler: function (name) {
         return !!(this._events[name] && this._events[name].length);
     },
-    initialize: function () { },
-    dispose: function () { }
+    initialize: function () { }
 };
 Sys.Component.registerClass('Sys.Component');
 
@@ -136,8 +127,6 @@ Sys.UI.Control.prototype = {
     set_form: function (value) { this._form = value; },
     get_dataField: function () { return this._dataField; },
     set_dataField: function (value) { this._dataField = value; },
-    get_label: function () { return this._label; },
-    set_label: function (value) { this._label = value; },
     get_value: function () { return this._element ? this._element.value : null; },
     set_value: function (value) {
         if (this._element) {
@@ -206,10 +195,6 @@ Sys.UI.Control.registerClass('Sys.UI.Control', Sys.Component);
 Sys.Component.defineEvents(Sys.UI.Control, ['click', 'change', 'dataBind', 'focus', 'blur', 'enterPress']);
 
 // ---- $create and its kin ----
-function $get(id) {
-    return document.getElementById(id);
-}
-
 // Creates the client object of a control: its properties through set_<name> (else kept as
 // _<name>), its events, and its place in the form under the ID of the view.
 function $create(type, properties, elementId, events, form) {
@@ -287,7 +272,6 @@ Sys.Application = (function () {
     var initialized = false;
     var settings = {};
     var scriptPath = null;
-    var forms = {};
     var pendingDialog = null;
 
     function runInits() {
@@ -324,10 +308,8 @@ Sys.Application = (function () {
                 pendingDialog.form = form;
                 pendingDialog = null;
             }
-            forms[id] = form;
             return form;
         },
-        findForm: function (id) { return forms[id] || null; },
         _setPendingDialog: function (dialog) { pendingDialog = dialog; }
     };
 })();
@@ -361,7 +343,6 @@ Sys.UI.Form.prototype = {
     set_allowResize: function (value) { this._allowResize = value; },
     set_minWidth: function (value) { this._minWidth = value; },
     set_minHeight: function (value) { this._minHeight = value; },
-    get_rootUrl: function () { return this._rootUrl; },
     set_rootUrl: function (value) { this._rootUrl = value; },
     set_baseUrl: function (value) { this._baseUrl = value; },
     set_resourcePath: function (value) { this._resourcePath = value; },
@@ -480,8 +461,6 @@ Sys.Net.WebServiceProxy = function () {
 Sys.Net.WebServiceProxy.prototype = {
     get_path: function () { return this._path; },
     set_path: function (value) { this._path = value; },
-    get_timeout: function () { return this._timeout; },
-    set_timeout: function (value) { this._timeout = value; },
     // POST <path>/<method> with the named arguments as JSON; the answer is the method's value as
     // script text (dates as new Date(ms)), or the error object with the header jsonerror. The
     // synchronous form (a proxy's Name_Sync) returns the value and throws the error.

@@ -42,7 +42,6 @@ Sys.UI.Controls.Column.prototype = {
     get_grid: function () { return this._grid; },
     get_form: function () { return this._grid ? this._grid.get_form() : null; },
     get_dataField: function () { return this._dataField; },
-    get_caption: function () { return this._designCaption; },
     get_visible: function () { return this._designVisible !== false; },
     // The width of the header cell that the server wrote for the column.
     _width: function () {
@@ -334,7 +333,6 @@ Sys.UI.Controls.Grid._rows = function (data) {
     return [];
 };
 Sys.UI.Controls.Grid.prototype = {
-    get_columns: function () { return this._columns; },
     set_columnsParams: function (value) { this._columnsParams = value || []; },
     set_dataSource: function (value) {
         this._dataSource = value;
@@ -347,7 +345,6 @@ Sys.UI.Controls.Grid.prototype = {
     // As a DataField of the form, the grid's value is its rows.
     get_value: function () { return this.get_items(); },
     set_value: function (rows) { this.set_items(rows); },
-    get_readOnly: function () { return this._readOnly; },
     set_readOnly: function (value) {
         this._readOnly = !!value;
         this._render();
@@ -615,9 +612,6 @@ Sys.UI.Controls.Pager = function (element) {
     this._loading = false;
 };
 Sys.UI.Controls.Pager.prototype = {
-    get_pageIndex: function () { return this._pageIndex; },
-    get_pageSize: function () { return this._pageSize; },
-    get_itemCount: function () { return this._itemCount; },
     get_pageCount: function () {
         return Math.max(1, Math.ceil(this._itemCount / this._pageSize));
     },
