@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
 using System.Web.SessionState;
@@ -165,6 +166,26 @@ namespace D9.Tests.Hosting
         public Answer Call(string path, string json)
         {
             return Send("POST", path, "application/json; charset=utf-8", json, new string[0]);
+        }
+
+        /// <summary>
+        /// A page of a grid as grid.js asks for it: DataService.GetPagerData under the pager's client
+        /// id, with the query params (JSON; null pages through the query in force).
+        /// </summary>
+        public Answer PagerData(string pagerId, string queryParams, int first, int count)
+        {
+            return Call("/Galbenia.Web/Galbenia.Web.Script.DataService.ajax/GetPagerData", "{\"pagerId\":\"" + pagerId + "\",\"queryParams\":"
+                + queryParams + ",\"orders\":null,\"filter\":null,\"first\":" + first + ",\"count\":" + count + "}");
+        }
+
+        /// <summary>
+        /// The client id of an opened page's pager (of the grid named, else the first), under which the
+        /// session keeps its grid's paged source.
+        /// </summary>
+        internal static string PagerId(Answer page, string gridId = null)
+        {
+            string target = gridId == null ? string.Empty : Regex.Escape("\"target\":\"" + gridId + "\"");
+            return Regex.Match(page.Body, @"Controls\.Pager, \{" + target + @"[^}]*\}, ""([^""]+)""").Groups[1].Value;
         }
 
         /// <summary>The commands that the SQL Server stand-in received in the site's domain since the last call.</summary>

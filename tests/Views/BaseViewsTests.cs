@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using D9.Tests.Hosting;
 using Xunit;
 
@@ -54,12 +53,9 @@ namespace D9.Tests.Views
         /// </summary>
         private static string[] Refresh(SignedInSite site, string url, string queryParams)
         {
-            Answer page = site.Get(url);
-            string pagerId = Regex.Match(page.Body, "Sys\\.UI\\.Controls\\.Pager, \\{[^}]*\\}, \"([^\"]+)\"").Groups[1].Value;
+            string pagerId = SignedInSite.PagerId(site.Get(url));
             site.TakeCommands();
-            Answer answer = site.Send("POST", "/Galbenia.Web/Galbenia.Web.Script.DataService.ajax/GetPagerData", "application/json; charset=utf-8",
-                "{\"pagerId\":\"" + pagerId + "\",\"queryParams\":" + queryParams + ",\"orders\":null,\"filter\":null,\"first\":0,\"count\":15}",
-                new[] { "User-Agent: Mozilla/5.0" });
+            Answer answer = site.PagerData(pagerId, queryParams, 0, 15);
             Assert.Equal(200, answer.Status);
             return site.TakeCommands();
         }

@@ -11,8 +11,6 @@ namespace D9.Tests.Views
     /// </summary>
     public class GridPagingTests
     {
-        private const string GetPagerData = "/Galbenia.Web/Galbenia.Web.Script.DataService.ajax/GetPagerData";
-
         [Fact]
         public void LaterPageOfAReportReachesItsProcedureWithTheQueryAndThePagersPageSize()
         {
@@ -26,14 +24,12 @@ namespace D9.Tests.Views
             int pageSize = size.Success ? int.Parse(size.Groups[1].Value) : 10;
 
             // 查询: grid.refresh(q) asks for page 1 with the whole set, QueryF2 among it.
-            Answer query = site.Call(GetPagerData, "{\"pagerId\":\"" + pagerId + "\",\"queryParams\":{\"FullName\":\"螺丝\",\"FullNameMatch\":1,"
-                + "\"QueryF2\":1},\"orders\":null,\"filter\":null,\"first\":0,\"count\":" + pageSize + "}");
+            Answer query = site.PagerData(pagerId, "{\"FullName\":\"螺丝\",\"FullNameMatch\":1,\"QueryF2\":1}", 0, pageSize);
             Assert.False(query.JsonError, query.Body);
             site.TakeCommands();
 
             // Page 2 of the pager: no query params, the first item of the page and the page size.
-            Answer next = site.Call(GetPagerData, "{\"pagerId\":\"" + pagerId + "\",\"queryParams\":null,\"orders\":null,\"filter\":null,"
-                + "\"first\":" + pageSize + ",\"count\":" + pageSize + "}");
+            Answer next = site.PagerData(pagerId, "null", pageSize, pageSize);
 
             Assert.False(next.JsonError, next.Body);
             Assert.Contains("\"itemCount\":", next.Body);

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using D9.Tests.Hosting;
 using Xunit;
 
@@ -23,12 +22,10 @@ namespace D9.Tests.Views
         {
             SignedInSite site = SignedInSite.SignedIn();
             Answer opened = site.Get(page);
-            string pager = Regex.Match(opened.Body, @"Controls\.Pager, \{[^}]*\}, ""([^""]+)""").Groups[1].Value;
+            string pager = SignedInSite.PagerId(opened);
             site.TakeCommands();
 
-            Answer answer = site.Send("POST", "/Galbenia.Web/Galbenia.Web.Script.DataService.ajax/GetPagerData", "application/json; charset=utf-8",
-                "{\"pagerId\":\"" + pager + "\",\"queryParams\":{" + queryParams + ",\"QueryF2\":1},\"orders\":null,\"filter\":null,\"first\":0,\"count\":15}",
-                new[] { "User-Agent: Mozilla/5.0" });
+            Answer answer = site.PagerData(pager, "{" + queryParams + ",\"QueryF2\":1}", 0, 15);
 
             Assert.True(answer.Status == 200, answer.Body);
             return Assert.Single(site.TakeCommands(), c => c.StartsWith(procedure + " |", StringComparison.Ordinal));

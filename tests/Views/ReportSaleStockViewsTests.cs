@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using D9.Tests.Hosting;
 using Xunit;
 
@@ -32,14 +31,11 @@ namespace D9.Tests.Views
         {
             SignedInSite site = SignedInSite.SignedIn();
             Answer page = site.Get("/Report/Sale/GoodsPrice.gspx");
-            string pager = Regex.Match(page.Body, @"Controls\.Pager, \{[^}]*\}, ""([^""]+)""").Groups[1].Value;
+            string pager = SignedInSite.PagerId(page);
             site.TakeCommands();
 
-            // As a browser sends it: the data service reads the user agent.
-            Answer answer = site.Send("POST", "/Galbenia.Web/Galbenia.Web.Script.DataService.ajax/GetPagerData", "application/json; charset=utf-8",
-                "{\"pagerId\":\"" + pager + "\",\"queryParams\":{\"FullName\":\"螺丝\",\"FullNameMatch\":1,\"GoodsTypeID\":\"3\",\"PriceIndex\":2,"
-                + "\"PriceMin\":null,\"showStopped\":true,\"QueryF2\":1},\"orders\":null,\"filter\":null,\"first\":0,\"count\":15}",
-                new[] { "User-Agent: Mozilla/5.0" });
+            Answer answer = site.PagerData(pager, "{\"FullName\":\"螺丝\",\"FullNameMatch\":1,\"GoodsTypeID\":\"3\",\"PriceIndex\":2,"
+                + "\"PriceMin\":null,\"showStopped\":true,\"QueryF2\":1}", 0, 15);
 
             Assert.True(answer.Status == 200, answer.Body);
             string query = Assert.Single(site.TakeCommands(), c => c.StartsWith("UP_BD_GoodsPriceList |"));

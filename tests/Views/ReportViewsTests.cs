@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using D9.Tests.Hosting;
 using Xunit;
 
@@ -42,12 +41,10 @@ namespace D9.Tests.Views
         {
             SignedInSite site = SignedInSite.SignedIn();
             Answer page = site.Get(url);
-            string pagerId = Regex.Match(page.Body, "Controls\\.Pager, \\{\"target\":\"" + gridId + "\"[^}]*\\}, \"([^\"]+)\"").Groups[1].Value;
+            string pagerId = SignedInSite.PagerId(page, gridId);
             Assert.NotEqual(string.Empty, pagerId);
             site.TakeCommands();
-            return site.Send("POST", "/Galbenia.Web/Galbenia.Web.Script.DataService.ajax/GetPagerData", "application/json; charset=utf-8",
-                "{\"pagerId\":\"" + pagerId + "\",\"queryParams\":" + queryParams + ",\"orders\":null,\"filter\":null,\"first\":0,\"count\":10}",
-                new[] { "User-Agent: Mozilla/5.0" });
+            return site.PagerData(pagerId, queryParams, 0, 10);
         }
 
         private static Answer Call(string path, string json)

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using D9.Tests.Hosting;
 using Xunit;
 
@@ -46,25 +45,16 @@ namespace D9.Tests.Views
             Assert.Empty(Screens.NotRendering(screens.Except(NotOpened), OpenedWith));
         }
 
-        /// <summary>The client id of the pager that the page's grid made, under which its source is kept.</summary>
-        private static string PagerId(Answer page)
-        {
-            return Regex.Match(page.Body, @"Controls\.Pager, \{[^}]*\}, ""([^""]+)""").Groups[1].Value;
-        }
-
         [Fact]
         public void GoodsSelectorAsksThePageOfTheGoodsOfTheClickedTypeThatHoldTheSearchText()
         {
             SignedInSite site = SignedInSite.SignedIn();
-            string pagerId = PagerId(site.Get("/Base/TCSelector/TCPtype.gspx"));
+            string pagerId = SignedInSite.PagerId(site.Get("/Base/TCSelector/TCPtype.gspx"));
             site.TakeCommands();
 
             // The view's query: the source's own params (bound to the form) with the type and the text.
-            // As a browser sends it: the data service reads the user agent.
-            Answer answer = site.Send("POST", "/Galbenia.Web/Galbenia.Web.Script.DataService.ajax/GetPagerData", "application/json; charset=utf-8",
-                "{\"pagerId\":\"" + pagerId + "\",\"queryParams\":{\"ParID\":12,\"SearchStr\":\"螺丝\",\"ExactSearchStr\":\"\","
-                + "\"QueryType\":2,\"showStopped\":false,\"BillType\":\"-1\",\"OperatorID\":1},\"orders\":null,\"filter\":null,\"first\":15,\"count\":15}",
-                new[] { "User-Agent: Mozilla/5.0" });
+            Answer answer = site.PagerData(pagerId, "{\"ParID\":12,\"SearchStr\":\"螺丝\",\"ExactSearchStr\":\"\","
+                + "\"QueryType\":2,\"showStopped\":false,\"BillType\":\"-1\",\"OperatorID\":1}", 15, 15);
 
             Assert.True(answer.Status == 200, answer.Body);
             Assert.Contains("\"itemList\"", answer.Body);
