@@ -38,7 +38,7 @@ namespace D9.Tests.Hosting
         private static readonly System.Reflection.MethodInfo FinalFlush = typeof(HttpResponse).GetMethod("Flush",
             System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new[] { typeof(bool) }, null);
         private HttpSessionStateContainer session;
-        private string accountRows;
+        private List<KeyValuePair<string, DataTable[]>> accountRows;
 
         /// <summary>The one site of the test run, started on first use.</summary>
         internal static SignedInSite Site
@@ -69,7 +69,7 @@ namespace D9.Tests.Hosting
         /// <summary>Runs in the site's domain: the first request starts the application.</summary>
         public void Start(string accountRowsFolder)
         {
-            accountRows = accountRowsFolder;
+            accountRows = AccountRows(accountRowsFolder);
             var worker = new WorkerRequest(NewRequest("GET", "/Login.gspx", string.Empty, null, null));
             HttpRuntime.ProcessRequest(worker);
             worker.Done.WaitOne();
@@ -78,17 +78,14 @@ namespace D9.Tests.Hosting
         }
 
         /// <summary>
-        /// Signs the user in (again): the login user of the account database, with no limits
-        /// loaded, and what the login puts beside it in the session; the command log starts empty.
+        /// The account rows of the folder's files, per part of a command's text; the rows of a
+        /// command that several files answer stand together, and an array of arrays is several
+        /// result sets, one table each.
         /// </summary>
-        public void SignIn()
+        private static List<KeyValuePair<string, DataTable[]>> AccountRows(string folder)
         {
-            session.Clear();
-            CommandLog.Clear();
-            StubAnswers.Clear();
-            // The rows of a command that several files answer stand together.
             var rows = new Dictionary<string, JArray>();
-            foreach (string file in Directory.GetFiles(accountRows, "*.json").OrderBy(f => f, StringComparer.Ordinal))
+            foreach (string file in Directory.GetFiles(folder, "*.json").OrderBy(f => f, StringComparer.Ordinal))
             {
                 foreach (JProperty command in JObject.Parse(File.ReadAllText(file)).Properties())
                 {
@@ -102,11 +99,24 @@ namespace D9.Tests.Hosting
                     }
                 }
             }
-            foreach (var command in rows)
+            return rows.Select(command => new KeyValuePair<string, DataTable[]>(command.Key,
+                command.Value.Count > 0 && command.Value.All(row => row is JArray)
+                    ? command.Value.Select(set => Table((JArray)set)).ToArray() : new[] { Table(command.Value) })).ToList();
+        }
+
+        /// <summary>
+        /// Signs the user in (again): the login user of the account database, with no limits
+        /// loaded, and what the login puts beside it in the session; the command log starts empty,
+        /// and the stand-in holds the account rows again.
+        /// </summary>
+        public void SignIn()
+        {
+            session.Clear();
+            CommandLog.Clear();
+            StubAnswers.Clear();
+            foreach (var command in accountRows)
             {
-                // An array of arrays is several result sets, one table each.
-                StubAnswers.Add(command.Key, command.Value.Count > 0 && command.Value.All(row => row is JArray)
-                    ? command.Value.Select(rows => Table((JArray)rows)).ToArray() : new[] { Table(command.Value) });
+                StubAnswers.Add(command.Key, command.Value);
             }
             WithSession(null, context => SessionManager.SetSessionValue(context, new LoginUser
             {
