@@ -102,6 +102,11 @@ namespace D9.Model.Bill
         PchInvoiceBill = 507,
         [EnumDescription("XP", "销售发票", 508)]
         SellInvoiceBill = 508,
+        /// <summary>
+        /// 业务传票：代码未给出它的编号和编号前缀，取本组（5xx）其后的 509
+        /// </summary>
+        [EnumDescription("", "业务传票", 509)]
+        BizCredence = 509,
         #endregion
 
         #region ---三选项 - 积分部分---

@@ -40,6 +40,11 @@ namespace D9.Model.SysSet
         /// 自动下载微信对账单的时间
         /// </summary>
         [EnumDescription("OT_OtherConfig", "自动下载对账单时间")]
-        DownloadWXBillTime=106
+        DownloadWXBillTime=106,
+        /// <summary>
+        /// 可用付收款授权子商户号（收款单、其它收入单的微信收款）；代码未给出其 ConfigID，取其后的 107
+        /// </summary>
+        [EnumDescription("OT_OtherConfig", "可用付收款授权子商户号")]
+        可用付收款授权子商户号=107
     }
 }

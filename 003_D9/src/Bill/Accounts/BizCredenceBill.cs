@@ -12,7 +12,7 @@ using D9.Model.Bill.Accounts;
 namespace D9.Bill.Accounts
 {
     [NeedLogin]
-    [Pluggable("BizCredenceBill")]
+    [Pluggable("BizCredence")]
     public class BizCredenceBill : BillPageParent<BizCredenceModel>
     {
         public override void Initialize()

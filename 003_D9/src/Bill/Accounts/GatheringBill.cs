@@ -8,6 +8,7 @@ using D9.BLL;
 using D9.BLL.Bill;
 using D9.BLL.Bill.Accounts;
 using D9.BLL.SysSet;
+using D9.Model.SysSet;
 using D9.Common;
 using D9.Interface.Model;
 using D9.Model;
@@ -26,7 +27,7 @@ namespace D9.Bill.Accounts
         public override void Initialize()
         {
             base.Initialize();
-            Context[@"IsMul"] = this.Context[@"bill"].AsHashObject().GetValue<bool>(@"IsDraft");
+            Context[@"IsMul"] = (this.Context[@"bill"] as IHashObject).GetValue<bool>(@"IsDraft");
 
             int UseAccount = ConfigData.GeteValue<int>(ConfigKey.CashAndBank, 1);
             int wHeight = this.Context.GetClientHeight(700) - 155;

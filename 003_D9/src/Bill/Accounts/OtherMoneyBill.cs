@@ -11,6 +11,7 @@ using D9.Model.Bill;
 using D9.BLL.Bill;
 using StructureMap;
 using D9.BLL.SysSet;
+using D9.Model.SysSet;
 
 namespace D9.Bill.Accounts
 {

@@ -26,7 +26,7 @@ namespace D9.Bill.Accounts
         public override void Initialize()
         {
             base.Initialize();
-            Context[@"IsMul"] = this.Context[@"bill"].AsHashObject().GetValue<bool>(@"IsDraft");
+            Context[@"IsMul"] = (this.Context[@"bill"] as IHashObject).GetValue<bool>(@"IsDraft");
 
             int UseAccount = ConfigData.GeteValue<int>(ConfigKey.CashAndBank, 1);
             Context[@"AccountType"] = UseAccount;

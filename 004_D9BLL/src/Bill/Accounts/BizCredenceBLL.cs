@@ -17,7 +17,7 @@ using System.Reflection.Emit;
 
 namespace D9.BLL.Bill.Accounts
 {
-    [Pluggable("BizCredenceBill")]
+    [Pluggable("BizCredence")]
     public class BizCredenceBLL : BillPost<BizCredenceModel, BizCredenceDetail>
     {
         #region 变量
