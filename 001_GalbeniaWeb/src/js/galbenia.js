@@ -1,6 +1,6 @@
-// Galbenia.Web client: the type system, the application, the form of a page, $create and the
-// web service proxy: what the pages that the framework renders call (PageTag, ScriptControl and
-// the proxies of /<assembly>/<Class>.ajax/js).
+// Galbenia.Web client: the type system, the application, the form of a page, $create, the
+// validators that pages send and the web service proxy: what the pages that the framework renders
+// call (PageTag, ScriptControl and the proxies of /<assembly>/<Class>.ajax/js).
 
 // ---- The type system: namespaces, classes and their bases ----
 var Type = Function;
@@ -261,10 +261,61 @@ function $createAction(typeName, id, form) {
     return action;
 }
 
-// A validator of the rules that the server sends; the server checks them again.
+// A validator of a rule that the server sends with the page (a web method checks only the rules
+// of its parameters' types), with the properties that the server renders.
 function $createValidator(type, properties) {
-    return { type: type, properties: properties || {} };
+    var validator = new type();
+    for (var name in properties || {}) {
+        validator['_' + name] = properties[name];
+    }
+    return validator;
 }
+
+// ---- Validators: those of Galbenia.Web.Validation.Validators that the pages send ----
+// check(value) answers whether the value keeps the rule; getMessage(label) is the server's message
+// for the field.
+Sys.UI.Validation.Validators.NotEmptyValidator = function () {
+    this._negated = false;
+};
+Sys.UI.Validation.Validators.NotEmptyValidator.prototype = {
+    // Empty: no value, a text of blanks only or an empty list.
+    check: function (value) {
+        var empty = value === null || value === undefined
+            || (typeof value === 'string' && value.trim().length === 0)
+            || (value instanceof Array && value.length === 0);
+        return empty === !!this._negated;
+    },
+    getMessage: function (label) {
+        return '“' + label + '”' + (this._negated ? '必须为空' : '不能为空');
+    }
+};
+Sys.UI.Validation.Validators.NotEmptyValidator.registerClass('Sys.UI.Validation.Validators.NotEmptyValidator');
+
+// lowerBoundType as the server's RangeBoundaryType: 0 Ignore (not sent), 1 Inclusive, 2 Exclusive.
+// No value keeps the rule.
+Sys.UI.Validation.Validators.MinValueValidator = function () {
+    this._negated = false;
+    this._lowerBound = null;
+    this._lowerBoundType = 0;
+};
+Sys.UI.Validation.Validators.MinValueValidator.prototype = {
+    check: function (value) {
+        if (value === null || value === undefined || value === '') {
+            return true;
+        }
+        if (typeof this._lowerBound === 'number') {
+            value = Number(value);
+        }
+        var inRange = this._lowerBoundType === 0 || value > this._lowerBound
+            || (this._lowerBoundType === 1 && !(value < this._lowerBound));
+        return inRange !== !!this._negated;
+    },
+    getMessage: function (label) {
+        return '“' + label + '”' + (this._negated ? '不能大于' : '必须大于')
+            + (this._lowerBoundType === 1 ? '等于' : '') + '“' + this._lowerBound + '”';
+    }
+};
+Sys.UI.Validation.Validators.MinValueValidator.registerClass('Sys.UI.Validation.Validators.MinValueValidator');
 
 // ---- The application ----
 Sys.Application = (function () {
@@ -361,8 +412,86 @@ Sys.UI.Form.prototype = {
     addValidationNode: function (name, node) {
         (this._validationNodes[name] = this._validationNodes[name] || []).push(node);
     },
+    // A node is {"<member>": [validators], childNodes: [nodes]}: its validators check that member
+    // of the value (the value itself for ""), its child nodes the members of that. The first field
+    // that breaks a rule is named to the user (its label) and false is answered.
+    validate: function (data) {
+        data = data || this.getData();
+        for (var name in this._validationNodes) {
+            var nodes = this._validationNodes[name];
+            for (var i = 0; i < nodes.length; i++) {
+                var broken = this._checkNode(nodes[i], data);
+                if (broken) {
+                    var control = broken.control;
+                    var focus = function () { if (control) { control.focus(); } };
+                    if (window.$common) {
+                        $common.alert(broken.message, focus);
+                    } else {
+                        window.alert(broken.message);
+                        focus();
+                    }
+                    return false;
+                }
+            }
+        }
+        return true;
+    },
+    // The first broken rule of the node: the control of its field and the message; null when none.
+    _checkNode: function (node, value) {
+        var tag = '';
+        for (var key in node) {
+            if (key !== 'childNodes') {
+                tag = key;
+            }
+        }
+        if (tag) {
+            value = value !== null && typeof value === 'object' ? value[$member(value, tag)] : undefined;
+        }
+        var validators = node[tag] || [];
+        for (var i = 0; i < validators.length; i++) {
+            if (!validators[i].check(value)) {
+                var control = null;
+                for (var j = 0; j < this._list.length && !control; j++) {
+                    var field = this._list[j].get_dataField && this._list[j].get_dataField();
+                    if (field && String(field).toLowerCase() === tag.toLowerCase()) {
+                        control = this._list[j];
+                    }
+                }
+                return { control: control, message: validators[i].getMessage(control && control._label || tag) };
+            }
+        }
+        var childNodes = node.childNodes || [];
+        for (var k = 0; k < childNodes.length; k++) {
+            var broken = this._checkNode(childNodes[k], value);
+            if (broken) {
+                return broken;
+            }
+        }
+        return null;
+    },
+    // The page's proxy as the form hands it out: a call that sends an object (the form's data, whole
+    // or picked into an object of its own) sends nothing unless the form's data, with the members
+    // that the call sends in place of its own, keeps the form's rules.
+    _checkedService: function (service) {
+        var form = this;
+        var checked = Object.create(service);
+        checked._invoke = function (path, methodName, useGet, params) {
+            var data = null;
+            for (var name in params || {}) {
+                var value = params[name];
+                if (value !== null && typeof value === 'object' && !(value instanceof Array) && !(value instanceof Date)) {
+                    data = data || form.getData();
+                    for (var key in value) {
+                        data[$member(data, key)] = value[key];
+                    }
+                }
+            }
+            return data && !form.validate(data) ? null : service._invoke.apply(this, arguments);
+        };
+        return checked;
+    },
     doInit: function (service) {
-        this._service = service || null;
+        this._service = service ? this._checkedService(service) : null;
         this.raiseEvent('init', {});
         var form = this;
         setTimeout(function () { form.raiseEvent('loaded', {}); }, 0);
