@@ -179,6 +179,8 @@ namespace D9.Bill
 
             delValue.Add("Ppt1Caption", D9.BLL.SysSet.ConfigData.GeteValue<string>(ConfigKey.PropertyOneName, "属性一"));
             delValue.Add("Ppt2Caption", D9.BLL.SysSet.ConfigData.GeteValue<string>(ConfigKey.PropertyTwoName, "属性二"));
+            delValue.Add("PropertyM", D9.BLL.SysSet.ConfigData.GeteValue<int>(ConfigKey.PropertyM, 0));
+            delValue.Add("HasWhsPt", D9.BLL.SysSet.ConfigData.GeteValue<int>(ConfigKey.HasWhsPt, 0));
             delValue.Add("MaxRowCount", 500);
             delValue.Add("DecimalTotalDit", newd9Settings.IsTotalZeroFill ? newd9Settings.TotalDit : 0);
             delValue.Add("DecimalQtyDit", newd9Settings.IsQtyZeroFill ? newd9Settings.QtyDit : 0);

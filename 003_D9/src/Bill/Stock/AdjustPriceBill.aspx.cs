@@ -109,7 +109,7 @@ namespace D9.Bill.Stock
         {
             // A null table from the BLL is passed back as null; otherwise ConvfactorData is
             // applied before it reaches the page.
-            System.Data.DataTable table = new AdjustPriceBillPostBLL().GetAbnormalStock(whsID);
+            System.Data.DataTable table = new AdjustPriceBillBLL().GetAbnormalStock(whsID);
             if (table == null)
                 return null;
             table = ConvfactorData(table);
