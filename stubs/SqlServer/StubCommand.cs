@@ -1,6 +1,6 @@
 // Stand-in for SQL Server: a command that records itself in CommandLog when run and answers
 // with no rows (a plain SELECT's columns, nothing affected, a null scalar), or with the rows that a
-// test put in place for it (StubAnswers).
+// test put in place for it (StubAnswers; for a statement run without a result, as many rows affected).
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
@@ -41,7 +41,8 @@ namespace SqlServerStub
         public override int ExecuteNonQuery()
         {
             Record();
-            return 0;
+            DataTable[] results = StubAnswers.For(CommandText);
+            return results != null && results.Length > 0 ? results[0].Rows.Count : 0;
         }
 
         public override object ExecuteScalar()

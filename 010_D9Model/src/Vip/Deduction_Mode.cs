@@ -12,7 +12,15 @@ namespace D9.Model.Vip
         /// <summary>
         /// 积分自动计算
         /// </summary>
-        TotalAuto=2
+        TotalAuto=2,
+        /// <summary>
+        /// 未设置积分升级方式：销售单不变更会员等级（VipCardService）。代码没有给出它的编号，取未用的 0
+        /// </summary>
+        None=0,
+        /// <summary>
+        /// 等级随积分升降（VipCardService 只对它降级），同 TotalAuto
+        /// </summary>
+        Product=TotalAuto
     }
 
     /// <summary>

@@ -95,7 +95,15 @@ namespace D9.Model.Vip
         //消费金额积分
         MoneyAdd = 1,
         //累计积分倍数
-        IntegralOver = 2
+        IntegralOver = 2,
+        /// <summary>
+        /// 按累计金额（TotalMoney 对 LevelUpMoney）升级，同 MoneyAdd（VipCardDAL.CheckTypeIsMatch 的 1）
+        /// </summary>
+        Charge = MoneyAdd,
+        /// <summary>
+        /// 按积分余额（CentBalance 对 LevelUpCent）升级，同 IntegralOver（VipCardDAL.CheckTypeIsMatch 的 2）
+        /// </summary>
+        Product = IntegralOver
     }
 
     //VIP卡编号错误判断

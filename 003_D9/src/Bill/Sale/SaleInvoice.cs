@@ -71,8 +71,8 @@ namespace D9.Bill.Sale
         {
             base.BindLimit();
             var auditLimits = new HashObject();
-            auditLimits["Audit"] = OperatorLimit.GetLimit((int)OperatorLimit.LimitKey.销售发票_立即审核);
-            auditLimits["AntiAudit"] = OperatorLimit.GetLimit((int)OperatorLimit.LimitKey.销售发票_弃审);
+            auditLimits["Audit"] = OperatorLimit.GetLimit((int)LimitID.销售发票.立即审核);
+            auditLimits["AntiAudit"] = OperatorLimit.GetLimit((int)LimitID.销售发票.弃审);
             this.Context["AuditLimits"] = auditLimits;
         }
 

@@ -67,7 +67,7 @@ namespace D9.Report.Vip
         [WebMethod]
         public bool GetAdjustLimit()
         {
-            return Login.OperatorLimit.GetLimit((int)Limit.EditVIPInitCent);
+            return D9.BLL.Login.OperatorLimit.GetLimit((int)LimitID.会员卡积分明细.修改期初积分);
         }
 
         private static decimal CalBeforeCent(IHashObject param)
