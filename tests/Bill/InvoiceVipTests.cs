@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Web;
@@ -43,7 +44,9 @@ namespace D9.Tests.Bill
         [Fact]
         public void EachPageOpens()
         {
-            Assert.Empty(Screens.NotRendering(new[] { "/Bill/Sale/SaleInvoice.gspx", "/Bill/Vip/AdjustmentBill.gspx", "/Report/Vip/VipCardCentDetail.gspx" }));
+            // The invoice as saved (UP_PD_QuerySaleInvoiceData), the adjustment of a card that its opener gives.
+            Assert.Empty(Screens.NotRendering(new[] { "/Bill/Sale/SaleInvoice.gspx", "/Bill/Vip/AdjustmentBill.gspx", "/Report/Vip/VipCardCentDetail.gspx" },
+                new Dictionary<string, string> { { "/Bill/Sale/SaleInvoice.gspx", "{\"BillNo\":41}" }, { "/Bill/Vip/AdjustmentBill.gspx", "{\"VipCardID\":9,\"VipCardNO\":\"V009\"}" } }));
         }
 
         [Fact]

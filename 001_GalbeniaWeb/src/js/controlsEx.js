@@ -28,7 +28,8 @@ Sys.UI.Controls.ToolButton.prototype = {
     initialize: function () {
         var button = this;
         if (this._element) {
-            this.set_enabled(this._enabled);
+            // The server writes a disabled item as its cell's disabled attribute, not as a property.
+            this.set_enabled(this._enabled && this._element.getAttribute('disabled') !== 'true');
             this._element.addEventListener('click', function () {
                 if (button._enabled) {
                     button.raiseEvent('click', { param: button._param });
