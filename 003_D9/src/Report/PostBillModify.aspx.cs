@@ -34,7 +34,7 @@ namespace D9.Report
             Context["ShowLogist"] = pageParams["BillTypeID"].ToString() == "201";
             Context["obj"] = (IDictionary<string, object>)pageParams;
             Context["LabelStyle"] = D9.Common.D9Settings.LabelStyle;
-            Context["ModifyBillDate"] = SessionManager.GetLoginUser().UserId == 1 || D9.BLL.Login.OperatorLimit.GetLimit(ePrivilege.PostBillModifyBillDate);
+            Context["ModifyBillDate"] = SessionManager.GetLoginUser().UserId == 1 || D9.BLL.Login.OperatorLimit.GetLimit(1710510);
             Context["IsInvoiceEnable"] = isEnable;
             Context["ElyDeptStrictMatch"] = D9.BLL.SysSet.ConfigData.GeteValue(ConfigKey.ElyDeptStrictMatch);
         }

@@ -28,6 +28,14 @@ namespace D9.Model.Bill
         /// <summary>
         /// 拒绝审核
         /// </summary>
-        FailWithAudit = 5
+        FailWithAudit = 5,
+        /// <summary>
+        /// 复审不通过（代码没有给出这两个状态的值：取 5 之后没有用到的 6、7）
+        /// </summary>
+        复审不通过 = 6,
+        /// <summary>
+        /// 录单人已修改
+        /// </summary>
+        录单人已修改 = 7
     }
 }

@@ -15,9 +15,11 @@ using D9.DAL.Bill;
 using D9.Interface.BLL;
 using D9.Interface.Model;
 using D9.Model;
+using D9.Model.Bill;
 using MyGJP.SDK.InterfaceEntity;
 using MyGJP.SDK.InterfaceHandle;
 using System.Collections.Concurrent;
+using StructureMap;
 
 namespace D9.Report.Draft
 {
@@ -383,7 +385,7 @@ namespace D9.Report.Draft
         [WebMethod]
         public IResultData BatchPostBill(long BillNo, int BillType)
         {
-            IResultData result = ObjectFactory.GetNamedInstance<IBillCs>(((BillType)BillType).ToString()).BatchPostBill(BillNo);
+            IResultData result = ObjectFactory.GetNamedInstance<IBillCs>(((D9.Model.Bill.BillType)BillType).ToString()).BatchPostBill(BillNo);
             return result;
         }
         #endregion
@@ -435,7 +437,7 @@ namespace D9.Report.Draft
                 {
                     if (useType == 0)
                     {
-                        if ((auditStatus == (int)AuditStatus.未审核) || (auditStatus == (int)AuditStatus.初审不通过) || (auditStatus == (int)AuditStatus.录单人已修改) || (auditStatus == (int)AuditStatus.无需审核))
+                        if ((auditStatus == (int)AuditStatus.Inital) || (auditStatus == (int)AuditStatus.FailWithAudit) || (auditStatus == (int)AuditStatus.录单人已修改) || (auditStatus == (int)AuditStatus.PassWithoutAudit))
                         {
                             return null;
                         }
@@ -446,7 +448,7 @@ namespace D9.Report.Draft
                     }
                     else
                     {
-                        if ((auditStatus == (int)AuditStatus.未审核) || (auditStatus == (int)AuditStatus.初审不通过) || (auditStatus == (int)AuditStatus.复审不通过))
+                        if ((auditStatus == (int)AuditStatus.Inital) || (auditStatus == (int)AuditStatus.FailWithAudit) || (auditStatus == (int)AuditStatus.复审不通过))
                         {
                             return null;
                         }
@@ -497,7 +499,7 @@ namespace D9.Report.Draft
         {
             base.BindLimit();
 
-            this.Context["ModifyOtherBill"] = OperatorLimit.GetLimit((int)StaticLimit.单据编辑修改他人单据数据);
+            this.Context["ModifyOtherBill"] = OperatorLimit.GetLimit((int)LimitID.单据编辑.修改他人单据数据);
             // 判断当前操作员是否有当前菜单的系统配置权限
             this.Context["CfgLimit"] = OperatorLimit.GetCfgLimit(this.GetMenuId());
         }

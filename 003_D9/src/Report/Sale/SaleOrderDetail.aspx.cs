@@ -37,13 +37,13 @@ namespace D9.Report.Sale
             Context["IsShowQuery"] = !isClik;
 
             //限制权限
-            Context["ShowLimit"] = OperatorLimit.GetLimit((int)D9.BLL.Login.Limit.BaseLimit.SaleOrderSumDetail.SaleInsideSelect);
+            Context["ShowLimit"] = OperatorLimit.GetLimit(1310010);
             // Missing configuration means false.
             Context["UseBtypeCode"] = ConfigData.GeteValue<bool>(ConfigKey.UseBtypeCode, false);
         }
         protected override List<int> GetConfigModuleID()
         {
-            return new List<int>() { (int)Limit.ModuleEnum.ReportSale };
+            return new List<int>() { 20021 };
         }
         public override IHashObject GetSysPlan()
         {
@@ -77,9 +77,9 @@ namespace D9.Report.Sale
             obj["Stt_1"] = obj["Stt_2"] = obj["Stt_3"] = true;
             obj["StopTag"] = (int)StopTag.Whole;
             obj["Order1"] = "BillCode";
-            obj["OrderSeq1"] = (int)Seq.Asc;
+            obj["OrderSeq1"] = (int)OrderSeq.Asc;
             obj["Order2"] = "GoodsNo";
-            obj["OrderSeq2"] = (int)Seq.Asc;
+            obj["OrderSeq2"] = (int)OrderSeq.Asc;
             return obj;
         }
 
@@ -321,14 +321,14 @@ namespace D9.Report.Sale
         {
             // Builds the sort string from two optional fields. A field that fails IsSafeOrderField
             // is dropped as if it were unset. "Desc" is added only to a non-empty field whose
-            // OrderSeq equals Seq.Desc; otherwise no direction word is written. Example: Order1
+            // OrderSeq equals OrderSeq.Desc; otherwise no direction word is written. Example: Order1
             // BillDate with Desc and Order2 GoodsNo with Asc give "BillDate Desc,GoodsNo ".
             var order1 = param.GetValue<string>("Order1", string.Empty);
             if (!IsSafeOrderField(order1)) order1 = string.Empty;
-            var seq1 = param.GetValue<int>("OrderSeq1", 0) == (int)Seq.Desc && !string.IsNullOrWhiteSpace(order1) ? "Desc" : string.Empty;
+            var seq1 = param.GetValue<int>("OrderSeq1", 0) == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(order1) ? "Desc" : string.Empty;
             var order2 = param.GetValue<string>("Order2", string.Empty);
             if (!IsSafeOrderField(order2)) order2 = string.Empty;
-            var seq2 = param.GetValue<int>("OrderSeq2", 0) == (int)Seq.Desc && !string.IsNullOrWhiteSpace(order2) ? "Desc" : string.Empty;
+            var seq2 = param.GetValue<int>("OrderSeq2", 0) == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(order2) ? "Desc" : string.Empty;
             var orderStr = "";
             // When neither field is usable, sorting falls back to bill code, then goods number.
             // These are the same two fields GetSysPlan sets.
