@@ -1,16 +1,17 @@
 namespace D9.Report
 {
     /// <summary>
-    /// 查询条件的匹配方式（报表过程的 @...Match 参数）：商品编号默认前匹配，其余文字条件默认模糊匹配
+    /// 查询条件的匹配方式（报表过程的 @...Match 参数，即报表匹配下拉 TextMath 的值：0 包含，1 等于）：
+    /// 单据编号、商品编号默认 1，其余文字条件默认 0
     /// </summary>
     public enum LikeType
     {
         /// <summary>
-        /// 模糊匹配（包含）
+        /// 包含
         /// </summary>
         Vague = 0,
         /// <summary>
-        /// 前匹配（以条件开头）
+        /// 等于
         /// </summary>
         Forword = 1
     }
