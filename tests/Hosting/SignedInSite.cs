@@ -99,9 +99,13 @@ namespace D9.Tests.Hosting
                     }
                 }
             }
-            return rows.Select(command => new KeyValuePair<string, DataTable[]>(command.Key,
-                command.Value.Count > 0 && command.Value.All(row => row is JArray)
-                    ? command.Value.Select(set => Table((JArray)set)).ToArray() : new[] { Table(command.Value) })).ToList();
+            return rows.Select(command => new KeyValuePair<string, DataTable[]>(command.Key, ResultSets(command.Value))).ToList();
+        }
+
+        // An array of rows is one result set, an array of arrays several.
+        private static DataTable[] ResultSets(JArray rows)
+        {
+            return rows.Count > 0 && rows.All(row => row is JArray) ? rows.Select(set => Table((JArray)set)).ToArray() : new[] { Table(rows) };
         }
 
         /// <summary>
@@ -126,6 +130,15 @@ namespace D9.Tests.Hosting
                 DBName = "D9Data",
                 ConnectionString = AccountDb
             }));
+        }
+
+        /// <summary>
+        /// Puts rows in place for the commands whose text holds the part (after the account rows, which
+        /// win for a part of theirs): a JSON array of rows, or an array of arrays for several result sets.
+        /// </summary>
+        public void Answer(string commandTextPart, string rowsJson)
+        {
+            StubAnswers.Add(commandTextPart, ResultSets(JArray.Parse(rowsJson)));
         }
 
         private static DataTable Table(JArray rows)

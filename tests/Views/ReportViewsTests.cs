@@ -19,6 +19,7 @@ namespace D9.Tests.Views
             { "/Report/MonthSaleStatus.gspx", "{\"GoodsID\":3,\"GoodsName\":\"打印纸\",\"Unit1\":\"箱\",\"BTypeID\":\"7\",\"BTypeName\":\"华东商贸\"}" },
             { "/Report/StockDistribution.gspx", "{\"GoodsID\":3,\"GoodsName\":\"打印纸\"}" },
             { "/Report/RedBackBill.gspx", "{\"BillNo\":5,\"BillTypeID\":201,\"BillCode\":\"XS-2026-005\"}" },
+            { "/Report/PostBillModify.gspx", "{\"BillNo\":5,\"BillTypeID\":201,\"BillCode\":\"XS-2026-005\"}" },
             { "/Report/SelectDateRange.gspx", "{\"PageType\":1}" },
             { "/Report/Accounts/ARAPDetail.gspx", "{\"BTypeID\":7,\"BTypeName\":\"华东商贸\",\"StartDate\":\"2026-05-01\",\"EndDate\":\"2026-05-31\",\"RecDetail\":true}" },
             { "/Report/Accounts/DzDescription.gspx", "{\"Type\":0,\"BillCode\":\"XS-2026-005\",\"DzDescription\":\"\"}" },
