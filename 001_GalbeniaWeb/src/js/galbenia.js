@@ -154,9 +154,22 @@ Sys.UI.Control.prototype = {
             this._element.style.display = display;
         }
         var label = this._element && document.getElementById(this._element.id + '_label');
-        if (label) {
-            // A layout panel's label stands in a cell of its own; a label written here stands beside the element.
-            (label.className === 'ControlLabel' ? label : label.parentNode.parentNode).style.display = display;
+        if (label && label.className === 'ControlLabel') {
+            // A label written here stands beside the element.
+            label.style.display = display;
+        } else if (label) {
+            // A layout panel writes the label and the control each in a cell of their own: a VPanel's
+            // pair in a row of its own, which goes whole; an HPanel's beside the others in one row.
+            var row = label.closest('tr');
+            if (row.cells.length <= 2) {
+                row.style.display = display;
+            } else {
+                for (var i = 0; i < row.cells.length; i++) {
+                    if (row.cells[i].contains(label) || row.cells[i].contains(this._element)) {
+                        row.cells[i].style.display = display;
+                    }
+                }
+            }
         }
     },
     set_readOnly: function (value) {
