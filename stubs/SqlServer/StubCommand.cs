@@ -1,6 +1,7 @@
 // Stand-in for SQL Server: a command that records itself in CommandLog when run and answers
 // with no rows (a plain SELECT's columns, nothing affected, a null scalar), or with the rows that a
-// test put in place for it (StubAnswers; for a statement run without a result, as many rows affected).
+// test put in place for it (StubAnswers; for a statement run without a result, as many rows affected
+// and, for a procedure's return value, the first row's first column).
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
@@ -42,7 +43,12 @@ namespace SqlServerStub
         {
             Record();
             DataTable[] results = StubAnswers.For(CommandText);
-            return results != null && results.Length > 0 ? results[0].Rows.Count : 0;
+            bool answered = results != null && results.Length > 0 && results[0].Rows.Count > 0;
+            foreach (DbParameter parameter in parameters.Cast<DbParameter>().Where(p => p.Direction == ParameterDirection.ReturnValue))
+            {
+                parameter.Value = answered ? results[0].Rows[0][0] : 0;
+            }
+            return answered ? results[0].Rows.Count : 0;
         }
 
         public override object ExecuteScalar()

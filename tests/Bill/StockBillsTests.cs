@@ -128,6 +128,7 @@ namespace D9.Tests.Bill
 
             Assert.True(answer.Status == 200, answer.Body);
             Assert.Contains("\"IsSuccess\":true", answer.Body);
+            Assert.Contains("\"CustomData\":\"【-001】\\r\\n【-001】\"", answer.Body);
             string[] commands = site.TakeCommands();
             string[] headers = Array.FindAll(commands, c => c.StartsWith("UP_PD_SaveLossSpillBill |", StringComparison.Ordinal));
             Assert.Equal(2, headers.Length);
