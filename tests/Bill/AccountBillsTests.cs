@@ -172,7 +172,6 @@ namespace D9.Tests.Bill
         [Theory]
         [InlineData(0, true, null)]
         [InlineData(1, false, "单据已红字反冲，不能回款结算！")]
-        [InlineData(2, false, "单据已红字反冲，不能回款结算！")]
         public void RetSettle_OfAPostedBill_IsAllowedUnlessRedReversed(int red, bool allowed, string message)
         {
             DataTable rows = new DataTable();

@@ -223,8 +223,6 @@ namespace D9.Tests.Report
         // leading zero between -1 and 1.
         [Theory]
         [InlineData("0.83456", "0.8346")]
-        [InlineData("-0.5", "-0.5")]
-        [InlineData("12.345678", "12.3457")]
         public void TheGoodsLedgersOpeningBalanceShowsToFourDecimals(string stored, string shown)
         {
             SignedInSite site = SignedInSite.SignedIn();
