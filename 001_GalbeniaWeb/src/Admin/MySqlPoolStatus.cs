@@ -28,8 +28,15 @@ namespace Galbenia.Web.Admin
             base.Initialize();
 
             Response.ContentType = "text/html";
-            Response.Write("<pre style='word-wrap:break-word;word-break:break-all;white-space:pre-wrap;'>"+GetPoolsString()+"</pre>");
+            Response.Write("<pre style='word-wrap:break-word;word-break:break-all;white-space:pre-wrap;'>"+EncodeHtml(GetPoolsString())+"</pre>");
             End();
+        }
+
+        private static string EncodeHtml(string text)
+        {
+            if(string.IsNullOrEmpty(text)) return text;
+            return text.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;")
+                .Replace("\"", "&quot;").Replace("'", "&#39;");
         }
 
         private string GetPoolsString()
