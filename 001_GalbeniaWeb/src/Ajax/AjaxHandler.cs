@@ -661,12 +661,22 @@ namespace Galbenia.Web.Ajax
             }
 
             /// <summary>
-            /// Completion is reported only after the call returns, on the spawned thread.
+            /// Completion is reported only after the call returns or throws, on the spawned thread.
             /// </summary>
             public void ProcessRequest()
             {
-                this._processRequestDelegate(this._asyncRequestState._context);
-                this._asyncRequestState.CompleteRequest();
+                try
+                {
+                    this._processRequestDelegate(this._asyncRequestState._context);
+                }
+                catch (Exception)
+                {
+                    // 后台线程上的未处理异常会终止进程，这里只能结束请求
+                }
+                finally
+                {
+                    this._asyncRequestState.CompleteRequest();
+                }
             }
         }
 
