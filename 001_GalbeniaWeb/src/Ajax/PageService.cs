@@ -124,7 +124,7 @@ namespace Galbenia.Web.Ajax
         [WebMethod]
         public Script.IHashObject _GetServerContextData(string formId, HashObject clientInfo)
         {
-            ClientTag = clientInfo.GetValue<HashObject>("__Tag", null);
+            ClientTag = (clientInfo != null) ? clientInfo.GetValue<HashObject>("__Tag", null) : null;
             // Grid configs are stored and ConfigGUID is set before Initialize runs. Pager sources
             // assigned in Initialize read the grids back under GridsKey, and overrides can read
             // ConfigGUID.
@@ -147,7 +147,7 @@ namespace Galbenia.Web.Ajax
             if (context.Data != null && item != null)
             {
                 context.Data["__RequestId"] = item.RequestId;
-                if(item is WebLogItem)
+                if(item is WebLogItem && clientInfo != null)
                 {
                     ((WebLogItem)item).FormGuid = clientInfo.GetValue<string>("__FormGuid");
                 }
