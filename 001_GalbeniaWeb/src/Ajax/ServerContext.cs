@@ -321,6 +321,7 @@ namespace Galbenia.Web.Ajax
                             if (queryParams is IHashObject && !string.IsNullOrEmpty(parentFieldName))
                             {
                                 ((IHashObject)queryParams)[parentFieldName] = beforeChangeFieldValue;
+                                dataSource.InvalidateCache();
                             }
 
                             FillPagerInfo(dataSource, pageSize, showAll, pagerResult);
