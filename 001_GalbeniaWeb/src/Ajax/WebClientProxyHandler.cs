@@ -61,16 +61,17 @@ namespace Galbenia.Web.Ajax {
         }
 
         internal static ResourceItem GetItem(HttpContext context, string path) {
-            ResourceItem item = (ResourceItem)itemCache[path];
+            string key = String.IsNullOrEmpty(context.Request.QueryString["v5"]) ? path : path + "?v5";
+            ResourceItem item = (ResourceItem)itemCache[key];
             if (item == null) {
                 // Double-checked: re-read under the lock so only one thread generates the item.
                 lock (itemCache) {
-                    item = (ResourceItem)itemCache[path];
+                    item = (ResourceItem)itemCache[key];
                     if (item == null) {
-                        // The cache key is path only, yet the content depends on the v5 query
-                        // string of the first request; later requests get that variant.
+                        // The cache key is the path plus the v5 query flag, since the content
+                        // depends on that flag.
                         item = DoGetItem(context, path);
-                        itemCache[path] = item;
+                        itemCache[key] = item;
                     }
                 }
             }
