@@ -247,7 +247,7 @@ namespace Galbenia.Web.Common
 				if (DateTime.TryParse(ifModifiedSince, out ifModifiedTime))
 				{
 					// Sets 304 here but leaves ending the response to the caller.
-					if (ifModifiedTime >= lastModifiedTime)
+					if (ifModifiedTime >= lastModifiedTime.AddTicks(-(lastModifiedTime.Ticks % TimeSpan.TicksPerSecond)))
 					{
 						context.Response.StatusCode = 304;
 						return true;
