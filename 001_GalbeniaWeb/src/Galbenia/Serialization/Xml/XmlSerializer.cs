@@ -181,22 +181,15 @@ namespace Galbenia.Serialization.Xml {
                             if (rootInstance == null) {
                                 rootInstance = curInstance;
                             }
-
-                            ValidateNotEmptyProperties(curInstance);
-
-                            IValidation validation = curInstance as IValidation;
-                            if (validation != null) {
-                                validation.Validate(new ValidationHelper(this, curInstance));
-                            }
                         }
 
                         if (isEmptyElement) {
-                            stack.Pop();
+                            ValidateInstance(stack.Pop());
                         }
                         break;
 
                     case XmlNodeType.EndElement:
-                        stack.Pop();
+                        ValidateInstance(stack.Pop());
                         break;
 
                     case XmlNodeType.Text:
@@ -213,6 +206,15 @@ namespace Galbenia.Serialization.Xml {
             }
 
             return rootInstance;
+        }
+
+        private void ValidateInstance(object instance) {
+            if (instance == null) return;
+            ValidateNotEmptyProperties(instance);
+            IValidation validation = instance as IValidation;
+            if (validation != null) {
+                validation.Validate(new ValidationHelper(this, instance));
+            }
         }
 
         private object TryCreateNewObject(object lastObject, string tagOrPropName) {
@@ -358,7 +360,9 @@ namespace Galbenia.Serialization.Xml {
                 return true;
             }
 
-            return GetDefaultValueFromAttribute(member, out value);
+            if (!GetDefaultValueFromAttribute(member, out value)) return false;
+            if (value != null && !type.IsEnum) value = Convert.ChangeType(value, type, null);
+            return true;
         }
 
         #endregion
