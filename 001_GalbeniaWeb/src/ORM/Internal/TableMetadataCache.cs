@@ -18,7 +18,10 @@ namespace Galbenia.Web.ORM.Internal
 		{
 			TableMetadata result;
 			// 先尝试从缓冲中取
-			if (cache.TryGetValue(entityType, out result)) return result;
+			lock (cache)
+			{
+				if (cache.TryGetValue(entityType, out result)) return result;
+			}
 
 			lock (cache)
 			{
