@@ -126,10 +126,12 @@ namespace Galbenia.Web.Script
 		/// </summary>
 		public void Clear()
 		{
-			// Only the points and labels are emptied here. Tips, bar colours and the colour
-			// dictionary keep their contents.
+			// Points, labels, tips, bar colours and the colour dictionary are all emptied here.
 			this.data.Clear();
 			this.axisXLabels.Clear();
+			this.tips = null;
+			this.barColors = null;
+			this.BarColorDictionary.Clear();
 		}
 
         /// <summary>
