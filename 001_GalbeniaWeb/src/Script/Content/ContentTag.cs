@@ -105,13 +105,14 @@ namespace Galbenia.Web.Script.Content
 		protected override void Render(HtmlTextWriter writer)
 		{
 
-			// With no VisibleField the tag always shows. Otherwise the field must hold a boxed
-			// int, because the unboxing cast throws on null, DBNull or any other type. Zero or
+			// With no VisibleField the tag always shows. Otherwise a null or DBNull field hides
+			// the tag, and any other value is read as a number. Zero or
 			// below hides the tag.
 			int visibleValue = 1;
 			if (!string.IsNullOrEmpty(visibleField))
 			{
-				visibleValue = (int)ContentTag.GetRowDataValue(this.RowData, visibleField);
+				object visibleData = ContentTag.GetRowDataValue(this.RowData, visibleField);
+				visibleValue = (visibleData == null || visibleData is DBNull) ? 0 : (Convert.ToDecimal(visibleData) > 0 ? 1 : 0);
 			}
 			if (this.Visible && visibleValue > 0)
 			{
