@@ -153,7 +153,8 @@ namespace Galbenia.Web.Script.Content {
 			}
 
 			writer.WriteBeginTd();
-			RenderRowDataKeyValue(writer, rowData);
+			if (hasColumnSplit)
+				RenderRowDataKeyValue(writer, rowData);
 
 			if (hasColumnSplit)
 				writer.WriteWidthAttribute(columnWidth);
