@@ -281,7 +281,7 @@ namespace Galbenia.Web.Script {
 
                 if (!fullUpdate) {
                     listView.RenderRow(writer, rowData);
-                } else if (!listView.HasPager) {
+                } else {
                     ListViewRenderBody(tag.Context, writer, tagInfo);
                 }
             }
