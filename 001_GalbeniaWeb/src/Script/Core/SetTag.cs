@@ -122,9 +122,8 @@ namespace Galbenia.Web.Script.Core {
         protected void SetPropertyValue(object target, string property, object value) {
             if (target is IDictionary) {
                 IDictionary map = (IDictionary) target;
-                // IDictionary.Add throws when the key already exists, so a dictionary target
-                // cannot overwrite a key.
-                map.Add(property, value);
+                // The indexer adds the key or overwrites an existing entry.
+                map[property] = value;
             } else {
                 Galbenia.Common.ReflectionUtils.SetPropValue(target, property, value);
             }
