@@ -227,7 +227,8 @@ namespace Galbenia.Web.Script
 
             InitSiteId();
             CheckLastNo();
-            InitHi();
+            if (_hi == 0)
+                InitHi();
         }
 
         #region Init
