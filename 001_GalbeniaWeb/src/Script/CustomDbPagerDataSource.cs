@@ -130,7 +130,7 @@ namespace Galbenia.Web.Script
             {
                 append = false;
             }
-            return append ? (table.DefaultView.RowFilter + " AND " + filterClause) : filterClause;
+            return append ? ("(" + table.DefaultView.RowFilter + ") AND " + filterClause) : filterClause;
         }
 
         private static String PrepareRowFilter(DataTable table, DataFilterItem item)
