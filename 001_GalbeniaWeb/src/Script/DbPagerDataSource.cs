@@ -169,7 +169,7 @@ namespace Galbenia.Web.Script
                         {
                             decimal total;
                             decimal.TryParse(subtotalRow[field] == null ? "0" : subtotalRow[field].ToString(), out total);
-                            subtotalRow[field] = total + Convert.ToDecimal(row[field]);
+                            subtotalRow[field] = total + (Convert.IsDBNull(row[field]) ? 0m : Convert.ToDecimal(row[field]));
                         }
                     }
                     subtotalRow[firstGroupField] = "小计：";
