@@ -136,7 +136,10 @@ namespace Galbenia.Web.Script
 		static GspxItem GetGspx(bool isLocal, string controlerName, string assemblyName, string pageName, ScriptContext scriptContext)
 		{
 			GspxItem gspxItem = null;
-			if (!GspxItems.TryGetValue(controlerName, out gspxItem))
+			bool found;
+			lock (gspxCacheLock)
+				found = GspxItems.TryGetValue(controlerName, out gspxItem);
+			if (!found)
 			{
 				lock (gspxCacheLock)
 				{
