@@ -188,7 +188,8 @@ namespace Galbenia.Web.Script.Internal
 		/// <summary>
 		/// Records the default view's sort and filter so a table read back later can be shown the
 		/// same way. Empty strings are stored when none are set, which clears any earlier values.
-		/// Does nothing without a session or a table name, because the table name is the item ID.
+		/// The kept chunk count is dropped. Does nothing without a session or a table name,
+		/// because the table name is the item ID.
 		/// </summary>
 		public static void InitCacheInfo(DataTable table)
 		{
@@ -208,6 +209,9 @@ namespace Galbenia.Web.Script.Internal
 				info.RowFilter = view.RowFilter;
 			else
 				info.RowFilter = "";
+			// A table added again is written again, maybe in another number of chunks, so a count
+			// kept from an earlier read is dropped and read afresh from the store.
+			info.ChunkCount = 0;
 		}
 
 		/// <summary>
@@ -525,9 +529,9 @@ namespace Galbenia.Web.Script.Internal
 			if(list.Count > 0)
 			{
 				string[] arr = list.ToArray();
-				// StoreMode.Replace only succeeds if the key already exists, so the first Save for
-				// a session fails and is only logged when debugging.
-				bool succ = memcached.Store(StoreMode.Replace, sessionID, arr);
+				// StoreMode.Set stores the list whether or not the key already exists; a failure
+				// is only logged when debugging.
+				bool succ = memcached.Store(StoreMode.Set, sessionID, arr);
 				if(! succ)
 					DebugWarn("写会话缓存列表失败：{0}", sessionID);
 			}
@@ -676,7 +680,7 @@ namespace Galbenia.Web.Script.Internal
 				catch(MemcachedIOException)
 				{
 					size = 0;
-					chunkCount = 0;
+					chunkCount = stream.ChunkCount;
 					return false;
 				}
 			}
