@@ -20,6 +20,8 @@ namespace Galbenia.Web.Script.Internal
         /// </summary>
         private string key;
         private Enyim.Caching.MemcachedClient memcached;
+        private static Enyim.Caching.MemcachedClient sharedMemcached;
+        private static readonly object sharedLock = new object();
         public MemcachedClient(string key, bool isDebugging)
         {
             if (string.IsNullOrEmpty(key))
@@ -28,7 +30,14 @@ namespace Galbenia.Web.Script.Internal
             }
             this.key = key;
             this.isDebugging = isDebugging;
-            memcached = CreateMemcached();
+            lock (sharedLock)
+            {
+                if (sharedMemcached == null)
+                {
+                    sharedMemcached = CreateMemcached();
+                }
+                memcached = sharedMemcached;
+            }
         }
         /// <summary>
         /// 创建memcached实例
@@ -59,6 +68,7 @@ namespace Galbenia.Web.Script.Internal
         {
             chunkCount = 0;
             int n = (count / chunkSize);
+            int end = offset + count;
             byte[] buffer = new byte[chunkSize];
             {
                 for (int i = 0; i < n; i++)
@@ -69,9 +79,9 @@ namespace Galbenia.Web.Script.Internal
                     }
                     offset += chunkSize;
                 }
-                if (offset < count)
+                if (offset < end)
                 {
-                    return DoWrite(array, offset, count - offset, buffer, ref chunkIndex);
+                    return DoWrite(array, offset, end - offset, buffer, ref chunkIndex);
                 }
             }
             return true;
@@ -84,11 +94,11 @@ namespace Galbenia.Web.Script.Internal
             bool b;
             if (count == chunkSize)
             {
-                b = memcached.Store(StoreMode.Replace, chunkKey, buffer, validFor);
+                b = memcached.Store(StoreMode.Set, chunkKey, buffer, validFor);
             }
             else // 最后一块
             {
-                b = memcached.Store(StoreMode.Replace, chunkKey, buffer, 0, count, validFor);
+                b = memcached.Store(StoreMode.Set, chunkKey, buffer, 0, count, validFor);
             }
             if (!b)
             {
@@ -235,7 +245,7 @@ namespace Galbenia.Web.Script.Internal
         public void WriteChunkCount(int writeChunkCount)
         {
             {
-                bool b = memcached.Store(StoreMode.Replace, key, writeChunkCount, GetValidFor());
+                bool b = memcached.Store(StoreMode.Set, key, writeChunkCount, GetValidFor());
                 if (!b)
                 {
                     DebugWarn("写ChunkCount失败：{0}", key);
