@@ -35,7 +35,7 @@ namespace Galbenia.Web.Script.Internal
 		/// </summary>
 		private static readonly Hashtable clientTagInfos = Hashtable.Synchronized(new Hashtable());
 		/// <summary>
-		/// Created lazily without a lock, so concurrent first use can build two dictionaries.
+		/// Created lazily on first use; this class locks on it while reading or changing it.
 		/// </summary>
 		private static Dictionary<string, GspxResolveItem> gspxResolveCache = null;
 		private static readonly Hashtable typeCache = Hashtable.Synchronized(new Hashtable());
@@ -269,7 +269,7 @@ namespace Galbenia.Web.Script.Internal
 				{
 					if (gspxResolveCache == null)
 					{
-						gspxResolveCache = new Dictionary<string, GspxResolveItem>();
+						Interlocked.CompareExchange(ref gspxResolveCache, new Dictionary<string, GspxResolveItem>(), null);
 					}
 					return gspxResolveCache;
 				}
@@ -418,16 +418,19 @@ namespace Galbenia.Web.Script.Internal
 							GalbeniaExpression ceExpression = new GalbeniaExpression(new ExpressionBase(rawExpression));
 							var pair = new KeyValuePair<string, GalbeniaExpression>(entry.Key, ceExpression);
 							List<KeyValuePair<string, GalbeniaExpression>> expressions;
-							// Indexing by pageId throws if no item was added for that page yet.
-							if (!GspxResolveCache[pageId].ExpressionList.TryGetValue(controlId, out expressions))
+							lock (gspxResolveCache)
 							{
-								expressions = new List<KeyValuePair<string, GalbeniaExpression>>();
-								GspxResolveCache[pageId].ExpressionList.Add(controlId, expressions);
-							}
-							// Each attribute name is recorded at most once per control.
-							if (!expressions.Exists(a => a.Key == entry.Key))
-							{
-								expressions.Add(pair);
+								// Indexing by pageId throws if no item was added for that page yet.
+								if (!gspxResolveCache[pageId].ExpressionList.TryGetValue(controlId, out expressions))
+								{
+									expressions = new List<KeyValuePair<string, GalbeniaExpression>>();
+									gspxResolveCache[pageId].ExpressionList.Add(controlId, expressions);
+								}
+								// Each attribute name is recorded at most once per control.
+								if (!expressions.Exists(a => a.Key == entry.Key))
+								{
+									expressions.Add(pair);
+								}
 							}
 						}
 					}
@@ -520,11 +523,14 @@ namespace Galbenia.Web.Script.Internal
 			string pageId = writer.PageId;
 			if (isPage && GspxResolveCache != null && !string.IsNullOrEmpty(pageId))
 			{
-				if (!GspxResolveCache.ContainsKey(pageId))
+				lock (gspxResolveCache)
 				{
-					GspxResolveCache.Add(pageId, new GspxResolveItem());
+					if (!gspxResolveCache.ContainsKey(pageId))
+					{
+						gspxResolveCache.Add(pageId, new GspxResolveItem());
+					}
+					gspxResolveCache[pageId].GspxResolved = writer.Buffer.ToString();
 				}
-				GspxResolveCache[pageId].GspxResolved = writer.Buffer.ToString();
 			}
 		}
 
