@@ -23,7 +23,7 @@ namespace Galbenia.Web.Script {
         {
             string cacheKey = SessionCacheManager.GetCacheKey(sessionID, itemID);            
             // Entries expire after SessionCacheManager.GetValidFor().
-            memcached.Store(Enyim.Caching.Memcached.StoreMode.Replace, cacheKey, data,
+            memcached.Store(Enyim.Caching.Memcached.StoreMode.Set, cacheKey, data,
                 SessionCacheManager.GetValidFor());
         }
 
