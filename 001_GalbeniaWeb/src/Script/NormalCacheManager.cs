@@ -34,8 +34,7 @@ namespace Galbenia.Web.Script
         /// </summary>
         private DataTableCache tableCache;
         /// <summary>
-        /// Shared by every call on this instance; LoadCache puts these onto a table reloaded from
-        /// the store.
+        /// LoadCache keeps its own view parameters for each call and does not use these.
         /// </summary>
         private string filter = string.Empty;
         private string sort  = string.Empty;
@@ -53,6 +52,7 @@ namespace Galbenia.Web.Script
         private sealed class DataTableCacheInfo
         {
             public WeakReference TableReference;
+            public bool Removed;
         }
 
         public NormalCacheManager(bool isDebugging)
@@ -231,6 +231,15 @@ namespace Galbenia.Web.Script
                 bool hasCacheInfo = (info is DataTableCacheInfo);
                 if (info == null || hasCacheInfo)
                 {
+                    if (hasCacheInfo)
+                    {
+                        lock (info)
+                        {
+                            ((DataTableCacheInfo)info).Removed = true;
+                        }
+                        // A write already running would put the entry back after this removal.
+                        WaitWriteEnd("移除缓存时", sessionID, itemID, Stopwatch.StartNew());
+                    }
                     RemoveTableCache(hasCacheInfo, sessionID, itemID);
                 }
             }            
@@ -271,6 +280,8 @@ namespace Galbenia.Web.Script
         {
             //------------------ DataTable被回收 ------------------------------------           
             //保留视图参数
+            string filter = null;
+            string sort = null;
             if (cacheInfo.TableReference != null && (DataTable)cacheInfo.TableReference.Target != null)
             {
                 filter = (cacheInfo.TableReference.Target as DataTable).DefaultView.RowFilter;
@@ -307,8 +318,11 @@ namespace Galbenia.Web.Script
                 return null;
 
             //还原视图参数
-            table.DefaultView.RowFilter = filter;
-            table.DefaultView.Sort = sort;
+            if (filter != null)
+            {
+                table.DefaultView.RowFilter = filter;
+                table.DefaultView.Sort = sort;
+            }
             return table;
         }
         /// <summary>
@@ -398,12 +412,32 @@ namespace Galbenia.Web.Script
                 WaitWriteEnd("写缓存时", sessionID, itemID, watch);
 
                 string mutexName = GetMutexName(sessionID, itemID);
-                // Only the creator of the mutex owns it, so ReleaseMutex is called only when
-                // ownsMutex is true.
+                // The creator of the mutex owns it at once; otherwise the thread waits to own it.
+                // ReleaseMutex is called only when ownsMutex is true.
                 mutex = new Mutex(true, mutexName, out ownsMutex);
+                if (!ownsMutex)
+                {
+                    try
+                    {
+                        mutex.WaitOne();
+                    }
+                    catch (AbandonedMutexException)
+                    {
+                    }
+                    ownsMutex = true;
+                }
 
-                // *********** Stream 的写入是费时的 ***********
-                tableCache.Write(sessionID, itemID, param.Table, watch);
+                // An item removed before its write started is not written.
+                bool removed;
+                lock (param.Info)
+                {
+                    removed = param.Info.Removed;
+                }
+                if (!removed)
+                {
+                    // *********** Stream 的写入是费时的 ***********
+                    tableCache.Write(sessionID, itemID, param.Table, watch);
+                }
             }
             catch (Exception ex)
             {
