@@ -92,10 +92,10 @@ namespace Galbenia.Web.Script
                 scriptPath = Router.Invoke(scriptPath);
             }
             this.scriptPath = scriptPath;
-            assemblyName = ParsePath(ref scriptPath);
-            // Only the stripped path and the rootPath side effect are used here. rootPath is
-            // updated only when the first segment of the unrouted path is mapped.
+            // Only the stripped path is used here. rootPath is then taken from the routed path.
             ParsePath(ref path);
+            rootPath = null;
+            assemblyName = ParsePath(ref scriptPath);
 
             // With "sales" mapped to "Sales.Pages", "sales/orders/list.gspx" becomes
             // "orders.list", so the controller is "Sales.Pages.orders.list".
