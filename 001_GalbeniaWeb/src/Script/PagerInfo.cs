@@ -109,9 +109,8 @@ namespace Galbenia.Web.Script
                 hasColumnExpand = queryParams != null && queryParams.GetValue<bool>("__NeedColumnExpand");
                 needQuery = queryParams != null && queryParams.GetValue<bool>("__NeedQuery");
             }
-            // The filter is cleared on filtering sources only when none is passed; a given filter
-            // is not applied here.
-            if (filter == null && this.dataSource is IPagerDataFilter)
+            // The given filter is applied on filtering sources; passing none clears it.
+            if (this.dataSource is IPagerDataFilter)
             {
                 ((IPagerDataFilter)this.dataSource).SetFilter(filter);
             }
