@@ -35,10 +35,11 @@ namespace Galbenia.Web.Script
 
         public IScript CompileText(string str)
         {
-            // Unlike the other compile methods, this field keeps the parsed script rather than the
-            // compiled one; the callers store the result themselves.
+            // Like the other compile methods, this field keeps the compiled script; the callers
+            // may also store the result themselves.
             script = parser.ParseText(str);
-            return script.Compile();
+            script = script.Compile();
+            return script;
         }
 
         public string RunText(string str)
