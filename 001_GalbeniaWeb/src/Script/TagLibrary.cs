@@ -33,9 +33,9 @@ namespace Galbenia.Web.Script
 		{
 			foreach (DictionaryEntry e in src.tags)
 			{
-				// Entries from src replace local ones of the same name. Every value in src must be
-				// a Type, because of this cast.
-				RegisterTag((string)e.Key, (Type)e.Value);
+				// Entries from src replace local ones of the same name. Types and tag factories
+				// are both copied as they are.
+				tags[e.Key] = e.Value;
 			}
 		}
 
