@@ -258,7 +258,7 @@ namespace Galbenia.Web.Script{
         /// </summary>
         /// <param name="row">数据行</param>
         public DbTreeNodeData(DataRow row, string textFieldName)
-            : base((string)row[textFieldName], DbHelper.DataRowToObject(row)) {
+            : base(Convert.ToString(row[textFieldName]), DbHelper.DataRowToObject(row)) {
         }
     }
 }
