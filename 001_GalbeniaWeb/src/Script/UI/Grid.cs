@@ -2505,7 +2505,7 @@ namespace Galbenia.Web.Script.UI
                 // The saved order comes first. Specified names not already present are appended
                 // after it, in their own order.
                 columnsDisplayOrder = MergeDisplayOrders(configColumnsOrder, specifiedColumnsOrder);
-                return GetColumnDisplayOrders(columnsDisplayOrder, columnsMap);
+                return columnsDisplayOrder == null ? null : GetColumnDisplayOrders(columnsDisplayOrder, columnsMap);
             }
         }
 
