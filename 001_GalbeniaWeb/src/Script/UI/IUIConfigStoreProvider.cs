@@ -12,15 +12,15 @@ namespace Galbenia.Web.Script.UI
 
 	/// <summary>
 	/// Base for per-user JSON config stores. Files live under the application's data folder, and
-	/// parsed objects are cached in a process-wide synchronized table keyed by profile, user and
-	/// element id.
+	/// parsed objects are cached in a process-wide synchronized table keyed by config kind, profile,
+	/// user and element id.
 	/// </summary>
 	public abstract class UIConfigJsonFileStoreBase
 	{
 		private const string ConstDynamicColumns = "DynamicColumns";
 		/// <summary>
-		/// Static, so every store instance and every request share this cache. The kind is not part
-		/// of the key, so two kinds using the same element id share one slot.
+		/// Static, so every store instance and every request share this cache. The kind is part of
+		/// the key, so two kinds using the same element id keep separate slots.
 		/// </summary>
 		private static readonly Hashtable cache = Hashtable.Synchronized(new Hashtable());
 		private string userIdSessionVarName = null;
@@ -299,7 +299,7 @@ namespace Galbenia.Web.Script.UI
 				userIdPrefix = userId + "_";
 				configFilename = Path.Combine(configFilename, userId);
 			}
-			cacheId = profileIdPrefix + userIdPrefix + elementId;
+			cacheId = configKind + "|" + profileIdPrefix + userIdPrefix + elementId;
 			var configDir = configFilename;
 			configFilename = Path.Combine(configDir, elementId + ".config");
 			// Throws when elementId would put the file outside its config folder, for example
