@@ -385,10 +385,10 @@ namespace Galbenia.Web.Script.UI
                             if (panel.ColSpan > 1)
                             {
                                 colSpan = panel.ColSpan * 2 - (showLabel ? 1 : 0);
+                                colSpanAdjust += panel.ColSpan - 1;
                                 // The span is used by the parent cell and reset to 1, so the child
-                                // does not apply it again. As a result, the adjust always adds 1.
+                                // does not apply it again.
                                 panel.ColSpan = 1;
-                                colSpanAdjust += panel.ColSpan;
                             }
                         }
                     }
