@@ -88,9 +88,12 @@ namespace Galbenia.Web.Script.UI
             InitActionType();
             if (TagScript.GspxResolveCache != null)
             {
-                if (!TagScript.GspxResolveCache.ContainsKey(this.ID))
+                lock (TagScript.GspxResolveCache)
                 {
-                    TagScript.GspxResolveCache.Add(this.ID, new TagScript.GspxResolveItem());
+                    if (!TagScript.GspxResolveCache.ContainsKey(this.ID))
+                    {
+                        TagScript.GspxResolveCache.Add(this.ID, new TagScript.GspxResolveItem());
+                    }
                 }
             }
                             
@@ -596,11 +599,17 @@ namespace Galbenia.Web.Script.UI
             {
                 return;
             }
-            if (TagScript.GspxResolveCache.TryGetValue(pageId, out TagScript.GspxResolveItem item))
+            TagScript.GspxResolveItem item;
+            bool found;
+            lock (TagScript.GspxResolveCache)
             {
-                TagScript.GspxResolveCache[this.ID].GspxResolved = writer.Buffer;
+                found = TagScript.GspxResolveCache.TryGetValue(pageId, out item);
+                if (found)
+                {
+                    TagScript.GspxResolveCache[this.ID].GspxResolved = writer.Buffer;
+                }
             }
-            else
+            if (!found)
             {
                 bool lockTaken = false;
                 try
