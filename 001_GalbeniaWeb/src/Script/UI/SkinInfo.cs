@@ -12,7 +12,7 @@ namespace Galbenia.Web.Script.UI
 		{
 			this.skinName = skinName;
 			this.assembly = assembly;
-			this.skinPath = skinPath;
+			this.skinPath = (skinPath == null || skinPath.EndsWith("/")) ? skinPath : skinPath + "/";
 		}
 
 		public string SkinName
