@@ -290,7 +290,9 @@ namespace Galbenia.Web.UI.Chart
 		{
 			if (!data.ContainsKey("title"))
 				return "";
-			return ((HashObject)data["title"])["text"].ToString();
+			var json = JavaScriptSerializer.CreateInstance().Serialize(
+				((HashObject)data["title"])["text"].ToString());
+			return json.Substring(1, json.Length - 2);
 		}
 
 		private void DealElementsData(
