@@ -70,7 +70,7 @@ namespace Galbenia.Web.UI.HtmlEditor
 
 			file.SaveAs(saveDir);
 
-			return WebUtils.AppRootPath + (dir.Replace('\\', '/')) + HttpUtility.UrlEncode(dirFile);
+			return WebUtils.AppRootPath + (dir.Replace('\\', '/')) + Uri.EscapeDataString(dirFile);
 		}
 
 		/// <summary>
