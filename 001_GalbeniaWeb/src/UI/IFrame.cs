@@ -1,3 +1,4 @@
+using System;
 using System.Web.UI;
 
 namespace Galbenia.Web.UI
@@ -21,7 +22,21 @@ namespace Galbenia.Web.UI
             }
             Context["ID"] = id;
             string url = Request.QueryString["Url"];
+            if (!IsWebUrl(url))
+            {
+                url = null;
+            }
             Context["Url"] = url;
+        }
+
+        private bool IsWebUrl(string url)
+        {
+            Uri target;
+            if (string.IsNullOrEmpty(url) || !Uri.TryCreate(Request.Url, url, out target))
+            {
+                return false;
+            }
+            return target.Scheme == Uri.UriSchemeHttp || target.Scheme == Uri.UriSchemeHttps;
         }
     }
 }
