@@ -27,7 +27,7 @@ namespace Galbenia.Web.UI.Silverlight
 			}
 			else
 			{
-				cause += string.Format("当前版本“{0}”低于要求的“{1}”", current, Request.QueryString["Required"]);
+				cause += string.Format("当前版本“{0}”低于要求的“{1}”", HttpUtility.HtmlEncode(current), HttpUtility.HtmlEncode(Request.QueryString["Required"]));
 				retryText = "关闭浏览器后重试";  // 安装程序会自动下次关闭时打开窗口，如果不关闭窗口的话，要用户关闭浏览器重试。
 			}
 			string iEOption = string.Empty;
