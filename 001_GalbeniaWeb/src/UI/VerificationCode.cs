@@ -29,7 +29,8 @@ namespace Galbenia.Web.UI
             {
                 int.TryParse(s, out len);
             }
-            if (len == 0) len = 4;
+            if (len <= 0) len = 4;
+            if (len > 16) len = 16;
             
             string validateNumStr = GenCode(len);
             // 1.在Web窗体页面中创建一个Bitmap对象
