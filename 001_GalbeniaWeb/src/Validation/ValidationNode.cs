@@ -145,6 +145,7 @@ namespace Galbenia.Web.Validation
         public void Validate(object target, string key, ValidationResults validationResults)
         {
             object obj = valueAccess.GetValue(target);
+            if (!(obj is IEnumerator))
             foreach (Validator validator in validators)
             {
                 validator.Validate(obj, key, validationResults);
