@@ -216,7 +216,7 @@ namespace Galbenia.Web.Common
             result = CompareIP(ip, ip1);
             if (result == 0)
             {
-                return ipBegin;
+                return ReadLong3(ipBegin + 4);
             }
             // 比全库的 IP 还小，返回不存在
             else if (result < 0)
@@ -430,6 +430,10 @@ namespace Galbenia.Web.Common
         public static IPLocation SearchIPLocation(string ip)
         {
             // Two threads that miss together both compute the same data, and the last store wins.
+            if (ip == null)
+            {
+                return DoSearchIPLocation(ip);
+            }
             IPLocation loc = (IPLocation)cache[ip];
             if (loc == null)
             {
