@@ -528,9 +528,11 @@ namespace Galbenia.Web.Extensions.Logging {
 					}
 				} else if(string.IsNullOrEmpty(referrer) == false) {
 					// 网站启动时，lastPages不会记录下数据，此时可以使用客户端报出来的referrer作为lastPage
-					Uri uri = new Uri(referrer);
-					item.Url = uri.AbsolutePath;
-					item.Referrer = null;
+					Uri uri;
+					if(Uri.TryCreate(referrer, UriKind.Absolute, out uri)) {
+						item.Url = uri.AbsolutePath;
+						item.Referrer = null;
+					}
 				}
 				requestType = RequestType.Resource;
 			} else if(url.Contains(cAjax)) {
@@ -702,8 +704,13 @@ namespace Galbenia.Web.Extensions.Logging {
 				string[] items = StringUtils.SplitByByte(item.Sql, maxSqlLen);
                 foreach (string str in items)
                 {
-					data["_sql"] = DbHelper.CheckParameter(str);
-					InsertSqlLog(db, data, isBatch);
+					HashObject chunk = data;
+					if(isBatch) {
+						chunk = new HashObject();
+						foreach(string key in data.Keys) chunk[key] = data[key];
+					}
+					chunk["_sql"] = DbHelper.CheckParameter(str);
+					InsertSqlLog(db, chunk, isBatch);
 				}
 			}
 		}
@@ -989,13 +996,16 @@ namespace Galbenia.Web.Extensions.Logging {
 		/// </summary>
 		private static void AppendDataValues(DbHelper db, HashObject data, StringBuilder sb, bool hasSessionKey, int row) {
 			List<object> values = new List<object>(data.Values);
+			List<string> keys = new List<string>(data.Keys);
 
 			if(hasSessionKey) {
 				foreach(string field in LogQueue.LogSessionFieldList) {
 					object value = 0;
 					if(data.ContainsKey(field)) {
 						value = data[field];
-						values.Remove(value);
+						int index = keys.IndexOf(field);
+						keys.RemoveAt(index);
+						values.RemoveAt(index);
 					}
 					values.Add(value);
 				}
