@@ -43,8 +43,9 @@ namespace D9.Api.ApiHandle
                 model.CustomerKey = apiParams["customerkey"];
                 model.APIVersion = apiParams["v"];
 
-                string serverip = System.Net.Dns.GetHostEntry(System.Net.Dns.GetHostName())
-                   .AddressList[2].ToString();
+                IPAddress ipv4 = Array.Find(System.Net.Dns.GetHostEntry(System.Net.Dns.GetHostName())
+                   .AddressList, a => a.AddressFamily == AddressFamily.InterNetwork);
+                string serverip = ipv4 == null ? string.Empty : ipv4.ToString();
 
                 ApiResponse apiResponse = new ErrorResponse();
                 string connString = LoadDataAccess.D9MasterConnectionString;
