@@ -136,8 +136,8 @@ namespace D9.Base {
             List<EtypeUpEntity> content = new List<EtypeUpEntity>();
             content.Add(entity);
             try {
-                callAPI.CallApi(content);
-                ChangeUpdateStatus(Model.ElyID);
+                ApiResult apiResult = callAPI.CallApi(content);
+                if (apiResult.P_Code == ProcessCode.CommonSuccess) { ChangeUpdateStatus(Model.ElyID); }
             } catch {
             }
         }
@@ -156,8 +156,8 @@ namespace D9.Base {
             EtypeUp callAPI = new EtypeUp();
             List<EtypeUpEntity> content = ConvertEtypeEntity(dt);
             try {
-                callAPI.CallApi(content);
-                ChangeUpdateStatus();
+                ApiResult apiResult = callAPI.CallApi(content);
+                if (apiResult.P_Code == ProcessCode.CommonSuccess) { ChangeUpdateStatus(); }
             } catch {
 
             }
