@@ -103,7 +103,7 @@ namespace D9.Base
 	                        AND s.EndDate=T.EndDate  
 	                        AND s.CostPrice=T.CostPrice '
 
-                        IF @BillTypeID=202 SET @Sql+=' WHERE (T.Qty+ISNULL(s.Qty,0))<0 AND T.Qty<0 AND G.CostMethod=2'
+                        IF @BillTypeID=202 SET @Sql+=' WHERE (T.Qty+ISNULL(s.Qty,0))<0 AND T.Qty<0 AND G.CostMethod=2)'
                         ELSE SET @Sql+=' WHERE T.Qty>ISNULL(s.Qty,0) AND G.CostMethod=2)'
 
                         SET @Sql+=' SELECT (SELECT COUNT(1) FROM T1) AS ''rowcount'', 
