@@ -129,7 +129,11 @@ namespace D9.Base
                 if (cr.ErrorMsg.Contains("仓库全名不能重复"))
                 {
                     entList[0].fullname = entList[0].usercode + entList[0].fullname;
-                    caller.CallApi(entList);
+                    var retry = caller.CallApi(entList);
+                    if (retry.P_Code == ProcessCode.OK)
+                    {
+                        UpdateKtypeSign(ktypeIdStr, cMode);
+                    }
                 }
             }
         }
