@@ -74,7 +74,7 @@ namespace D9.Base
                 model.PptID = obj.GetValue<int>("PptId", 0);
                 flag = BaseManager.CreateInstall<PtypeAttributeModel>(BaseInfoType.PtypeAttributeListBLL).Update(model).IsSuccess;
             }
-            if (EShopZT.DBName == D9.BLL.SessionManager.DBName && EShopZT.IsBindCompany())
+            if (flag && EShopZT.DBName == D9.BLL.SessionManager.DBName && EShopZT.IsBindCompany())
             {
                 try
                 {
