@@ -22,9 +22,14 @@ namespace D9.Base
     {
            /// <summary>
            /// Set by Initialize from the page's type parameter: 1 for color, 2 for anything else.
-           /// UpdateImportPpt and ConvertPptEntity read it as the PropID.
+           /// UpdateImportPpt and ConvertPptEntity read it as the PropID. It is kept in the user's
+           /// session, as each web method call runs on a new page object.
            /// </summary>
-           private static int Type = 0;
+           private int Type
+           {
+               get { return Session["PtypeAttributeList.Type"] as int? ?? 0; }
+               set { Session["PtypeAttributeList.Type"] = value; }
+           }
         public override void  Initialize()
         {
             base.Initialize();
