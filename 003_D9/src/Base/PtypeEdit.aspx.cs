@@ -670,7 +670,7 @@ namespace D9.Base
                                 res.CustomData = "商品保存失败！\n" + ptypeInfo.GetValue<string>("msg", string.Empty);
                             }
                         }
-                        if (res.CustomData.ToString() == string.Empty)
+                        if (res.CustomData == null || res.CustomData.ToString() == string.Empty)
                         {
                             res.CustomData = "商品保存失败！";
                         }
@@ -774,9 +774,9 @@ namespace D9.Base
             List<PtypeUnits> units = new List<PtypeUnits>();
             PtypeUnits unit = new PtypeUnits();
             // An empty base unit name is sent as Pcs.
-            unit.unit = obj["unit"].ToString() == string.Empty ? "Pcs" : obj["unit"].ToString(); ;
+            unit.unit = ptypeEntity.Unit == string.Empty ? "Pcs" : ptypeEntity.Unit; ;
             unit.unitrate = "1";
-            unit.barcode = obj["BarCode"].ToString();
+            unit.barcode = ptypeEntity.barcode;
             unit.price = obj.GetValue<string>("price", string.Empty);
             units.Add(unit);
             if (upLoadFlag == 2)
