@@ -386,9 +386,9 @@ namespace D9.Base.TCSelector
             /// <returns></returns>
             public DataTable GetPpt1StockData(int goodsID, int whsID, int whsPtID, int Ppt2ID, int whsPtFlag)
             {
-                // Used when attribute 2 forms the rows. Unlike GetStockData, it filters by
-                // location whenever whsPtID is nonzero, whatever whsPtFlag is, and never uses
-                // strSql2.
+                // Used when attribute 2 forms the rows. Like GetStockData, it filters by
+                // location only when whsPtFlag is 1 and whsPtID is nonzero, and otherwise
+                // uses strSql2.
                 string strSql = string.Format(@"select distinct c.Ppt1ID,e.Qty from BD_Goods a 
                                 left join PD_GoodsStock b on a.GoodsID = b.GoodsID 
                                 left join BD_Goods_PptGroup c on a.PptGroupID = c.PptGroupID 
@@ -405,14 +405,17 @@ namespace D9.Base.TCSelector
                     task.AddParameter("@GoodsID", goodsID);
                     task.AddParameter("@WhsID", whsID);
                     task.AddParameter("@Ppt2ID", Ppt2ID);
-                    if (whsPtID != 0)
+                    if (whsPtFlag == 1 && whsPtID != 0)
                     {
                         strSql = string.Format("{0} and e.WhsPtID = @WhsPtID", strSql);
                         task.AddParameter("@WhsPtID", whsPtID);
 
                     }
-
-                    return task.ExecuteSQL(strSql);
+                    if (whsPtFlag == 1)
+                    {
+                        return task.ExecuteSQL(strSql);
+                    }
+                    return task.ExecuteSQL(strSql2);
 
                 }
             }
