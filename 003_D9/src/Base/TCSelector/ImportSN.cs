@@ -116,10 +116,9 @@ namespace D9.Base.TCSelector
             }
             else
             {
-                // The stripped text is written back to session, so a later "回车" split returns the
-                // whole text as one entry.
-                serialStr = serialStr.Replace("\r\n", "");
-                ret = serialStr.Split(new char[] { StringToChar(sign) }, StringSplitOptions.RemoveEmptyEntries);
+                // The stripped text is kept local, so the stored upload stays intact for later splits.
+                string stripped = serialStr.Replace("\r\n", "");
+                ret = stripped.Split(new char[] { StringToChar(sign) }, StringSplitOptions.RemoveEmptyEntries);
             }
             return ret;
         }
