@@ -276,8 +276,8 @@ namespace D9.Base.TCSelector
             //WhsPtFlag 货位选项卡0（规格库存列表界面）  1（序列号选择界面）
             public DataTable GetStockData(int goodsID, int whsID, int whsPtID, int Ppt1ID, int whsPtFlag)
             {
-                string strSql = string.Format(@"select distinct c.Ppt2ID,e.Qty from BD_Goods a left join PD_GoodsStock b on a.GoodsID = b.GoodsID left join BD_Goods_PptGroup c on a.PptGroupID = c.PptGroupID left join BD_Goods_Ppt2 d on c.Ppt2ID = d.Ppt2ID left join PD_GoodsStock_Detail e on c.Ppt2ID = e.Ppt2ID and b.StockID = e.StockID " +
-                                       " where a.GoodsID = @GoodsID and b.WhsID= @WhsID And e.Ppt1ID = @Ppt1ID");
+                string strSql = string.Format(@"select e.Ppt2ID,sum(e.Qty) as Qty from PD_GoodsStock_Detail e inner join PD_GoodsStock b on e.StockID = b.StockID " +
+                                       " where e.GoodsID = @GoodsID and b.WhsID= @WhsID And e.Ppt1ID = @Ppt1ID");
                 string strSql1 = string.Format(@"select e.Ppt2ID,sum(e.Qty) as Qty " +
                                        " from PD_GoodsStock_Detail e inner join PD_GoodsStock b on e.StockID = b.StockID where e.GoodsID = @GoodsID and b.WhsID= @WhsID And e.Ppt1ID = @Ppt1ID group by e.Ppt2ID");
                 using (Task task = new Task(SessionManager.ConnectionString))
@@ -293,7 +293,7 @@ namespace D9.Base.TCSelector
                     }
                     if (whsPtFlag == 1)
                     {
-                        return task.ExecuteSQL(strSql);
+                        return task.ExecuteSQL(strSql + " group by e.Ppt2ID");
                     }
                     else
                     {
@@ -308,8 +308,8 @@ namespace D9.Base.TCSelector
             /// </summary>
             public DataTable GetPpt1StockData(int goodsID, int whsID, int whsPtID, int Ppt2ID, int whsPtFlag)
             {
-                string strSql = string.Format(@"select distinct c.Ppt1ID,e.Qty from BD_Goods a left join PD_GoodsStock b on a.GoodsID = b.GoodsID left join BD_Goods_PptGroup c on a.PptGroupID = c.PptGroupID left join BD_Goods_Ppt1 d on c.Ppt1ID = d.Ppt1ID left join PD_GoodsStock_Detail e on c.Ppt1ID = e.Ppt1ID and b.StockID = e.StockID " +
-                                        " where a.GoodsID = @GoodsID and b.WhsID= @WhsID And e.Ppt2ID =  @Ppt2ID");
+                string strSql = string.Format(@"select e.Ppt1ID,sum(e.Qty) as Qty from PD_GoodsStock_Detail e inner join PD_GoodsStock b on e.StockID = b.StockID " +
+                                        " where e.GoodsID = @GoodsID and b.WhsID= @WhsID And e.Ppt2ID =  @Ppt2ID");
                 using (Task task = new Task(SessionManager.ConnectionString))
                 {
                     task.AddParameter("@GoodsID", goodsID);
@@ -320,7 +320,7 @@ namespace D9.Base.TCSelector
                         strSql = strSql + " and e.WhsPtID = @WhsPtID";
                         task.AddParameter("@WhsPtID", whsPtID);
                     }
-                    return task.ExecuteSQL(strSql);
+                    return task.ExecuteSQL(strSql + " group by e.Ppt1ID");
                 }
             }
         }
