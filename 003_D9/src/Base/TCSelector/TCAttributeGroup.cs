@@ -123,7 +123,7 @@ namespace D9.Base.TCSelector
                     }
                     else
                     {
-                        stockData = GetStockData(queryParams.GoodsID, p2 ? Convert.ToInt32 (dr["Ppt2ID"].ToString()) : Convert.ToInt32(dr["Ppt1ID"].ToString()));
+                        stockData = GetStockData(queryParams.GoodsID, p2 ? Convert.ToInt32 (dr["Ppt2ID"].ToString()) : (dr["Ppt1ID"].ToString() == "" ? 0 : Convert.ToInt32(dr["Ppt1ID"].ToString())));
                     }
                     // Columns are keyed by the other dimension's IDs.
                     foreach (DataRow dr2 in stockData.Rows)
