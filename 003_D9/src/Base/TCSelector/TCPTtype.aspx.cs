@@ -82,7 +82,7 @@ namespace D9.Base.TCSelector
             queryParams["PageSize"] = 15;
             if (!param.ContainsKey("BTypeID") || param["BTypeID"].ToString() == "")
             {
-                param["BTypeID"] = 0;
+                queryParams["BTypeID"] = 0;
             }
             if (!queryParams.ContainsKey("SearchStr"))
             {
