@@ -51,7 +51,7 @@ namespace D9.Bill.BillFormula
             string sql_create = "CREATE TABLE #tempTable(";
             for (int i = 0; i < allColumn.Length; i++)
 			{
-                if (!Regex.IsMatch(allColumn[i].Trim().Replace(" ",""), @"^[+-]?\d*[.]?\d*$") && !string.IsNullOrEmpty(allColumn[i].Trim()) && sql_create.IndexOf(allColumn[i].Trim()+"  NUMERIC(18,4)")<0)
+                if (!Regex.IsMatch(allColumn[i].Trim().Replace(" ",""), @"^[+-]?\d*[.]?\d*$") && !string.IsNullOrEmpty(allColumn[i].Trim()) && sql_create.IndexOf("(" + allColumn[i].Trim()+"  NUMERIC(18,4)")<0 && sql_create.IndexOf("," + allColumn[i].Trim()+"  NUMERIC(18,4)")<0)
 			        {
                         sql_create += allColumn[i].Trim()+"  NUMERIC(18,4),";
 			        }
