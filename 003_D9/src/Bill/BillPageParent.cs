@@ -1259,9 +1259,9 @@ namespace D9.Bill
         {
             decimal num1 = sumQty / SortedUnitList[0].Convfactor;//大单位个数/小单位个数
             decimal num2 = Math.Truncate(num1);
-            decimal num3 = (sumQty - SortedUnitList[0].Convfactor * num2) / SortedUnitList[1].Convfactor;//(总数-大单位数量)/中间单位个数
+            decimal num3 = SortedUnitList[1].Convfactor == 0 ? 0 : (sumQty - SortedUnitList[0].Convfactor * num2) / SortedUnitList[1].Convfactor;//(总数-大单位数量)/中间单位个数
             decimal num4 = Math.Truncate(num3);
-            decimal num5 = ((sumQty - SortedUnitList[0].Convfactor * num2 - SortedUnitList[1].Convfactor * num4) / SortedUnitList[2].Convfactor);//(总数-大单位个数-中间单位个数)/最小单位个数
+            decimal num5 = SortedUnitList[2].Convfactor == 0 ? 0 : ((sumQty - SortedUnitList[0].Convfactor * num2 - SortedUnitList[1].Convfactor * num4) / SortedUnitList[2].Convfactor);//(总数-大单位个数-中间单位个数)/最小单位个数
             decimal num6 = Math.Truncate(num5);
 
             List<decimal> DecimalList = new List<decimal>() { num2, num4, num6 };
@@ -1598,7 +1598,8 @@ namespace D9.Bill
         public IResultData doSavePrintLog(D9.Model.SysSet.PrintLogModel pmodel)
         {
             IResultData resultData = ObjectFactory.GetInstance<IResultData>();
-            int printCount = int.Parse(GetBillPrintSetInfo(pmodel.BillTypeID)["ExportRecordPrintCount"].ToString());
+            IHashObject printSet = GetBillPrintSetInfo(pmodel.BillTypeID);
+            int? printCount = printSet == null ? (int?)null : int.Parse(printSet["ExportRecordPrintCount"].ToString());
             if (pmodel.ExcuteType == 4 && printCount == 0)
             {
                 resultData.IsSuccess = true;
@@ -1624,7 +1625,8 @@ namespace D9.Bill
         [WebMethod]
         public IResultData doCheckPrintLog(D9.Model.SysSet.PrintLogModel pmodel)
         {
-            int printCount = int.Parse(GetBillPrintSetInfo(pmodel.BillTypeID)["ExportRecordPrintCount"].ToString());
+            IHashObject printSet = GetBillPrintSetInfo(pmodel.BillTypeID);
+            int? printCount = printSet == null ? (int?)null : int.Parse(printSet["ExportRecordPrintCount"].ToString());
             IResultData resultData = ObjectFactory.GetInstance<IResultData>();
             if (pmodel.ExcuteType == 4 && printCount == 0)
             {
