@@ -48,7 +48,10 @@ namespace D9.Bill.Buy
             billParams.OwnerLoadBilled += delegate(LoadBilledEventArgs data)
             {
                 if (data.dtArry == null)
+                {
                     data.BillData = new HashObject();
+                    return;
+                }
 
                 var hashObj = DbHelper.DataTableFirstRowToObject(data.dtArry[0]);
                 if (hashObj == null)
