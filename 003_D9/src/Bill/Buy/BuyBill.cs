@@ -53,7 +53,10 @@ namespace D9.Bill.Buy
                 }
                 //单头
                 if (data.dtArry == null)
+                {
                     data.BillData = new HashObject();
+                    return;
+                }
                 IHashObject model = DbHelper.DataTableFirstRowToObject(data.dtArry[0]) ?? new HashObject();
 
                 model["BillType"] = (Int32)GetBillType();
@@ -89,6 +92,10 @@ namespace D9.Bill.Buy
 
                 model["isLoad"] = true;
                 data.BillData = model;
+                if (!HasBtypeLimit(SessionManager.GetLoginUser().UserId, model.GetValue<int>("LogistBtypeID")) && model.GetValue<int>("LogistBtypeID") != 0 && model.ContainsKey("LogistBtypeName"))
+                {
+                    model["LogistBtypeName"] = "***";
+                }
                 if (D9.BLL.SysSet.ConfigData.GeteValue<bool>(ConfigKey.BUY_SHOWSERI))
                 {
                     //查询序列号
