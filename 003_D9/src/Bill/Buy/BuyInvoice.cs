@@ -50,7 +50,10 @@ namespace D9.Bill.Buy
         internal void billParams_OwnerLoadBilled(LoadBilledEventArgs e)
         {
             if (e.dtArry == null)
+            {
                 e.BillData = new HashObject();
+                return;
+            }
 
             IHashObject model = DbHelper.DataTableFirstRowToObject(e.dtArry[0]) ?? new HashObject();
 
