@@ -59,7 +59,7 @@ namespace D9.Bill
                 else if (queryParams.ContainsKey("sortcolumn") && !items[index].ContainsKey(queryParams.GetValue<string>("sortcolumn")))
                 {
                     //缺少排序列时补空值
-                    items[index][queryParams.GetValue<string>("sortcolumn")] = "";
+                    items[index][queryParams.GetValue<string>("sortcolumn")] = null;
                 }
                 index++;
             }
