@@ -70,9 +70,11 @@ namespace D9.Bill.Sale
             //某些系统会为客户相互保密
             billParams.OwnerLoadBilled += delegate(LoadBilledEventArgs data)
             {
-                if (!new SaleBillBLL().HasBtypeLimit(D9.BLL.SessionManager.GetLoginUser().UserId, data.BillData.GetValue("LogistBtypeID", 0)) && data.BillData.GetValue("LogistBtypeID", 0) != 0 && data.BillData.ContainsKey("LogistBtypeName")) data.BillData["LogistBtypeName"] = "***";
                 if(data.dtArry==null)
+                {
                     data.BillData = new HashObject();
+                    return;
+                }
 
                 var hashObj = DbHelper.DataTableFirstRowToObject(data.dtArry[0]);
                 if (hashObj == null)
@@ -108,6 +110,7 @@ namespace D9.Bill.Sale
 
                 billObj["isLoad"] = true;
                 data.BillData = billObj;
+                if (!new SaleBillBLL().HasBtypeLimit(D9.BLL.SessionManager.GetLoginUser().UserId, data.BillData.GetValue("LogistBtypeID", 0)) && data.BillData.GetValue("LogistBtypeID", 0) != 0 && data.BillData.ContainsKey("LogistBtypeName")) data.BillData["LogistBtypeName"] = "***";
 
                 //加载会员卡信息: 优惠  抵扣
                 if (billObj["VipCardID"].ToString() != "0")
