@@ -117,8 +117,11 @@ namespace D9.Bill.Stock
                 ptRow = ptRow == null ? task.ExecuteFirstRowSQL(string.Format("SELECT WhsPtID, WhsPtName FROM dbo.BD_Whs_Position WHERE WhsID = {0} AND WhsPtType =1 AND Stt=1", WhsID)) : ptRow;
                 // The row is read by index, so both queries must keep the column order WhsPtID,
                 // WhsPtName.
-                defultWhsPt["WhsPtID"] = Convert.ToInt32(ptRow[0]);
-                defultWhsPt["WhsPtName"] = ptRow[1].ToString();
+                if (ptRow != null)
+                {
+                    defultWhsPt["WhsPtID"] = Convert.ToInt32(ptRow[0]);
+                    defultWhsPt["WhsPtName"] = ptRow[1].ToString();
+                }
             }
             return defultWhsPt;
         }
