@@ -94,6 +94,7 @@ namespace D9.Bill.Stock
             if (e.dtArry == null)
             {
                 e.BillData = new HashObject();
+                return;
             }
             // Table layout: 0 is the header, 1 is Details, 2 (optional) is DetailsTwo, and 3 and 4
             // are the serials for Details and DetailsTwo.
