@@ -56,6 +56,7 @@ namespace D9.Bill.Stock
                 if (data.dtArry == null)
                 {
                     data.BillData = new HashObject();
+                    return;
                 }
                 IHashObject billData = DbHelper.DataTableFirstRowToObject(data.dtArry[0]);
                 if (billData == null)
