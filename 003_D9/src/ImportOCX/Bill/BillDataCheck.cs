@@ -207,6 +207,10 @@ namespace D9.ImportOCX.Bill
                 dbHelper.AddParameter("@WhsPtNo", WhsPtNo);
                 dbHelper.AddParameter("@WhsID", WhsID);
                 IHashObject row2 = dbHelper.SelectFirstRow(sql);
+                if (row2 == null)
+                {
+                    return "仓库没有可用的默认货位!";
+                }
                 WhsPtID = Convert.ToInt32(row2["WhsPtID"]);
                 return null;
             } 
