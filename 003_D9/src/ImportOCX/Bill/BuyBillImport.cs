@@ -13,12 +13,16 @@ namespace D9.ImportOCX.Bill
     public class BuyBillImport : ImportBillParent<BuyBillModel, BuyBillDetail>
     {
         /// <summary>
-        /// Shared static state like the sale import's, but separate from it. BillProcess resets it
+        /// Static state kept per thread, separate from the sale import's. BillProcess resets it
         /// and every row adds to it, so a header must come before its rows.
         /// </summary>
+        [ThreadStatic]
         public static int dWhsID;
+        [ThreadStatic]
         public static Decimal BillQty = 0;
+        [ThreadStatic]
         public static Decimal BTDTotal = 0;
+        [ThreadStatic]
         public static Decimal Total = 0;
 
         /// <summary>
