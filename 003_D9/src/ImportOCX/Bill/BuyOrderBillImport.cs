@@ -16,9 +16,13 @@ namespace D9.ImportOCX.Bill
         /// Validates a purchase order bill from Excel; these statics pass the default warehouse and
         /// running totals from the header to its rows.
         /// </summary>
+        [ThreadStatic]
         public static int dWhsID;
+        [ThreadStatic]
         public static decimal BillQty = 0;//总数量
+        [ThreadStatic]
         public static decimal BTDTotal = 0;//总金额
+        [ThreadStatic]
         public static decimal Total = 0;//总价税合计
 
         public override ImportResult BillProcess(BuyOrderBillModel bill, DbHelper db, int RowID, ConfigInfo inConfigInfo) 
