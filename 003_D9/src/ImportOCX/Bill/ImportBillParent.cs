@@ -324,7 +324,7 @@ namespace D9.ImportOCX.Bill
             {
                 int mID = 0;
                 string mName = string.Empty;
-                result = check.BTypeCheck(GetValue(detail, "GoodsNo").ToString(), out mID, out mName);
+                result = check.PTypeCheck(GetValue(detail, "GoodsNo").ToString(), out mID, out mName);
                 if (!String.IsNullOrEmpty(result))
                 {
                     return result;
