@@ -13,8 +13,8 @@ namespace D9.ImportOCX.Bill
 {
     /// <summary>
     /// Registered under the key SaleOrderBill. Header totals live in static fields, so one import
-    /// run fills them header by header; they are shared across every instance and request in the
-    /// process.
+    /// run fills them header by header; each thread keeps its own copy, shared across instances on
+    /// that thread.
     /// </summary>
     [Pluggable("SaleOrderBill")]
     public class SaleOrderBillImport : ImportBillParent<SaleOrderBillModel, SaleOrderBillDetail>
@@ -22,18 +22,22 @@ namespace D9.ImportOCX.Bill
         /// <summary>
         /// 表体明细仓库ID---如果没有值则使用表头仓库
         /// </summary>
+        [ThreadStatic]
         public static Int32 dWhsID = 0;
         /// <summary>
         /// 单据总数量
         /// </summary>
+        [ThreadStatic]
         public static decimal BillQty = 0;
         /// <summary>
         /// 单据总的额
         /// </summary>
+        [ThreadStatic]
         public static decimal BTDTotal = 0;
         /// <summary>
         /// 单据合计
         /// </summary>
+        [ThreadStatic]
         public static decimal Total = 0;
 
 
