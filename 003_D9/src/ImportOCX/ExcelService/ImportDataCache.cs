@@ -21,7 +21,10 @@ namespace D9.ImportOCX.ExcelService
         public static void Insert(string key, DataTable value)
         {
             // Dictionary.Add throws on a duplicate key, so use Add for replace-or-insert.
-            CacheDictionary.Add(key, value);
+            lock (CacheDictionary)
+            {
+                CacheDictionary.Add(key, value);
+            }
         }
 
         /// <summary>
@@ -30,8 +33,11 @@ namespace D9.ImportOCX.ExcelService
         public static void Update(string key, DataTable value)
         {
             // Remove on a missing key does nothing, so this also works as a plain insert.
-            CacheDictionary.Remove(key);
-            CacheDictionary.Add(key, value);
+            lock (CacheDictionary)
+            {
+                CacheDictionary.Remove(key);
+                CacheDictionary.Add(key, value);
+            }
         }
 
         /// <summary>
@@ -49,7 +55,10 @@ namespace D9.ImportOCX.ExcelService
         /// </summary>
         public static bool Exsits(string key)
         {
-            return CacheDictionary.ContainsKey(key);
+            lock (CacheDictionary)
+            {
+                return CacheDictionary.ContainsKey(key);
+            }
         }
 
         /// <summary>
@@ -57,13 +66,16 @@ namespace D9.ImportOCX.ExcelService
         /// </summary>
         public static void Add(string key, DataTable value)
         {
-            if (Exsits(key))
+            lock (CacheDictionary)
             {
-                Update(key, value);
-            }
-            else
-            {
-                Insert(key, value);
+                if (Exsits(key))
+                {
+                    Update(key, value);
+                }
+                else
+                {
+                    Insert(key, value);
+                }
             }
         }
 
@@ -72,9 +84,12 @@ namespace D9.ImportOCX.ExcelService
         /// </summary>
         public static DataTable GetData(string key)
         {
-            if (Exsits(key))
+            lock (CacheDictionary)
             {
-                return Get(key);
+                if (Exsits(key))
+                {
+                    return Get(key);
+                }
             }
             // A missing key yields an empty table, never null.
             return new DataTable();
@@ -85,9 +100,12 @@ namespace D9.ImportOCX.ExcelService
         /// </summary>
         public static void DeleteData(string key)
         {
-            if (Exsits(key))
+            lock (CacheDictionary)
             {
-                CacheDictionary.Remove(key);
+                if (Exsits(key))
+                {
+                    CacheDictionary.Remove(key);
+                }
             }
         }
     }
