@@ -16,6 +16,7 @@ namespace D9.ImportOCX
     {
         public static List<XMLTable> xmltable = new List<XMLTable>();
         XMLOper xmlOper;
+        private const string XmlTableSessionKey = "ImportShowPage.xmltable";
 
         public override void Initialize()
         {
@@ -25,8 +26,10 @@ namespace D9.ImportOCX
             var config = new XMLTable();
             if (xmlFileName != "")
             {
-                xmltable = GetXmlTabel("D9.ImportOCX.XMLFiles." + xmlFileName);
-                config = xmltable[0];
+                var tables = GetXmlTabel("D9.ImportOCX.XMLFiles." + xmlFileName);
+                xmltable = tables;
+                System.Web.HttpContext.Current.Session[XmlTableSessionKey] = tables;
+                config = tables[0];
             }
 
             Context["ImportType"] = pageParams.ImportType;
@@ -77,7 +80,9 @@ namespace D9.ImportOCX
             }
 
 
-            var tb = new ExcelService.ExcelImportService(xmltable[0]).ExcelToDataTable(fileInfo.ExcelFile, ImportModel, null, false);
+            // A web method call gets no page params, so the template is the one this session opened.
+            var tables = System.Web.HttpContext.Current.Session[XmlTableSessionKey] as List<XMLTable> ?? xmltable;
+            var tb = new ExcelService.ExcelImportService(tables[0]).ExcelToDataTable(fileInfo.ExcelFile, ImportModel, null, false);
             ExcelService.ImportDataCache.Add(fileInfo.ImportCacheId, tb);
 
             return info;
