@@ -38,9 +38,11 @@ namespace D9.ImportOCX
             if (name != "")
             {
                 // 加载xml文件
-                xmltable = GetXmlTabel("D9.ImportOCX.XMLFiles." + name);
-                xml = xmltable[0];
-                TableTitle = xmltable[0].Name;
+                List<XMLTable> tables = GetXmlTabel("D9.ImportOCX.XMLFiles." + name);
+                xmltable = tables;
+                HttpContext.Current.Session[XmlTableSessionKey] = tables;
+                xml = tables[0];
+                TableTitle = tables[0].Name;
             }
             TableTitle = TableTitle.Replace("导入模板", "").Replace("导入模版", "");
             Context["ImportType"] = pageParams.ImportType;
@@ -55,6 +57,15 @@ namespace D9.ImportOCX
             Context["ImportCacheId"] = r.Next(0, 99999);
 
             Context["ExcelData"] = new ExcelService.ImportPagerDataSource(pageParams);
+        }
+
+        private const string XmlTableSessionKey = "NewImportDataPage.xmltable";
+
+        //当前会话的xml实体对象
+        private List<XMLTable> CurrentXmlTable()
+        {
+            List<XMLTable> tables = HttpContext.Current.Session[XmlTableSessionKey] as List<XMLTable>;
+            return tables ?? xmltable;
         }
 
         /// <summary>
@@ -85,7 +96,7 @@ namespace D9.ImportOCX
                 Directory.CreateDirectory(path);
             }
 
-             return new ExcelService.NewExcelService(xmltable[0]).D9ExportExcel(dt, path);
+             return new ExcelService.NewExcelService(CurrentXmlTable()[0]).D9ExportExcel(dt, path);
         }
 
         private static void SaveToFile(System.IO.MemoryStream ms, string fileName)
@@ -142,7 +153,7 @@ namespace D9.ImportOCX
             if (fileInfo.ExcelFile.ContentLength == 0)
                 throw new NotSupportedException("上传的文件不存在或没有内容！");
 
-           ExcelService.NewExcelService excelService = new ExcelService.NewExcelService(xmltable[0]);
+           ExcelService.NewExcelService excelService = new ExcelService.NewExcelService(CurrentXmlTable()[0]);
 
             ISheet sheet = excelService.GetSheet(fileInfo.ExcelFile, null);
 
@@ -202,7 +213,7 @@ namespace D9.ImportOCX
         {
             DataTable dt = ConvertToDataTable(list);
 
-            NewExcelService service = new ExcelService.NewExcelService(xmltable[0]);
+            NewExcelService service = new ExcelService.NewExcelService(CurrentXmlTable()[0]);
 
             dt = service.DataTableDataFill(dt, 0,false);
           
@@ -222,12 +233,13 @@ namespace D9.ImportOCX
         {
             DataTable dt =  ConvertToDataTable(list);
         
-            ExcelService.NewExcelService service = new ExcelService.NewExcelService(xmltable[0]);
+            List<XMLTable> tables = CurrentXmlTable();
+            ExcelService.NewExcelService service = new ExcelService.NewExcelService(tables[0]);
 
             dt = service.DataTableDataFill(dt, 0, false);
 
             ResultInfo resultData = new ResultInfo();
-            ImportDataService importService = new ImportDataService(dt, xmltable[0].StoreName);
+            ImportDataService importService = new ImportDataService(dt, tables[0].StoreName);
             List<ImportResult> results = importService.ExecProc();
             if(results.Count == 1)
             {
