@@ -209,7 +209,7 @@ namespace D9
         {
             string filePath = base.Request.PhysicalPath.Replace("D9\\D9\\D9.Main.ajax", "") + "\\D9.Skin\\userdefault\\skin.css";
             System.IO.FileStream stream = new
-            System.IO.FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
+            System.IO.FileStream(filePath, System.IO.FileMode.Truncate, System.IO.FileAccess.ReadWrite);
             System.IO.StreamWriter writer = new System.IO.StreamWriter(stream);
             string css = "\n .Button {color:#ff6a00!important} \n";
             writer.Write(css);
@@ -230,11 +230,19 @@ namespace D9
             Session.Abandon();
             Session.Clear();
             string key = System.Web.HttpContext.Current.Session.SessionID.ToString();
+            HttpContext.Current.Application.Lock();
+            try
+            {
             // Application["Users"] maps each session id to a JSON user record; when it is absent,
             // an empty map is used.
             IHashObject cs = (IHashObject)System.Web.HttpContext.Current.Application["Users"] ?? new HashObject();
             cs.Remove(key);
             HttpContext.Current.Application["Users"] = cs;
+            }
+            finally
+            {
+                HttpContext.Current.Application.UnLock();
+            }
         }
 
         /// <summary>
@@ -294,6 +302,9 @@ namespace D9
         {
             var result = new HashObject();
             var currSessionID = Session.SessionID;
+            HttpContext.Current.Application.Lock();
+            try
+            {
             IHashObject cs = (IHashObject)System.Web.HttpContext.Current.Application["Users"] ?? new HashObject();
             System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
             if (cs.ContainsKey(currSessionID))
@@ -329,6 +340,11 @@ namespace D9
 
             // Storing the map back also keeps a map that was newly created above.
             HttpContext.Current.Application["Users"] = cs;
+            }
+            finally
+            {
+                HttpContext.Current.Application.UnLock();
+            }
             return result;
         }
 
