@@ -65,13 +65,13 @@ namespace D9.Master
             {
                 DataRow[] d = dt.Select("DogNumber<>''");
                 if (d.Length > 0) dt = d.CopyToDataTable();
-                else dt = new DataTable();
+                else dt = dt.Clone();
             }
             if (queryParams != null && queryParams.GetValue<int>("tryuser", 0) == 1)
             {
                 DataRow[] d = dt.Select("DogNumber=''");
                 if (d.Length > 0) dt = d.CopyToDataTable();
-                else dt = new DataTable();
+                else dt = dt.Clone();
             }
             if (queryParams != null && queryParams.GetValue<int>("expireuser7", 0) == 1)
             {
@@ -79,7 +79,7 @@ namespace D9.Master
                 string edate = DateTime.Now.AddDays(7).ToString("yyyy-MM-dd");
                 DataRow[] d = dt.Select("ExpiringDate >= '" + sdate + "' and ExpiringDate <=  '" + edate + "' ");
                 if (d.Length > 0) dt = d.CopyToDataTable();
-                else dt = new DataTable();
+                else dt = dt.Clone();
             }
             if (queryParams != null && queryParams.GetValue<int>("expireuser15", 0) == 1)
             {
@@ -87,14 +87,14 @@ namespace D9.Master
                 string edate = DateTime.Now.AddDays(15).ToString("yyyy-MM-dd");
                 DataRow[] d = dt.Select("ExpiringDate >= '" + sdate + "' and ExpiringDate <=  '" + edate + "' ");
                 if (d.Length > 0) dt = d.CopyToDataTable();
-                else dt = new DataTable();
+                else dt = dt.Clone();
             }
             if (queryParams != null && queryParams.GetValue<int>("notloginuser7", 0) == 1)
             {
                 string edate = DateTime.Now.AddDays(-7).ToString("yyyy-MM-dd");
                 DataRow[] d = dt.Select("lastLoginTime <=  '" + edate + "' or  lastLoginTime is null");
                 if (d.Length > 0) dt = d.CopyToDataTable();
-                else dt = new DataTable();
+                else dt = dt.Clone();
             }
             if (queryParams != null && queryParams.GetValue<int>("stopuser", 0) == 1)
             {
