@@ -29,11 +29,13 @@ namespace D9.Master
             AccountManageBLL bll = new AccountManageBLL();
             AcProductInfoModel model= bll.GetAcProductInfo(param, Convert.ToInt32(ConfigurationManager.AppSettings["IsMultiServer"].ToString()));
             if (model != null&& model.LogoImg!=null) {
+                lock (picDic) {
                 if (picDic.ContainsKey(HttpContext.Current.Session.SessionID.ToString()))
                 {
                     picDic.Remove(HttpContext.Current.Session.SessionID.ToString());
                 }
                 picDic.Add(HttpContext.Current.Session.SessionID.ToString(), model.LogoImg);
+                }
             }
             if (model == null) {
                 model = new AcProductInfoModel() {
@@ -48,6 +50,7 @@ namespace D9.Master
         {
             AccountManageBLL bll = new AccountManageBLL();
             byte[] imgbyte = null;
+            lock (picDic)
             if (picDic.ContainsKey(HttpContext.Current.Session.SessionID.ToString()))
             {
                 picDic.TryGetValue(HttpContext.Current.Session.SessionID.ToString(), out imgbyte);
@@ -69,6 +72,7 @@ namespace D9.Master
             HttpPostedFile fileBase = fileInfo.LogoFile;
             if (fileBase.ContentLength == 0)
                 throw new Exception("上传的文件不存在或没有内容");
+            lock (picDic)
             if (picDic.ContainsKey(HttpContext.Current.Session.SessionID.ToString()))
             {
                 picDic.Remove(HttpContext.Current.Session.SessionID.ToString());
@@ -85,7 +89,7 @@ namespace D9.Master
                 img = new byte[fileSize];
                 dataStream.Read(img, 0, fileSize);
             }
-            picDic.Add(HttpContext.Current.Session.SessionID.ToString(), img);
+            lock (picDic) picDic[HttpContext.Current.Session.SessionID.ToString()] = img;
             
             return string.Empty;
         }
@@ -99,6 +103,7 @@ namespace D9.Master
 
         public static byte[] GetGraph()
         {
+            lock (picDic) {
             if (!picDic.ContainsKey(HttpContext.Current.Session.SessionID.ToString())) {
                 return null;
             }
@@ -106,6 +111,7 @@ namespace D9.Master
             byte[] img = null;
             picDic.TryGetValue(HttpContext.Current.Session.SessionID.ToString(), out img);
             return img;
+            }
         }
 
 
@@ -115,6 +121,7 @@ namespace D9.Master
         [WebMethod]
         public void ClearModel()
         {
+            lock (picDic)
             if (picDic.ContainsKey(HttpContext.Current.Session.SessionID.ToString()))
                 picDic.Remove(HttpContext.Current.Session.SessionID.ToString());
         }
