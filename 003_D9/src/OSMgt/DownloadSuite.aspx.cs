@@ -36,7 +36,7 @@ namespace D9.OSMgt
 
             PtypeSuiteGet ptypeSuiteGet = new PtypeSuiteGet();
             ApiResult apiResult = ptypeSuiteGet.CallApi(PtypePriceGetEntity);
-            if (apiResult.P_Code == ProcessCode.SUCCESS)
+            if (apiResult.P_Code == ProcessCode.Success)
             {
                 IHashObject responseParams = apiResult.ResultData;
                 if (responseParams.ContainsKey("suites"))
