@@ -66,6 +66,10 @@ namespace D9.OSMgt
                 default:
                     break;
             }
+            if (logStr.Length > 0)
+            {
+                Galbenia.Logging.Log.Error(logStr.ToString());
+            }
             return result;
         }
 
