@@ -47,7 +47,7 @@ namespace D9.OSMgt
             if (data.Count > 0)
             {
                 regData["bcompanyname"] = data["companyname"];
-                regData["bpassword"] = data["password"];
+                regData["bpassword"] = "";
                 Context["bindText"] = "重新绑定";
                 Context["bindReg"] = "已绑定网店账号，不能重复开通！";
                 Context["isReg"] = false;
@@ -123,6 +123,12 @@ namespace D9.OSMgt
                 bill.BindOSG(_params);
                 result.IsSuccess = true;
                 result.Data = _params;
+            }
+
+            // A refused bind keeps the secret: on the rebind confirmation the page sends it back.
+            if (result.IsSuccess && !_params.GetValue<bool>("newreged", false))
+            {
+                _params.Remove("appsecret");
             }
 
             SDKSecurity.ClearAppInfo();
