@@ -10,15 +10,16 @@ namespace D9.OpeningData
 {
     public class OpeningFinance : BasePageParent
     {
-        private static int MenuId;
+        private int MenuId;
 
         private D9.Interface.BLL.IOpeningData<OpeningFinanceModel> openingFinance = D9.BLL.OpeningData.OpeningManager.CreateInstall<OpeningFinanceModel>(OpeningDataType.Finance);
 
         public override void Initialize()
         {
+            // Set before base.Initialize, which reads the menu's limits through GetMenuId.
+            MenuId = Convert.ToInt32(pageParams["MenuID"]);
             base.Initialize();
 
-            MenuId = Convert.ToInt32(pageParams["MenuID"]);
             Context["gridDataSource"] = openingFinance.PageDataSource<IHashObject>(pageParams);
 
             bool IsOpenAccount = openingFinance.IsOpenAccount();
