@@ -99,7 +99,7 @@ namespace D9.Report.Accounts
                         {
                             // Every row named as other capital absorbs the imbalance, so both
                             // sides total the same.
-                            dr["TotalB"] = dr["TotalB"] == null ? difference : difference + Convert.ToDecimal(dr["TotalB"]);
+                            dr["TotalB"] = dr["TotalB"] == DBNull.Value ? difference : difference + Convert.ToDecimal(dr["TotalB"]);
                         }
                     }
                 }
