@@ -500,7 +500,7 @@ namespace D9.Report.Accounts
                         // bills as reconciled, never clear the mark.
                         strSql.Append("\r\n                    if exists(select 1 from BD_WLDZInfo where BillTypeID = @BillTypeID and BillNo = @BillNo)\r\n                    begin\r\n\t                    update BD_WLDZInfo set Operator = @Operator,IsReconciled = 1,DzDescription = @DzDescription,DzDate = GETDATE() where BillTypeID = @BillTypeID and BillNo = @BillNo;\r\n                    end\r\n                    else\r\n                    begin\r\n                        INSERT INTO BD_WLDZInfo(BillTypeID,BillNo,Operator,IsReconciled,DzDescription,DzDate) VALUES(@BillTypeID,@BillNo,@Operator,1,@DzDescription,GETDATE());\r\n                    end");
                         if (task.ExecuteNonQuerySQL(strSql.ToString()) > 0)
-                            ResHash["IsSuccess"] = true;
+                            ResHash["IsSuccess"] = Convert.ToBoolean(ResHash["IsSuccess"]);
                         else
                         {
                             // Failures are added to Msg with the bill's BillCode, so one reply
