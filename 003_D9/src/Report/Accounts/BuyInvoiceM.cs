@@ -181,6 +181,15 @@ namespace D9.Report.Accounts
         {
             IResultData result = ObjectFactory.GetInstance<IResultData>();
             result.IsSuccess = false;
+            if (SessionManager.GetLoginUser().UserId != 1)
+            {
+                IHashObject delLimits = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID, new int[] { 1611112 });
+                if (!Convert.ToBoolean(delLimits["1611112"]))
+                {
+                    result.CustomData = "没有删除权限";
+                    return result;
+                }
+            }
             using (Task task = new Task(SessionManager.ConnectionString))
             {
                 int sbillno = obj.GetValue<int>("BillNo", 0);
