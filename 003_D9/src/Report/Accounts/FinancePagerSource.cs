@@ -85,6 +85,7 @@ namespace D9.Report.Accounts
                 return info;
             }
 
+            if (table != null)
             foreach (DataRow dr in table.Rows)
             {
                 // Compared as text; DBNull becomes "" and is skipped.
