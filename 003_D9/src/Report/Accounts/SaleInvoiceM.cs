@@ -207,6 +207,11 @@ namespace D9.Report.Accounts
         {
             IResultData returnData = ObjectFactory.GetInstance<IResultData>();
             returnData.IsSuccess = false;
+            if (SessionManager.GetLoginUser().UserId != 1 && !OperatorLimit.GetLimit(1611012))
+            {
+                returnData.CustomData = "没有删除权限";
+                return returnData;
+            }
             using (Task task = new Task(SessionManager.ConnectionString))
             {
                 int billNo = obj.GetValue<int>("BillNo", 0);
