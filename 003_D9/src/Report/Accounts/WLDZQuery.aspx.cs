@@ -38,7 +38,7 @@ namespace D9.Report.Accounts
             if (pageParams.ContainsKey("ClickFlag"))
             {
                 HashObject param = new HashObject();
-                param["BillStartDate"] = pageParams.GetValue("StartDate", new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1));
+                param["BillStartDate"] = pageParams.GetValue("BeginDate", new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1));
                 param["BTypeID"] = pageParams.GetValue("BTypeID", -1);
                 Context["QueryFlag"] = false;
                 Context["GridWidth"] = Context.GetClientWidth(1000);
