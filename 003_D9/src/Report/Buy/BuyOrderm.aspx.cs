@@ -249,6 +249,8 @@ namespace D9.Report.Buy
                         {
                             row["Stt"] = "0";
                             row["SttShow"] = "未调用";
+                            row["NotComQTY"] = Convert.ToDecimal(row["Qty"]);
+                            row["NotComTotal"] = Convert.ToDecimal(row["Total"]);
                         }
                         else
                         {
@@ -348,6 +350,10 @@ namespace D9.Report.Buy
         public bool StopData(long id)
         {
             bool rlt = false;
+            if (!OperatorLimit.GetLimit(1230110))
+            {
+                return rlt;
+            }
             using (Task task = new Task(SessionManager.ConnectionString))
             {
                 string sql = @"UPDATE PD_PchOrdBill SET StopTag=1 WHERE BillNo=@id
@@ -363,6 +369,10 @@ namespace D9.Report.Buy
         public bool StartData(long id)
         {
             bool rlt = false;
+            if (!OperatorLimit.GetLimit(1230110))
+            {
+                return rlt;
+            }
             using (Task task = new Task(SessionManager.ConnectionString))
             {
                 string sql = @"UPDATE PD_PchOrdBill SET StopTag=0 WHERE BillNo=@id
@@ -498,6 +508,10 @@ namespace D9.Report.Buy
         public bool DeleteData(long id)
         {
             bool rlt = false;
+            if (!OperatorLimit.GetLimit(1230010))
+            {
+                return rlt;
+            }
             using (Task task = new Task(SessionManager.ConnectionString))
             {
                 string sql = @"DELETE FROM PD_PchOrdBill WHERE BillNo=@id 
