@@ -77,7 +77,7 @@ namespace D9.Report.Buy
                        task.AddParameter("@PageNo", queryParam.GetValue<int>("PageNo", 1));
                        task.AddParameter("@PageSize", queryParam.GetValue<int>("PageSize", 15));
                        task.AddParameter("@StratTime", queryParam.GetValue<DateTime>("StratTime", DateTime.Now.Date));
-                       task.AddParameter("@EndTime", queryParam.GetValue<DateTime>("EndTime", DateTime.Now.Date));
+                       task.AddParameter("@EndTime", Convert.ToDateTime(queryParam.GetValue<string>("EndTime", DateTime.Now.Date.ToString("yyyy-MM-dd")).ToString() + " 23:59:59"));
                        task.AddParameter("@BTypeID", queryParam.GetValue<string>("BTypeID", ""));//往来单位比选
                        task.AddParameter("@DeptID", queryParam.GetValue<string>("DeptID", ""));
                        task.AddParameter("@ElyID", queryParam.GetValue<string>("ElyID", ""));
