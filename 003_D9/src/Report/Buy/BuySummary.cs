@@ -234,22 +234,22 @@ namespace D9.Report.Buy
                         task.AddParameter("@SumOrNot", 1);
                         var sumData = task.ExecuteProcedure("UP_PD_QueryBuySummaryList");
                         // Every column read here must exist in the first row of the procedure's
-                        // result and hold a number. With no row or a DBNull value, the indexer or
-                        // Convert.ToDecimal throws. A zero total becomes null. Any other value
+                        // result and hold a number or DBNull. With no row, the indexer throws. A
+                        // DBNull or zero total becomes null. Any other value
                         // keeps the original cell object rather than the converted decimal.
-                        sumResult.Add("BSQty", Convert.ToDecimal(sumData.Rows[0]["BSQty"]) == 0 ? null : sumData.Rows[0]["BSQty"]);
-                        sumResult.Add("DeputyUnitQty", Convert.ToDecimal(sumData.Rows[0]["DeputyUnitQty"]) == 0 ? null : sumData.Rows[0]["DeputyUnitQty"]);
-                        sumResult.Add("BuyTotal", Convert.ToDecimal(sumData.Rows[0]["BuyTotal"]) == 0 ? null : sumData.Rows[0]["BuyTotal"]);
-                        sumResult.Add("GiftQty", Convert.ToDecimal(sumData.Rows[0]["GiftQty"]) == 0 ? null : sumData.Rows[0]["GiftQty"]);
-                        sumResult.Add("Freight", Convert.ToDecimal(sumData.Rows[0]["Freight"]) == 0 ? null : sumData.Rows[0]["Freight"]);
-                        sumResult.Add("InTotal", Convert.ToDecimal(sumData.Rows[0]["InTotal"]) == 0 ? null : sumData.Rows[0]["InTotal"]);
+                        sumResult.Add("BSQty", sumData.Rows[0].IsNull("BSQty") || Convert.ToDecimal(sumData.Rows[0]["BSQty"]) == 0 ? null : sumData.Rows[0]["BSQty"]);
+                        sumResult.Add("DeputyUnitQty", sumData.Rows[0].IsNull("DeputyUnitQty") || Convert.ToDecimal(sumData.Rows[0]["DeputyUnitQty"]) == 0 ? null : sumData.Rows[0]["DeputyUnitQty"]);
+                        sumResult.Add("BuyTotal", sumData.Rows[0].IsNull("BuyTotal") || Convert.ToDecimal(sumData.Rows[0]["BuyTotal"]) == 0 ? null : sumData.Rows[0]["BuyTotal"]);
+                        sumResult.Add("GiftQty", sumData.Rows[0].IsNull("GiftQty") || Convert.ToDecimal(sumData.Rows[0]["GiftQty"]) == 0 ? null : sumData.Rows[0]["GiftQty"]);
+                        sumResult.Add("Freight", sumData.Rows[0].IsNull("Freight") || Convert.ToDecimal(sumData.Rows[0]["Freight"]) == 0 ? null : sumData.Rows[0]["Freight"]);
+                        sumResult.Add("InTotal", sumData.Rows[0].IsNull("InTotal") || Convert.ToDecimal(sumData.Rows[0]["InTotal"]) == 0 ? null : sumData.Rows[0]["InTotal"]);
                         // Both discount totals are added only when the flag is 1. The flag is read
                         // with the same key and default as the @IsContainDiscountTotal sent above,
                         // so the columns requested here match what was asked of the procedure.
                         if (re.GetValue<int>("IsContainDiscountTotal", 0) == 1)
                         {
-                            sumResult.Add("DiscountTotal", Convert.ToDecimal(sumData.Rows[0]["DiscountTotal"]) == 0 ? null : sumData.Rows[0]["DiscountTotal"]);
-                            sumResult.Add("BuyTotalByDiscount", Convert.ToDecimal(sumData.Rows[0]["BuyTotalByDiscount"]) == 0 ? null : sumData.Rows[0]["BuyTotalByDiscount"]);
+                            sumResult.Add("DiscountTotal", sumData.Rows[0].IsNull("DiscountTotal") || Convert.ToDecimal(sumData.Rows[0]["DiscountTotal"]) == 0 ? null : sumData.Rows[0]["DiscountTotal"]);
+                            sumResult.Add("BuyTotalByDiscount", sumData.Rows[0].IsNull("BuyTotalByDiscount") || Convert.ToDecimal(sumData.Rows[0]["BuyTotalByDiscount"]) == 0 ? null : sumData.Rows[0]["BuyTotalByDiscount"]);
                         }
                         return sumResult;
                     }
