@@ -214,7 +214,7 @@ namespace D9.Report.Draft
         public IHashObject DeleteBill(IHashObject param)
         {
             IHashObject res = new HashObject();
-            string msg = this.CheckAudit(param.GetValue<long>("BillNo", 0), param.GetValue<int>("BillTypeID", 0), 1);
+            string msg = this.CheckAudit(param.GetValue<long>("BillNo", 0), param.GetValue<int>("BillTypeID", 0), 0);
             if (!this.GetBillEditLimit(param.GetValue<int>("MenuID", 0)))
             {
                 res["Msg"] = string.Format("没有【{0}】对应单据类型的编辑权限，不能删除该单据！", param.GetValue<string>("BillCode", ""));
@@ -296,9 +296,14 @@ namespace D9.Report.Draft
                     {
                         db.AddParameter("@BillNO", o["BillNo"]);
                         db.AddParameter("@BillTypeID", o["BillTypeID"]);
-                        osBillNo = db.SelectFirstRow("SELECT OSBillNo FROM dbo.OS_BillRelation WHERE BillNo=@billNo AND BillTypeID=@BillTypeID")["OSBillNo"].ToString();
+                        IHashObject osRow = db.SelectFirstRow("SELECT OSBillNo FROM dbo.OS_BillRelation WHERE BillNo=@billNo AND BillTypeID=@BillTypeID");
+                        if (osRow != null)
+                            osBillNo = osRow["OSBillNo"].ToString();
                     }
-                    if (o["BillTypeID"].ToString() == "201")
+                    if (osBillNo == "")
+                    {
+                    }
+                    else if (o["BillTypeID"].ToString() == "201")
                     {
                         sendVchCodes.Add(osBillNo);
                     }
@@ -337,6 +342,8 @@ namespace D9.Report.Draft
         /// <returns></returns>
         private bool CheckIsOS(long BillNo, int BillTypeID)
         {
+            if (BillTypeID != 201 && BillTypeID != 202)
+                return false;
             string billTable = BillTypeID == 201 ? "PD_SellBill" : "PD_SellRetBill";
             using (var db = new DbHelper(SessionManager.ConnectionString))
             {
