@@ -79,6 +79,12 @@ namespace D9.Report
                     return result;
                 }
 
+                if (!(SessionManager.GetLoginUser().UserId == 1 || D9.BLL.Login.OperatorLimit.GetLimit(1710510)))
+                {
+                    Db.AddParameter("@BillNo", data["BillNo"]);
+                    data["BillDate"] = Db.ExecuteFirstRowSQL(string.Format("SELECT TOP 1 BillDate FROM {0} WHERE BillNo=@BillNo AND IsDraft=0", billTable))[0];
+                }
+
                 Db.AddParameter("@BillDate", data["BillDate"]);
                 if (Db.ExecuteIntSQL("Select Count(1) from Ss_MonthProc Where Name='本期' and StartDate>@BillDate") == 1)
                 {
