@@ -261,12 +261,13 @@ namespace D9.Report
             }
             StringBuilder sql = new StringBuilder();
 
-            sql.Append(" DELETE FROM OT_QueryPlan WHERE PlanID = @PlanID");
-            sql.Append(" DELETE FROM OT_QueryPlanDetail WHERE PlanID = @PlanID");
+            sql.Append(" DELETE FROM OT_QueryPlanDetail WHERE PlanID = @PlanID AND EXISTS (SELECT 1 FROM OT_QueryPlan WHERE PlanID = @PlanID AND ElyID = @UserID)");
+            sql.Append(" DELETE FROM OT_QueryPlan WHERE PlanID = @PlanID AND ElyID = @UserID");
 
             using (Task Db = new Task(ConnectionString()))
             {
                 Db.AddParameter("@PlanID", planID);
+                Db.AddParameter("@UserID", SessionManager.GetLoginUser().UserId);
                 Db.ExecuteNonQuerySQL(sql.ToString());
             }
 
@@ -312,7 +313,20 @@ namespace D9.Report
                 {
                     continue;
                 }
-                fieldValue = param.GetValue<string>(key);
+                fieldValue = string.Empty;
+                if (param.GetValue<object>(key) is Array)
+                {
+                    Array arry = param.GetValue<Array>(key);
+                    for (int i = 0; i < arry.Length; i++)
+                    {
+                        fieldValue = fieldValue + ((object[])arry)[i].ToString() + ",";
+                    }
+                    fieldValue = fieldValue.Length == 0 ? "" : fieldValue.Substring(0, fieldValue.Length - 1);
+                }
+                else
+                {
+                    fieldValue = param.GetValue<string>(key);
+                }
                 if (fieldValue != null && fieldValue != "")
                 {
                     if (fieldValue.ToLower() == "true")
@@ -471,13 +485,14 @@ namespace D9.Report
             {
                 return true;
             }
-            string checkExistsSql = @"SELECT 1 FROM OT_QueryPlan WHERE PlanID = @PlanID";
+            string checkExistsSql = @"SELECT 1 FROM OT_QueryPlan WHERE PlanID = @PlanID AND ElyID = @UserID";
 
             DataTable dtResult = new DataTable();
 
             using (Task Db = new Task(ConnectionString()))
             {
                 Db.AddParameter("@PlanID", planID);
+                Db.AddParameter("@UserID", SessionManager.GetLoginUser().UserId);
                 dtResult = Db.ExecuteSQL(checkExistsSql);
             }
             return dtResult.Rows.Count == 1;
@@ -536,6 +551,7 @@ namespace D9.Report
             IDictionary<string, object> sqlParams = new Dictionary<string, object>();
             int goodsTypeID = param.GetValue<int?>("GoodsTypeID") ?? 0;
             sql.Append(string.Format(" DELETE FROM dbo.PD_PricePlan WHERE GoodsTypeID = {0} ", goodsTypeID));
+            int insertStart = sql.Length;
             sql.Append(
                 " INSERT INTO dbo.PD_PricePlan( TargetPriceID ,SourcePriceID ,SignMark ,SianValue ,Precision ,Creator ,CreateTime, GoodsTypeID) VALUES ");
             int userID = SessionManager.GetLoginUser().UserId;
@@ -552,6 +568,10 @@ namespace D9.Report
                     sqlParams["@PriceID" + k] = drw["priceid"];
                     k += 1;
                 }
+            }
+            if (k == 1)
+            {
+                sql.Length = insertStart;
             }
 
             using (Task Db = new Task(ConnectionString()))
