@@ -161,10 +161,10 @@ namespace D9.Report.Sale
                 IHashObject re = new HashObject();
                 task.AddParameter("@PageNo", queryParam.GetValue<int>("PageNo", 1));
                 task.AddParameter("@PageSize", queryParam.GetValue<int>("PageSize", 15));
-                task.AddParameter("@StratTime", queryParam.GetValue<DateTime>("StratTime", StratTime));
-                task.AddParameter("@EndTime", queryParam.GetValue<DateTime>("EndTime", EndTime));
-                task.AddParameter("@HisStratTime", queryParam.GetValue<DateTime>("HisStratTime", HisStratTime));
-                task.AddParameter("@HisEndTime", queryParam.GetValue<DateTime>("HisEndTime", HisEndTime));
+                task.AddParameter("@StratTime", StratTime);
+                task.AddParameter("@EndTime", EndTime);
+                task.AddParameter("@HisStratTime", HisStratTime);
+                task.AddParameter("@HisEndTime", HisEndTime);
                 task.AddParameter("@BTypeID", queryParam.GetValue<string>("BTypeID", ""));
                 task.AddParameter("@ElyID", queryParam.GetValue<string>("ElyID", ""));
                 task.AddParameter("@DeptID", queryParam.GetValue<string>("DeptID", ""));
