@@ -221,6 +221,8 @@ namespace D9.Report.Sale
                     {
                         row["Stt"] = "0";
                         row["SttShow"] = "未调用";
+                        row["NotComQTY"] = row["Qty"];
+                        row["NotComTotal"] = row["Total"];
                     } 
                     else
                     {
@@ -319,6 +321,10 @@ namespace D9.Report.Sale
         public bool StopData(int id)
         {
             bool result = false;
+            if (!OperatorLimit.GetLimit(1330110))
+            {
+                return result;
+            }
             using (Task task = new Task(SessionManager.ConnectionString))
             {
                 string strSql = @"UPDATE PD_SellOrdBill SET StopTag=1 WHERE BillNo=@id UPDATE PD_SellOrdDetail SET StopTag=1 WHERE BSQty-ComQty>0 AND BillNo=@id";
@@ -466,6 +472,10 @@ namespace D9.Report.Sale
         public bool DeleteData(int id)
         {
             bool result = false;
+            if (!OperatorLimit.GetLimit(1330010))
+            {
+                return result;
+            }
             using (Task task = new Task(SessionManager.ConnectionString))
             {
                 string strSql = "DELETE FROM PD_SellOrdBill WHERE BillNo=@id " +
