@@ -162,11 +162,13 @@ namespace D9.Report.Sale
                 t.AddParameter("@ID", ID);
                 if (type == "P")
                 {
-                    bl = Convert.ToInt32(t.ExecuteFirstRowSQL(GoodsShow)["IsShow"]) == 1;
+                    var row = t.ExecuteFirstRowSQL(GoodsShow);
+                    bl = row != null && Convert.ToInt32(row["IsShow"]) == 1;
                 }
                 else
                 {
-                    bl = Convert.ToInt32(t.ExecuteFirstRowSQL(BtypeShow)["IsShow"]) == 1;
+                    var row = t.ExecuteFirstRowSQL(BtypeShow);
+                    bl = row != null && Convert.ToInt32(row["IsShow"]) == 1;
                 }
             }
             return bl;
