@@ -116,8 +116,8 @@ namespace D9.Report.Stock
                 task.AddParameter("@EndDateEnd", param.GetValue("EndDateEnd", string.Empty));
                 task.AddParameter("@NearDateStart", param.GetValue("NearDateStart", string.Empty));
                 task.AddParameter("@NearDateEnd", param.GetValue("NearDateEnd", string.Empty));
-                // 0 asks the procedure for the page rows. The totals delegate sends 1 with nearly
-                // the same filters, but it has no @WhsTypeID.
+                // 0 asks the procedure for the page rows. The totals delegate sends 1 with the
+                // same filters.
                 task.AddParameter("@SumOrNot", 0);
                 task.AddParameter("@RemainingDayMatch", param.GetValue("RemainingDayMatch", 0));
                 // RemainingDay defaults to -1 rather than 0, so an absent value stays distinct
@@ -136,6 +136,8 @@ namespace D9.Report.Stock
                 task.AddParameter("@PageNo", param.GetValue("PageNo", 1));
                 task.AddParameter("@PageSize", param.GetValue("PageSize", 15));
                 task.AddParameter("@WhsID", param.GetValue("WhsID", ""));
+                task.AddParameter("@WhsTypeID", param.GetValue("WhsTypeID", ""));
+                task.AddParameter("@SumLevel1", param.GetValue("SumLevel1", 0));
                 task.AddParameter("@WhsPtNameMatch", param.GetValue("WhsPtNameMatch", 0));
                 task.AddParameter("@WhsPtName", param.GetValue("WhsPtName", ""));
                 task.AddParameter("@GoodsTypeID", param.GetValue("GoodsTypeID", 0));
