@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Data;
 using Galbenia.Task;
@@ -39,6 +41,8 @@ namespace D9.Report.Stock
         [WebMethod, NeedSyncProxy]
         public bool CheckFormula(string formulaStr)
         {
+            if (!IsFormulaExpression(formulaStr))
+                return false;
             string sql = @"CREATE TABLE #tempTable(Qty NUMERIC(18,4),BuyOrderQty NUMERIC(18,4),SaleOrderQty NUMERIC(18,4),DraftQty NUMERIC(18,4),BuyNotValidQty NUMERIC(18,4),SaleNotValidQty NUMERIC(18,4)) SELECT " + formulaStr + " AS virtualqty FROM #tempTable DROP TABLE #tempTable";
             using (Task task = new Task(SessionManager.ConnectionString))
             {
@@ -52,6 +56,14 @@ namespace D9.Report.Stock
                 }
             }
             return true;
+        }
+        private static bool IsFormulaExpression(string formulaStr)
+        {
+            if (formulaStr == null || !Regex.IsMatch(formulaStr, @"^[A-Za-z0-9_\s\.\+\-\*/\(\)]*$"))
+                return false;
+            string[] columns = { "Qty", "BuyOrderQty", "SaleOrderQty", "DraftQty", "BuyNotValidQty", "SaleNotValidQty" };
+            return Regex.Matches(formulaStr, @"\b[A-Za-z_][A-Za-z0-9_]*").Cast<Match>()
+                .All(m => columns.Contains(m.Value, StringComparer.OrdinalIgnoreCase));
         }
         [WebMethod]
         public bool SaveData(string formulaStr)
