@@ -111,6 +111,7 @@ namespace D9.Report.Stock
                      task.AddParameter("@BTypeID", param.GetValue("BTypeID", ""));
                      task.AddParameter("@DeptID", param.GetValue("DeptID", ""));
                      task.AddParameter("@ElyID", param.GetValue("ElyID", ""));
+                     task.AddParameter("@CreatorID", param.GetValue("CreatorID", ""));
                      task.AddParameter("@WhsID", param.GetValue("WhsID", ""));
                      task.AddParameter("@InWhsID", param.GetValue("InWhsID", ""));
                      task.AddParameter("@OutWhsID", param.GetValue("OutWhsID", ""));
