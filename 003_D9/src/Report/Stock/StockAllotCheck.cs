@@ -193,13 +193,15 @@ namespace D9.Report.Stock
             //有序列号
             if (data["BillTypeID"].ToString() == "309")
             {
-                sqlInsert = @"UPDATE dbo.PD_AllotSerial SET AllotPrice=ROUND(D.AllotTotal/BSQty,{0})
+                sqlInsert = @"UPDATE dbo.PD_AllotSerial SET AllotPrice=ROUND(D.AllotTotal/BSQty,{1})
                             FROM dbo.PD_AllotDetail D WHERE D.DID=PD_AllotSerial.BillDID AND BillNo=@BillNo
                             ";
             }
             else
             {
-                sqlInsert = "UPDATE dbo.PD_AllotSerial SET AllotPrice=CostPrice ";
+                sqlInsert = @"UPDATE dbo.PD_AllotSerial SET AllotPrice=CostPrice
+                            FROM dbo.PD_AllotDetail D WHERE D.DID=PD_AllotSerial.BillDID AND D.BillNo=@BillNo
+                            ";
             }
 
             sqlInsert += @"UPDATE dbo.PD_GoodsSerial SET WhsID=d.InWhsID,WhsPtID=InWhsPtID,Flag=1,CostPrice=s.AllotPrice
