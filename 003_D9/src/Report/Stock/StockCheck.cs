@@ -144,9 +144,27 @@ namespace D9.Report.Stock
             Limits["Operate"] = Context["Operate"];
             Context["Limits"] = Limits;
         }
+
+        private bool HasLimit(int limitId)
+        {
+            if (SessionManager.GetLoginUser().UserId == 1)
+            {
+                return true;
+            }
+            IHashObject hash = OperatorLimit.GetLimit(OperatorLimit.LimitKey.jurID, new int[] { limitId });
+            return Convert.ToBoolean(hash[limitId.ToString()]);
+        }
+
         [WebMethod()]
         public IResultData Delete(IHashObject obj)
         {
+            if (!HasLimit(1430210))
+            {
+                IResultData denied = StructureMap.ObjectFactory.GetInstance<IResultData>();
+                denied.IsSuccess = false;
+                denied.CustomData = "没有删除权限！";
+                return denied;
+            }
             StockCheckDAL dal = new StockCheckDAL(ConnectionString(), string.Empty);
             return dal.Delete(obj);
         }
@@ -155,6 +173,12 @@ namespace D9.Report.Stock
         public IResultData Operate(IHashObject obj)
         {
             IResultData resultData = StructureMap.ObjectFactory.GetInstance<IResultData>();
+            if (!HasLimit(1430310))
+            {
+                resultData.IsSuccess = false;
+                resultData.CustomData = "没有盘点处理权限！";
+                return resultData;
+            }
             StockCheckDAL dal = new StockCheckDAL();
             using (Task task = new Task(SessionManager.ConnectionString))
             {
