@@ -130,7 +130,7 @@ namespace D9.Report.Stock
             }
             else
             {
-                string sql = "SELECT GoodsTypeID FROM BD_Goods_Type WHERE ParID=@GoodsTypeID";
+                string sql = "SELECT COUNT(*) FROM BD_Goods_Type WHERE ParID=@GoodsTypeID";
                 using (DbHelper task = new DbHelper(SessionManager.ConnectionString))
                 {
                     task.AddParameter("@GoodsTypeID", goodsTypeID);
