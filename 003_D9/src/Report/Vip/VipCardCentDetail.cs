@@ -74,9 +74,9 @@ namespace D9.Report.Vip
         {
             var vipcardID = param.GetValue<int>("VipCardID");
             var beginCent = param.GetValue<decimal>("BeginCent");
-            // The default is the last day of the previous month at the current time, as Now minus
-            // Now.Day days, e.g. 15 April 10:30 gives 31 March 10:30.
-            var beginDate = param.GetValue<DateTime>("BeginDate", DateTime.Now.AddDays(DateTime.Now.Day * -1));
+            // The default is the first day of the current month at midnight, the same begin date
+            // the page shows, e.g. 15 April 10:30 gives 1 April 00:00.
+            var beginDate = param.GetValue<DateTime>("BeginDate", new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1));
 
             var strsql = new System.Text.StringBuilder();
             // Sums points from PD_SellBill (201), PD_SellRetBill (202) and PD_InOutWhsBill (600),
@@ -134,7 +134,7 @@ namespace D9.Report.Vip
                     task.AddParameter("@BeforeCent", CalBeforeCent(re));
                     // Uses the same default as CalBeforeCent, so @BeforeCent and @BeginDate agree
                     // when BeginDate is absent.
-                    task.AddParameter("@BeginDate", re.GetValue<DateTime>("BeginDate", DateTime.Now.AddDays(DateTime.Now.Day*-1)));
+                    task.AddParameter("@BeginDate", re.GetValue<DateTime>("BeginDate", new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1)));
                     task.AddParameter("@EndDate", re.GetValue<DateTime>("EndDate", DateTime.Now));
                     task.AddParameter("@IsHistory", re.GetValue<int>("IsHistory"));
                     queryResult.IsSuccess = true;
