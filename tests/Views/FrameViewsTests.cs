@@ -65,6 +65,8 @@ namespace D9.Tests.Views
         public void TheSkinLoginLooksTheAccountUpByTheNameAndCodeSent()
         {
             SignedInSite site = SignedInSite.SignedIn();
+            // The account asks for no verification code.
+            site.Answer("select showVerificationCode from", "[{\"showVerificationCode\":0}]");
 
             Answer answer = site.Call("/D9/D9.Skin3.Login.ajax/UserLogin",
                 "{\"user\":{\"ZTName\":\"D9Data\",\"ZTCode\":\"000001\",\"UserCode\":\"001\",\"Password\":\"p\"}}");
@@ -72,6 +74,19 @@ namespace D9.Tests.Views
             Assert.Contains(site.TakeCommands(), c => c.Contains("FROM D9AccountList where  FullName=@FullName and UserCode=@UserCode")
                 && c.EndsWith("| FullName=D9Data, UserCode=000001", StringComparison.Ordinal));
             Assert.Contains("\"Msg\":\"账套信息不存在！\",\"Code\":-2", answer.Body);
+        }
+
+        [Fact]
+        public void TheSkinLoginOfAnAccountThatAsksForAVerificationCodeIsRefusedWithoutOne()
+        {
+            SignedInSite site = SignedInSite.SignedIn();
+
+            Assert.Contains("$imgCode", site.Get("/Skin3/Login.gspx").Body);
+            Answer answer = site.Call("/D9/D9.Skin3.Login.ajax/UserLogin",
+                "{\"user\":{\"ZTName\":\"D9Data\",\"ZTCode\":\"000001\",\"UserCode\":\"001\",\"Password\":\"p\"}}");
+
+            Assert.Contains("\"Msg\":\"请输入验证码！\"", answer.Body);
+            Assert.DoesNotContain(site.TakeCommands(), c => c.Contains("FROM D9AccountList where"));
         }
 
         [Fact]

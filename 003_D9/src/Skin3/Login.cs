@@ -125,6 +125,20 @@ namespace D9.Skin3
             return File.Exists(filePath);
         }
 
+        private bool IsShowVerificationCode()
+        {
+            if (LoadDataAccess.SoftType == LoadDataAccess.SoftTypes.All)
+            {
+                string connection = LoadDataAccess.GetConnection(string.Empty);
+                var refObj = LoginHelper.GetD9ZtInfo(connection);
+                string ztName = string.IsNullOrWhiteSpace(refObj.ZTName) ? string.Empty : refObj.ZTName;
+                D9AccountModel account = LoginHelper.showVerificationCode(connection, ztName);
+                return account == null || account.showVerificationCode != 0;
+            }
+            return ConfigurationManager.AppSettings["IsShowVerificationCode"] == null
+                || Convert.ToInt32(ConfigurationManager.AppSettings["IsShowVerificationCode"].ToString()) != 0;
+        }
+
         /// <summary >
         /// 服务器端登录
         /// </summary >
@@ -141,7 +155,7 @@ namespace D9.Skin3
                     throw new TipInfoException("无法获取登录相关信息!");
                 }
                 //服务器端登录验证码
-                if (user.ShowVerificationCode)
+                if (user.ShowVerificationCode || IsShowVerificationCode())
                 {
                     if (string.IsNullOrWhiteSpace(user.verificationCode))
                     {
@@ -250,7 +264,7 @@ namespace D9.Skin3
         public Interface.Model.IResultData YWPTLogin(Model.D9Master.AdminLoginModel user, string url)
         {
             Interface.Model.IResultData result = ObjectFactory.GetInstance<Interface.Model.IResultData>();
-            if (user.ShowVerificationCode)
+            if (user.ShowVerificationCode || IsShowVerificationCode())
             {
                 if (string.IsNullOrWhiteSpace(user.VerificationCode))
                 {
