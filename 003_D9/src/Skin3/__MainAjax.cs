@@ -226,7 +226,7 @@ namespace D9.Skin3
 		{
 			// The stylesheet path is built by removing this handler's path from the physical
 			// request path.
-			StreamWriter sw = new StreamWriter(new FileStream(Request.PhysicalPath.Replace("D9\\D9\\D9.Main.ajax", "") + "\\D9.Skin\\userdefault\\skin.css", FileMode.Open, FileAccess.ReadWrite));
+			StreamWriter sw = new StreamWriter(new FileStream(Request.PhysicalPath.Replace("D9\\D9\\D9.Main.ajax", "") + "\\D9.Skin\\userdefault\\skin.css", FileMode.Append, FileAccess.Write));
 			sw.Write("\n .Button {color:#ff6a00!important} \n");
 			sw.Flush();
 			sw.Close();
@@ -248,9 +248,17 @@ namespace D9.Skin3
 
             // The Application table may not exist yet. An empty HashObject is used then, so Remove
             // and the write-back below still work.
-            IHashObject users = (IHashObject)HttpContext.Current.Application["Users"] ?? new HashObject();
-            users.Remove(sessionid);
-            HttpContext.Current.Application["Users"] = users;
+            HttpContext.Current.Application.Lock();
+            try
+            {
+                IHashObject users = (IHashObject)HttpContext.Current.Application["Users"] ?? new HashObject();
+                users.Remove(sessionid);
+                HttpContext.Current.Application["Users"] = users;
+            }
+            finally
+            {
+                HttpContext.Current.Application.UnLock();
+            }
 		}
 
         
@@ -310,6 +318,9 @@ namespace D9.Skin3
             IHashObject result = new HashObject();
 
             string sessionID = Session.SessionID;
+            HttpContext.Current.Application.Lock();
+            try
+            {
             IHashObject users = (IHashObject)HttpContext.Current.Application["Users"] ?? new HashObject();
             var serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
             
@@ -342,6 +353,11 @@ namespace D9.Skin3
             }
 
             HttpContext.Current.Application["Users"] = users;
+            }
+            finally
+            {
+                HttpContext.Current.Application.UnLock();
+            }
             return result;
         }
 
