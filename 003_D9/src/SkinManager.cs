@@ -29,6 +29,7 @@ namespace D9
         static readonly Hashtable assemblyCache = Hashtable.Synchronized(new Hashtable());
         private static IDictionary<string, List<SkinModel>> SkinItems = new Dictionary<string, List<SkinModel>>();
         static readonly object xmlLockObj = new object();
+        private static volatile bool skinItemsLoaded;
 
         /// <summary>
         /// 新皮肤mb
@@ -59,13 +60,13 @@ namespace D9
 
         internal static IDictionary<string, List<SkinModel>> GetSkins()
         {
-            // An empty dictionary means not yet loaded. The count is checked again inside the lock
-            // so only one thread builds the list.
-            if (SkinItems == null || SkinItems.Count <= 0)
+            // The list counts as loaded only once it is fully built. The flag is checked again
+            // inside the lock so only one thread builds the list.
+            if (!skinItemsLoaded)
             {
                 lock (xmlLockObj)
                 {
-                    if (SkinItems == null || SkinItems.Count <= 0)
+                    if (!skinItemsLoaded)
                     {
                         //加载程序默认设置
                         SkinItems = new Dictionary<string, List<SkinModel>>();
@@ -78,6 +79,7 @@ namespace D9
                         SkinItems.Add("D9.Skin", items);
                         //加载xml设置
                         LoadXML();
+                        skinItemsLoaded = true;
 
                         ApiLogs.Debug("是否加载皮肤：" + items[0].Key);
                         return SkinItems;
