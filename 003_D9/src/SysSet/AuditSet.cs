@@ -121,7 +121,7 @@ namespace D9.SysSet
                 // covers the listed departments and their descendants.
                 upWhere = string.Format(@" AND  EXISTS(SELECT 1 FROM  BD_Dept d
                                                             INNER JOIN dbo.BD_Dept d2 ON d.Path LIKE d2.Path+'%'
-                                                            INNER JOIN dbo.UF_OT_Split_Int(@DeptID,',')d3 ON d3.typeid=d.DeptID
+                                                            INNER JOIN dbo.UF_OT_Split_Int(@DeptID,',')d3 ON d3.typeid=d2.DeptID
                                                             WHERE d.SonNum=0 AND d.DeptID={0}.DeptID) ", billTable);               
             }
             //拆卸单 损溢单 调拨单 其他收支单 限制单据类型范围
