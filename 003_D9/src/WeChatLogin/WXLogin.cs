@@ -39,12 +39,12 @@ namespace D9.WeChatLogin
                         wxUserInfo.privilege = userInfo["privilege"].ToString();
                         wxUserInfo.province = userInfo["province"].ToString();
                         wxUserInfo.sex = userInfo["sex"].ToString();
-                        wxUserInfo.unionid = userInfo["unionid"].ToString();
+                        wxUserInfo.unionid = userInfo["unionid"] != null ? userInfo["unionid"].ToString() : null;
                     }
                     IHashObject wxuserHash = new LoginHelper(new LoginUser(), "").doGetWeChatUser(userInfo.Count > 0 ? userInfo["openid"].ToString() : "0");
                     if (wxuserHash == null)
                     {
-                        Redirect("WeChatBind.gspx" + "?nickname=" + wxUserInfo.nickname + "&openid=" + wxUserInfo.openid);
+                        Redirect("WeChatBind.gspx" + "?nickname=" + System.Web.HttpUtility.UrlEncode(wxUserInfo.nickname, Encoding.Default) + "&openid=" + WebUtility.UrlEncode(wxUserInfo.openid));
                         return;
                     }
                     else
