@@ -144,8 +144,8 @@ namespace D9.BLL.BaseInfo.Etype
         /// <returns>自定义数据类</returns>
         public override SpPagerDataSource PageDataSource<T>(T _params)
         {
-            // The paging source gets no parameters, so queries run with a null filter.
-            return new TypeSpPagerSource(null, QueryData<IHashObject>);
+            // The paging source gets the caller's conditions as the query filter.
+            return new TypeSpPagerSource(_params as IHashObject, QueryData<IHashObject>);
         }
 
         /// <summary>
