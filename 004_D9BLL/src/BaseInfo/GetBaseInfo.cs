@@ -26,6 +26,10 @@ namespace D9.BLL.BaseInfo
             // Only numeric IDs reach the IN list; the SQL is built by string concatenation, so
             // this filter is its only guard.
             string idList = ToIdList(dataValue);
+            if (idList.Length == 0)
+            {
+                idList = "NULL";
+            }
 
             // An unlisted dataField leaves spStr empty, and the query below then runs with no SQL
             // text.
@@ -140,7 +144,7 @@ namespace D9.BLL.BaseInfo
         private static string ToIdList(string dataValue)
         {
             // Parts that are not numbers are dropped, e.g. " 3,x,5 " gives "3,5". If no part
-            // parses the result is empty and the IN list is left empty.
+            // parses the result is empty.
             List<string> ids = new List<string>();
             if (!string.IsNullOrEmpty(dataValue))
             {
