@@ -80,8 +80,8 @@ namespace D9.BLL.BaseInfo.KtypeInfo
         /// <returns>自定义数据类</returns>
         public override SpPagerDataSource PageDataSource<T>(T _params)
         {
-            // The paging source gets no parameters, so QueryData receives a null filter.
-            return new TypeSpPagerSource(null, QueryData<IHashObject>);
+            // The caller's parameters are handed to the paging source as the QueryData filter.
+            return new TypeSpPagerSource(_params as IHashObject, QueryData<IHashObject>);
         }
 
         /// <summary>
