@@ -20,7 +20,7 @@ namespace D9.BLL
             int RecPeriod = 0;
             int PaidDeadline = 0;
             //获取往来户付款周期、对账周期、付款截止日
-            GetBTypeDealData(BTypeID, ref DealPeriod, ref PaidDeadline, ref RecPeriod, ConnectStr);
+            GetBTypeDealData(BTypeID, ref DealPeriod, ref RecPeriod, ref PaidDeadline, ConnectStr);
 
             //不在逾期控制范围内
             if (DealPeriod == 0 || DealPeriod == 1)
@@ -96,14 +96,15 @@ namespace D9.BLL
                         t1 = DateTime.Today;
                         int yue2 = t1.Year;
                         t1 = DateTime.Today;
-                        t1 = new DateTime(yue2, t1.Month - (DealPeriod - 3), RecPeriod);
+                        t1 = new DateTime(yue2, t1.Month - (DealPeriod - 3), Math.Min(RecPeriod, DateTime.DaysInMonth(yue2, t1.Month - (DealPeriod - 3))));
                         t2 = t1.AddDays(PaidDeadline);
                         if (t2 >= DateTime.Today)
                         {
                             t1 = DateTime.Today;
                             int nian3 = t1.Year;
                             t1 = DateTime.Today;
-                            RecEndTime = new DateTime(nian3, t1.Month - (DealPeriod - 3) - 1, RecPeriod);
+                            t1 = new DateTime(nian3, t1.Month, 1).AddMonths(-(DealPeriod - 3) - 1);
+                            RecEndTime = new DateTime(t1.Year, t1.Month, Math.Min(RecPeriod, DateTime.DaysInMonth(t1.Year, t1.Month)));
                         }
                         else
                         {
