@@ -96,8 +96,8 @@ namespace D9.BLL.Extension
         private static readonly Hashtable assemblyCache = Hashtable.Synchronized(new Hashtable());
 
         /// <summary>
-        /// The D9Ext add-on reads these two files directly; other add-ons read "{Name}_Menu.xml" in
-        /// the same folder.
+        /// The D9Ext add-on reads these two files directly; other add-ons read "{Name}_Menu.xml" and
+        /// "{Name}_Limit.xml" in the same folder.
         /// </summary>
         private static string menuPath ="~/bin/SysCfgXml/Menu.xml";
         private static string limitPath = "~/bin/SysCfgXml/Limit.xml";
@@ -721,7 +721,7 @@ namespace D9.BLL.Extension
             string nodeName = isMenu ? "/Menu/menuNode" : "/Limit/limitNode";
             // Paths are resolved through the current HTTP request, so this needs a request
             // context.
-            string newPath = HttpContext.Current.Server.MapPath(path.Assembly == "D9Ext" ? xmlPath : menuPath.Replace(rePath, xmlName));
+            string newPath = HttpContext.Current.Server.MapPath(path.Assembly == "D9Ext" ? xmlPath : xmlPath.Replace(rePath, xmlName));
             if (File.Exists(newPath))
             {
                 XmlDocument xmlDoc = new XmlDocument();
