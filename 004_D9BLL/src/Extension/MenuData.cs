@@ -49,17 +49,17 @@ namespace D9.BLL.Extension
             }
 
             List<string> removeList = new List<string>();
-            foreach (var pitem in ProfileList)
-            {
-                // Expired keys are collected first because removing entries while enumerating the
-                // dictionary would throw.
-                if (pitem.Value.ExpTime <= DateTime.Now)
-                {
-                    removeList.Add(pitem.Key);
-                }
-            }
             lock (lockObject)
             {
+                foreach (var pitem in ProfileList)
+                {
+                    // Expired keys are collected first because removing entries while enumerating the
+                    // dictionary would throw.
+                    if (pitem.Value.ExpTime <= DateTime.Now)
+                    {
+                        removeList.Add(pitem.Key);
+                    }
+                }
                 foreach (string s in removeList)
                 {
                     ProfileList.Remove(s);
@@ -76,7 +76,12 @@ namespace D9.BLL.Extension
         private static IDataCache GetCacheHelper()
         {
             MenuDataItem item;
-            if (!ProfileList.TryGetValue(SessionManager.DBName, out item))
+            bool found;
+            lock (lockObject)
+            {
+                found = ProfileList.TryGetValue(SessionManager.DBName, out item);
+            }
+            if (!found)
             {
                 lock (lockObject)
                 {
