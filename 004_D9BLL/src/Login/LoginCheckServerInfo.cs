@@ -55,13 +55,13 @@ namespace D9.BLL.Login
                         return resultData;
                     }
 
-                    // The domain is joined into the ON clause of a LEFT JOIN, so it does not
-                    // filter rows; any company whose ZTName matches returns a dbname whatever
-                    // domain it was reached through.
+                    // Only a company whose server is reached through the request's domain, by
+                    // access path or by the server's own domain name, returns a dbname.
                     sql =
-                        @"select TOP 1 dbname from " +
-                           @" Customer c LEFT join " +
-                           @" AccessAddress a on c.ServerKey=a.ServerKey and a.LinkPath=@domain where c.ZTName=@ztname";
+                        @"select TOP 1 c.dbname from " +
+                           @" Customer c LEFT join ServersRegist s on c.ServerKey=s.ServerKey LEFT join " +
+                           @" AccessAddress a on c.ServerKey=a.ServerKey and a.LinkPath=@domain where c.ZTName=@ztname" +
+                           @" and (a.LinkPath=@domain or s.DoMainName=@domain)";
                     // Parameters are added again for the second query, so the helper appears to
                     // take a fresh parameter set per statement.
                     dbhelper.AddParameter("@domain", 用户URL);
