@@ -46,13 +46,13 @@ namespace D9.BLL.Login
             IHashObject limits = new HashObject();
             LoginUser user = SessionManager.GetLoginUser();
             IHashObjectList hols = GetLimitData(user);
-            // For jurID queries, each requested ID starts as false, so absent permissions appear
-            // explicitly; other key kinds return only the matching jurIDs.
+            // For jurID queries, each requested ID starts as false (true for UserId 1), so absent
+            // permissions appear explicitly; other key kinds return only the matching jurIDs.
             if (Limits != null && Limits.Length > 0 && key == LimitKey.jurID)
             {
                 for (int i = 0; i < Limits.Length; i++)
                 {
-                    limits[Limits[i].ToString()] = false;
+                    limits[Limits[i].ToString()] = user.UserId == 1;
                 }
             }
             for (int i = 0; i < hols.Count; i++)
@@ -112,8 +112,8 @@ namespace D9.BLL.Login
 
         private static IHashObjectList GetLimitData(LoginUser user)
         {
-            // User 1 gets an empty list, so the keyed GetLimit returns only false defaults for
-            // that user.
+            // User 1 gets an empty list, so the keyed GetLimit returns only the requested jurIDs,
+            // granted, for that user.
             if (user.UserId == 1) return new HashObjectList();
             OperatorLimit limit = new OperatorLimit();
             limit.LimitData(user);
