@@ -59,7 +59,7 @@ namespace D9.BLL.Master
                 LoginUser loginUser = new LoginUser();
                 loginUser.ZTName = "";
                 loginUser.DBName = "d9master";
-                loginUser.UserId = admin.ID;
+                loginUser.UserId = adminmodel.ID;
                 loginUser.ConnectionString = db.ConnectionString;
                 loginUser.DogNumber = "";
                 SessionManager.WriteDogLog = GetZTInfo.GetSysInfo("D9Master", "writedoglog").GetValue<string>("subvalue", "1");
