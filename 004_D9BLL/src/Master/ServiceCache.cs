@@ -5,31 +5,47 @@ namespace D9.BLL.Master
     public class ServiceCache
     {
         static Dictionary<string, object> CacheDictionary = new Dictionary<string, object>();
+        static readonly object CacheLock = new object();
 
         public static void Add(string key, object value)
         {
-            CacheDictionary.Add(key, value);
+            lock (CacheLock)
+            {
+                CacheDictionary.Add(key, value);
+            }
         }
 
         public static void Update(string key, object value)
         {
-            CacheDictionary.Remove(key);
-            CacheDictionary.Add(key, value);
+            lock (CacheLock)
+            {
+                CacheDictionary.Remove(key);
+                CacheDictionary.Add(key, value);
+            }
         }
 
         public static void Delete(string key, object value)
         {
-            CacheDictionary.Remove(key);
+            lock (CacheLock)
+            {
+                CacheDictionary.Remove(key);
+            }
         }
 
         public static T Get<T>(string key)
         {
-            return (T)CacheDictionary[key];
+            lock (CacheLock)
+            {
+                return (T)CacheDictionary[key];
+            }
         }
 
         public static bool Exsits(string key)
         {
-            return CacheDictionary.ContainsKey(key);
+            lock (CacheLock)
+            {
+                return CacheDictionary.ContainsKey(key);
+            }
         }
     }
 }
