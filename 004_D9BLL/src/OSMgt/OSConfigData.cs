@@ -20,7 +20,7 @@ namespace D9.BLL.OSMgt
         /// 有効期限のあるキャッシュ
         /// key: db, Cache=キャッシュ, ExpTime=キャッシュの有効時刻
         /// </summary>
-        private static IDictionary<string, OSConfigItem> ProfileList = new Dictionary<string,OSConfigItem>();
+        private static IDictionary<string, OSConfigItem> ProfileList = new System.Collections.Concurrent.ConcurrentDictionary<string,OSConfigItem>();
 
         /// <summary>
         /// ProfileList を生成する。
@@ -261,13 +261,12 @@ namespace D9.BLL.OSMgt
         /// <returns></returns>
         public static string GetName(D9.Model.OSMgt.OSConfigKeyName key)
         {
-            // Unlike GeteValue, this assumes GetData returned non-null data.
             string ret = string.Empty;
 
             IHashObject data = GetData();
 
             string strKey = key.ToString();
-            if (data.ContainsKey(strKey))
+            if (data != null && data.ContainsKey(strKey))
             {
                 ret = Convert.ToString(data[strKey]);
             }
