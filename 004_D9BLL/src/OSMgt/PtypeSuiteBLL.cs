@@ -27,6 +27,7 @@ namespace D9.BLL.OSMgt
                     {
                         // The whole table is cleared before the rows are written, so the list
                         // replaces the existing bundles.
+                        Db.BeginTransaction();
                         Db.ExecuteNonQuerySQL(deleteSql);
                         for (var i = 0; i < list.Count; i++)
                         {
@@ -37,12 +38,14 @@ namespace D9.BLL.OSMgt
                             Db.AddParameter("@Remark", item["remark"]);
                             Db.ExecuteNonQuerySQL(insertSql);
                         }
+                        Db.CommitTransaction();
                     }
                     catch (Exception ex)
                     {
-                        // Errors are only logged; no transaction is shown, so a failure partway
-                        // leaves the table deleted or partly filled, and the caller is not told.
+                        // Errors are logged and rethrown, and the caller is told; the uncommitted
+                        // delete and inserts roll back when Db is disposed, so the table stays as it was.
                         Log.Error(ex.Message);
+                        throw;
                     }
                 }
             }
