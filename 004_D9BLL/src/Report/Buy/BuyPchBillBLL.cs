@@ -44,8 +44,8 @@ namespace D9.BLL.Report.Buy
                         btypeList.Add(btypeID);
                     }
                    
-                    // Only the last bill's result is returned; an earlier failure is overwritten
-                    // by a later success.
+                    // The loop stops at the first failed bill and returns its result; otherwise
+                    // the last bill's result is returned.
                     foreach (int btypeID in  btypeList.Distinct()) 
                     {
                         
@@ -74,6 +74,10 @@ namespace D9.BLL.Report.Buy
                             else //采购单
                             {
                                 result = SavePchBill(param, itemsDetails, radioPrice, radioUnit);
+                            }
+                            if (!result.IsSuccess)
+                            {
+                                break;
                             }
 
                     }
