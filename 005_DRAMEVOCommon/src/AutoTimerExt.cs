@@ -120,7 +120,7 @@ namespace D9.Common
         {
             long p = -1;
             long d = -1;
-            if (dueTime > 0)
+            if (dueTime >= 0)
             {
                 d = dueTime* 60 * 1000;
             }
