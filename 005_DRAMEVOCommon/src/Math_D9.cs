@@ -20,7 +20,7 @@ namespace D9.Common
         /// </summary>
         public static Decimal roundTo(Decimal? value, Int32 digits)
         {
-            return Galbenia.Common.NumberUtils.Round(value.Value, digits);
+            return Galbenia.Common.NumberUtils.Round(value.GetValueOrDefault(), digits);
         }
 
         /// <summary>
