@@ -388,6 +388,10 @@ namespace D9.Common
         public static T ChangeType<T>(object value, T defaultValue)
         {
             Type thisType = typeof(T);
+            if (value == null)
+            {
+                return defaultValue;
+            }
             if (thisType == typeof(bool) && value.GetType() == typeof(string))
                 return (T)Convert.ChangeType((value.ToString() == "1"), typeof(T));
             MethodInfo mi = thisType.GetMethod("TryParse", BindingFlags.Static | BindingFlags.Public, Type.DefaultBinder, new Type[] {
@@ -399,7 +403,7 @@ namespace D9.Common
                 return defaultValue;
             }
             object[] parameters = new object[]{
-             value,//原始值
+             value.ToString(),//原始值
              Activator.CreateInstance(thisType)//强制类型数据
             };
             bool ret = (bool)mi.Invoke(null, parameters);
