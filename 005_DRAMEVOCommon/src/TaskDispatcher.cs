@@ -63,7 +63,10 @@ namespace D9.Common
             {
                 waitEvents[i] = new AutoResetEvent(false);
                 TaskWorker worker = new TaskWorker(handler, this, waitEvents[i]);
-                DispatchTask(worker);
+                lock (this)
+                {
+                    DispatchTask(worker);
+                }
             }
 
             WaitHandle.WaitAll(waitEvents);
