@@ -168,7 +168,7 @@ namespace D9.DAL.BaseInfo
                 Db.AddParameter("@TypeID", model.AreaID);
                 // A region referenced by any BD_Btype row is refused, so no unit is left pointing
                 // at a missing area.
-                if (Db.ExecuteIntSQL("SELECT COUNT (1) FROM dbo.BD_Btype WHERE AreaID=@TypeID") == 0)
+                if (Db.ExecuteIntSQL("SELECT (SELECT COUNT (1) FROM dbo.BD_Btype WHERE AreaID=@TypeID)+(SELECT COUNT (1) FROM dbo.BD_Area WHERE ParID=@TypeID)") == 0)
                 {
                     Db.AddParameter("@AreaID", model.AreaID);
                     Db.AddParameter("@ParID", model.ParID);
@@ -183,7 +183,7 @@ namespace D9.DAL.BaseInfo
                 else
                 {
                     result.IsSuccess = false;
-                    result.CustomData = "地区信息在往来单位中被使用，不能删除";
+                    result.CustomData = "地区信息在往来单位中被使用或存在下级地区，不能删除";
                 }
             }
             catch
