@@ -69,9 +69,9 @@ namespace D9.DAL.BaseInfo.TCSelector
             }
 
             //第几行数据
-            pageNo = (i / pageSize) + 1;
+            pageNo = ((i - 1) / pageSize) + 1;
             //所在页整除每页显示数
-            rowID = i % pageSize;
+            rowID = ((i - 1) % pageSize) + 1;
 
             result["PageNo"] = pageNo;
             result["RowID"] = rowID;
