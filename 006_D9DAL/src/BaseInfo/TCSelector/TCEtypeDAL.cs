@@ -56,8 +56,8 @@ namespace D9.DAL.BaseInfo.TCSelector
 
             // For example, position 7 with pageSize 10 gives PageNo 1 and RowID 7. A pageSize of
             // zero throws DivideByZeroException.
-            pageNo = tempRowID / pageSize + 1;
-            rowID = tempRowID % pageSize;
+            pageNo = (tempRowID - 1) / pageSize + 1;
+            rowID = (tempRowID - 1) % pageSize + 1;
             result["PageNo"] = pageNo;
             result["RowID"] = rowID;
             return result;
