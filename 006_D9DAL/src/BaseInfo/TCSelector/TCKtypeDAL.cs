@@ -69,8 +69,8 @@ namespace D9.DAL.BaseInfo.TCSelector
 
             // For example, position 13 with pageSize 10 gives PageNo 2 and RowID 3. A pageSize of
             // zero throws DivideByZeroException.
-            pageNo = tempRowID / pageSize + 1;
-            rowID = tempRowID % pageSize;
+            pageNo = (tempRowID - 1) / pageSize + 1;
+            rowID = (tempRowID - 1) % pageSize + 1;
             result["PageNo"] = pageNo;
             result["RowID"] = rowID;
             return result;
