@@ -386,7 +386,7 @@ SET @sqlw='
  ON p.GoodsID = a.GoodsID AND p.WhsID = a.WhsID
 '
  IF(@IsAllKtypeLimit=1)
- SET @sqlw+=' INNER JOIN dbo.UF_BD_KtypeLimit(@userid) w ON w.WhsID = a.WhsID'
+ SET @sqlw+=' INNER JOIN dbo.UF_BD_KtypeLimit(@userid) w ON w.WhsID = p.WhsID'
  SET @sqlw+=' WHERE ISNULL(a.qty,0)<p.LowerBound AND P.WhsID<>99999'
  
  
