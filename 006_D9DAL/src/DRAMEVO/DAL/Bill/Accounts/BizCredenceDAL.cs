@@ -133,12 +133,11 @@ namespace D9.DAL.Bill.Accounts
                 InsertSql.Append(Sql);
                 i++;
             }
-            Db.ExecuteNonQuerySQL(InsertSql.ToString());
             var SelectID = new StringBuilder();
-            // The temp table lives on the session, so this batch must run on the same connection
+            // The temp table ends with the batch that creates it, so it is read in the same batch
             // as the insert; it is dropped after it is read.
             SelectID.Append(" SELECT * FROM #temptable ORDER BY id  DROP TABLE #temptable");
-            DataTable dt = Db.ExecuteSQL(SelectID.ToString());
+            DataTable dt = Db.ExecuteSQL(InsertSql.ToString() + SelectID.ToString());
             // Temp id n+1 maps back to Details[n], so the DIDs are written in the order the rows
             // were inserted.
             for (int index = 0; index < bill.Details.Count; index++)
