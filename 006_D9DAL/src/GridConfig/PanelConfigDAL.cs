@@ -105,9 +105,13 @@ namespace D9.DAL.GridConfig
         public HashObject LoadData(string elementid,
             int etypeid)
         {
-            // The cache holds a single PanelConfigCache with no key. A hit is returned without
-            // checking its UserID or ElementID against the arguments.
+            // The cache holds a single PanelConfigCache with no key. A hit is used only when its
+            // UserID and ElementID match the arguments.
             var pcc = CacheHelper.GetData<PanelConfigCache>();
+            if (pcc != null && (pcc.UserID != etypeid || pcc.ElementID != elementid))
+            {
+                pcc = null;
+            }
 
             if (pcc == null)
             {
