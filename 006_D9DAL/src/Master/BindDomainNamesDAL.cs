@@ -19,42 +19,42 @@ namespace D9.DAL.Master
         public IResultData DoBind(IDbConnection db, DomainNameModel dnmodel) 
         {
             IResultData resultData = new ResultData();
-            string sql = "select count(*) from AccessAddress where serverkey=@serverkey";
-            // The server's current addresses are deleted first, so its own earlier bindings are
-            // not counted as taken by the checks below.
-            if (db.ExecuteScalar<int>(sql, new { serverkey = dnmodel.serverkey })>0)
-            {
-                string sqldelete = "delete from AccessAddress where serverkey=@serverkey";
-                db.Execute(sqldelete, new { serverkey = dnmodel.serverkey });
-
-            }
-
-            string sql1 = "select count(*) from AccessAddress where LinkPath=@LinkPath";
+            string sql1 = "select count(*) from AccessAddress where LinkPath=@LinkPath and serverkey<>@serverkey";
             // A null or empty address skips the "already exists" rejection. The checks run in slot
             // order, and the first taken address ends the call.
-            if (db.ExecuteScalar<int>(sql1, new { LinkPath = dnmodel.domainname1 }) > 0&&!string.IsNullOrEmpty(dnmodel.domainname1))
+            if (db.ExecuteScalar<int>(sql1, new { LinkPath = dnmodel.domainname1, serverkey = dnmodel.serverkey }) > 0&&!string.IsNullOrEmpty(dnmodel.domainname1))
             {
                 resultData.ErrorCode = -2;
                 resultData.Msg = "多域名绑定失败！域名" + dnmodel.domainname1 + "已存在.";
                 return resultData;
             }
-            if (db.ExecuteScalar<int>(sql1, new { LinkPath = dnmodel.domainname2 }) > 0 && !string.IsNullOrEmpty(dnmodel.domainname2))
+            if (db.ExecuteScalar<int>(sql1, new { LinkPath = dnmodel.domainname2, serverkey = dnmodel.serverkey }) > 0 && !string.IsNullOrEmpty(dnmodel.domainname2))
             {
                 resultData.ErrorCode = -2;
                 resultData.Msg = "多域名绑定失败！域名" + dnmodel.domainname2 + "已存在.";
                 return resultData;
             }
-            if (db.ExecuteScalar<int>(sql1, new { LinkPath = dnmodel.domainname3 }) > 0 && !string.IsNullOrEmpty(dnmodel.domainname3))
+            if (db.ExecuteScalar<int>(sql1, new { LinkPath = dnmodel.domainname3, serverkey = dnmodel.serverkey }) > 0 && !string.IsNullOrEmpty(dnmodel.domainname3))
             {
                 resultData.ErrorCode = -2;
                 resultData.Msg = "多域名绑定失败！域名" + dnmodel.domainname3 + "已存在.";
                 return resultData;
             }
-            if (db.ExecuteScalar<int>(sql1, new { LinkPath = dnmodel.domainname4 }) > 0 && !string.IsNullOrEmpty(dnmodel.domainname4))
+            if (db.ExecuteScalar<int>(sql1, new { LinkPath = dnmodel.domainname4, serverkey = dnmodel.serverkey }) > 0 && !string.IsNullOrEmpty(dnmodel.domainname4))
             {
                 resultData.ErrorCode = -2;
                 resultData.Msg = "多域名绑定失败！域名" + dnmodel.domainname4 + "已存在.";
                 return resultData;
+            }
+
+            string sql = "select count(*) from AccessAddress where serverkey=@serverkey";
+            // The server's current addresses are deleted only after the checks pass; the checks
+            // above do not count the server's own earlier bindings as taken.
+            if (db.ExecuteScalar<int>(sql, new { serverkey = dnmodel.serverkey })>0)
+            {
+                string sqldelete = "delete from AccessAddress where serverkey=@serverkey";
+                db.Execute(sqldelete, new { serverkey = dnmodel.serverkey });
+
             }
 
             // All four inserts run in one batch, whatever the slot values are. Execute returns the
