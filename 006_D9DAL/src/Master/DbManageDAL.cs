@@ -49,7 +49,7 @@ namespace D9.DAL.Master
             //连接成功
             int ret = 0;
             // An empty password means the stored password is kept: this branch leaves PassWord and
-            // ServerNode untouched, and OpenConnection reloads the saved row to test with.
+            // ServerNode untouched, and OpenConnection reloads the saved password to test with.
             if (model.PassWord == "")
             {
                 string ssql = "update D9DbInfo set ConfigName=@configname, AccessKey=@accesskey,DbPath=@dbpath,LinkPath=@linkpath,Point=@point,UserName=@username,AccessKeySecret=@accesskeysecret,BakPath=@bakpath where id=@id";
@@ -61,10 +61,10 @@ namespace D9.DAL.Master
                 ret = db.Execute(ssql, new { configname = model.ConfigName, servernode = model.ServerNode, accesskey = model.AccessKey, dbpath = model.DBPath, linkpath = model.LinkPath, point = model.Point, username = model.UserName, password = model.PassWord, accesskeysecret = model.AccessKeySecret, bakpath = model.BakPath, id = model.ID });
             }
 
-            // The customer connection string is built from the incoming model, so when the
-            // password was left empty the decrypted password here is that of the empty value, not
-            // the stored one.
-            string dbconstr = "User ID=" + Helper.RijndaelDecrypt(model.UserName, model.AppID) + ";Password=" + Helper.RijndaelDecrypt(model.PassWord, model.AppID) + ";Persist Security Info=True;Data Source=" + model.LinkPath;
+            // The customer connection string is built from the incoming model; when the
+            // password was left empty the stored password is used instead.
+            string dbpassword = model.PassWord == "" ? db.Query<string>("select PassWord from D9DbInfo where id=@id", new { id = model.ID }).SingleOrDefault() : model.PassWord;
+            string dbconstr = "User ID=" + Helper.RijndaelDecrypt(model.UserName, model.AppID) + ";Password=" + Helper.RijndaelDecrypt(dbpassword, model.AppID) + ";Persist Security Info=True;Data Source=" + model.LinkPath;
             if (!string.IsNullOrWhiteSpace(model.Point))
             {
                 // The port is appended after a comma, as in "Data Source=host,1433".
@@ -176,16 +176,21 @@ namespace D9.DAL.Master
         public static bool OpenConnection(IDbConnection db, D9.Model.Api.D9DBInfo_Model dbmodel)
         {
             string strDbConn = "";
-            // A blank password makes the test use the saved row for this ID; if no row exists,
-            // dbmodel becomes null and the next line throws.
+            // A blank password makes the test use the saved password for this ID; if no row exists,
+            // the test fails.
+            string dbpassword = dbmodel.PassWord;
             if (string.IsNullOrWhiteSpace(dbmodel.PassWord))
             {
-                string sql = "select * from d9dbinfo where id=@id";
-                dbmodel = db.Query<D9.Model.Api.D9DBInfo_Model>(sql, new { id = dbmodel.ID }).SingleOrDefault();
+                string sql = "select PassWord from d9dbinfo where id=@id";
+                dbpassword = db.Query<string>(sql, new { id = dbmodel.ID }).SingleOrDefault();
+                if (dbpassword == null)
+                {
+                    return false;
+                }
             }
             // UserName and PassWord are held encrypted with the AppID as key and are decrypted
             // only to build this string.
-            strDbConn = "User ID=" + Helper.RijndaelDecrypt(dbmodel.UserName, dbmodel.AppID) + ";Password=" + Helper.RijndaelDecrypt(dbmodel.PassWord, dbmodel.AppID) + ";Persist Security Info=True;Data Source=" + dbmodel.LinkPath;
+            strDbConn = "User ID=" + Helper.RijndaelDecrypt(dbmodel.UserName, dbmodel.AppID) + ";Password=" + Helper.RijndaelDecrypt(dbpassword, dbmodel.AppID) + ";Persist Security Info=True;Data Source=" + dbmodel.LinkPath;
             if (!string.IsNullOrWhiteSpace(dbmodel.Point))
             {
                 strDbConn = strDbConn + "," + dbmodel.Point;
