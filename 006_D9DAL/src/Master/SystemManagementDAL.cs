@@ -145,11 +145,13 @@ WHERE a.CreateDate BETWEEN @begindate AND @enddate AND VersionNo=@D9Version " + 
                 if (data.GetValue<int>("ID", -1) >= 0)
                 {
                     // The path is kept when the parent is unchanged; moving to a new parent
-                    // assigns the next sibling path under it. Descendants' paths are not rewritten
-                    // here, so subtree counts that rely on the path prefix follow the old path.
+                    // assigns the next sibling path under it. Descendants' paths are rewritten to
+                    // the new prefix so subtree counts that rely on the path prefix follow the move.
                     strSql = @"
                            
                             DECLARE @userpath varchar(100)
+                            DECLARE @oldpath varchar(100)
+                            SELECT @oldpath = UserPath FROM dbo.MasterUser WHERE ID=@ID
                             IF(SELECT ParID FROM dbo.MasterUser WHERE ID=@ID)=@ParID
                                 SELECT @userpath = UserPath FROM dbo.MasterUser WHERE ID=@ID
                             else
@@ -169,7 +171,11 @@ WHERE a.CreateDate BETWEEN @begindate AND @enddate AND VersionNo=@D9Version " + 
                             ParID=@ParID,
                             UserPath=@UserPath,
                             Remark=@Remark
-                            WHERE ID=@ID";
+                            WHERE ID=@ID
+                            IF(@oldpath IS NOT NULL AND @oldpath<>'' AND @userpath<>@oldpath)
+                            UPDATE dbo.MasterUser SET 
+                            UserPath=@userpath+SUBSTRING(UserPath,LEN(@oldpath)+1,100)
+                            WHERE UserPath LIKE @oldpath+'%' AND ID<>@ID";
                     db.AddParameter("@ID", data["ID"]);
                 }
                 db.AddParameter("@UserName", data["UserName"]);
