@@ -70,11 +70,12 @@ namespace D9.DAL.SysSet
                     strRules.AppendFormat(" {0} ({1},{2},{3},{4})", strRules.Length > 0 ? "," : "", item.ID, item.SeqStart, tmpValue, item.FieldID);
                 }
 
+                string insertRulesSql = this.insertSql;
                 if (data.RuleData.Count > 0)
                 {
-                    // This writes back into the field, so a second save on the same instance would
-                    // append a new list after the old one.
-                    this.insertSql = string.Format("{0}{1}", this.insertSql, strRules);
+                    // This builds a local statement, so the field keeps only the INSERT prefix
+                    // for later saves on the same instance.
+                    insertRulesSql = string.Format("{0}{1}", this.insertSql, strRules);
                 }
 
                 // Delete, insert and the config update run in one transaction so the rule table is
@@ -88,7 +89,7 @@ namespace D9.DAL.SysSet
 
                     if (data.RuleData.Count > 0)
                     {
-                        this.Db.ExecuteNonQuerySQL(this.insertSql);
+                        this.Db.ExecuteNonQuerySQL(insertRulesSql);
                     }
 
                     this.Db.AddParameter("@ConfigValue", data.IDCode);
