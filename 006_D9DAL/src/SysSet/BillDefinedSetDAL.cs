@@ -120,11 +120,12 @@ namespace D9.DAL.SysSet
                                     " SELECT DefinedDataField,IsShow FROM SS_BillDefinedSet WHERE BillType=202 AND DefinedType=1) a" +
                                     " GROUP BY a.DefinedDataField) b ON  b.DefinedDataField = s.DefinedDataField " +
                                     " WHERE s.BillType in (508,2003) ";
-            // No bill type or DefinedType filter here, so the count spans every row in the table,
-            // including the 9001 to 9003 rows being updated.
+            // The count spans every other bill type, per DefinedType, leaving out the 9001 to 9003
+            // rows being updated.
             string PrjIsShow = " UPDATE SS_BillDefinedSet SET IsShow=b.IsShow  FROM SS_BillDefinedSet s INNER JOIN (" +
-                                    " SELECT DefinedDataField,SUM(CASE IsShow WHEN 0 THEN 0 ELSE 1 END) AS IsShow FROM SS_BillDefinedSet" +
-                                    " GROUP BY DefinedDataField) b ON  b.DefinedDataField = s.DefinedDataField " +
+                                    " SELECT DefinedType,DefinedDataField,SUM(CASE IsShow WHEN 0 THEN 0 ELSE 1 END) AS IsShow FROM SS_BillDefinedSet" +
+                                    " WHERE BillType NOT IN (9001,9002,9003)" +
+                                    " GROUP BY DefinedType,DefinedDataField) b ON  b.DefinedDataField = s.DefinedDataField AND b.DefinedType = s.DefinedType " +
                                     " WHERE s.BillType in (9001,9002,9003) ";
             // Types 2001 and 2002 follow type 200, separately for DefinedType 0 and 1.
             string PrjGatherdOrdIsShow = " UPDATE SS_BillDefinedSet SET IsShow=b.IsShow  FROM SS_BillDefinedSet s INNER JOIN (" +
