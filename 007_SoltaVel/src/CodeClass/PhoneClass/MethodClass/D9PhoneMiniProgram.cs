@@ -317,7 +317,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 ws += " AND (a.ParID=@Parid OR (a.TypeId=@Parid AND a.Sonnum='0')) ";
             }
 
-            if (!string.IsNullOrEmpty(data.UserCode.Trim()))
+            if (!string.IsNullOrEmpty(data.UserCode?.Trim()))
             {
                 ws += " AND a.Sonnum='0' AND ( a.NamePy LIKE @PY OR  a.UserCode LIKE @UserCode OR a.FullName LIKE @FullName OR a.Standard LIKE @Stand OR a.Type LIKE @Type ) ";
             }
@@ -667,7 +667,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
             {
                 ws = "AND (a.ParID=@ParID OR (a.TypeID=@ParID AND a.Sonnum='0'))";
             }
-            if (!string.IsNullOrEmpty(data.UserCode.Trim()))//如果传关键字。则模糊搜索
+            if (!string.IsNullOrEmpty(data.UserCode?.Trim()))//如果传关键字。则模糊搜索
             {
                 ws += " AND a.Sonnum='0' AND ( a.NamePy LIKE @Py OR  a.UserCode LIKE @UserCode OR a.FullName LIKE @FullName OR a.Tel LIKE @Tel  ) ";
             }
@@ -924,7 +924,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
 
             if (!string.IsNullOrEmpty(data.UserCode))//如果传关键字。则模糊搜索
             {
-                ws = "AND a.Sonnum='0' AND (a.NamePy LIKE @SearchStr OR a.UserCode LIKE @SearchStr OR a.FullName LIKE @SearchStr )";
+                ws += " AND a.Sonnum='0' AND (a.NamePy LIKE @SearchStr OR a.UserCode LIKE @SearchStr OR a.FullName LIKE @SearchStr )";
             }
             SqlParameter[] parameters =
             {
@@ -1107,6 +1107,8 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                         }
                         _list.Add(_listTable);
                     }
+                    result = "1";
+                    message = "SUC";
                 }
             }
             catch (Exception ex)
