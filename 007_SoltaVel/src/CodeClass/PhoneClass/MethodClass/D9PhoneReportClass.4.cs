@@ -132,7 +132,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                                              left join BD_Btype c on a.BtypeID=c.BtypeID 
                                              left join BD_Employee f on f.ElyID=a.ElyID  
                                              where a.BillNo in(@BillNumberID) {2}  
-                                            ", hmRoot.BillType, BillNo, sqlWhere, MaxPayATypeID.Replace("'", "''"), MaxPayTotal.Replace("'", "''"), MaxPayATypeName.Replace("'", "''"));
+                                            ", hmRoot.BillType, BillNo, sqlWhere, MaxPayATypeID.Replace("'", "''"), MaxPayATypeName.Replace("'", "''"), MaxPayTotal.Replace("'", "''"));
 
                 }
                 else if (hmRoot.BillType == "OtherOutBill") //其他出库 
