@@ -365,10 +365,10 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                                             SELECT gt.GoodsTypeID AS GoodsID, gt.TypeCode as GoodsNo,gt.TypeName as GoodsName,'' Spec,'' Model,'' Place,'' Del,gt.Path FROM BD_Goods_Type gt 
                                             WHERE gt.ParID=(SELECT GoodsTypeID FROM BD_Goods_Type WHERE Path=@PTypeID_)) P 
                                             left join  ( ");
-                        // The prefix length is worked out in SQL: 5, plus LEN(@PTypeID_)-5 when
-                        // the path is longer than 5. The root ("") and a 5-character path give 5,
-                        // and a 10-character path gives 10.
-                        sb.AppendLine(@"   SELECT SubString(CAST(gt.Path AS VARCHAR(30)),1, 5+ CASE WHEN LEN(@PTypeID_)>5 THEN LEN(@PTypeID_) -5 ELSE 0 end)   ");
+                        // The prefix length is worked out in SQL: 5 plus LEN(@PTypeID_).
+                        // The root ("") gives 5, a 5-character path gives 10,
+                        // and a 10-character path gives 15.
+                        sb.AppendLine(@"   SELECT SubString(CAST(gt.Path AS VARCHAR(30)),1, 5+ LEN(@PTypeID_))   ");
 
                         sb.AppendFormat(@" AS path, GS.GoodsID as PTypeID,ISnull(Sum(GS.Qty),'0') as Qty,ISnull(Sum(Total),'0') as Total  
                                             From PD_GoodsStock GS,BD_Goods g,BD_Goods_Type gt
@@ -418,13 +418,13 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                                           THEN Cast(Cast(IsNull(GS.Total,'0')  as decimal(18,2)) as varchar(20))      ELSE Cast(Cast(IsNull(GS.Total,'0')  as decimal(18,2)) as varchar(20)) END as Total  
                                           From (SELECT db.GoodsID,db.GoodsNo,db.GoodsName,db.Spec,db.Model,db.Place,db.Del,gt.Path FROM BD_Goods db,BD_Goods_Type gt 
                                          WHERE db.GoodsTypeID=gt.GoodsTypeID AND gt.Path=@PTypeID_");
-                        // This stock subquery has no GROUP BY, so each PD_GoodsStock row of an
-                        // item joins on its own. An item with two stock rows, for example in two
-                        // warehouses, gives two result rows, each with its own Price = Total/Qty.
+                        // This stock subquery is summed per item in the GROUP BY further down.
+                        // An item with two stock rows, for example in two warehouses, therefore
+                        // still gives one result row, with Price = Sum(Total)/Sum(Qty).
                         sb.AppendLine(@"  ) P   
                                           left join  ( 
-                                          Select GS.GoodsID as PTypeID,ISnull(GS.Qty,'0') as Qty,   
-                                          Case When GS.Qty<>0 Then ISnull(Total/GS.Qty,'0') Else '0' End as Price,ISnull(Total,'0') as Total  From PD_GoodsStock GS ,BD_Goods db,BD_Goods_Type gt ");
+                                          Select GS.GoodsID as PTypeID,ISnull(Sum(GS.Qty),'0') as Qty,   
+                                          Case When Sum(GS.Qty)<>0 Then cast(Sum(Total)/Sum(GS.Qty) AS DECIMAL(18,2)) Else '0' End as Price,ISnull(Sum(Total),'0') as Total  From PD_GoodsStock GS ,BD_Goods db,BD_Goods_Type gt ");
                         sb.AppendLine("WHERE db.GoodsTypeID=gt.GoodsTypeID AND db.GoodsID=gs.goodsid AND gt.Path=@PTypeID_");
                         if (getStockReportRootObject.KTypeID_.Length > 0)
                         {
@@ -442,6 +442,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                             }
                         }
                         sb.AppendFormat(@"
+                                       GROUP BY gs.goodsID
                                        )GS on p.GoodsID=gs.PTypeID   
                                      LEFT JOIN  
                                      (SELECT  u1.GoodsID AS PTypeId,u1.Convfactor as UnitRate1,Unit1 as UnitName1,u2.Convfactor as UnitRate2,Unit2 as UnitName2,u3.Convfactor as UnitRate3,Unit3 as UnitName3  
