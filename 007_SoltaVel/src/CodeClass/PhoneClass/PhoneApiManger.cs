@@ -18,7 +18,12 @@ namespace SoltaVel.CodeClass.PhoneClass
         {
 
 
-            if (!apiDictionary.Keys.Contains(phoneCalss))
+            bool contains;
+            lock (objs)
+            {
+                contains = apiDictionary.Keys.Contains(phoneCalss);
+            }
+            if (!contains)
             {
                 var commandHandlerType = Assembly.GetExecutingAssembly().CreateInstance("SoltaVel.CodeClass.PhoneClass.MethodClass." + phoneCalss);
                 lock (objs)
@@ -35,7 +40,10 @@ namespace SoltaVel.CodeClass.PhoneClass
             else
             {
                 object getobj = null;
-                apiDictionary.TryGetValue(phoneCalss, out getobj);
+                lock (objs)
+                {
+                    apiDictionary.TryGetValue(phoneCalss, out getobj);
+                }
                 return GetWmsMethod(getobj, className, jsonData);
 
             }
