@@ -313,8 +313,8 @@ namespace SoltaVel.CodeClass.WebClass.MethodClass
         public HttpResponseMessage DeleteAddress(dynamic jsonData)
         {
             string SysID = jsonData.SysID.ToString().Trim();
-            Object param = new { SysID };
-            string strsql = "DELETE FROM [D9Master].[dbo].[MdD9_UserPCInfo] WHERE SysID=@SysID";
+            Object param = new { SysID, d9phonecode = D9PhoneCode };
+            string strsql = "DELETE FROM [D9Master].[dbo].[MdD9_UserPCInfo] WHERE SysID=@SysID AND d9phonecode=@d9phonecode";
             if (SQLDBManger.getDbDapperHelper(DbName).ExecuteNonQuery(strsql, param, null, 60, null) > 0)
             {
                 UploadAddressServer("delete", SysID);
