@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics;
 using System.IO;
+using System.Text.RegularExpressions;
 
 namespace ElreRia.UpgradePackage.Helpers
 {
@@ -52,7 +53,10 @@ namespace ElreRia.UpgradePackage.Helpers
 
         private static string EscapeArgument(string value)
         {
-            return value == null ? value : value.Replace("\"", "\\\"");
+            if (value == null)
+                return value;
+            value = Regex.Replace(value, @"(\\*)""", @"$1$1\""");
+            return Regex.Replace(value, @"(\\+)$", @"$1$1");
         }
 
         /// <summary>
