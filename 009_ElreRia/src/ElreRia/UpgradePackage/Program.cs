@@ -19,6 +19,9 @@ namespace ElreRia.UpgradePackage {
                     Helpers.Utils.WriteErrorLog("Application.StartupPath" + Application.StartupPath);
                     SetRunItem();
                     InstallFramework();
+                    if (!CheckInstallFramework()) {
+                        return;
+                    }
                     Utilities.Restart();
                     MessageBox.Show("安装.net Framework 4.0成功，电脑马上重新启动", "提示", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     System.Threading.Thread.Sleep(50000);
