@@ -201,7 +201,7 @@ on SUBSTRING(a.elementid,0,CHARINDEX('_',a.elementid)) =SUBSTRING(b.elementid,0,
                     DataSet ds = new DataSet();
                     sda.Fill(ds); //将表中的数据通过流传输到ds中
 
-                    SqlCommand updateCommand = new SqlCommand(@"update  CustomBillDetailColumnsDefines set CustomerCaption=@CustomerCaption where BillType=@BillType and InOrOut=@InOrOut and CustomerOrder=@CustomerOrder", conn);
+                    SqlCommand updateCommand = new SqlCommand(@"update  CustomBillDetailColumnsDefines set CustomerCaption=@CustomerCaption where BillType=@BillType and (InOrOut=@InOrOut or (InOrOut is null and @InOrOut is null)) and CustomerOrder=@CustomerOrder", conn);
                     updateCommand.Parameters.Add("@CustomerCaption", SqlDbType.NVarChar, 50, "CustomerCaption");
                     updateCommand.Parameters.Add("@BillType", SqlDbType.Int, 8, "BillType");
                     updateCommand.Parameters.Add("@InOrOut", SqlDbType.NVarChar, 50, "InOrOut");
@@ -222,9 +222,9 @@ on SUBSTRING(a.elementid,0,CHARINDEX('_',a.elementid)) =SUBSTRING(b.elementid,0,
                         // value of 0 gives index -1 and throws.
                         int customorder = (int)LrDr["CustomerOrder"] - 1;
                         string caption = string.Empty;
-                        // A null slot throws NullReferenceException here when the key exists but
-                        // that column was never parsed.
-                        if (ht.ContainsKey(billtype) && ht[billtype][customorder].ToString().IndexOf("Caption") >= 0)
+                        // A null slot, where the key exists but that column was never parsed,
+                        // leaves the caption empty.
+                        if (ht.ContainsKey(billtype) && ht[billtype][customorder] != null && ht[billtype][customorder].ToString().IndexOf("Caption") >= 0)
                         {
                             // +10 skips Caption":" (10 characters), and the value then runs to the
                             // next quote. For example, Caption":"Color" gives Color.
@@ -260,7 +260,7 @@ on SUBSTRING(a.elementid,0,CHARINDEX('_',a.elementid)) =SUBSTRING(b.elementid,0,
                         billtype += "_form";
                         int customorder = (int)LrDr["CustomerOrder"] - 1;
                         string caption = string.Empty;
-                        if (ht.ContainsKey(billtype) && ht[billtype][customorder].ToString().IndexOf("Label") >= 0)
+                        if (ht.ContainsKey(billtype) && ht[billtype][customorder] != null && ht[billtype][customorder].ToString().IndexOf("Label") >= 0)
                         {
                             // +8 skips Label":" (8 characters). For example, Label":"Remark" gives
                             // Remark.
