@@ -21,16 +21,22 @@ namespace ElreRia.UpgradePackage {
         /// <param name="sql"></param>
         public void ExcuteNonSql(string sql) {
             conn.Open();
-            cmd = new SqlCommand(sql, conn);
-            cmd.ExecuteNonQuery();
-            conn.Close();
+            try {
+                cmd = new SqlCommand(sql, conn);
+                cmd.ExecuteNonQuery();
+            } finally {
+                conn.Close();
+            }
         }
         public DataSet ExcuteDSSql(string sql) {
             conn.Open();
-            adp = new SqlDataAdapter(sql, conn);
-            ds = new DataSet();
-            adp.Fill(ds);
-            conn.Close();
+            try {
+                adp = new SqlDataAdapter(sql, conn);
+                ds = new DataSet();
+                adp.Fill(ds);
+            } finally {
+                conn.Close();
+            }
             return ds;
         }
 
