@@ -79,7 +79,18 @@ namespace ElreRia.UpgradePackage
             InitializeComponent();
             if (InitProduceInfo.GetConnerctionStr() != "")
             {
-                DatabaseChoice();
+                try
+                {
+                    SqlConnectionStringBuilder storedConn = new SqlConnectionStringBuilder(InitProduceInfo.GetConnerctionStr());
+                    txtServerName.Text = storedConn.DataSource;
+                    txtUserID.Text = storedConn.UserID;
+                    txtPaw.Text = storedConn.Password;
+                    DatabaseChoice();
+                }
+                catch (Exception ex)
+                {
+                    Utils.WriteExceptionLog(ex);
+                }
             }
             btnStartUpgrade.Visible = false;
             btnPre.Visible = false;
@@ -251,7 +262,8 @@ namespace ElreRia.UpgradePackage
             e.Result = true;
         }
         /// <summary>
-        /// Sets every application pool to run as LocalSystem. Only the pool found for the upgraded
+        /// Sets application pools to run as LocalSystem: every pool before IIS 7, and on IIS 7 and
+        /// later only the pool found for the upgraded site. Only the pool found for the upgraded
         /// site also gets Integrated pipeline mode and LoadUserProfile. It does nothing when no
         /// pool name was recorded.
         /// </summary>
@@ -291,16 +303,16 @@ namespace ElreRia.UpgradePackage
                     using (ServerManager iisManager = new ServerManager())
                     {
                         // Setting the defaults covers pools created later. The loop below
-                        // overwrites each existing pool.
+                        // sets the pool of the upgraded site.
                         iisManager.ApplicationPoolDefaults.ProcessModel.IdentityType =
                            ProcessModelIdentityType.LocalSystem;
                         for (int i = 0; i < iisManager.ApplicationPools.Count; i++)
                         {
-                            iisManager.ApplicationPools[i].ProcessModel.IdentityType =
-                               ProcessModelIdentityType.LocalSystem;
                             // The name is compared case-insensitively by upper-casing both sides.
                             if (iisManager.ApplicationPools[i].Name.ToUpper() == applicationpoolName.ToUpper())
                             {
+                                iisManager.ApplicationPools[i].ProcessModel.IdentityType =
+                                   ProcessModelIdentityType.LocalSystem;
                                 iisManager.ApplicationPools[i].ManagedPipelineMode = ManagedPipelineMode.Integrated;
                                 iisManager.ApplicationPools[i].ProcessModel.LoadUserProfile = true;
                             }
@@ -378,7 +390,7 @@ namespace ElreRia.UpgradePackage
         /// </summary>
         private void bgwWorder_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            bool successed = (bool)e.Result;
+            bool successed = e.Error == null && (bool)e.Result;
             marquee1.Visible = false;
             marquee1.Stop();
             btnStartUpgrade.Visible = !successed;
