@@ -491,7 +491,7 @@ namespace Galbenia.Web.Script.Internal
 				throw new ArgumentNullException("sessionID");
 			this.sessionID = sessionID;
 			this.isDebugging = isDebugging;
-			this.memcached = MemcachedClient.CreateMemcached();
+			this.memcached = MemcachedClient.SharedMemcached;
 		}
 
 		#endregion

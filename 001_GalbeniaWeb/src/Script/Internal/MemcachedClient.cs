@@ -30,13 +30,23 @@ namespace Galbenia.Web.Script.Internal
             }
             this.key = key;
             this.isDebugging = isDebugging;
-            lock (sharedLock)
+            memcached = SharedMemcached;
+        }
+        /// <summary>
+        /// 共享的memcached实例，首次使用时创建
+        /// </summary>
+        internal static Enyim.Caching.MemcachedClient SharedMemcached
+        {
+            get
             {
-                if (sharedMemcached == null)
+                lock (sharedLock)
                 {
-                    sharedMemcached = CreateMemcached();
+                    if (sharedMemcached == null)
+                    {
+                        sharedMemcached = CreateMemcached();
+                    }
+                    return sharedMemcached;
                 }
-                memcached = sharedMemcached;
             }
         }
         /// <summary>
