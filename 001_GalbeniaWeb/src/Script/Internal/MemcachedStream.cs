@@ -19,7 +19,7 @@ namespace Galbenia.Web.Script.Internal
                 throw new ArgumentNullException("key");
 
             this.key = key;
-            memcached = MemcachedClient.CreateMemcached();
+            memcached = MemcachedClient.SharedMemcached;
         }
         /// <summary>
         /// Use this overload to read back a stream of known size. chunkCount must equal the
