@@ -97,6 +97,24 @@ namespace D9.Tests.Views
         }
 
         [Fact]
+        public void SubtotalsOfAReport_AddUpAMonthWhoseQuantityIsEmpty()
+        {
+            SignedInSite site = SignedInSite.SignedIn();
+            Answer page = site.Get("/Report/MonthSaleStatus.gspx");
+            string pagerId = SignedInSite.PagerId(page, "grid");
+            site.Answer("UP_PD_MonthSaleStatus", "[{\"Month\":\"2026-04\",\"Qty\":3,\"Total\":30},"
+                + "{\"Month\":\"2026-04\",\"Qty\":null,\"Total\":10},{\"Month\":\"2026-05\",\"Qty\":2,\"Total\":20}]");
+
+            // The grid's subtotal by month over both of its columns.
+            Answer answer = site.PagerData(pagerId, "{\"GoodsID\":3,\"BTypeID\":\"7\",\"__sbutotalModel\":1,"
+                + "\"__subtotalFields\":[\"Qty\",\"Total\"],\"__groupFields\":[\"Month\"]}", 0, 10);
+
+            Assert.False(answer.JsonError, answer.Body);
+            Assert.Contains("\"小计：\",3,40,", answer.Body);
+            Assert.Contains("\"小计：\",2,20,", answer.Body);
+        }
+
+        [Fact]
         public void EditNotice_SavesANewNoticeWithTheFormsValues()
         {
             Answer answer = Call("/D9/D9.Report.EditNotice.ajax/SaveNoticeInfo",
