@@ -547,7 +547,15 @@ namespace Galbenia.Web.Script.UI
             // Reuses cached html only when the entry exists and is non-empty. Otherwise it renders
             // the body. A top vertical alignment uses a div; any other alignment uses a
             // full-height one-cell table so the td can apply the vertical alignment.
-            if (TagScript.GspxResolveCache != null && TagScript.GspxResolveCache.TryGetValue(this.ID, out TagScript.GspxResolveItem item) && !String.IsNullOrEmpty(item.GspxResolved))
+            TagScript.GspxResolveItem item = null;
+            if (TagScript.GspxResolveCache != null)
+            {
+                lock (TagScript.GspxResolveCache)
+                {
+                    TagScript.GspxResolveCache.TryGetValue(this.ID, out item);
+                }
+            }
+            if (item != null && !String.IsNullOrEmpty(item.GspxResolved))
             {
                 html = item.GspxResolved;
             }
