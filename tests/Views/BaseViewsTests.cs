@@ -123,6 +123,19 @@ namespace D9.Tests.Views
         }
 
         [Fact]
+        public void TreeNodeManage_ShowsTheTreeWhenACategoryHasNoNameInTheDatabase()
+        {
+            SignedInSite site = SignedInSite.SignedIn();
+            site.Answer("UP_BD_QueryTypeTree", "[{\"typeid\":2,\"parid\":0,\"typenameandcode\":\"批发客户(B01)\"},{\"typeid\":3,\"parid\":0,\"typenameandcode\":null}]");
+
+            Answer answer = site.Get("/Base/TreeNodeManage.gspx?pageParams=" + System.Uri.EscapeDataString(PageParams["/Base/TreeNodeManage.gspx"]));
+
+            Assert.Equal(200, answer.Status);
+            Assert.DoesNotContain("class='ErrorCaption'", answer.Body);
+            Assert.Contains("批发客户(B01)", answer.Body);
+        }
+
+        [Fact]
         public void BtypeMultiEdit_Save_PrefixesTheRemarkOfEveryChosenUnit()
         {
             SignedInSite site = SignedInSite.SignedIn();
