@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using D9.Cache;
+using Galbenia.Web.Script;
 using Xunit;
 
 namespace D9.Tests.Layers
@@ -26,6 +27,20 @@ namespace D9.Tests.Layers
 
             again.InvalidData();
             Assert.Null(CacheManager.CreateCache(CacheType.File, "ZT_F", "ss_bRule", "set").GetData<Dictionary<string, int>>());
+        }
+
+        /// <summary>
+        /// The session cache on memcached (SessionCache.UseExternalCache): an item added for a key
+        /// that is not cached yet is read back.
+        /// </summary>
+        [Fact]
+        public void SessionCacheOnMemcachedKeepsANewItem()
+        {
+            var cache = new MemcacheManager(false);
+
+            cache.Add("S1", "saleGrid", "rows of S1");
+
+            Assert.Equal("rows of S1", cache.Get("S1", "saleGrid"));
         }
 
         [Fact]
