@@ -286,11 +286,14 @@ namespace D9.Base
             List<MyGJP.SDK.InterfaceEntity.KtypeUpNewEntity> lstEntity = ConvertEtypeEntity(dr);
             try
             {
-                // Status is marked as dealt with once the call returns, whatever the result. An
+                // Status is marked as dealt with only when the platform accepts the update. An
                 // exception skips the status change and is swallowed, so the rows keep their
                 // current status.
                 MyGJP.SDK.ApiResult result = ktypeUpNew.CallApi(lstEntity);
-                ChangeUpdateStatus();
+                if (result.P_Code == MyGJP.SDK.ProcessCode.Success)
+                {
+                    ChangeUpdateStatus();
+                }
             }
             catch { }
         }
