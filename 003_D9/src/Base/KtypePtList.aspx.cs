@@ -152,11 +152,12 @@ namespace D9.Base
 
             try
             {
-                // ChangeUpdateStatus runs only if CallAPI returns normally. A failed push leaves
-                // the status as it was, and the method still returns without error.
-                Position.CallAPI(PositionList);
-
-                ChangeUpdateStatus();
+                // ChangeUpdateStatus runs only if the platform accepts the push (code 0). A failed
+                // push leaves the status as it was, and the method still returns without error.
+                if (Position.CallAPI(PositionList).GetValue<int>("code") == 0)
+                {
+                    ChangeUpdateStatus();
+                }
             }
             catch
             {
