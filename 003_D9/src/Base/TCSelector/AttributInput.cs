@@ -342,8 +342,9 @@ namespace D9.Base.TCSelector
             /// 判断属性参数 WhsPtFlag
             public DataTable GetStockData(int goodsID, int whsID, int whsPtID, int Ppt1ID, int whsPtFlag)
             {
-                // Used when attribute 1 forms the rows. With whsPtFlag 1, quantities come per
-                // detail row. Otherwise strSql2 totals Qty per Ppt2ID over all locations.
+                // Used when attribute 1 forms the rows. With whsPtFlag 1 and a location chosen,
+                // quantities come per detail row of that location. Otherwise strSql2 totals Qty
+                // per Ppt2ID over all locations.
                 string strSql = string.Format(@"select distinct c.Ppt2ID,e.Qty from BD_Goods a 
                                 left join PD_GoodsStock b on a.GoodsID = b.GoodsID 
                                 left join BD_Goods_PptGroup c on a.PptGroupID = c.PptGroupID 
@@ -368,7 +369,7 @@ namespace D9.Base.TCSelector
                         task.AddParameter("@WhsPtID", whsPtID);
 
                     }
-                    if (whsPtFlag == 1)
+                    if (whsPtFlag == 1 && whsPtID != 0)
                     {
                         return task.ExecuteSQL(strSql);
                     }
@@ -411,7 +412,7 @@ namespace D9.Base.TCSelector
                         task.AddParameter("@WhsPtID", whsPtID);
 
                     }
-                    if (whsPtFlag == 1)
+                    if (whsPtFlag == 1 && whsPtID != 0)
                     {
                         return task.ExecuteSQL(strSql);
                     }
