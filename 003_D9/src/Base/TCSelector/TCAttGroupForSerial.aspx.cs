@@ -303,8 +303,8 @@ namespace D9.Base.TCSelector
             }
 
             /// <summary>
-            /// whsPtFlag is not read here. The location filter is applied whenever whsPtID is
-            /// nonzero.
+            /// Like GetStockData, the location filter is applied only when whsPtFlag is 1 and
+            /// whsPtID is nonzero.
             /// </summary>
             public DataTable GetPpt1StockData(int goodsID, int whsID, int whsPtID, int Ppt2ID, int whsPtFlag)
             {
@@ -315,7 +315,7 @@ namespace D9.Base.TCSelector
                     task.AddParameter("@GoodsID", goodsID);
                     task.AddParameter("@WhsID", whsID);
                     task.AddParameter("@Ppt2ID", Ppt2ID);
-                    if (whsPtID != 0)
+                    if (whsPtFlag == 1 && whsPtID != 0)
                     {
                         strSql = strSql + " and e.WhsPtID = @WhsPtID";
                         task.AddParameter("@WhsPtID", whsPtID);
