@@ -74,6 +74,7 @@ namespace D9.Bill.Vip
                 if (data.dtArry == null)
                 {
                     data.BillData = new HashObject();
+                    return;
                 }
 
                 var currentBill = DbHelper.DataTableFirstRowToObject(data.dtArry[0]) ?? new HashObject();
