@@ -59,7 +59,11 @@ namespace D9.Bill.Sale
             
             billParams.OwnerLoadBilled += (data) => {
   
-                if (data.dtArry == null) data.BillData = new HashObject();
+                if (data.dtArry == null)
+                {
+                    data.BillData = new HashObject();
+                    return;
+                }
                 IHashObject billData = DbHelper.DataTableFirstRowToObject(data.dtArry[0]);
                 if (billData == null) billData = new HashObject();
                 // 单据主信息
