@@ -896,8 +896,10 @@ namespace D9
         [WebMethod]
         public IResultData doCheckPrintLog(PrintLogModel pmodel)
         {
-            // ExportRecordPrintCount must be integer text, or int.Parse throws.
-            var exportPrintCount = int.Parse(GetBillPrintSetInfo(pmodel.BillTypeID)["ExportRecordPrintCount"].ToString());
+            // ExportRecordPrintCount must be integer text, or int.Parse throws. A bill type
+            // without a print settings row has no export count.
+            IHashObject printSet = GetBillPrintSetInfo(pmodel.BillTypeID);
+            int? exportPrintCount = printSet == null ? (int?)null : int.Parse(printSet["ExportRecordPrintCount"].ToString());
             var rs = ObjectFactory.GetInstance<IResultData>();
             // ExcuteType 4 with an export count of 0 succeeds without calling CheckPrintCount.
             if (pmodel.ExcuteType == 4 && exportPrintCount == 0)
