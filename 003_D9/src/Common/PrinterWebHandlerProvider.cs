@@ -63,7 +63,8 @@ namespace D9.Common
                     // When ExportRecordPrintCount is 0, only prints count; otherwise exports count
                     // too. For example, 2 prints and 1 export log 2 or 3. The setting must parse
                     // as an integer.
-                    int ExportRecordPrintCount = int.Parse(GetBillPrintSetInfo(temp.GetValue<int>("billtype", 0))["ExportRecordPrintCount"].ToString());
+                    IHashObject printSet = GetBillPrintSetInfo(temp.GetValue<int>("billtype", 0));
+                    int? ExportRecordPrintCount = printSet == null ? (int?)null : int.Parse(printSet["ExportRecordPrintCount"].ToString());
                     int PrintCount = 0;
                     if (ExportRecordPrintCount == 0)
                     {
@@ -107,7 +108,8 @@ namespace D9.Common
                     // A missing id becomes 0 and is still logged.
                     int renameid = temp.GetValue<int>("billnumberid", 0);//单据编号
                     PrintLogModel model = new PrintLogModel();
-                    int ExportRecordPrintCount = int.Parse(GetBillPrintSetInfo(temp.GetValue<int>("billtype", 0))["ExportRecordPrintCount"].ToString());
+                    IHashObject printSet = GetBillPrintSetInfo(temp.GetValue<int>("billtype", 0));
+                    int? ExportRecordPrintCount = printSet == null ? (int?)null : int.Parse(printSet["ExportRecordPrintCount"].ToString());
 
                     int PrintCount = 0;
 
