@@ -54,6 +54,17 @@ namespace D9.Tests.Bill
         }
 
         [Fact]
+        public void AllotBill_DefaultPositionOfAWarehouseWithoutPositions_IsEmpty()
+        {
+            SignedInSite site = SignedInSite.SignedIn();
+
+            Answer answer = site.Call("/D9/D9.Bill.Stock.AllotBill.ajax/GetDefultWhsPt", "{\"GoodsID\":7,\"WhsID\":2}");
+
+            Assert.True(answer.Status == 200 && !answer.JsonError, answer.Body);
+            Assert.Equal("{}", answer.Body.Trim());
+        }
+
+        [Fact]
         public void AllotBill_Post_SavesTheTransferWithItsSerialsLeavingTheOutgoingWarehouseAndPostsIt()
         {
             string[] commands = Save("AllotBill", "{\"BillNo\":\"\",\"BillType\":\"301\",\"BillCode\":\"DB-001\",\"BillDate\":\"2026-12-13\",\"OutWhsID\":2,"

@@ -69,6 +69,34 @@ namespace D9.Tests.Views
         }
 
         [Fact]
+        public void BuyBill_OpenedWithItsBillNo_ShowsTheQuantityOfAGoodsWithOneUnitInThatUnit()
+        {
+            SignedInSite site = SignedInSite.SignedIn();
+            site.Answer("UP_PD_QueryBuyBillData", "[[{\"BillNo\":9,\"BillCode\":\"JH-009\",\"BTypeID\":5,\"LogistBtypeID\":0}],"
+                + "[{\"DID\":1,\"GoodsID\":7,\"GoodsName\":\"水杯\",\"Convfactor\":1,\"Unit1\":\"个\",\"Convfactor1\":1,\"Unit2\":\"\",\"Convfactor2\":0,"
+                + "\"Unit3\":\"\",\"Convfactor3\":0,\"BSQty\":5}]]");
+
+            Answer answer = site.Get("/Bill/Buy/BuyBill.gspx?pageParams=" + Uri.EscapeDataString("{\"BillNo\":9}"));
+
+            Assert.Contains("UP_PD_QueryBuyBillData | BillNo=9", site.TakeCommands());
+            Assert.True(answer.Status == 200, answer.Body);
+            string data = answer.Body.Substring(answer.Body.IndexOf("dataBind('", StringComparison.Ordinal));
+            Assert.Contains("\"ConvfactorShow\":\"1个\"", data);
+            Assert.Contains("\"AuQty\":\"5个\"", data);
+        }
+
+        [Fact]
+        public void BuyBill_PrintCheckOfABillTypeWithoutPrintSettings_AllowsThePrint()
+        {
+            SignedInSite site = SignedInSite.SignedIn();
+
+            Answer answer = site.Call("/D9/D9.Bill.Buy.BuyBill.ajax/doCheckPrintLog", "{\"pmodel\":{\"BillTypeID\":101,\"BillNo\":9,\"ExcuteType\":1}}");
+
+            Assert.True(answer.Status == 200 && !answer.JsonError, answer.Body);
+            Assert.Contains("\"IsSuccess\":true", answer.Body);
+        }
+
+        [Fact]
         public void SaleOrderBill_CancelConfirm_PutsTheOrderOfItsCodeBackToDraft()
         {
             SignedInSite site = SignedInSite.SignedIn();

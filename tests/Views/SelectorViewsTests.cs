@@ -67,6 +67,20 @@ namespace D9.Tests.Views
         }
 
         [Fact]
+        public void SuiteGoodsSelectorOpenedWithoutAPartnerAsksForTheGoodsOfPartner0()
+        {
+            SignedInSite site = SignedInSite.SignedIn();
+            string pagerId = SignedInSite.PagerId(site.Get("/Base/TCSelector/TCPTtype.gspx"));
+            site.TakeCommands();
+
+            Answer answer = site.PagerData(pagerId, "null", 0, 15);
+
+            Assert.True(answer.Status == 200, answer.Body);
+            string query = Assert.Single(site.TakeCommands(), c => c.StartsWith("UP_BD_TCPTtypeList |"));
+            Assert.Contains(" BTypeID=0", query);
+        }
+
+        [Fact]
         public void OperatorSelectorMakesTheChosenEmployeesOperators()
         {
             SignedInSite site = SignedInSite.SignedIn();

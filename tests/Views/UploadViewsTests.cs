@@ -59,6 +59,19 @@ namespace D9.Tests.Views
         }
 
         [Fact]
+        public void ImportSN_SplitSerial_AtLineBreaksAfterASplitAtCommas_GivesOneSerialPerLine()
+        {
+            SignedInSite site = SignedInSite.SignedIn();
+            Upload(site, "/D9/D9.Base.TCSelector.ImportSN.ajax/GetSerialTempData", null, "SerialFile", "sn.txt", "text/plain", "SN-1\r\nSN-2\r\n");
+
+            Answer commas = site.Call("/D9/D9.Base.TCSelector.ImportSN.ajax/SplitSerial", "{\"sign\":\"，\"}");
+            Answer lines = site.Call("/D9/D9.Base.TCSelector.ImportSN.ajax/SplitSerial", "{\"sign\":\"回车\"}");
+
+            Assert.Equal("[\"SN-1SN-2\"]", commas.Body.Trim());
+            Assert.Equal("[\"SN-1\",\"SN-2\"]", lines.Body.Trim());
+        }
+
+        [Fact]
         public void PtypeEdit_SaveData_PutsThePictureIntoItsSlotOfTheDraftThatTheGoodsAreSavedWith()
         {
             SignedInSite site = SignedInSite.SignedIn();
