@@ -25,9 +25,11 @@ namespace D9.ImportOCX
             string title = "";
             if (xmlname != "")
             {
-                xmltable = GetXmlTabel("D9.ImportOCX.XMLFiles." + xmlname);
-                config = xmltable[0];
-                title = xmltable[0].Name;
+                List<XMLTable> tables = GetXmlTabel("D9.ImportOCX.XMLFiles." + xmlname);
+                xmltable = tables;
+                HttpContext.Current.Session[XmlTableSessionKey] = tables;
+                config = tables[0];
+                title = tables[0].Name;
             }
             Context["ImportType"] = pageParams.ImportType;
             Context["config"] = config;
@@ -35,6 +37,15 @@ namespace D9.ImportOCX
             Random ra = new Random(Guid.NewGuid().GetHashCode());
             Context["ImportCacheId"] = ra.Next(0, 99999);
             Context["ExcelData"] = new ImportPagerDataSource(this.pageParams);
+        }
+
+        private const string XmlTableSessionKey = "ImportDataPage.xmltable";
+
+        //当前会话的模板配置
+        private List<XMLTable> CurrentXmlTable()
+        {
+            List<XMLTable> tables = HttpContext.Current.Session[XmlTableSessionKey] as List<XMLTable>;
+            return tables ?? xmltable;
         }
 
         public static string RemoveSpecialCharacter(string hexData)
@@ -55,7 +66,7 @@ namespace D9.ImportOCX
             {
                 System.IO.Directory.CreateDirectory(path);
             }
-            return new ExcelImportService(xmltable[0]).D9ExportExcel(ImportDataCache.GetData(ImportCacheId), path);
+            return new ExcelImportService(CurrentXmlTable()[0]).D9ExportExcel(ImportDataCache.GetData(ImportCacheId), path);
         }
 
         /// <summary>
@@ -121,7 +132,7 @@ namespace D9.ImportOCX
                 {
                     type = 2;       //覆盖
                 }
-                System.Data.DataTable dt = new ExcelImportService(xmltable[0]).ExcelToDataTable(fileInfo.ExcelFile, type, null, false);
+                System.Data.DataTable dt = new ExcelImportService(CurrentXmlTable()[0]).ExcelToDataTable(fileInfo.ExcelFile, type, null, false);
                 ImportDataCache.Add(fileInfo.ImportCacheId, dt);
             }
             return res;
@@ -136,7 +147,7 @@ namespace D9.ImportOCX
         {
             ResultInfo res = new ResultInfo();
             System.Data.DataTable dt = ImportDataCache.GetData(ImportCacheId);
-            ImportDataService ids = new ImportDataService(dt, xmltable[0].StoreName);
+            ImportDataService ids = new ImportDataService(dt, CurrentXmlTable()[0].StoreName);
             List<ImportResult> result = ids.ExecProc();
             for (int i = 0; i < dt.Rows.Count; i++)
             {
