@@ -23,10 +23,21 @@ namespace D9.ImportOCX
         public override void Initialize()
         {
             base.Initialize();
-            xmltable = GetXmlTabel("D9.ImportOCX.XMLFiles.列配置模板.xml");
-            Context["config"] = xmltable[0];
+            List<XMLTable> tables = GetXmlTabel("D9.ImportOCX.XMLFiles.列配置模板.xml");
+            xmltable = tables;
+            System.Web.HttpContext.Current.Session[XmlTableSessionKey] = tables;
+            Context["config"] = tables[0];
             Context["ImportCacheId"] = Guid.NewGuid();
             Context["ExcelData"] = new ImportPagerDataSource(this.pageParams);
+        }
+
+        private const string XmlTableSessionKey = "ImportGridColumn.xmltable";
+
+        //当前会话的模板配置
+        private List<XMLTable> CurrentXmlTable()
+        {
+            List<XMLTable> tables = System.Web.HttpContext.Current.Session[XmlTableSessionKey] as List<XMLTable>;
+            return tables ?? xmltable;
         }
 
         /// <summary>
@@ -55,8 +66,10 @@ namespace D9.ImportOCX
             }
             if (xmlname != "")
             {
-                xmltable = GetXmlTabel("D9.ImportOCX.XMLFiles." + xmlname);
-                return xmltable[0];
+                List<XMLTable> tables = GetXmlTabel("D9.ImportOCX.XMLFiles." + xmlname);
+                xmltable = tables;
+                System.Web.HttpContext.Current.Session[XmlTableSessionKey] = tables;
+                return tables[0];
             }
             return null;
         }
@@ -85,7 +98,7 @@ namespace D9.ImportOCX
                 {
                     type = 2;       //覆盖
                 }
-                DataTable dt = new ExcelImportService(xmltable[0]).ExcelToDataTable(fileInfo.ExcelFile, type, null, false);
+                DataTable dt = new ExcelImportService(CurrentXmlTable()[0]).ExcelToDataTable(fileInfo.ExcelFile, type, null, false);
                 ImportDataCache.Add(fileInfo.ImportCacheId, dt);
             }
             return res;
@@ -101,7 +114,7 @@ namespace D9.ImportOCX
         {
             ResultInfo res = new ResultInfo();
             DataTable dt = ImportDataCache.GetData(ImportCacheId);
-            ImportDataService ids = new ImportDataService(dt, xmltable[0].StoreName);
+            ImportDataService ids = new ImportDataService(dt, CurrentXmlTable()[0].StoreName);
             List<ImportResult> result = ids.ExecProc();
             for (int i = 0; i < dt.Rows.Count; i++)
             {
@@ -134,7 +147,7 @@ namespace D9.ImportOCX
             }
 
 
-            return new ExcelImportService(xmltable[0]).D9ExportExcel(resultdt, path);
+            return new ExcelImportService(CurrentXmlTable()[0]).D9ExportExcel(resultdt, path);
         }
 
         /// <summary>
