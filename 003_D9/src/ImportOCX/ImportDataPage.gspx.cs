@@ -151,7 +151,8 @@ namespace D9.ImportOCX
             List<ImportResult> result = ids.ExecProc();
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                dt.Rows[i]["result"] = string.IsNullOrEmpty(result[i].errmsg) ? "导入成功！" : result[i].errmsg;
+                ImportResult r = result[Math.Min(i, result.Count - 1)];
+                dt.Rows[i]["result"] = string.IsNullOrEmpty(r.errmsg) ? "导入成功！" : r.errmsg;
             }
             ImportDataCache.Update(ImportCacheId, dt);
             return res;
