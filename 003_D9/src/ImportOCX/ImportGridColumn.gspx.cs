@@ -163,7 +163,8 @@ namespace D9.ImportOCX
                 baseDir += System.IO.Path.DirectorySeparatorChar;
             }
             string fullPath = System.IO.Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory + path);
-            if (!fullPath.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
+            string resultDir = baseDir + "ImportOCX" + System.IO.Path.DirectorySeparatorChar + "ResultExcel" + System.IO.Path.DirectorySeparatorChar;
+            if (!fullPath.StartsWith(resultDir, StringComparison.OrdinalIgnoreCase))
             {
                 throw new ArgumentException("path");
             }
