@@ -1,3 +1,4 @@
+using System;
 using Galbenia.Web.Script;
 using D9.Common;
 using D9.Model.Bill;
@@ -14,12 +15,16 @@ namespace D9.ImportOCX.Bill
     public class BuyBackBillImport : ImportBillParent<BuyBackBillModel, BuyBackBillDetail>
     {
         /// <summary>
-        /// These statics carry state from the header to its detail rows and are shared by every
-        /// instance, so only one bill can be imported at a time.
+        /// These statics carry state from the header to its detail rows and are kept per thread,
+        /// so each import thread works on one bill at a time.
         /// </summary>
+        [ThreadStatic]
         public static int dWhsID;
+        [ThreadStatic]
         public static decimal BillQty = 0;//总数量
+        [ThreadStatic]
         public static decimal BTDTotal = 0;//总金额
+        [ThreadStatic]
         public static decimal Total = 0;//总价税合计
 
         public override ImportResult BillProcess(BuyBackBillModel bill, DbHelper db, int RowID, ConfigInfo inConfigInfo)

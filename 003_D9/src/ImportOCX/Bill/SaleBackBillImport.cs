@@ -1,3 +1,4 @@
+using System;
 using Galbenia.Web.Script;
 using D9.ApiUtils.Utils;
 using D9.Common;
@@ -8,14 +9,18 @@ namespace D9.ImportOCX.Bill
 {
     /// <summary>
     /// Validates a sales return bill from Excel; these statics link the header's warehouse and
-    /// totals to its detail rows and are shared by all instances.
+    /// totals to its detail rows and are kept per thread, shared by the instances on it.
     /// </summary>
     [Pluggable("SaleBackBill")]
     public class SaleBackBillImport : ImportBillParent<SaleBackBillModel, SaleBackBillDetail>
     {
+        [ThreadStatic]
         public static int dWhsID;
+        [ThreadStatic]
         public static decimal BillQty = 0;//总数量
+        [ThreadStatic]
         public static decimal BTDTotal = 0;//总金额
+        [ThreadStatic]
         public static decimal Total = 0;//总价税合计
 
         public override ImportResult BillProcess(SaleBackBillModel bill, DbHelper db, int RowID, ConfigInfo inConfigInfo)

@@ -18,17 +18,21 @@ namespace D9.ImportOCX.Bill
     public class SaleBillImport : ImportBillParent<SaleBillModel, SaleBillDetail>
     {
         /// <summary>
-        /// Static, so one set of values is shared by every instance and thread. BillProcess resets
-        /// it and each DetailProcess call adds to it, so a bill's header must be processed before
-        /// its rows.
+        /// Static per thread, so one set of values is shared by every instance on a thread.
+        /// BillProcess resets it and each DetailProcess call adds to it, so a bill's header must be
+        /// processed before its rows.
         /// </summary>
+        [ThreadStatic]
         public static int dWhsID;
         /// <summary>
         /// These are running sums over the rows of the current bill. Each row copies them into the
         /// bill, so after the last row the bill holds the document totals.
         /// </summary>
+        [ThreadStatic]
         public static Decimal BillQty = 0;
+        [ThreadStatic]
         public static Decimal BTDTotal = 0;
+        [ThreadStatic]
         public static Decimal Total = 0;
 
         /// <summary>
