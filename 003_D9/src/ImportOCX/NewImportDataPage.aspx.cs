@@ -162,11 +162,14 @@ namespace D9.ImportOCX
                 throw new NotSupportedException("上传的文件不存在或没有内容！");
 
             //获取列名
+            lock (modelDic)
+            {
             if (modelDic.ContainsKey(HttpContext.Current.Session.SessionID.ToString()))
             {
                 modelDic.Remove(HttpContext.Current.Session.SessionID.ToString());
             }
             modelDic.Add(HttpContext.Current.Session.SessionID.ToString(), list);
+            }
 
             //默认增加   1增加  2覆盖
             int ImportType = 1;
@@ -189,6 +192,8 @@ namespace D9.ImportOCX
         [WebMethod]
         public List<ImportColumnModel> GetColumnList()
         {
+            lock (modelDic)
+            {
             if (!modelDic.ContainsKey(HttpContext.Current.Session.SessionID.ToString()))
             {
                 return null;
@@ -196,6 +201,7 @@ namespace D9.ImportOCX
             List<ImportColumnModel> list = new List<ImportColumnModel>();
             modelDic.TryGetValue(HttpContext.Current.Session.SessionID.ToString(), out list);
             return list;
+            }
         }
 
 
