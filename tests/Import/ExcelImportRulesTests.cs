@@ -1,9 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using D9.ImportOCX;
+using D9.ImportOCX.Bill;
 using D9.ImportOCX.ExcelService;
 using D9.ImportOCX.Model;
+using D9.Tests.Hosting;
+using Galbenia.Web.Script;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
+using SqlServerStub;
 using Xunit;
 
 namespace D9.Tests.Import
@@ -33,6 +39,32 @@ namespace D9.Tests.Import
 
             var ex = Assert.Throws<NotSupportedException>(() => new NewExcelService(template).ExcelToDataTable(sheet, 1, false));
             Assert.Contains("部门名称", ex.Message);
+        }
+
+        [Fact]
+        public void ARowOfAWarehouseWithoutADefaultSpotIsRefusedWithAMessage()
+        {
+            var billTables = new DataTable();
+            billTables.Columns.Add("BillTable");
+            billTables.Columns.Add("BillDetail");
+            billTables.Rows.Add("PD_BillIndex", "PD_BillDetail");
+            StubAnswers.Add("FROM PD_BillType", billTables);
+            try
+            {
+                using (var db = new DbHelper(TestRequests.StubDb))
+                {
+                    // Storage spots are off and the row names none; the warehouse has no spot.
+                    int spotId;
+                    string error = new BillDataCheck(db, 11).WhsPtCheck("", 3, out spotId, new ConfigInfo());
+
+                    Assert.Equal("仓库没有可用的默认货位!", error);
+                    Assert.Equal(0, spotId);
+                }
+            }
+            finally
+            {
+                StubAnswers.Clear();
+            }
         }
     }
 }

@@ -30,5 +30,15 @@ namespace D9.Tests.Master
             // The stand-in changes no row: the server is not there.
             Assert.Equal(-1, result.ErrorCode);
         }
+
+        [Fact]
+        public void TheAccountListAskedForFormalAndTrialAccountsWhereNoFormalOneExistsIsEmpty()
+        {
+            IHashObject filters = new HashObject();
+            filters["formaluser"] = 1;
+            filters["tryuser"] = 1;
+
+            Assert.Equal(0, new D9.Master.DataInfoAll(filters).GetItemCount());
+        }
     }
 }
