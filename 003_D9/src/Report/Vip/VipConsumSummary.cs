@@ -122,11 +122,13 @@ namespace D9.Report.Vip
                 task.AddParameter("@ID", ID);
                 if (type == "P")
                 {
-                    IsShow = Convert.ToInt32(task.ExecuteFirstRowSQL(custompsql)["IsShow"]) == 1;
+                    var row = task.ExecuteFirstRowSQL(custompsql);
+                    IsShow = row != null && Convert.ToInt32(row["IsShow"]) == 1;
                 }
                 else
                 {
-                    IsShow = Convert.ToInt32(task.ExecuteFirstRowSQL(custombsql)["IsShow"]) == 1;
+                    var row = task.ExecuteFirstRowSQL(custombsql);
+                    IsShow = row != null && Convert.ToInt32(row["IsShow"]) == 1;
                 }
             }
             return IsShow;
