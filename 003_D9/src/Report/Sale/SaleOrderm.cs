@@ -338,6 +338,10 @@ namespace D9.Report.Sale
         public bool StartData(int id)
         {
             bool result = false;
+            if (!OperatorLimit.GetLimit(1330110))
+            {
+                return result;
+            }
             using (Task task = new Task(SessionManager.ConnectionString))
             {
                 string strSql = @"UPDATE PD_SellOrdBill SET StopTag=0 WHERE BillNo=@id UPDATE PD_SellOrdDetail SET StopTag=0 WHERE BillNo=@id";
