@@ -359,6 +359,10 @@ namespace D9.Report.Stock
         public bool DeleteData(int id)
         {
             bool result = false;
+            if (!OperatorLimit.GetLimit(1430510))
+            {
+                return result;
+            }
             using (Task task = new Task(SessionManager.ConnectionString))
             {
                 string strSql = @"DELETE FROM PD_AllotReqBill WHERE BillNo=@id DELETE FROM PD_AllotReqDetail WHERE BillNo=@id";
@@ -388,6 +392,10 @@ namespace D9.Report.Stock
         public bool StopData(int id)
         {
             bool result = false;
+            if (!OperatorLimit.GetLimit(1430610))
+            {
+                return result;
+            }
             using (Task task = new Task(SessionManager.ConnectionString))
             {
                 string strSql = @"UPDATE PD_AllotReqBill SET StopTag=1 WHERE BillNo=@id UPDATE PD_AllotReqDetail SET StopTag=1 WHERE BSQty-ComQty>0 AND BillNo=@id";
@@ -401,6 +409,10 @@ namespace D9.Report.Stock
         public bool StartData(int id)
         {
             bool result = false;
+            if (!OperatorLimit.GetLimit(1430610))
+            {
+                return result;
+            }
             using (Task task = new Task(SessionManager.ConnectionString))
             {
                 string strSql = @"UPDATE PD_AllotReqBill SET StopTag=0 WHERE BillNo=@id UPDATE PD_AllotReqDetail SET StopTag=0 WHERE BillNo=@id";
