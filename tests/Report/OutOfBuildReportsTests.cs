@@ -143,6 +143,22 @@ namespace D9.Tests.Report
             Assert.Contains("OperatorID=1", delete);
         }
 
+        // With an audit setting in use, the batch delete asks the delete rules: a draft that its creator
+        // changed (7) may be deleted, though it may not be posted.
+        [Fact]
+        public void ABatchDeleteOfADraftItsCreatorChangedDeletesIt()
+        {
+            SignedInSite site = SignedInSite.SignedIn();
+            site.Answer("select count(1) as count from", "[{\"count\":1}]");
+            site.Answer("FROM dbo.SS_AuditSet s", "[{\"AuditSetID\":1,\"ItemsID\":1,\"Value\":0}]");
+            site.Answer("select isnull(AuditStatus,0) as AuditStatus,IsDraft,Red", "[{\"AuditStatus\":7,\"IsDraft\":1,\"Red\":0}]");
+
+            Answer answer = site.Call(DraftBill + "DeleteMulBill", "{\"param\":[{\"BillNo\":9,\"BillTypeID\":201,\"BillCode\":\"XS-9\",\"BillName\":\"销售出库单\",\"MenuID\":1003}]}");
+
+            Assert.Contains("\"IsSuccess\":true", answer.Body);
+            Assert.Contains("BillNo=9", Command(site, "UP_PD_DeleteDraftBill"));
+        }
+
         // With an audit setting in use for the bill type, its audit state decides whether a draft may be
         // deleted (useType 0) or posted (1); a posted bill never is, and the lending kind is not checked.
         [Theory]
