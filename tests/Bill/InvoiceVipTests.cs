@@ -132,6 +132,18 @@ namespace D9.Tests.Bill
             Assert.Equal("130", before.Body);
         }
 
+        [Fact]
+        public void VipCardCentDetail_OpenedWithoutABeginDateCarriesInTheBalanceUpToTheFirstOfTheMonth()
+        {
+            SignedInSite site = SignedInSite.SignedIn();
+
+            Answer page = site.Get("/Report/Vip/VipCardCentDetail.gspx");
+
+            Assert.Equal(200, page.Status);
+            // The begin date that the page shows, the first of the month at midnight.
+            Single(site.TakeCommands(), " SELECT SUM(Cent) AS Cent FROM (", "| Date=" + Convert.ToString(new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1)) + ", ");
+        }
+
         /// <summary>
         /// A card's new level (VipCardService): by top-up (LevelUpType 1, TotalMoney) or by points (2,
         /// CentBalance) against the thresholds of the types of the same kind (1: 0, 2: 1000, 3: 5000 for
