@@ -121,14 +121,14 @@ namespace D9.BLL
                                 t1 = DateTime.Today;
                                 int nians2 = t1.Year;
                                 t1 = DateTime.Today;
-                                t1 = new DateTime(nians2, t1.Month, RecPeriod);
+                                t1 = new DateTime(nians2, t1.Month, Math.Min(RecPeriod, DateTime.DaysInMonth(nians2, t1.Month)));
                                 t2 = t1.AddDays(PaidDeadline);
                                 break;
                             case 1:
                                 t1 = DateTime.Today;
                                 int yue = t1.Year;
                                 t1 = DateTime.Today;
-                                t1 = new DateTime(yue, t1.Month + 1, RecPeriod);
+                                t1 = new DateTime(yue, t1.Month + 1, Math.Min(RecPeriod, DateTime.DaysInMonth(yue, t1.Month + 1)));
                                 t2 = t1.AddDays(PaidDeadline);
                                 break;
                         }
@@ -149,21 +149,21 @@ namespace D9.BLL
                                 t1 = DateTime.Today;
                                 int nians3 = t1.Year;
                                 t1 = DateTime.Today;
-                                t1 = new DateTime(nians3, t1.Month, RecPeriod);
+                                t1 = new DateTime(nians3, t1.Month, Math.Min(RecPeriod, DateTime.DaysInMonth(nians3, t1.Month)));
                                 t2 = t1.AddDays(PaidDeadline);
                                 break;
                             case 1:
                                 t1 = DateTime.Today;
                                 int yues = t1.Year;
                                 t1 = DateTime.Today;
-                                t1 = new DateTime(yues, t1.Month + 2, RecPeriod);
+                                t1 = new DateTime(yues, t1.Month + 2, Math.Min(RecPeriod, DateTime.DaysInMonth(yues, t1.Month + 2)));
                                 t2 = t1.AddDays(PaidDeadline);
                                 break;
                             case 2:
                                 t1 = DateTime.Today;
                                 int nian = t1.Year;
                                 t1 = DateTime.Today;
-                                t1 = new DateTime(nian, t1.Month + 1, RecPeriod);
+                                t1 = new DateTime(nian, t1.Month + 1, Math.Min(RecPeriod, DateTime.DaysInMonth(nian, t1.Month + 1)));
                                 t2 = t1.AddDays(PaidDeadline);
                                 break;
                         }
