@@ -137,8 +137,8 @@ namespace D9.BLL.BaseInfo.BtypeInfo
         }
         public override SpPagerDataSource PageDataSource<T>(T _params)
         {
-            // Passes a null parameter object, so paged queries ignore _params.
-            return new TypeSpPagerSource((IHashObject)null, QueryData<IHashObject>);
+            // The caller's parameters are handed to the paging source as the query filter.
+            return new TypeSpPagerSource(_params as IHashObject, QueryData<IHashObject>);
         }
 
         /// <summary>
