@@ -86,9 +86,9 @@ namespace D9.BLL.BaseInfo
         /// <returns>关于分页的数据</returns>
         public override SpPagerDataSource PageDataSource<T>(T _params)
         {
-            // No parameters are supplied here, so the pager passes its own query parameters to
+            // The caller's parameters join the pager's own query parameters, which go to
             // GetPagerData on each page request.
-            return new TypeSpPagerSource(null, GetPagerData);
+            return new TypeSpPagerSource(_params as IHashObject, GetPagerData);
         }
 
         /// <summary>
