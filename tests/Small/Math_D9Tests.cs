@@ -20,11 +20,11 @@ namespace D9.Tests.Small
         }
 
         [Fact]
-        public void AnUnreadableAmountIsZeroButAMissingOneCannotBeRounded()
+        public void AnUnreadableAmountIsZeroAndAMissingOneRoundsToZero()
         {
             Assert.Equal(0m, Math_D9.ToDecimal("12,5x"));
             Assert.Null(Math_D9.Abs(null));
-            Assert.Throws<InvalidOperationException>(() => Math_D9.roundTo((decimal?)null, 2));
+            Assert.Equal(0m, Math_D9.roundTo((decimal?)null, 2));
         }
     }
 }
