@@ -39,5 +39,31 @@ namespace D9.Tests.Bill
             Assert.Equal(7, values["BaseID"]);
             Assert.Equal(5, values["OperatorID"]);
         }
+
+        [Fact]
+        public void PartnerOverdueCheck_CountsThePaymentDeadlineNotTheStatementDayBackFromToday()
+        {
+            // Paid monthly with monthly statements (statement day 0), within 10 days.
+            var partner = new System.Data.DataTable();
+            partner.Columns.Add("PaidCircle", typeof(int));
+            partner.Columns.Add("StatementPeriod", typeof(int));
+            partner.Columns.Add("PaidDeadline", typeof(int));
+            partner.Rows.Add(3, 0, 10);
+            StubAnswers.Add("SELECT PaidCircle,StatementPeriod,PaidDeadline FROM BD_BType", partner);
+            try
+            {
+                new BuyBill().btypeDealCheck(6);
+            }
+            finally
+            {
+                StubAnswers.Clear();
+            }
+
+            // Overdue are the unsettled bills up to the end of the month before the one 10 days back.
+            DateTime tenDaysBack = DateTime.Today.AddDays(-10);
+            RecordedCommand check = Assert.Single(CommandLog.Commands, c => c.CommandText.Contains("@BillEndDate"));
+            Assert.Equal(tenDaysBack.AddDays(-tenDaysBack.Day), check["BillEndDate"]);
+            Assert.Equal(6, check["BTypeID"]);
+        }
     }
 }
