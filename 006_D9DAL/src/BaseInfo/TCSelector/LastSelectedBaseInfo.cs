@@ -44,8 +44,8 @@ namespace D9.DAL.BaseInfo.TCSelector
                 position++;
             }
             IHashObject result = new HashObject();
-            result["PageNo"] = position / pageSize + 1;
-            result["RowID"] = position % pageSize;
+            result["PageNo"] = (position - 1) / pageSize + 1;
+            result["RowID"] = (position - 1) % pageSize + 1;
             return result;
         }
     }
