@@ -128,7 +128,7 @@ namespace D9.Tests.Bill
                 "{\"FinanceID\":3,\"FinanceName\":\"办公费\",\"BTypeID\":5,\"JTotal\":100,\"DTotal\":0,\"Summary\":\"报销\"}"), "单据【PZ-001】保存成功");
 
             Command(commands, "INSERT INTO dbo.MF_BizCredenceBill", "BillTypeID=509,", " BillCode=PZ-001,");
-            Command(commands, "CREATE TABLE #temptable", "(0,3,5,0,0,100,0,@Summary0) | Summary0=报销");
+            Command(commands, "CREATE TABLE #temptable", "(0,3,5,0,0,100,0,@Summary0) SELECT * FROM #temptable ORDER BY id  DROP TABLE #temptable | Summary0=报销");
         }
 
         [Fact]
