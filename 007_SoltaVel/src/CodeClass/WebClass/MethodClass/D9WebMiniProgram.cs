@@ -59,7 +59,7 @@ namespace SoltaVel.CodeClass.WebClass.MethodClass
                 {
                     strsql = string.Format(@"   UPDATE [D9Master].[dbo].[MdD9_UserPCInfo] 
                                                 SET Compary=@ComName,Area=@Area,Person=@People,Mobile=@Tel,PCUrl=@LinkAddress,PCPort=@Port 
-                                                WHERE SysID=@SysID ");
+                                                WHERE SysID=@SysID AND d9phonecode=@d9phonecode ");
                 }
                 else
                 {
