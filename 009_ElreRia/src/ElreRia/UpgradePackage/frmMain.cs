@@ -262,10 +262,9 @@ namespace ElreRia.UpgradePackage
             e.Result = true;
         }
         /// <summary>
-        /// Sets application pools to run as LocalSystem: every pool before IIS 7, and on IIS 7 and
-        /// later only the pool found for the upgraded site. Only the pool found for the upgraded
-        /// site also gets Integrated pipeline mode and LoadUserProfile. It does nothing when no
-        /// pool name was recorded.
+        /// Sets the pool found for the upgraded site, and the default for new pools, to run as
+        /// LocalSystem. On IIS 7 and later that pool also gets Integrated pipeline mode and
+        /// LoadUserProfile. It does nothing when no pool name was recorded.
         /// </summary>
         private void ExcuteInstalledConfig()
         {
@@ -287,13 +286,15 @@ namespace ElreRia.UpgradePackage
                 {
                     DirectoryEntry appPools = new DirectoryEntry("IIS://localhost/W3SVC/AppPools");
                     // In the metabase, AppPoolIdentityType 0 is LocalSystem. It is set on the
-                    // AppPools container as well as on each child pool.
+                    // AppPools container and on the pool of the upgraded site.
                     appPools.Properties["AppPoolIdentityType"][0] = 0;
                     foreach (DirectoryEntry childPools in appPools.Children)
                     {
-                        childPools.Properties["AppPoolIdentityType"][0] = 0;
-                        childPools.CommitChanges();
-                        
+                        if (childPools.Name.ToUpper() == applicationpoolName.ToUpper())
+                        {
+                            childPools.Properties["AppPoolIdentityType"][0] = 0;
+                            childPools.CommitChanges();
+                        }
                     }
                     appPools.CommitChanges();
                     appPools.Dispose();
