@@ -66,6 +66,23 @@ namespace D9.Tests.Views
             Assert.Contains("PageSize=15", query);
         }
 
+        [Theory]
+        [InlineData("TCDtype", "SELECT ParID FROM BD_Dept", "[{\"ParID\":1}]", "SELECT DeptID FROM BD_Dept", "[{\"DeptID\":7},{\"DeptID\":8}]")]
+        [InlineData("TCPtype", "SELECT GoodsTypeID FROM BD_Goods", "[{\"GoodsTypeID\":3}]", "SELECT GoodsID FROM BD_Goods", "[{\"GoodsID\":7},{\"GoodsID\":8}]")]
+        public void SelectorFindsTheLastPickOnTheLastRowOfAFullPage(string selector, string parentQuery, string parent, string siblingsQuery, string siblings)
+        {
+            SignedInSite site = SignedInSite.SignedIn();
+            site.Answer("SELECT BaseID FROM OT_LastSelectedBaseInfo", "[{\"BaseID\":8}]");
+            site.Answer(parentQuery, parent);
+            site.Answer(siblingsQuery, siblings);
+
+            // The pick is the second of two siblings, with two rows a page: the last row of page 1.
+            Answer answer = site.Call("/D9/D9.Base.TCSelector." + selector + ".ajax/GetLastSelectPage", "{\"pageSize\":2}");
+
+            Assert.True(answer.Status == 200, answer.Body);
+            Assert.True(answer.Body.Contains("\"PageNo\":1") && answer.Body.Contains("\"RowID\":2"), answer.Body);
+        }
+
         [Fact]
         public void SuiteGoodsSelectorOpenedWithoutAPartnerAsksForTheGoodsOfPartner0()
         {
