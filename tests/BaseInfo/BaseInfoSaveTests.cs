@@ -1,5 +1,7 @@
+using System.Data;
 using System.Linq;
 using D9.BLL.BaseInfo;
+using D9.BLL.BaseInfo.BtypeInfo;
 using D9.BLL.BaseInfo.Etype;
 using D9.Interface.Model;
 using D9.Model;
@@ -54,6 +56,27 @@ namespace D9.Tests.BaseInfo
             Assert.False(result.IsSuccess);
             Assert.Contains("只允许对【其它收入】的下级进行操作", result.ExResult.Message);
             Assert.Equal("UP_BD_CheckUsed", CommandLog.Commands.Single().CommandText);
+        }
+
+        [Fact]
+        public void AreaWithChildAreas_IsNotDeleted()
+        {
+            CommandLog.Clear();
+            DataTable children = new DataTable();
+            children.Columns.Add("Count", typeof(int));
+            children.Rows.Add(1);
+            StubAnswers.Add("FROM dbo.BD_Area WHERE ParID=@TypeID", children);
+            try
+            {
+                IResultData result = new AreaTypeBLL { ConnectionString = StubConnection }.Delete(new AreaTypeModel { AreaID = 5, ParID = 1 });
+
+                Assert.False(result.IsSuccess);
+                Assert.DoesNotContain(CommandLog.Commands, c => c.CommandText.Contains("delete from BD_Area"));
+            }
+            finally
+            {
+                StubAnswers.Clear();
+            }
         }
     }
 }
