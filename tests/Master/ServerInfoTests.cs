@@ -1,6 +1,9 @@
+using System;
+using System.Data;
 using System.Linq;
 using D9.BLL.Master;
 using D9.Interface.Model;
+using D9.Model.D9Master;
 using Galbenia.Web.Script;
 using SqlServerStub;
 using Xunit;
@@ -39,6 +42,29 @@ namespace D9.Tests.Master
             filters["tryuser"] = 1;
 
             Assert.Equal(0, new D9.Master.DataInfoAll(filters).GetItemCount());
+        }
+
+        [Fact]
+        public void BindingAnAddressThatAnotherServerHoldsKeepsTheServersOwnAddresses()
+        {
+            CommandLog.Clear();
+            DataTable one = new DataTable();
+            one.Columns.Add("Count", typeof(int));
+            one.Rows.Add(1);
+            // The address is taken, and the server holds addresses of its own.
+            StubAnswers.Add("from AccessAddress where LinkPath=@LinkPath", one);
+            StubAnswers.Add("from AccessAddress where serverkey=@serverkey", one);
+            try
+            {
+                IResultData result = new BindDomainNamesBLL().DoBind(new DomainNameModel { serverkey = "S1", domainname1 = "a.example.com" });
+
+                Assert.Equal(-2, result.ErrorCode);
+                Assert.DoesNotContain(CommandLog.Commands, c => c.CommandText.StartsWith("delete", StringComparison.OrdinalIgnoreCase));
+            }
+            finally
+            {
+                StubAnswers.Clear();
+            }
         }
     }
 }
