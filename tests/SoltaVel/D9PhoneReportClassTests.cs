@@ -1,3 +1,4 @@
+using System.Data;
 using System.Linq;
 using SqlServerStub;
 using Xunit;
@@ -21,6 +22,31 @@ namespace D9.Tests.SoltaVel
             Assert.Contains("BillTypeID = 101", commands[0].CommandText);
             Assert.Contains("from PD_PchBill a", commands[1].CommandText);
             Assert.Contains("a.IsDraft='1'", commands[1].CommandText);
+        }
+
+        [Fact]
+        public void BillHead_GoodsBillWithSplitPayments_GivesTheAccountNamesAsPayMoneyAccountAndTheAmountsAsReTotal()
+        {
+            var accounts = new DataTable();
+            accounts.Columns.Add("FinanceID", typeof(int));
+            accounts.Columns.Add("FinanceName");
+            accounts.Columns.Add("Total", typeof(int));
+            accounts.Rows.Add(4, "现金", 30);
+            accounts.Rows.Add(7, "银行", 70);
+            StubAnswers.Add("FROM PD_MulAccounts", accounts);
+            try
+            {
+                var commands = Run("GetBillReportOfBillHead", "{DbName:'D9Data',BillNumberID:'7',BillType:'Sale',IsBusiness:'Woolprocess'}");
+
+                var head = commands.Last().CommandText;
+                Assert.Contains("'4,7' AS PayATypeID_", head);
+                Assert.Contains("'现金,银行'  AS PayMoneyAccount", head);
+                Assert.Contains("'30,70' AS ReTotal", head);
+            }
+            finally
+            {
+                StubAnswers.Clear();
+            }
         }
 
         [Fact]
