@@ -313,20 +313,7 @@ namespace D9.Report
                 {
                     continue;
                 }
-                fieldValue = string.Empty;
-                if (param.GetValue<object>(key) is Array)
-                {
-                    Array arry = param.GetValue<Array>(key);
-                    for (int i = 0; i < arry.Length; i++)
-                    {
-                        fieldValue = fieldValue + ((object[])arry)[i].ToString() + ",";
-                    }
-                    fieldValue = fieldValue.Length == 0 ? "" : fieldValue.Substring(0, fieldValue.Length - 1);
-                }
-                else
-                {
-                    fieldValue = param.GetValue<string>(key);
-                }
+                fieldValue = PlanFieldValue(param, key);
                 if (fieldValue != null && fieldValue != "")
                 {
                     if (fieldValue.ToLower() == "true")
@@ -397,24 +384,11 @@ namespace D9.Report
 
             foreach (string key in param.Keys)
             {
-                fieldValue = string.Empty;
                 if (key == "PlanID" || key == "PlanName")
                 {
                     continue;
                 }
-                if (param.GetValue<object>(key) is Array)
-                {
-                    Array arry = param.GetValue<Array>(key);
-                    for (int i = 0; i < arry.Length; i++)
-                    {
-                        fieldValue = fieldValue + ((object[])arry)[i].ToString() + ",";
-                    }
-                    fieldValue = fieldValue.Length == 0 ? "" : fieldValue.Substring(0, fieldValue.Length - 1);
-                }
-                else
-                {
-                    fieldValue = param.GetValue<string>(key);
-                }
+                fieldValue = PlanFieldValue(param, key);
                 if (fieldValue != null && fieldValue != "")
                 {
                     if (fieldValue.ToLower() == "true")
@@ -473,6 +447,24 @@ namespace D9.Report
             }
 
             return dtResult.Rows.Count == 1;
+        }
+
+        /// <summary>
+        /// 方案明细的值：数组以逗号连接，其它按文本
+        /// </summary>
+        private static string PlanFieldValue(IHashObject param, string key)
+        {
+            if (!(param.GetValue<object>(key) is Array))
+            {
+                return param.GetValue<string>(key);
+            }
+            Array arry = param.GetValue<Array>(key);
+            string fieldValue = string.Empty;
+            for (int i = 0; i < arry.Length; i++)
+            {
+                fieldValue = fieldValue + ((object[])arry)[i].ToString() + ",";
+            }
+            return fieldValue.Length == 0 ? "" : fieldValue.Substring(0, fieldValue.Length - 1);
         }
 
         /// <summary>
