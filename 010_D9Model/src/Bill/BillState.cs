@@ -50,12 +50,12 @@ namespace D9.Model.Bill
             return base.Equals(obj);
         }
         /// <summary>
-        /// Hashing is by reference, while Equals compares type and number. Hash-based collections
-        /// will therefore not match two separate instances of the same bill.
+        /// Hashing uses bill type and number, matching Equals, so hash-based collections
+        /// match separate instances of the same bill.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return BillType.GetHashCode() ^ BillNo.GetHashCode();
         }
     }
 }
