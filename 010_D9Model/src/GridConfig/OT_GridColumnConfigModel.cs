@@ -30,7 +30,13 @@ namespace D9.Model.GridConfig
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = ElyID;
+                hash = hash * 31 + (GridID == null ? 0 : GridID.GetHashCode());
+                hash = hash * 31 + (ColumnField == null ? 0 : ColumnField.GetHashCode());
+                return hash;
+            }
         }
     
     }
