@@ -40,7 +40,7 @@ namespace D9.Model.OSMgt
         /// <summary>
         /// 库位名称
         /// </summary>
-        [XmlElement("position ")]
+        [XmlElement("position")]
         [JsonProperty("position")]
         public string Position
         {
