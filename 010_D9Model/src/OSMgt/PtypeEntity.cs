@@ -213,7 +213,7 @@ namespace D9.Model.OSMgt
         /// <summary>
         /// skus
         /// </summary>
-        [XmlElement("skus")]
+        [XmlArray("skus")]
         [JsonProperty("skus")]
         [XmlArrayItem("sku")]
         public List<PtypeProps> Skus
