@@ -54,7 +54,7 @@ namespace D9.Model.SysSet
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.JurID.GetHashCode();
         }
     }
 }
