@@ -304,12 +304,11 @@ namespace D9
         }
 
         /// <summary>
-        /// The hash stays per instance, so only Equals-based lookups such as List.Contains match
-        /// models by Key.
+        /// Hashing uses Key, matching Equals, so hash-based lookups match models by Key too.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Key == null ? 0 : Key.GetHashCode();
         }
     }
 }
