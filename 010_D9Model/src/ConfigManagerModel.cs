@@ -42,7 +42,7 @@ namespace D9.Model
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return CfgName.GetHashCode();
         }
 
     }
