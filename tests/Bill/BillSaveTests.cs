@@ -20,7 +20,7 @@ namespace D9.Tests.Bill
             return site.TakeCommands();
         }
 
-        private static string Command(string[] commands, string procedure, params string[] values)
+        internal static string Command(string[] commands, string procedure, params string[] values)
         {
             string command = Assert.Single(commands, c => c.StartsWith(procedure + " |", StringComparison.Ordinal));
             foreach (string value in values)

@@ -11,6 +11,7 @@ using D9.Model.Bill.Stock;
 using D9.Tests.Hosting;
 using SqlServerStub;
 using Xunit;
+using static D9.Tests.Bill.BillSaveTests;
 
 namespace D9.Tests.Bill
 {
@@ -35,16 +36,6 @@ namespace D9.Tests.Bill
             Assert.Contains(saved, answer.Body);
             Assert.Contains("\"IsSuccess\":true", answer.Body);
             return site.TakeCommands();
-        }
-
-        private static string Command(string[] commands, string procedure, params string[] values)
-        {
-            string command = Assert.Single(commands, c => c.StartsWith(procedure + " |", StringComparison.Ordinal));
-            foreach (string value in values)
-            {
-                Assert.Contains(value, command);
-            }
-            return command;
         }
 
         [Fact]
