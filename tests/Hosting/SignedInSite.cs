@@ -20,7 +20,7 @@ using XspHost;
 namespace D9.Tests.Hosting
 {
     /// <summary>
-    /// The site root 003_D9/src in an ASP.NET application domain of its own, started as the README's
+    /// The site root D9/src in an ASP.NET application domain of its own, started as the README's
     /// host starts it (Application_Start runs on its first request), with one session in which a user
     /// of the account database "D9Data" is signed in. With the SQL Server stand-in no account exists,
     /// so the session is set up here, as a login would: each request runs the framework's handler of
@@ -48,7 +48,7 @@ namespace D9.Tests.Hosting
                 if (site == null)
                 {
                     string tests = Path.GetDirectoryName(typeof(SignedInSite).Assembly.Location);
-                    string root = Path.GetFullPath(Path.Combine(tests, "..", "..", "003_D9", "src"));
+                    string root = Path.GetFullPath(Path.Combine(tests, "..", "..", "D9", "src"));
                     // The site's domain loads this class and the host's worker request from its bin/.
                     foreach (string file in new[] { typeof(SignedInSite).Assembly.Location, typeof(WorkerRequest).Assembly.Location })
                     {

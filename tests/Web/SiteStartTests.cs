@@ -10,7 +10,7 @@ using Xunit;
 namespace D9.Tests.Web
 {
     /// <summary>
-    /// Starts the site root 003_D9/src under the host of the README and asks it what a browser and
+    /// Starts the site root D9/src under the host of the README and asks it what a browser and
     /// the account platform ask: the registrations of Application_Start answer or nothing does.
     /// </summary>
     public class SiteStartTests
@@ -67,12 +67,12 @@ namespace D9.Tests.Web
             });
         }
 
-        /// <summary>Starts the site root 003_D9/src under the host of the README and hands its address to the checks.</summary>
+        /// <summary>Starts the site root D9/src under the host of the README and hands its address to the checks.</summary>
         private static void RunSite(Action<string> check)
         {
             string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", ".."));
             int port = FreePort();
-            var start = new ProcessStartInfo("mono", "stubs/XspHost/bin/XspHost.exe --root 003_D9/src --address 127.0.0.1 --port " + port + " --nonstop")
+            var start = new ProcessStartInfo("mono", "stubs/XspHost/bin/XspHost.exe --root D9/src --address 127.0.0.1 --port " + port + " --nonstop")
             {
                 WorkingDirectory = root,
                 UseShellExecute = false,
