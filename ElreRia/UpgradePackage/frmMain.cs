@@ -1426,7 +1426,7 @@ namespace ElreRia.UpgradePackage
         /// <summary>
         /// Unchecking program update clears the path, so a stale path is not validated later.
         /// </summary>
-        private void checkBox1_CheckedChanged(object sender, EventArgs e)
+        private void checkBoxNeedProgramUpdate_CheckedChanged(object sender, EventArgs e)
         {
             if (checkBoxNeedProgramUpdate.Checked)
             {
@@ -1445,7 +1445,7 @@ namespace ElreRia.UpgradePackage
         /// The server and database panels follow the database checkbox, and both are shown or
         /// hidden together.
         /// </summary>
-        private void checkBox2_CheckedChanged(object sender, EventArgs e)
+        private void checkBoxNeedDataBaseUpdate_CheckedChanged(object sender, EventArgs e)
         {
             groupBoxServerInfo.Visible = checkBoxNeedDataBaseUpdate.Checked;
             groupBoxDatabaseList.Visible = checkBoxNeedDataBaseUpdate.Checked;
@@ -1628,7 +1628,7 @@ namespace ElreRia.UpgradePackage
         /// Applies the select-all box to every listed database. Only items whose state differs are
         /// changed, which avoids firing ItemChecked for the rest.
         /// </summary>
-        private void checkBox1_CheckedChanged_1(object sender, EventArgs e)
+        private void checkBox1_CheckedChanged(object sender, EventArgs e)
         {
             //如果账套列表为空则表示全未勾中
             if (listView1.Items == null || listView1.Items.Count == 0)
@@ -1807,7 +1807,7 @@ namespace ElreRia.UpgradePackage
             this.checkBoxNeedDataBaseUpdate.TabIndex = 18;
             this.checkBoxNeedDataBaseUpdate.Text = "升级数据库";
             this.checkBoxNeedDataBaseUpdate.UseVisualStyleBackColor = true;
-            this.checkBoxNeedDataBaseUpdate.CheckedChanged += new System.EventHandler(this.checkBox2_CheckedChanged);
+            this.checkBoxNeedDataBaseUpdate.CheckedChanged += new System.EventHandler(this.checkBoxNeedDataBaseUpdate_CheckedChanged);
             // 
             // checkBoxNeedProgramUpdate
             // 
@@ -1820,7 +1820,7 @@ namespace ElreRia.UpgradePackage
             this.checkBoxNeedProgramUpdate.TabIndex = 17;
             this.checkBoxNeedProgramUpdate.Text = "升级程序";
             this.checkBoxNeedProgramUpdate.UseVisualStyleBackColor = true;
-            this.checkBoxNeedProgramUpdate.CheckedChanged += new System.EventHandler(this.checkBox1_CheckedChanged);
+            this.checkBoxNeedProgramUpdate.CheckedChanged += new System.EventHandler(this.checkBoxNeedProgramUpdate_CheckedChanged);
             // 
             // label4
             // 
@@ -1868,7 +1868,7 @@ namespace ElreRia.UpgradePackage
             this.checkBox1.TabIndex = 27;
             this.checkBox1.Text = "全部选中";
             this.checkBox1.UseVisualStyleBackColor = true;
-            this.checkBox1.CheckedChanged += new System.EventHandler(this.checkBox1_CheckedChanged_1);
+            this.checkBox1.CheckedChanged += new System.EventHandler(this.checkBox1_CheckedChanged);
             // 
             // listView1
             // 
