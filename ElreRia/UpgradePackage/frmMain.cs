@@ -508,9 +508,9 @@ namespace ElreRia.UpgradePackage
                 xd.Load(programDest + "\\System.config");
                 XmlNodeList addList = xd.GetElementsByTagName("add");
                 string demoAccount = "0";
-                foreach (Object addList1 in addList)
+                foreach (Object addElement in addList)
                 {
-                    XmlNode xn = (XmlNode)addList1;
+                    XmlNode xn = (XmlNode)addElement;
                     // Matching relies on attribute order: the first attribute must be
                     // key="demoAccount" and the second holds the value. An add element written as
                     // value-then-key is skipped.
@@ -524,9 +524,9 @@ namespace ElreRia.UpgradePackage
                 XmlDocument xds = new XmlDocument();
                 xds.Load(programSorc + "\\System.config");
                 XmlNodeList addLists = xds.GetElementsByTagName("add");
-                foreach (Object addList2 in addLists)
+                foreach (Object addElement in addLists)
                 {
-                    XmlNode xn = (XmlNode)addList2;
+                    XmlNode xn = (XmlNode)addElement;
                     if (xn.Attributes[0].Name != "key" || xn.Attributes[0].Value != "demoAccount")
                     {
                         continue;
@@ -546,9 +546,9 @@ namespace ElreRia.UpgradePackage
         {
             bool result = true;
             System.Diagnostics.Process[] processes = Process.GetProcessesByName(ProcessName);
-            foreach (Process process1 in processes)
+            foreach (Process process in processes)
             {
-                process1.Kill();
+                process.Kill();
             }
             //用于计时
             Stopwatch sw = new Stopwatch();
@@ -1181,14 +1181,14 @@ namespace ElreRia.UpgradePackage
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.Load(xmlpath);
             XmlNodeList xmlNo = xmlDoc.GetElementsByTagName("packlist");
-            string str1 = "";
+            string packList = "";
             foreach (XmlElement xmlElement in xmlNo)
             {
-                str1 += str1 == "" ? xmlElement.InnerText : "," + xmlElement.InnerText;
+                packList += packList == "" ? xmlElement.InnerText : "," + xmlElement.InnerText;
 
                
             }
-            return str1;
+            return packList;
         }
 
         /// <summary>

@@ -17,32 +17,32 @@ namespace ElreRia.UpgradePackage.Helpers
         {
             try
             {
-                System.Diagnostics.Process currentProcess = new System.Diagnostics.Process();
-                currentProcess.StartInfo.FileName = Utilities.GetApplicationFolder() + "\\SysTools\\ngalbenia.exe";
+                System.Diagnostics.Process process = new System.Diagnostics.Process();
+                process.StartInfo.FileName = Utilities.GetApplicationFolder() + "\\SysTools\\ngalbenia.exe";
 
                 // Inner quotes are backslash-escaped so that a name containing quotes stays one
                 // argument.
-                currentProcess.StartInfo.Arguments = string.Format("\"{0}\" \"{1}\" {2}", EscapeArgument(sitename), EscapeArgument(directoryName), "-integrated -version v4.0.30319");
+                process.StartInfo.Arguments = string.Format("\"{0}\" \"{1}\" {2}", EscapeArgument(sitename), EscapeArgument(directoryName), "-integrated -version v4.0.30319");
                 // An empty site name or directory is only logged. The tool still runs.
                 if (string.IsNullOrEmpty(sitename) || string.IsNullOrEmpty(directoryName))
                 {
                     Utils.WriteErrorLog("创建虚拟目录，调用ncarpa.exe 参数: " + string.Format("\"{0}\" \"{1}\" {2}", sitename, directoryName, "-integrated -version v4.0.30319"));
                 }
-                currentProcess.StartInfo.UseShellExecute = false;
-                currentProcess.StartInfo.CreateNoWindow = true;
-                currentProcess.StartInfo.RedirectStandardOutput = true;
-                currentProcess.Start();
+                process.StartInfo.UseShellExecute = false;
+                process.StartInfo.CreateNoWindow = true;
+                process.StartInfo.RedirectStandardOutput = true;
+                process.Start();
                 // Reading all of stdout before WaitForExit avoids a deadlock when the output pipe
                 // buffer fills up.
-                string result = currentProcess.StandardOutput.ReadToEnd();
-                currentProcess.WaitForExit();
+                string result = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
                 if (!string.IsNullOrEmpty(result))
                 {
                     Console.WriteLine(result);
                 }
 
                 // This tool reports success with exit code 1, not 0.
-                return currentProcess.ExitCode == 1;
+                return process.ExitCode == 1;
             }
             catch (Exception ex)
             {

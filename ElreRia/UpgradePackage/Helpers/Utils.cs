@@ -71,12 +71,12 @@ namespace ElreRia.UpgradePackage.Helpers
 
         public static bool CheckInternet()
         {
-            string output = "www.vendor.example";
+            string hostName = "www.vendor.example";
             string realpos = "";
 
             try
             {
-                IPHostEntry host = Dns.GetHostEntry(output);
+                IPHostEntry host = Dns.GetHostEntry(hostName);
 
                 IPAddress[] ip = host.AddressList;
                 realpos = ip[0].ToString();
