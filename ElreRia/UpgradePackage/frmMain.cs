@@ -137,13 +137,11 @@ namespace ElreRia.UpgradePackage
                             return;
                         }
                     }
-                    string ProcssPth;
                 
                     // The memcached process is killed before copying so that its files under the
                     // program folder are not locked. The return value of TryKillProcess is not
                     // checked.
-                    ProcssPth = "memcached";
-                    this.TryKillProcess(ProcssPth);
+                    this.TryKillProcess("memcached");
 
                     //复制文件
                     if (!copyFile())
@@ -762,9 +760,7 @@ namespace ElreRia.UpgradePackage
                     System.Threading.Thread.Sleep(1000);
                 }
 
-                StreamReader s = p.StandardOutput;
-
-                Console.WriteLine(s.ReadToEnd());
+                Console.WriteLine(p.StandardOutput.ReadToEnd());
 
                 p.WaitForExit();
 
@@ -823,9 +819,7 @@ namespace ElreRia.UpgradePackage
                     System.Threading.Thread.Sleep(1000);
                 }
 
-                StreamReader s = p.StandardOutput;
-
-                Console.WriteLine(s.ReadToEnd());
+                Console.WriteLine(p.StandardOutput.ReadToEnd());
 
                 p.WaitForExit();
 
@@ -1141,14 +1135,12 @@ namespace ElreRia.UpgradePackage
                 }
                 if (checknewdb.Length > 0)
                 {
-                    string overMsg = System.Windows.Forms.MessageBox.Show(string.Format("数据库{0}已经是最新版本,请确认是否继续升级？\n【确定】继续升级 【取消】重新选择数据库", checknewdb), "提示", MessageBoxButtons.OKCancel).ToString();
-                    if (overMsg == "Cancel")
+                    if (System.Windows.Forms.MessageBox.Show(string.Format("数据库{0}已经是最新版本,请确认是否继续升级？\n【确定】继续升级 【取消】重新选择数据库", checknewdb), "提示", MessageBoxButtons.OKCancel).ToString() == "Cancel")
                         return;
                 }
                 
                 // Cancel on the backup confirmation quits the whole program, not just this step.
-                string overmessage = System.Windows.Forms.MessageBox.Show("    请确认您已经备份好了您的数据库，数据库升级后不能回退！\n点击【确认】升级系统，点击【取消】退出升级程序。", "系统提示", MessageBoxButtons.OKCancel).ToString();
-                if (overmessage == "Cancel")
+                if (System.Windows.Forms.MessageBox.Show("    请确认您已经备份好了您的数据库，数据库升级后不能回退！\n点击【确认】升级系统，点击【取消】退出升级程序。", "系统提示", MessageBoxButtons.OKCancel).ToString() == "Cancel")
                 {
                     btnExit_Click(null,null);
                     return;
@@ -1173,8 +1165,7 @@ namespace ElreRia.UpgradePackage
         /// </summary>
         public string getXmlValue()
         {
-            string str = System.Environment.CurrentDirectory;
-            string xmlpath = Path.Combine(str, @"PackList.XML");
+            string xmlpath = Path.Combine(System.Environment.CurrentDirectory, @"PackList.XML");
             if (!System.IO.File.Exists(xmlpath))
                 xmlpath = System.Windows.Forms.Application.StartupPath+ @"\PackList.XML";
             Utils.WriteErrorLog("PackList.XML path:"+ xmlpath);
@@ -1532,8 +1523,7 @@ namespace ElreRia.UpgradePackage
         {
             SqlCommand comm = con.CreateCommand();
             SqlDataReader dr;
-            string comms = string.Format(@"if exists (select * from dbo.sysobjects where id = object_id(N'[dbo].[{0}]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)SELECT 1 else select 0 ",InitProduceInfo.dbtablename);
-            comm.CommandText = comms;
+            comm.CommandText = string.Format(@"if exists (select * from dbo.sysobjects where id = object_id(N'[dbo].[{0}]') and OBJECTPROPERTY(id, N'IsUserTable') = 1)SELECT 1 else select 0 ",InitProduceInfo.dbtablename);
             dr = comm.ExecuteReader();
             dr.Read();
             if (dr[0].ToString() != "1")

@@ -78,8 +78,7 @@ namespace ElreRia.UpgradePackage.Helpers
             {
                 IPHostEntry host = Dns.GetHostEntry(hostName);
 
-                IPAddress[] ip = host.AddressList;
-                realpos = ip[0].ToString();
+                realpos = host.AddressList[0].ToString();
             }
             catch
             {
