@@ -71,7 +71,7 @@ namespace Galbenia.Web.Script.UI
         private string internalId;
         private string _postfix;
         public bool HasConfigData;
-        private int dx;
+        private int configID;
         #endregion
 
         public PageTag()
@@ -429,10 +429,10 @@ namespace Galbenia.Web.Script.UI
             {
                 writer.WriteCssLink(cssLinks[i]);
             }
-            bool localStackScript = styleBlocks != null && styleBlocks.Count > 0;
-            if (localStackScript) writer.WriteBeginStyle();
+            bool hasStyleBlocks = styleBlocks != null && styleBlocks.Count > 0;
+            if (hasStyleBlocks) writer.WriteBeginStyle();
             {
-                if (localStackScript)
+                if (hasStyleBlocks)
                 {
                     for (int i = 0; i < styleBlocks.Count; i++)
                     {
@@ -440,7 +440,7 @@ namespace Galbenia.Web.Script.UI
                     }
                 }
             }
-            if (localStackScript) writer.WriteEndTag();
+            if (hasStyleBlocks) writer.WriteEndTag();
         }
 
         private void AddWebIcon(HtmlTextWriter writer)
@@ -564,8 +564,8 @@ namespace Galbenia.Web.Script.UI
                 StringBuilder bodyWriter = new StringBuilder(65536);
                 HtmlTextWriter htmlWriter = new HtmlTextWriter(bodyWriter, writer.Indenting);
                 htmlWriter.PageId = ID;
-                bool lp = vAlign == VAlign.Top;
-                if (lp)
+                bool alignTop = vAlign == VAlign.Top;
+                if (alignTop)
                 {
                     htmlWriter.WriteBeginDiv();
                     htmlWriter.WriteClassAttribute(CssClass);
@@ -583,7 +583,7 @@ namespace Galbenia.Web.Script.UI
                 InvokeBody(htmlWriter);
                 // Closes the td and tr here. The shared end tag below then closes either the div
                 // or the table.
-                if (!lp)
+                if (!alignTop)
                 {
                     htmlWriter.WriteEndTag();
                     htmlWriter.WriteEndTag();
@@ -1546,8 +1546,8 @@ namespace Galbenia.Web.Script.UI
 
         public int ConfigID
         {
-            get { return dx; }
-            set { dx = value; }
+            get { return configID; }
+            set { configID = value; }
         }
 
         /// <summary>
