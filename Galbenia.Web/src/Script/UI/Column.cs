@@ -287,7 +287,7 @@ namespace Galbenia.Web.Script.UI
 			bool isBottomLevel = !HasChildren;// 是否为最末级（列）
 			string prefix = grid.ClientID + (isBottomLevel ? "_column" : "_band");
 			string id = index >= 0 ? prefix + index.ToString() : null;
-			bool v = RealVisible;
+			bool visible = RealVisible;
 
 			int rowSpan, colSpan;
 			if (isBottomLevel)
@@ -305,10 +305,10 @@ namespace Galbenia.Web.Script.UI
 				// not leave an empty header cell.
 				if (colSpan == 0)// 如果全部都不可见，则把父级也不可见
 				{
-					v = false;
+					visible = false;
 				}
 			}
-			DoBeginRenderHeader(writer, id, v, RealWidth, InternalGetHeaderAlign(), rowSpan, colSpan);
+			DoBeginRenderHeader(writer, id, visible, RealWidth, InternalGetHeaderAlign(), rowSpan, colSpan);
 			RenderHeaderContent(writer, RealCaption);
 			DoEndRenderHeader(writer);
 		}
