@@ -913,8 +913,7 @@ namespace Galbenia.Web.Script.UI
 
         private string GetWebResourceBasePath()
         {
-            string path = GetWebResourceUrl(null);
-            return path;
+            return GetWebResourceUrl(null);
         }
 
         /// <summary>

@@ -127,14 +127,13 @@ namespace Galbenia.Web.Script.UI
 
 		private CustomConfigData GetSelfConfigData(string elementId)
 		{
-			var customConfigData = new CustomConfigData
+			return new CustomConfigData
 			{
 				ConfigKind = GetConfigKind(),
 				Profile = InternalUtils.GetSessionVarStr(profileKeySessionVarName),
 				UserId = InternalUtils.GetSessionVarStr(userIdSessionVarName),
 				ElementId = elementId
 			};
-			return customConfigData;
 		}
 
 		#region 读取用户配置数据
