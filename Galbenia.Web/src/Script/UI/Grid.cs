@@ -418,7 +418,7 @@ namespace Galbenia.Web.Script.UI
             get
             {
                 return cDefaultGridHeaderHeight
-                    + (showHScrollBar ? 17 : 0)
+                    + (showHScrollBar ? cHScrollBarHeight : 0)
                     + (showFooter ? cFooterHeight : 0);
             }
         }
@@ -760,7 +760,7 @@ namespace Galbenia.Web.Script.UI
                     columnsWidth += (isDesignWidth ? column.DesignWidth : column.RealWidth) + 1;
                 }
             }
-            return (showRowNo ? RowNoColumnWidth + 1 : 0) + columnsWidth + (showScrollBar ? 17 : 0);
+            return (showRowNo ? RowNoColumnWidth + 1 : 0) + columnsWidth + (showScrollBar ? cVScrollBarWidth : 0);
         }
 
         #endregion
@@ -823,7 +823,7 @@ namespace Galbenia.Web.Script.UI
             AddScriptProperty("showScrollBar", showScrollBar, true);
             AddScriptProperty("showHScrollBar", showHScrollBar, false);
             // The scrollbar's 17 px is removed so the script receives the column width only.
-            AddScriptProperty("allColumnWidth", allColumnWidth - (showScrollBar ? 17 : 0), 0);
+            AddScriptProperty("allColumnWidth", allColumnWidth - (showScrollBar ? cVScrollBarWidth : 0), 0);
             AddScriptProperty("showPrintSummaryText", showPrintSummaryText, true);
             AddScriptProperty("pagerInnerBlockID", pagerInnerBlockID);
             AddPageSizeScript();
