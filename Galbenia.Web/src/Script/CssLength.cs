@@ -17,20 +17,20 @@ namespace Galbenia.Web.Script
                 return 0;
             }
 
-            var str2 = str.Trim();
+            var numberText = str.Trim();
             string s = null;
-            for (var i = 0; i < str2.Length; i++) {
+            for (var i = 0; i < numberText.Length; i++) {
                 // A leading "-" or "." counts as a non-digit, so "-5px" and ".5em" both give 0.
-                if ((str2[i] < '0') || (str2[i] > '9')) {
-                    s = str2.Substring(i).Trim();
-                    str2 = str2.Substring(0, i).Trim();
+                if ((numberText[i] < '0') || (numberText[i] > '9')) {
+                    s = numberText.Substring(i).Trim();
+                    numberText = numberText.Substring(0, i).Trim();
                     break;
                 }
             }
 
             var num = 0;
             // If parsing fails, for example on empty digits or on overflow, the result is 0.
-            int.TryParse(str2, out num);
+            int.TryParse(numberText, out num);
             if (s == "%") {
                 unit = CssLengthUnit.Percent;
             }

@@ -329,7 +329,7 @@ namespace Galbenia.Web.Script
 			if (countTypeSelfDefineItems.Count > 0)
 			{
 				filterRow = (this as IPagerDataCalcSummaryRowFilter);
-				List<SummaryItem> opiterors = new List<SummaryItem>();
+				List<SummaryItem> maskedItems = new List<SummaryItem>();
 				List<SummaryItem> overflowItems = new List<SummaryItem>();
 				for (int i = 0; i < itemCount; i++)
 				{
@@ -391,9 +391,9 @@ namespace Galbenia.Web.Script
 										if (os == "****")
 										{
 											// bug 57038
-											if (!opiterors.Contains(item))
+											if (!maskedItems.Contains(item))
 											{
-												opiterors.Add(item);
+												maskedItems.Add(item);
 											}
 										}
 									}
@@ -437,9 +437,9 @@ namespace Galbenia.Web.Script
 						item.Value = Math.Round((decimal)item.Value / itemCount, 2);
 					}
 				}
-				foreach (SummaryItem v in opiterors)
+				foreach (SummaryItem maskedItem in maskedItems)
 				{
-					v.Value = "****";
+					maskedItem.Value = "****";
 				}
 				foreach (SummaryItem overflowItem in overflowItems)
 				{

@@ -607,17 +607,17 @@ namespace Galbenia.Web.Script
                 if (type != null)
                 {
                     // The type needs a public parameterless constructor.
-                    object obj2 = Activator.CreateInstance(type);
-                    if (obj2 is TagLibrary)
+                    object instance = Activator.CreateInstance(type);
+                    if (instance is TagLibrary)
                     {
                         // The instance is cached in this context only. A string inherited from a
                         // parent is resolved again in each context that asks for it.
-                        taglibs[namespaceURI] = obj2;
-                        return (TagLibrary) obj2;
+                        taglibs[namespaceURI] = instance;
+                        return (TagLibrary) instance;
                     }
                     else
                     {
-                        throw new ScriptException("The tag library object mapped to: " + namespaceURI + " is not a TagLibrary. Object = " + obj2);
+                        throw new ScriptException("The tag library object mapped to: " + namespaceURI + " is not a TagLibrary. Object = " + instance);
                     }
                 }
             }

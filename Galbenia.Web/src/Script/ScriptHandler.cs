@@ -227,15 +227,15 @@ namespace Galbenia.Web.Script {
             }
         }
         /// <summary>
-        /// When flag is false, a full error page is sent with the normal headers. Otherwise the raw
+        /// Unless the client is Silverlight, a full error page is sent with the normal headers. Otherwise the raw
         /// error text is sent as text/plain.
         /// </summary>
         private static void EndResponse(HttpResponse response, ScriptContext scriptContext, string responseError)
         {
-            bool flag;
-            bool flag2;
-            AjaxHandler.InitResponseEncoding(scriptContext.HttpContext, out flag, out flag2);
-            if(!flag)
+            bool isSilverlightClient;
+            bool isV5Client;
+            AjaxHandler.InitResponseEncoding(scriptContext.HttpContext, out isSilverlightClient, out isV5Client);
+            if(!isSilverlightClient)
             {
                 StringBuilder buffer = new StringBuilder();
                 PrepareResponseErrorOutput(scriptContext, responseError, buffer);
@@ -404,8 +404,8 @@ namespace Galbenia.Web.Script {
         {
             string responseRedirect;
             string responseError;
-            bool flag = InvokeController(scriptContext, out responseRedirect, out responseError);
-            if (!flag)
+            bool canRender = InvokeController(scriptContext, out responseRedirect, out responseError);
+            if (!canRender)
             {
                 CheckAddP3PHeader(response);
                 if (responseRedirect != null)
@@ -425,7 +425,7 @@ namespace Galbenia.Web.Script {
                     EndResponse(response, scriptContext, responseError);
                 }
             }
-            return flag;
+            return canRender;
         }
 
 

@@ -14,20 +14,20 @@ namespace Galbenia.Web.Script.Core
 
         public override void DoTag(HtmlTextWriter writer)
         {
-            bool bFlag = false;
+            bool shouldBreak = false;
             // With no Test expression the tag always breaks; with one, it breaks only when the
             // expression is true.
             if (test == null || test.EvaluateAsBool(context))
             {
-                bFlag = true;
+                shouldBreak = true;
             }
             if (var != null)
             {
                 // Var gets "True" or "False" before the exception is thrown, so a script can still
                 // read it after the loop has been left.
-                context[var] = bFlag.ToString();
+                context[var] = shouldBreak.ToString();
             }
-            if (bFlag)
+            if (shouldBreak)
             {
                 // Leaving a loop relies on this exception passing up to the enclosing ForEach or
                 // While tag.

@@ -63,12 +63,12 @@ namespace Galbenia.Web.Script.Internal
         public bool Write(byte[] array, int offset, int count)
         {
             int chunkIndex = 0;
-            bool b = DoWriteChunks(array, offset, count, ref chunkIndex);
-            if (!b)
+            bool stored = DoWriteChunks(array, offset, count, ref chunkIndex);
+            if (!stored)
             {
                 DoDelete("写", chunkIndex + 1);
             }
-            return b;
+            return stored;
         }
         /// <summary>
         /// 写多个块
@@ -101,16 +101,16 @@ namespace Galbenia.Web.Script.Internal
             string chunkKey = GetChunkKey(chunkIndex);
             TimeSpan validFor = GetValidFor();
             Array.Copy(array, offset, buffer, 0, count);
-            bool b;
+            bool stored;
             if (count == chunkSize)
             {
-                b = memcached.Store(StoreMode.Set, chunkKey, buffer, validFor);
+                stored = memcached.Store(StoreMode.Set, chunkKey, buffer, validFor);
             }
             else // 最后一块
             {
-                b = memcached.Store(StoreMode.Set, chunkKey, buffer, 0, count, validFor);
+                stored = memcached.Store(StoreMode.Set, chunkKey, buffer, 0, count, validFor);
             }
-            if (!b)
+            if (!stored)
             {
                 return false;
             }
@@ -255,8 +255,8 @@ namespace Galbenia.Web.Script.Internal
         public void WriteChunkCount(int writeChunkCount)
         {
             {
-                bool b = memcached.Store(StoreMode.Set, key, writeChunkCount, GetValidFor());
-                if (!b)
+                bool stored = memcached.Store(StoreMode.Set, key, writeChunkCount, GetValidFor());
+                if (!stored)
                 {
                     DebugWarn("写ChunkCount失败：{0}", key);
                 }
