@@ -303,9 +303,8 @@ namespace Galbenia.Web.Script
 			int itemCount = dataView.Count;
 			// 需要自己计算的项目
 			var countTypeSelfDefineItems = new List<SummaryItem>();
-			foreach (SummaryItem item0 in items)
+			foreach (SummaryItem item in items)
 			{
-				SummaryItem item = item0;
 				if (this.FieldNameIgnoreCase)
 				{
 					// This lowercases the caller's item field names in place.
@@ -340,9 +339,8 @@ namespace Galbenia.Web.Script
 					{
 						continue;
 					}
-					foreach (SummaryItem item0 in countTypeSelfDefineItems)
+					foreach (SummaryItem item in countTypeSelfDefineItems)
 					{
-						SummaryItem item = item0;
 						Object ov = oir[item.DataField];
 						if (ov == null || ov is DBNull || Galbenia.Common.NumberUtils.IsInfinityOrNaN(ov))
 						{

@@ -267,9 +267,7 @@ namespace Galbenia.Web.Script{
                 dataSource.InvalidateCache();
             }
 
-            int result = dataSource != null ? DbHelper.IndexOfRow(dataSource.QueryData, keyField, keyValue) : -1;
-
-            return result;
+            return dataSource != null ? DbHelper.IndexOfRow(dataSource.QueryData, keyField, keyValue) : -1;
         }
     }
 }

@@ -97,8 +97,7 @@ namespace Galbenia.Web.Script
         private void Write(string str, int depth)
         {
             // Leading spaces are added only when indenting is on.
-            var str2 = indenting ? new String(' ', depth) + str : str;
-            Write(str2);
+            Write(indenting ? new String(' ', depth) + str : str);
         }
 
         public void WriteText(string str)
