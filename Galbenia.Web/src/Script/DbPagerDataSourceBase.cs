@@ -388,7 +388,6 @@ namespace Galbenia.Web.Script
 										// after the scan.
 										if (os == "****")
 										{
-											// bug 57038
 											if (!maskedItems.Contains(item))
 											{
 												maskedItems.Add(item);
