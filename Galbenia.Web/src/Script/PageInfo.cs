@@ -99,8 +99,7 @@ namespace Galbenia.Web.Script
 
             // With "sales" mapped to "Sales.Pages", "sales/orders/list.gspx" becomes
             // "orders.list", so the controller is "Sales.Pages.orders.list".
-            string tmp = Path.GetFileNameWithoutExtension(path.Replace('/', '.'));
-            controllerName = assemblyName + "." + tmp;
+            controllerName = assemblyName + "." + Path.GetFileNameWithoutExtension(path.Replace('/', '.'));
             gspxControllerName = controllerName;
             // The page name always gets the .gspx extension, whatever extension the request used.
             pageName = Path.ChangeExtension(scriptPath, cGspx);
