@@ -1,45 +1,36 @@
-using Galbenia.Web.Validation;
+using Galbenia.Configuration;
 
 namespace Galbenia.Web.Validation.Validators
 {
     /// <summary>
-    /// 值验证器，用于仅验证一个对象或一种值。
+    /// Base for validators whose check can be inverted. Negated is fixed at construction and picks
+    /// the default message template.
     /// </summary>
-    /// <typeparam name="T">验证目标的类型。</typeparam>
-    public abstract class ValueValidator<T> : Validator<T>
+    public abstract class ValueValidator : Validator
     {
+        /// <summary>
+        /// negated表示验证是不是取反的，negated也有可能需要支持动态属性，但目前看起来好像没有这种使用场景。
+        /// </summary>
         private bool negated;
 
-        /// <summary>
-        /// 获得在没有设置提示模板时，非取反验证器的默认模板。
-        /// </summary>
-        protected abstract string DefaultNonNegatedMessageTemplate { get; }
-
-        /// <summary>
-        /// 获得在没有设置提示模板时，取反验证器的默认模板。
-        /// </summary>
-        protected abstract string DefaultNegatedMessageTemplate { get; }
-
-        /// <summary>
-        /// 初始化数据验证器。
-        /// </summary>
-        /// <param name="messageTemplate">提示信息模板。</param>
-        /// <param name="tag">对象标签。</param>
-        /// <param name="negated">指示是否取反。</param>
         protected ValueValidator(string messageTemplate, string tag, bool negated)
-            : base(messageTemplate, tag) {
+            : base(messageTemplate, tag)
+        {
             this.negated = negated;
         }
 
+        /// <summary>
+        /// Indicates whether the validation check is to be negated.
+        /// </summary>
         public bool Negated
         {
-            get
-            {
-                return negated;
-            }
+            get { return negated; }
         }
 
-        protected sealed override string DefaultMessageTemplate
+        /// <summary>
+        /// Sealed so that subclasses supply both templates instead of changing how one is chosen.
+        /// </summary>
+        protected override sealed string DefaultMessageTemplate
         {
             get
             {
@@ -47,11 +38,12 @@ namespace Galbenia.Web.Validation.Validators
                 {
                     return DefaultNegatedMessageTemplate;
                 }
-                else
-                {
-                    return DefaultNonNegatedMessageTemplate;
-                }
+                return DefaultNonNegatedMessageTemplate;
             }
         }
+
+        protected abstract string DefaultNonNegatedMessageTemplate { get; }
+
+        protected abstract string DefaultNegatedMessageTemplate { get; }
     }
 }
