@@ -1,270 +1,293 @@
 using System;
-using System.IO;
+using System.Text;
+using System.Security.Cryptography;
 using System.Web;
-using System.Web.SessionState;
+using System.Web.UI;
+using System.Reflection;
+using Galbenia.Logging;
 using Galbenia.Web.Script;
+using System.Text.RegularExpressions;
 
 namespace Galbenia.Web.Common
 {
-    /// <summary>
-    /// 图片切割
-    /// </summary>
-    public class ImageCutInfo
-    {
-        /// <summary>
-        /// 开始切割横坐标
-        /// </summary>
-        public int X { get; set; }
+	/// <summary>
+	/// Static request helpers; most members read HttpContext.Current and so only work inside a
+	/// request.
+	/// </summary>
+	public static class WebUtils
+	{
+		public static string AppRootPath
+		{
+			get
+			{
+				string vp = HttpRuntime.AppDomainAppVirtualPath;
+				// Guarantees a trailing slash: "/" stays "/", "/app" becomes "/app/".
+				return (vp.Equals(cRoot)) ? vp : vp + cRoot;
+			}
+		}
 
-        /// <summary>
-        /// 开始切割纵坐标
-        /// </summary>
-        public int Y { get; set; }
+		private const string cRoot = "/";
+		private static ISessionGateway mockSession;
+		/// <summary>
+		/// Outside a request a single shared gateway is created lazily and reused; the setter
+		/// replaces it, while a live request always gets a fresh gateway over its own session.
+		/// </summary>
+		public static ISessionGateway CurrentSession
+		{
+			get
+			{
+				HttpContext context = HttpContext.Current;
+				if (context != null)
+				{
+					return new SessionGateway(context.Session);
+				}
+				if (mockSession == null)
+				{
+					mockSession = new MockSessionGateway();
+				}
+				return mockSession;
+			}
+			set { mockSession = value; }
+		}
 
-        /// <summary>
-        /// 切割宽度
-        /// </summary>
-        public int Width { get; set; }
+		/// <summary>
+		/// URL 编码
+		/// </summary>
+		public static string Escape(string str)
+		{
+			if (str == null) return string.Empty;
+			StringBuilder rs = new StringBuilder();
+			for (int i = 0; i < str.Length; i++)
+			{
+				char ch = str[i];
+				int code = (int)ch;
 
-        /// <summary>
-        /// 切割高度
-        /// </summary>
-        public int Height { get; set; }
+				// Non-ASCII characters become "%u" plus four hex digits, e.g. 'é' (233) gives
+				// "%u00E9"; Unescape does not reverse this form.
+				if (code > 127)
+					rs.Append("%u").Append(code.ToString("X4"));
+				else if (char.IsLetterOrDigit(ch) ||
+					ch == '-' || ch == '_' || ch == '/' || ch == '\\' || ch == '.')
+					rs.Append(ch);
+				else
+					rs.Append(Uri.HexEscape(ch));
+			}
+			return rs.ToString();
+		}
 
-        /// <summary>
-        /// 图片显示宽度
-        /// </summary>
-        public int ImageWidth { get; set; }
+		/// <summary>
+		/// URL 解码
+		/// </summary>
+		public static string Unescape(string str)
+		{
+			if (str == null) return string.Empty;
+			StringBuilder rs = new StringBuilder();
+			int len = str.Length;
+			int p = 0;
+			while (p != len)
+			{
+				// Only "%XX" sequences are decoded; anything else, including "%u" escapes, is
+				// copied one character at a time.
+				if (Uri.IsHexEncoding(str, p))
+					rs.Append(Uri.HexUnescape(str, ref p));
+				else
+					rs.Append(str[p++]);
+			}
+			return rs.ToString();
+		}
 
-        /// <summary>
-        /// 图片显示高度
-        /// </summary>
-        public int ImageHeight { get; set; }
-        /// <summary>
-        /// 显示的图片路径
-        /// </summary>
-        public string imageUrl { get; set; }
-    }
+		internal static string ConvertUrl(string url, string rootPath)
+		{
+			if (url != null)
+			{
+				url = url.Trim();
+				// Only "~/" is rewritten; rootPath may be null, which concatenates as empty.
+				if (url.StartsWith("~/")) //"~/" 表示相对于 app 的根目录
+				{
+					return AppRootPath + rootPath + url.Substring(2);
+				}
+			}
+			return url;
+		}
 
-    public class ImageCutUtitls
-    {
-        public class CutFileInfo
-        {
-            public string ImageUrl { get; set; }
+		public static string ConvertUrl(string url)
+		{
+			return ConvertUrl(url, null);
+		}
 
-            public string RawImagePath { get; set; }
+		public static void LogError(string message, Exception ex)
+		{
+			InternalUtils.LogError(message, ex, HttpContext.Current.Request);
+		}
 
-            public HttpPostedFile File { get; set; }
-            
-        }
-        /// <summary>
-        /// 上传截图文件
-        /// </summary>
-        /// <param name="fileInfo"></param>
-        /// <returns></returns>
-        public static HashObject UploadImageFile(CutFileInfo fileInfo)
-        {
-            var def = new HashObject();
-            try
-            {
+		public static void LogApplicationError()
+		{
+			HttpContext context = HttpContext.Current;
+			if (context == null) return;
 
-                HttpPostedFile file = fileInfo.File;
-                if (file == null)
-                {
-                    throw new Exception("上传的文件不存在");
-                }
+			Exception error = context.Error;
+			// Unwraps the page-level wrapper so the logged message is the real cause.
+			if (error is HttpUnhandledException && error.InnerException != null)
+				error = error.InnerException;
+			Exception logEx = error;
+			// A 404 is still logged by message, but without the exception and its stack.
+			if (error is HttpException && ((HttpException)error).GetHttpCode() == 404)
+			{
+				logEx = null;
+			}
+			Log.Error(context.Request.RawUrl + " 出错：" + error.Message, logEx);
+		}
 
-                int fileLen = file.ContentLength;
-                if (fileLen == 0)
-                {
-                    throw new Exception("没有文件内容");
-                }
-                var cutInf = AddCutInfo();
-                def["code"] = 1;
-                def["imageUrl"] = cutInf.ImageUrl;
-                file.SaveAs(cutInf.RawImagePath);
+		public static void LogApplicationEnd()
+		{
+			Cuid.LogEnd();
 
-            }
-            catch (Exception ex)
-            {
-                def["code"] = 0;
-                def["message"] = ex.Message;
-            }
-            return def;
-        }
+			// Reads private runtime fields by reflection to log why the application shut down; the
+			// fields are private, so this returns early when the runtime instance is absent.
+			HttpRuntime runtime = (HttpRuntime)typeof(HttpRuntime).InvokeMember("_theRuntime",
+				BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.GetField, null, null, null);
+			if (runtime == null) return;
 
-        /// <summary>
-        /// 增加需求切图文件
-        /// </summary>
-        /// <param name="fileName"></param>
-        /// <returns></returns>
-        public static string AddImageFile(string fileName)
-        {
-            if (string.IsNullOrEmpty(fileName)) return null;
-            if (fileName.Length > 1 && fileName[1] != ':')
-            {
-                if (fileName[0] == '\\')
-                {
-                    fileName = fileName.Substring(1, fileName.Length - 1);
-                    fileName = fileName.Replace('\\', Path.DirectorySeparatorChar);
-                }
-                else if (fileName[0] == '/')
-                {
-                    fileName = fileName.Substring(1, fileName.Length - 1);
-                    fileName = fileName.Replace('/', Path.DirectorySeparatorChar);
-                }
-                fileName = Galbenia.Common.SystemInfo.AppBasePath + fileName;
-            }
-            var cutInf = AddCutInfo();
-            File.Copy(fileName, cutInf.RawImagePath);
-            return cutInf.ImageUrl;
-        }
+			string shutDownMessage = (string)runtime.GetType().InvokeMember("_shutDownMessage",
+				BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetField, null, runtime, null);
 
-        private static CutFileInfo AddCutInfo()
-        {
-            string dir = "data" + Path.DirectorySeparatorChar + "images" + Path.DirectorySeparatorChar + HttpContext.Current.Session.SessionID + Path.DirectorySeparatorChar;
-            string filePath = Galbenia.Common.SystemInfo.AppBasePath + dir;
-            if (!Directory.Exists(filePath)) Directory.CreateDirectory(filePath);
+			string shutDownStack = (string)runtime.GetType().InvokeMember("_shutDownStack",
+				BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetField, null, runtime, null);
 
-            string imageKey = "CutRAWImage" + Guid.NewGuid().ToString().Replace("-", string.Empty) + ".jpg";
+			string msg = string.Format("[AE] {0}\r\n{1}", shutDownMessage, shutDownStack);
+			Log.Info(msg);
+		}
 
-            string imagePath = filePath + imageKey;
-            string imageUrl = WebUtils.AppRootPath + dir + imageKey;
-            imageUrl = imageUrl.Replace(Path.DirectorySeparatorChar, '/');
+		public static void StopMonitorDataDirs()
+		{
+			try
+			{
+				// Stops the runtime's subdirectory change monitor through private members; any
+				// failure is only logged.
+				PropertyInfo pi = typeof(HttpRuntime).GetProperty("FileChangesMonitor",
+				  BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Public);
+				object fcm = pi.GetValue(null, null);
 
-            string key = Galbenia.Common.StringUtils.MD5(imageUrl);
-            key = "CutRAWImageInfo:" + key;
-            HttpContext.Current.Session[key] = imagePath;
-            return new CutFileInfo { ImageUrl = imageUrl, RawImagePath = imagePath };
-        }
+				FieldInfo fi = fcm.GetType().GetField("_dirMonSubdirs",
+				  BindingFlags.Instance | BindingFlags.IgnoreCase | BindingFlags.NonPublic);
+				object dirm = fi.GetValue(fcm);
 
-        /// <summary>
-        /// 开始切图
-        /// </summary>
-        /// <param name="img"></param>
-        /// <param name="rect"></param>
-        /// <returns></returns>
-        public static System.Drawing.Bitmap CutImage(System.Drawing.Image img, System.Drawing.Rectangle rect)
-        {
-            try
-            {
-                var coreBitmap = new System.Drawing.Bitmap(rect.Width, rect.Height,
-                                                               System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-                using (var coreGraphics = System.Drawing.Graphics.FromImage(coreBitmap))
-                {
-                    coreGraphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-                    coreGraphics.DrawImage(img, new System.Drawing.Rectangle(0, 0, rect.Width, rect.Height), rect,
-                                           System.Drawing.GraphicsUnit.Pixel);
-                    coreGraphics.Dispose();
-                }
-                return coreBitmap;
-            }
-            catch
-            {
-                return null;
-            }
-        }
+				MethodInfo mi = dirm.GetType().GetMethod("StopMonitoring",
+					BindingFlags.Instance | BindingFlags.NonPublic);
+				mi.Invoke(dirm, new object[] { });
+				Log.Info("[AS] StopMonitorDataDirs 成功");
+			}
+			catch (Exception ex)
+			{
+				Log.Error("[AS] StopMonitorDataDirs 失败", ex);
+			}
+		}
 
-        /// <summary>
-        /// 开始切图
-        /// </summary>
-        /// <param name="imageCutInfo"></param>
-        /// <returns></returns>
-        public static HashObject CutImage(ImageCutInfo imageCutInfo)
-        {
-            var def = new HashObject();
-            try
-            {
-                string key = Galbenia.Common.StringUtils.MD5(imageCutInfo.imageUrl);
-                key = "CutRAWImageInfo:" + key;
-                string imageFile = HttpContext.Current.Session[key] as string;
-                if (string.IsNullOrEmpty(imageFile)) throw new Exception("截图文件不存在");
+		public static string GetIP()
+		{
+			HttpRequest request = HttpContext.Current.Request;
+			string userIP = request.ServerVariables["HTTP_X_FORWARDED_FOR"];
 
-                System.Drawing.Image img = System.Drawing.Image.FromFile(imageFile);
+			//如果代理服务器
 
-                double proportionWidth = 1.0 * img.Width / imageCutInfo.ImageWidth;
-                double proportionHeight = 1.0 * img.Height / imageCutInfo.ImageHeight;
+			if (string.IsNullOrEmpty(userIP))
+			{
+				userIP = request.ServerVariables["REMOTE_ADDR"];
+			}
+			else
+			{
+				//查询的HTTP_x_forward_for不是有效的ip地址将不返回任何内容;
 
-                var imgRect = new System.Drawing.Rectangle();
-                imgRect.X = (int)(imageCutInfo.X * proportionWidth);
-                imgRect.Y = (int)(imageCutInfo.Y * proportionHeight);
-                imgRect.Width = (int)(imageCutInfo.Width * proportionWidth);
-                imgRect.Height = (int)(imageCutInfo.Height * proportionHeight);
+				if (userIP.IndexOf(".", System.StringComparison.Ordinal) == -1)
+				{
+					userIP = "";
+				}
+				else if (userIP.IndexOf(",", System.StringComparison.Ordinal) != -1)
+				{
+					//返回一个单址,比如==> 192.168.1.1,192.168.1.2
 
-                System.Drawing.Bitmap newImg = CutImage(img, imgRect);
+					userIP = userIP.Replace(" ", "").Replace("'", "");
 
+					string[] ips = userIP.Split(",".ToCharArray());
 
-                string dir = "data" + Path.DirectorySeparatorChar + "images" + Path.DirectorySeparatorChar + HttpContext.Current.Session.SessionID + Path.DirectorySeparatorChar;
-                string filePath = Galbenia.Common.SystemInfo.AppBasePath + dir;
-                if (!Directory.Exists(filePath)) Directory.CreateDirectory(filePath);
+					userIP = ips[ips.Length - 1].Replace(";", "");
 
-                string imageKey = "CutImage" + Guid.NewGuid().ToString().Replace("-", string.Empty) + ".jpg";
+				}
 
-                string imagePath = filePath + imageKey;
-                newImg.Save(imagePath);
-                newImg.Dispose();
-                img.Dispose();
+			}
 
-                HttpContext.Current.Session[imageKey] = imagePath;
+			if (string.IsNullOrEmpty(userIP))
+			{
+				userIP = request.UserHostAddress;
 
-                string imageUrl = WebUtils.AppRootPath + dir + imageKey;
-                imageUrl = imageUrl.Replace(Path.DirectorySeparatorChar, '/');
+			}
 
-                def["code"] = 1;
-                def["imageUrl"] = imageUrl;
-                def["key"] = imageKey;
-            }
-            catch (Exception ex)
-            {
-                def["code"] = 0;
-                def["message"] = ex.Message;
-            }
-            return def;
-        }
+			Regex regex = new Regex(@"^((2[0-4]\d|25[0-5]|[01]?\d\d?)\.){3}(2[0-4]\d|25[0-5]|[01]?\d\d?)$");
+			if (!string.IsNullOrEmpty(userIP) && regex.IsMatch(userIP))
+			{
+				return userIP;
+			}
+			return "127.0.0.1";
 
-        /// <summary>
-        /// 清空截图Session文件
-        /// </summary>
-        /// <param name="session"></param>
-        public static void ClearSessionCacheDir(HttpSessionState session)
-        {
-            string dir = "data" + Path.DirectorySeparatorChar + "images" + Path.DirectorySeparatorChar + session.SessionID + Path.DirectorySeparatorChar;
-            string filePath = Galbenia.Common.SystemInfo.AppBasePath + dir;
-            var dis = new DirectoryInfo(filePath);
-            
-            DeleteDirectory(dis);
-            if (dis.Exists) dis.Delete();
-        }
+		}
 
-        public static void ClearCacheDir()
-        {
-            string dir = "data" + Path.DirectorySeparatorChar + "images" + Path.DirectorySeparatorChar;
-            string filePath = Galbenia.Common.SystemInfo.AppBasePath + dir;
-            var dis = new DirectoryInfo(filePath);
+		public static bool IsRequestNotModified(HttpContext context, DateTime lastModifiedTime)
+		{
+			string ifModifiedSince = context.Request.Headers["If-Modified-Since"];
+			if (ifModifiedSince != null)
+			{
+				// Drops trailing parameters such as "; length=123" that some clients append to the
+				// date.
+				int pos = ifModifiedSince.IndexOf(';');
+				if (pos > 0)
+				{
+					ifModifiedSince = ifModifiedSince.Substring(0, pos);
+				}
+				DateTime ifModifiedTime;
+				if (DateTime.TryParse(ifModifiedSince, out ifModifiedTime))
+				{
+					// Sets 304 here but leaves ending the response to the caller.
+					if (ifModifiedTime >= lastModifiedTime.AddTicks(-(lastModifiedTime.Ticks % TimeSpan.TicksPerSecond)))
+					{
+						context.Response.StatusCode = 304;
+						return true;
+					}
+				}
+			}
+			return false;
+		}
 
-            DeleteDirectory(dis);
-            if (dis.Exists) dis.Delete();
-        }
+		public static void SetCacheLastModified(HttpContext context, DateTime lastModifiedTime, bool neverExpires)
+		{
+			// A modification time in the future is not cached at all.
+			if (lastModifiedTime.ToUniversalTime() < DateTime.UtcNow)
+			{
+				HttpCachePolicy cache = context.Response.Cache;
+				cache.SetCacheability(HttpCacheability.Public);
+				cache.SetLastModified(lastModifiedTime);
+				if (neverExpires)
+				{
+					cache.SetExpires(DateTime.Now.AddYears(1));
+					cache.SetValidUntilExpires(true);
+				}
+			}
+		}
 
-        /// <summary>
-        /// 递归删除目录
-        /// </summary>
-        /// <param name="dirInfo"></param>
-        public static void DeleteDirectory(DirectoryInfo dirInfo)
-        {
-            if (!dirInfo.Exists) return;
-
-            FileInfo[] filesInfos = dirInfo.GetFiles();
-            foreach (var fileInfo in filesInfos)
-            {
-                fileInfo.Delete();
-            }
-            DirectoryInfo[] dirInfos = dirInfo.GetDirectories();
-            foreach (var info in dirInfos)
-            {
-                DeleteDirectory(info);
-                info.Delete();
-            }
-        }
-    }
+		public static string EncodeAttachmentFileName(string fileName)
+		{
+			HttpRequest request = HttpContext.Current.Request;
+			HttpBrowserCapabilities browser = request.Browser;
+			// Only IE gets the UTF-8 URL-encoded name and only Firefox the quoted name; other
+			// browsers get the raw name.
+			if (browser.Browser == "IE" || browser.Browser == "InternetExplorer")
+			{
+				fileName = HttpUtility.UrlEncode(fileName, Encoding.UTF8);
+			}
+			else if (browser.Browser == "Firefox")
+			{
+				fileName = "\"" + fileName + "\"";
+			}
+			return string.Format("attachment;filename={0}", fileName);
+		}
+	}
 }
