@@ -196,7 +196,7 @@ namespace Galbenia.Web.Ajax
                 {
                     // The field is passed through JScript unescape, so %XX and %uXXXX sequences
                     // are decoded before JSON parsing.
-                    jsonText = Microsoft.JScript.GlobalObject.unescape(jsonText) as string;
+                    jsonText = Microsoft.JScript.GlobalObject.unescape(jsonText);
                 }
                 IDictionary<string, object> param;
                 if (string.IsNullOrEmpty(jsonText))

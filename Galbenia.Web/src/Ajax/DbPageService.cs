@@ -48,7 +48,7 @@ namespace Galbenia.Web.Ajax
         {
             // pagerId is the PagerId value the page context gave the client, "$" + formId + "$" +
             // name. The pager must have been registered in this same session.
-            return ((IPagerDataSource)Controller.GetPagerInfo(Session, pagerId).DataSource);
+            return Controller.GetPagerInfo(Session, pagerId).DataSource;
         }
 
         /// <summary>

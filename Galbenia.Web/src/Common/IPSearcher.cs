@@ -327,7 +327,7 @@ namespace Galbenia.Web.Common
  
         private static uint IP2Int(byte[] b4)
         {
-            uint re = (uint)b4[0];
+            uint re = b4[0];
             re |= (((uint)b4[1]) << 8);
             re |= (((uint)b4[2]) << 16);
             re |= (((uint)b4[3]) << 24);

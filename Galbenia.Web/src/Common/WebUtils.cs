@@ -60,7 +60,7 @@ namespace Galbenia.Web.Common
 			for (int i = 0; i < str.Length; i++)
 			{
 				char ch = str[i];
-				int code = (int)ch;
+				int code = ch;
 
 				// Non-ASCII characters become "%u" plus four hex digits, e.g. 'é' (233) gives
 				// "%u00E9"; Unescape does not reverse this form.

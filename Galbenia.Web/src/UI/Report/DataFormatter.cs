@@ -119,7 +119,7 @@ namespace Galbenia.Web.UI.Report
                 // value back. For example, 1.23456 with two digits becomes 1.23. The round trip
                 // assumes the current culture parses its own output.
                 decimal d = Convert.ToDecimal(value);
-                if (d != (decimal)0)
+                if (d != 0)
                 {
                     string format = null;
                     if (decimalDigits > 0)
@@ -149,7 +149,7 @@ namespace Galbenia.Web.UI.Report
 
             decimal d = (decimal)value;
             string format = null;
-            if (d != (decimal)0)
+            if (d != 0)
             {
                 string s = displayThousandSeperator ? "0,0." : "0.";
                 if (decimalDigits > 0)
