@@ -151,8 +151,7 @@ namespace Galbenia.Web.ORM
 			// The parameter name must match the "@id" placeholder that GetSelectSql writes; the
 			// parameter is added just before the select that consumes it.
 			db.AddParameter("id", id);
-			IHashObject from = db.SelectFirstRow(sql);
-			return from;
+			return db.SelectFirstRow(sql);
 		}
 
 		/// <summary>
@@ -659,8 +658,7 @@ namespace Galbenia.Web.ORM
 			Type[] paramTypes = type.GetGenericArguments();
 			if (paramTypes.Length == 0)
 				throw new InvalidOperationException("范型参数不能为空");
-			IList childList = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(paramTypes[0]));
-			return childList;
+			return (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(paramTypes[0]));
 		}
 
 		void IHashEntityValueAccesser.SetValue(HashEntity instance, string key, object value)

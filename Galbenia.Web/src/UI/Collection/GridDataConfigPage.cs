@@ -46,8 +46,7 @@ namespace Galbenia.Web.UI.Collection {
 
         internal static object GetTargetPage(string collectionConfigPage) {
             string[] arr = collectionConfigPage.Split('?');
-            object targetPage = CreateInstance(arr[0], arr[1]);
-            return targetPage;
+            return CreateInstance(arr[0], arr[1]);
 
         }
 
@@ -57,8 +56,7 @@ namespace Galbenia.Web.UI.Collection {
             if (TargetType != null && !typeof(IGridDataConditionProcessor).IsAssignableFrom(TargetType)) {
                 return null;
             }
-            object instance = Activator.CreateInstance(TargetType);
-            return instance;
+            return Activator.CreateInstance(TargetType);
         }
 
         /// <summary>

@@ -105,8 +105,7 @@ namespace Galbenia.Web.Validation.Validators
             if (!string.IsNullOrEmpty(scriptNamespace) && !string.IsNullOrEmpty(scriptTypeName))
             {
                 InitScript();
-                ValidatorScript validatorScript = new ValidatorScript(scriptNamespace + '.' + scriptTypeName, properties);
-                return validatorScript;
+                return new ValidatorScript(scriptNamespace + '.' + scriptTypeName, properties);
             }
             return null;
         }
