@@ -23,7 +23,7 @@ namespace Galbenia.Web.Handlers
 		/// </summary>
 		private static readonly Hashtable assemblyCache;
 		private static readonly ResourceManager resourceManager;
-		private static IAssemblyLoader cf;
+		private static IAssemblyLoader assemblyLoader;
 
 		static ResourceHandler()
 		{
@@ -41,8 +41,8 @@ namespace Galbenia.Web.Handlers
 		}
 		internal static IAssemblyLoader AssemblyLoader
 		{
-			get { return ResourceHandler.cf; }
-			set { ResourceHandler.cf = value; }
+			get { return ResourceHandler.assemblyLoader; }
+			set { ResourceHandler.assemblyLoader = value; }
 		}
 
 		internal static ResourceManager ResourceManager

@@ -1076,8 +1076,8 @@ namespace Galbenia.Web.Extensions.Logging {
 						// current and never deleted. The others sort by suffix as strings, which
 						// is oldest first only when the suffixes are dates of fixed width.
 						foreach(string file in files) {
-								int n1 = file.LastIndexOf('.');
-				                string date = n1 > 0 ? file.Substring(n1 + 1) : null;
+								int dotIndex = file.LastIndexOf('.');
+				                string date = dotIndex > 0 ? file.Substring(dotIndex + 1) : null;
 				                if(string.IsNullOrEmpty(date) || date.ToLower()=="txt")
 						                continue;
 			

@@ -182,11 +182,11 @@ namespace Galbenia.Web.UI.Report
 
             string s = d.ToString();
             int n = s.IndexOf('.');
-            int n1 = s.Length;
-            if (n < 0 || n == (n1 - 1))
+            int length = s.Length;
+            if (n < 0 || n == (length - 1))
                 return false;
 
-            for (int i = n + 1; i < n1; i++)
+            for (int i = n + 1; i < length; i++)
             {
                 if (s[i] != '0')
                     return true;
