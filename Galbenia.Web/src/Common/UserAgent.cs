@@ -39,9 +39,9 @@ namespace Galbenia.Web.Common
             for (int i = 0; i < lines.Length / 2; i++)
             {
                 string userAgent = lines[i * 2];
-                string result0 = lines[i * 2 + 1];
+                string expected = lines[i * 2 + 1];
                 string result = ParseBrowser(userAgent);
-                if (result0 != result)
+                if (expected != result)
                 {
                     Console.WriteLine(userAgent);
                     Console.WriteLine("  " + result);

@@ -126,17 +126,17 @@ namespace Galbenia.Web.Configuration
                     pathMap = new Hashtable();
                     foreach (PathInfo info in section.PathMap)
                     {
-                        string au = info.Name;
-                        string pn = info.Assembly;
+                        string path = info.Name;
+                        string assemblyName = info.Assembly;
                         // Entries with no assembly are skipped; a leading slash is removed, so
                         // "/app" and "app" map to the same key.
-                        if (!string.IsNullOrEmpty(pn))
+                        if (!string.IsNullOrEmpty(assemblyName))
                         {
-                            if (au.StartsWith("/"))
+                            if (path.StartsWith("/"))
                             {
-                                au = au.Substring(1);
+                                path = path.Substring(1);
                             }
-                            pathMap[au] = pn;
+                            pathMap[path] = assemblyName;
                         }
                     }
                     // Added after the configured entries, so a configured "_Sys" entry is always
