@@ -112,9 +112,9 @@ namespace Galbenia.Web.Common
         {
             HttpRequest request = context.Request;
 
-            string exectuFile = request.CurrentExecutionFilePathExtension;
+            string extension = request.CurrentExecutionFilePathExtension;
 
-            if (exectuFile != ".ajax") return false;
+            if (extension != ".ajax") return false;
 
             // PathInfo is compared exactly, so the listed paths must match case and form.
             return ignoreAjax.Contains(request.PathInfo) ;
