@@ -35,7 +35,7 @@ namespace SoltaVel.Controllers
                 pic[0].SaveAs(path + fileName);
                 FileStream fs = new FileStream(path + fileName, FileMode.Open);
                 byte[] Img_Byte = new Byte[fs.Length];
-                Img_Byte = (new BinaryReader((Stream)fs).ReadBytes(Convert.ToInt32(fs.Length)));
+                Img_Byte = (new BinaryReader(fs).ReadBytes(Convert.ToInt32(fs.Length)));
                 string Sql = "";
                 var param = new
                 {

@@ -97,14 +97,14 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 // sub-types, there is one row per item of that type. If it is not found, PTypeID_
                 // is used as a GoodsID and only that item is listed.
                 if (SoltaVel.DBManager.SQLDBManger.getDbDapperHelper(getStockReportRootObject.DbName).QueryToDataTable(string.Format("SELECT 1 FROM BD_Goods_Type WHERE Path=@PTypeID_"),
-                    (object)whereobj,
+                    whereobj,
                     null,
                     60,
                     null).Rows.Count > 0)
                 {
                     //路经存在 
                     if (SoltaVel.DBManager.SQLDBManger.getDbDapperHelper(getStockReportRootObject.DbName).QueryToDataTable(string.Format("SELECT 1 FROM BD_Goods_Type gt,(SELECT GoodsTypeID FROM BD_Goods_Type WHERE Path=@PTypeID_) gtt WHERE gt.parid = gtt.GoodsTypeID")
-                 , (object)whereobj,
+                 , whereobj,
                     null,
                     60,
                     null).Rows.Count > 0)
@@ -169,7 +169,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                         {
 
                             if (SoltaVel.DBManager.SQLDBManger.getDbDapperHelper(getStockReportRootObject.DbName).QueryToDataTable(string.Format("SELECT 1 FROM BD_Whs_Type WHERE Path=@KTypeID_"),
-                                 (object)whereobj,
+                                 whereobj,
                                  null,
                                  60,
                                  null).Rows.Count > 0)
@@ -225,7 +225,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                         if (getStockReportRootObject.KTypeID_.Length > 0)
                         {
                             if (SoltaVel.DBManager.SQLDBManger.getDbDapperHelper(getStockReportRootObject.DbName).QueryToDataTable(string.Format("SELECT 1 FROM BD_Whs_Type WHERE Path=@KTypeID_"),
-                           (object)whereobj,
+                           whereobj,
                            null,
                            60,
                            null).Rows.Count > 0)
@@ -298,7 +298,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                     if (getStockReportRootObject.KTypeID_.Length > 0)
                     {
                         if (SoltaVel.DBManager.SQLDBManger.getDbDapperHelper(getStockReportRootObject.DbName).QueryToDataTable(string.Format("SELECT 1 FROM BD_Whs_Type WHERE Path=@KTypeID_"),
-                     (object)whereobj,
+                     whereobj,
                      null,
                      60,
                      null).Rows.Count > 0)
@@ -337,14 +337,14 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
 
                 // Same three-way split as in the first layout, with this layout's SQL.
                 if (SoltaVel.DBManager.SQLDBManger.getDbDapperHelper(getStockReportRootObject.DbName).QueryToDataTable(string.Format("SELECT 1 FROM BD_Goods_Type WHERE Path=@PTypeID_"),
-                    (object)whereobj,
+                    whereobj,
                     null,
                     60,
                     null).Rows.Count > 0)
                 {
                     //路经存在 
                     if (SoltaVel.DBManager.SQLDBManger.getDbDapperHelper(getStockReportRootObject.DbName).QueryToDataTable(string.Format("SELECT 1 FROM BD_Goods_Type gt,(SELECT GoodsTypeID FROM BD_Goods_Type WHERE Path=@PTypeID_) gtt WHERE gt.parid = gtt.GoodsTypeID")
-                 , (object)whereobj,
+                 , whereobj,
                     null,
                     60,
                     null).Rows.Count > 0)
@@ -378,7 +378,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                         {
 
                             if (SoltaVel.DBManager.SQLDBManger.getDbDapperHelper(getStockReportRootObject.DbName).QueryToDataTable(string.Format("SELECT 1 FROM BD_Whs_Type WHERE Path=@KTypeID_"),
-                                 (object)whereobj,
+                                 whereobj,
                                  null,
                                  60,
                                  null).Rows.Count > 0)
@@ -429,7 +429,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                         if (getStockReportRootObject.KTypeID_.Length > 0)
                         {
                             if (SoltaVel.DBManager.SQLDBManger.getDbDapperHelper(getStockReportRootObject.DbName).QueryToDataTable(string.Format("SELECT 1 FROM BD_Whs_Type WHERE Path=@KTypeID_"),
-                           (object)whereobj,
+                           whereobj,
                            null,
                            60,
                            null).Rows.Count > 0)
@@ -485,7 +485,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                     if (getStockReportRootObject.KTypeID_.Length > 0)
                     {
                         if (SoltaVel.DBManager.SQLDBManger.getDbDapperHelper(getStockReportRootObject.DbName).QueryToDataTable(string.Format("SELECT 1 FROM BD_Whs_Type WHERE Path=@KTypeID_"),
-                     (object)whereobj,
+                     whereobj,
                      null,
                      60,
                      null).Rows.Count > 0)
@@ -553,7 +553,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
 
             // An aggregate without GROUP BY always returns one row, so Rows[0] exists even when
             // nothing matches. The sums are then NULL and come out as empty strings.
-            System.Data.DataTable dt = SoltaVel.DBManager.SQLDBManger.getDbDapperHelper(getStockReportRootObject.DbName).QueryToDataTable(getStockReportCount, (object)whereobj, null, 60, null);
+            System.Data.DataTable dt = SoltaVel.DBManager.SQLDBManger.getDbDapperHelper(getStockReportRootObject.DbName).QueryToDataTable(getStockReportCount, whereobj, null, 60, null);
             Dictionary<string, object> reportDic = new Dictionary<string, object>();
             reportDic.Add("SumQty", dt.Rows[0]["SumQty"].ToString().Trim());
             reportDic.Add("SumTotal", dt.Rows[0]["SumTotal"].ToString().Trim());
