@@ -11,7 +11,7 @@ namespace SoltaVel.CodeClass.PhoneClass
 {
    public class PhoneApiManger
     {
-        private static object objs = new object();
+        private static object apiLock = new object();
         private static Dictionary<string, object> apiDictionary = new Dictionary<string, object>();
 
         public static HttpResponseMessage PhoneApiHelper(String phoneCalss, String className, object jsonData)
@@ -19,32 +19,32 @@ namespace SoltaVel.CodeClass.PhoneClass
 
 
             bool contains;
-            lock (objs)
+            lock (apiLock)
             {
                 contains = apiDictionary.Keys.Contains(phoneCalss);
             }
             if (!contains)
             {
-                var commandHandlerType = Assembly.GetExecutingAssembly().CreateInstance("SoltaVel.CodeClass.PhoneClass.MethodClass." + phoneCalss);
-                lock (objs)
+                var handler = Assembly.GetExecutingAssembly().CreateInstance("SoltaVel.CodeClass.PhoneClass.MethodClass." + phoneCalss);
+                lock (apiLock)
                 {
                     if (!apiDictionary.Keys.Contains(phoneCalss))
                     {
-                        apiDictionary.Add(phoneCalss, commandHandlerType);
+                        apiDictionary.Add(phoneCalss, handler);
                     }
 
                 }
 
-                return GetWmsMethod(commandHandlerType, className, jsonData);
+                return GetWmsMethod(handler, className, jsonData);
             }
             else
             {
-                object getobj = null;
-                lock (objs)
+                object handler = null;
+                lock (apiLock)
                 {
-                    apiDictionary.TryGetValue(phoneCalss, out getobj);
+                    apiDictionary.TryGetValue(phoneCalss, out handler);
                 }
-                return GetWmsMethod(getobj, className, jsonData);
+                return GetWmsMethod(handler, className, jsonData);
 
             }
 

@@ -21,7 +21,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
             // These trimmed IDs are the parameter source for the "SELECT 1 ... WHERE Path="
             // lookups below. The anonymous property names must match @PTypeID_ and @BTypeID_.
             // KTypeID_ is not referenced by those lookups.
-            var orwsp = new { PTypeID_ = jsonDatas.PTypeID_.Trim(), KTypeID_ = jsonDatas.KTypeID_.Trim(), BtypeID_ = jsonDatas.BTypeID_.Trim() };
+            var pathLookupParams = new { PTypeID_ = jsonDatas.PTypeID_.Trim(), KTypeID_ = jsonDatas.KTypeID_.Trim(), BtypeID_ = jsonDatas.BTypeID_.Trim() };
 
 
             // Every parameter is always passed, including ones the built SQL does not reference.
@@ -95,7 +95,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                     // This lookup decides what PTypeID_ means. If a goods category has this exact
                     // Path, the filter covers every goods item in any category whose Path starts
                     // with it. Otherwise the value is compared to GoodsID directly.
-                    if ( SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Goods_Type WHERE Path=@PTypeID_") ,orwsp).Rows.Count>0)
+                    if ( SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Goods_Type WHERE Path=@PTypeID_") ,pathLookupParams).Rows.Count>0)
                     {
                         sqlwhere3 = string.Format(" and p.GoodsID IN  (SELECT BW.GoodsID FROM dbo.BD_Goods BW,dbo.BD_Goods_Type BWT WHERE BW.GoodsTypeID=BWT.GoodsTypeID AND BWT.Path like @PTypeIDLike_)");
                     }
@@ -128,7 +128,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                     // The partner filter works the same way as the goods one. An exact match on a
                     // partner category Path widens it to all partners whose category Path starts
                     // with the value. Without a match, the value is taken as a single BTypeID.
-                    if ( SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Btype_Type WHERE Path=@BTypeID_"),orwsp).Rows.Count >0)
+                    if ( SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Btype_Type WHERE Path=@BTypeID_"),pathLookupParams).Rows.Count >0)
                     {
                         strWhere += string.Format(" and b.BTypeID IN  (SELECT BW.BTypeID FROM dbo.BD_Btype BW,dbo.BD_Btype_Type BWT WHERE BW.BtypeTypeID=BWT.BtypeTypeID AND BWT.Path like @BTypeIDLike_)");
                     }
@@ -240,7 +240,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 strWhere = " AND i.BillDate BETWEEN @BeginDate  AND @EndDate ";
                 if (!string.IsNullOrEmpty(jsonDatas.PTypeID_))
                 {
-                    if ( SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Goods_Type WHERE Path=@PTypeID_"),orwsp).Rows.Count >0)
+                    if ( SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Goods_Type WHERE Path=@PTypeID_"),pathLookupParams).Rows.Count >0)
                     {
                         sqlwhere4 = string.Format(" AND D.GoodsID IN  (SELECT BW.GoodsID FROM dbo.BD_Goods BW,dbo.BD_Goods_Type BWT WHERE BW.GoodsTypeID=BWT.GoodsTypeID AND BWT.Path like @PTypeIDLike_)");
                     }
@@ -319,7 +319,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 }
                 if (jsonDatas.BTypeID_.Length > 0)
                 {
-                    if (SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Btype_Type WHERE Path=@BTypeID_"),orwsp).Rows.Count>0)
+                    if (SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Btype_Type WHERE Path=@BTypeID_"),pathLookupParams).Rows.Count>0)
                     {
                         strSql.Append(string.Format(" and i.BTypeID IN  (SELECT BW.BTypeID FROM dbo.BD_Btype BW,dbo.BD_Btype_Type BWT WHERE BW.BtypeTypeID=BWT.BtypeTypeID AND BWT.Path like @BTypeIDLike_)"));
                     }
@@ -350,7 +350,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 }
                 if (jsonDatas.BTypeID_.Length > 0)
                 {
-                    if ( SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Btype_Type WHERE Path=@BTypeID_"),orwsp).Rows.Count >0)
+                    if ( SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Btype_Type WHERE Path=@BTypeID_"),pathLookupParams).Rows.Count >0)
                     {
                         strSql.Append(string.Format(" and i.BTypeID IN  (SELECT BW.BTypeID FROM dbo.BD_Btype BW,dbo.BD_Btype_Type BWT WHERE BW.BtypeTypeID=BWT.BtypeTypeID AND BWT.Path like @BTypeIDLike_)"));
                     }
@@ -380,7 +380,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 }
                 if (jsonDatas.BTypeID_.Length > 0)
                 {
-                    if ( SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Btype_Type WHERE Path=@BTypeID_"),orwsp).Rows.Count >0)
+                    if ( SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Btype_Type WHERE Path=@BTypeID_"),pathLookupParams).Rows.Count >0)
                     {
                         strSql.Append(string.Format(" and i.BTypeID IN  (SELECT BW.BTypeID FROM dbo.BD_Btype BW,dbo.BD_Btype_Type BWT WHERE BW.BtypeTypeID=BWT.BtypeTypeID AND BWT.Path like @BTypeIDLike_)"));
                     }
@@ -410,7 +410,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 }
                 if (jsonDatas.BTypeID_.Length > 0)
                 {
-                    if (SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Btype_Type WHERE Path=@BTypeID_"),orwsp).Rows.Count>0)
+                    if (SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Btype_Type WHERE Path=@BTypeID_"),pathLookupParams).Rows.Count>0)
                     {
                         strSql.Append(string.Format(" and i.BTypeID IN  (SELECT BW.BTypeID FROM dbo.BD_Btype BW,dbo.BD_Btype_Type BWT WHERE BW.BtypeTypeID=BWT.BtypeTypeID AND BWT.Path like @BTypeIDLike_)"));
                     }
@@ -467,7 +467,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 }
                 if (jsonDatas.BTypeID_.Length > 0)
                 {
-                    if ( SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Btype_Type WHERE Path=@BTypeID_"),orwsp).Rows.Count>0)
+                    if ( SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Btype_Type WHERE Path=@BTypeID_"),pathLookupParams).Rows.Count>0)
                     {
                         strSql.Append(string.Format(" and i.BTypeID IN  (SELECT BW.BTypeID FROM dbo.BD_Btype BW,dbo.BD_Btype_Type BWT WHERE BW.BtypeTypeID=BWT.BtypeTypeID AND BWT.Path like @BTypeIDLike_)"));
                     }
@@ -501,7 +501,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 }
                 if (jsonDatas.BTypeID_.Length > 0)
                 {
-                    if ( SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Btype_Type WHERE Path=@BTypeID_"),orwsp).Rows.Count>0)
+                    if ( SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Btype_Type WHERE Path=@BTypeID_"),pathLookupParams).Rows.Count>0)
                     {
                         strSql.Append(string.Format(" and i.BTypeID IN  (SELECT BW.BTypeID FROM dbo.BD_Btype BW,dbo.BD_Btype_Type BWT WHERE BW.BtypeTypeID=BWT.BtypeTypeID AND BWT.Path like @BTypeIDLike_)"));
                     }
@@ -539,7 +539,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 }
                 if (jsonDatas.BTypeID_.Length > 0)
                 {
-                    if (SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Btype_Type WHERE Path=@BTypeID_"),orwsp).Rows.Count>0)
+                    if (SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Btype_Type WHERE Path=@BTypeID_"),pathLookupParams).Rows.Count>0)
                     {
                         strSql.Append(string.Format(" and i.BTypeID IN  (SELECT BW.BTypeID FROM dbo.BD_Btype BW,dbo.BD_Btype_Type BWT WHERE BW.BtypeTypeID=BWT.BtypeTypeID AND BWT.Path like @BTypeIDLike_)"));
                     }
@@ -606,7 +606,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 }
                 if (jsonDatas.BTypeID_.Length > 0)
                 {
-                    if ( SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Btype_Type WHERE Path=@BTypeID_"),orwsp).Rows.Count>0)
+                    if ( SQLDBManger.getDbDapperHelper(jsonDatas.DbName).QueryToDataTable(string.Format(@"SELECT 1 FROM BD_Btype_Type WHERE Path=@BTypeID_"),pathLookupParams).Rows.Count>0)
                     {
                         strSql.Append(string.Format(" and i.BTypeID IN  (SELECT BW.BTypeID FROM dbo.BD_Btype BW,dbo.BD_Btype_Type BWT WHERE BW.BtypeTypeID=BWT.BtypeTypeID AND BWT.Path like @BTypeIDLike_)"));
                     }

@@ -405,7 +405,7 @@ namespace SoltaVel.CodeClass.WebClass.MethodClass
                 string PassWord = jsonData.FormUser.passWord.ToString().Trim();
                 string phoneUser = jsonData.FormUser.phoneUser.ToString().Trim();
 
-                string url = "";
+                string writeSql = "";
                 string msg = "";
                 string operation = "new";
                 string strsql = "";
@@ -439,13 +439,13 @@ namespace SoltaVel.CodeClass.WebClass.MethodClass
                     strsql = string.Format(@" SELECT ISNULL(PassWord,'') PassWord FROM dbo.MdD9_UserSmallPro WHERE SysID=@SysID ");
                     DataTable dtp = SQLDBManger.getDbDapperHelper(DbName).QueryToDataTable(strsql, param, null, 60, null);
                     if (dtp.Rows.Count > 0) oldpass = dtp.Rows[0]["PassWord"].ToString();
-                    url = string.Format(@"UPDATE dbo.MdD9_UserSmallPro SET LoginID=@LoginID,PassWord=@PassWord,Person=@Person,Mobile=@Mobile
+                    writeSql = string.Format(@"UPDATE dbo.MdD9_UserSmallPro SET LoginID=@LoginID,PassWord=@PassWord,Person=@Person,Mobile=@Mobile
                                                 WHERE SysID=@SysID AND State='0'");
                 }
                 else
                 {
                     operation = "new";
-                    url = string.Format(@"INSERT  INTO dbo.MdD9_UserSmallPro ( LoginID, PassWord, Person, Mobile, State,
+                    writeSql = string.Format(@"INSERT  INTO dbo.MdD9_UserSmallPro ( LoginID, PassWord, Person, Mobile, State,
                                                                                      CreateTime, Comment )
                                                 VALUES  ( @LoginID, @PassWord, @Person, @Mobile, '0', CONVERT(VARCHAR(50),GETDATE(),120), '' );");
                 }
@@ -457,7 +457,7 @@ namespace SoltaVel.CodeClass.WebClass.MethodClass
                     msg = UploadServerMiniProgramUserInfo(dt, operation, oldpass);
                     if (msg == "保存成功")
                     {
-                        if (SQLDBManger.getDbDapperHelper(DbName).ExecuteNonQuery(url, param, null, 60, null) > 0)
+                        if (SQLDBManger.getDbDapperHelper(DbName).ExecuteNonQuery(writeSql, param, null, 60, null) > 0)
                         {
                             return PublicParmBackClass.WebBackResult("1", "", "修改成功!");
                         }
@@ -473,7 +473,7 @@ namespace SoltaVel.CodeClass.WebClass.MethodClass
                 }
                 else
                 {
-                    if (SQLDBManger.getDbDapperHelper(DbName).ExecuteNonQuery(url, param, null, 60, null) > 0)
+                    if (SQLDBManger.getDbDapperHelper(DbName).ExecuteNonQuery(writeSql, param, null, 60, null) > 0)
                     {
                         strsql = string.Format(@" SELECT ISNULL(SysID,'') SysID FROM dbo.MdD9_UserSmallPro WHERE Person=@Person AND State='0' ");
                         DataTable dtp = SQLDBManger.getDbDapperHelper(DbName).QueryToDataTable(strsql, param, null, 60, null);
@@ -487,8 +487,8 @@ namespace SoltaVel.CodeClass.WebClass.MethodClass
                         }
                         else
                         {
-                            url = "UPDATE MdD9_UserSmallPro SET State='1' WHERE SysID=@SysID AND State='0' ";
-                             SQLDBManger.getDbDapperHelper(DbName).ExecuteNonQuery(url, new { SysID = sysID }, null, 60, null);
+                            writeSql = "UPDATE MdD9_UserSmallPro SET State='1' WHERE SysID=@SysID AND State='0' ";
+                             SQLDBManger.getDbDapperHelper(DbName).ExecuteNonQuery(writeSql, new { SysID = sysID }, null, 60, null);
                             return PublicParmBackClass.WebBackResult("0", msg, "");
                         }
                     }
