@@ -27,7 +27,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
         public HttpResponseMessage GetMdD9User(object jsonData)
         {
             MdD9User data = Newtonsoft.Json.JsonConvert.DeserializeObject<MdD9User>(jsonData.ToString().Trim());
-            string code = string.Empty;
+            string message = string.Empty;
             string result = "0";
             DataTable resTable = new DataTable();
             SqlParameter[] parameters =
@@ -50,14 +50,14 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
             if (resTable.Rows.Count > 0 && resTable != null)
             {
                 result = "1";
-                code = "SUC";
+                message = "SUC";
             }
             else
             {
                 result = "0";
-                code = "无数据";
+                message = "无数据";
             }
-            return PublicParmBackClass.PhoneBackResult(result, code, resTable);
+            return PublicParmBackClass.PhoneBackResult(result, message, resTable);
         }
         #endregion
 
@@ -76,7 +76,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
         public HttpResponseMessage GetUserLimits(object jsonData)
         {
             UserLimits data = Newtonsoft.Json.JsonConvert.DeserializeObject<UserLimits>(jsonData.ToString().Trim());
-            string code = string.Empty;
+            string message = string.Empty;
             string result = "0";
             var param = new
             {
@@ -98,7 +98,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
             if (resTable.Rows.Count > 0 && resTable != null)
             {
                 result = "1";
-                code = "SUC";
+                message = "SUC";
                 LimitKeys = "{";
                 foreach (DataRow dr in resTable.Rows)
                 {
@@ -110,10 +110,10 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
             else
             {
                 result = "0";
-                code = "无数据";
+                message = "无数据";
                 LimitKeys = "";
             }
-            return PublicParmBackClass.PhoneBackResult(result, code, LimitKeys);
+            return PublicParmBackClass.PhoneBackResult(result, message, LimitKeys);
         }
         #endregion
 
@@ -297,7 +297,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
         {
             PtypeListObject data = Newtonsoft.Json.JsonConvert.DeserializeObject<PtypeListObject>(jsonData.ToString().Trim());
             string wStr = string.Empty;
-            string code = string.Empty;
+            string message = string.Empty;
             string result = string.Empty;
             string ws = string.Empty;
             StringBuilder sql = new StringBuilder();
@@ -357,20 +357,20 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 if (resTable.Rows.Count > 0 && resTable != null)
                 {
                     result = "1";
-                    code = "SUC";
+                    message = "SUC";
                 }
                 else
                 {
                     result = "0";
-                    code = "无数据";
+                    message = "无数据";
                 }
             }
             catch (Exception ex)
             {
                 result = "0";
-                code = "接口有误：" + ex.Message.ToString();
+                message = "接口有误：" + ex.Message.ToString();
             }
-            return PublicParmBackClass.PhoneBackResult(result, code, resTable);
+            return PublicParmBackClass.PhoneBackResult(result, message, resTable);
         }
 
         #endregion
@@ -395,7 +395,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
             GetPTypeDetailInfoObject data = Newtonsoft.Json.JsonConvert.DeserializeObject<GetPTypeDetailInfoObject>(jsonData.ToString().Trim());
             Dictionary<string, object> dic = new Dictionary<string, object>();
             string result = string.Empty;
-            string code = string.Empty;
+            string message = string.Empty;
             var param = new
             {
                 PTypeID = data.PTypeID,
@@ -496,7 +496,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 if (ds.Tables[0].Rows.Count > 0)
                 {
                     result = "1";
-                    code = "SUC";
+                    message = "SUC";
                     dic.Add("BaseInfo", ds.Tables[0]);//基本信息
                     dic.Add("UnitList", ds.Tables[1]);//单位列表
                     dic.Add("PriceList", ds.Tables[2]);//价格列表
@@ -505,15 +505,15 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 else
                 {
                     result = "0";
-                    code = "无数据";
+                    message = "无数据";
                 }
             }
             catch (Exception ex)
             {
                 result = "0";
-                code = "接口有误：" + ex.Message.ToString();
+                message = "接口有误：" + ex.Message.ToString();
             }
-            return PublicParmBackClass.PhoneBackResult(result, code, dic);
+            return PublicParmBackClass.PhoneBackResult(result, message, dic);
         }
         #endregion
 
@@ -542,7 +542,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
         {
             StockListObject data = Newtonsoft.Json.JsonConvert.DeserializeObject<StockListObject>(jsonData.ToString().Trim());
             string wStr = string.Empty;
-            string code = string.Empty;
+            string message = string.Empty;
             string result = string.Empty;
             string ws = string.Empty;
             StringBuilder sql = new StringBuilder();
@@ -601,20 +601,20 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 if (resTable.Rows.Count > 0)
                 {
                     result = "1";
-                    code = "SUC";
+                    message = "SUC";
                 }
                 else
                 {
                     result = "0";
-                    code = "无数据";
+                    message = "无数据";
                 }
             }
             catch (Exception ex)
             {
                 result = "0";
-                code = "接口有误：" + ex.Message.ToString();
+                message = "接口有误：" + ex.Message.ToString();
             }
-            return PublicParmBackClass.PhoneBackResult(result, code, resTable);
+            return PublicParmBackClass.PhoneBackResult(result, message, resTable);
         }
         #endregion
         #endregion
@@ -648,7 +648,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
         {
             BtypeListObject data = Newtonsoft.Json.JsonConvert.DeserializeObject<BtypeListObject>(jsonData.ToString().Trim());
             string wStr = string.Empty;
-            string code = string.Empty;
+            string message = string.Empty;
             string result = string.Empty;
             string ws = string.Empty;
             StringBuilder sql = new StringBuilder();
@@ -710,20 +710,20 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 if (resTable.Rows.Count > 0)
                 {
                     result = "1";
-                    code = "SUC";
+                    message = "SUC";
                 }
                 else
                 {
                     result = "0";
-                    code = "无数据";
+                    message = "无数据";
                 }
             }
             catch (Exception ex)
             {
                 result = "0";
-                code = "接口有误：" + ex.Message.ToString();
+                message = "接口有误：" + ex.Message.ToString();
             }
-            return PublicParmBackClass.PhoneBackResult(result, code, resTable);
+            return PublicParmBackClass.PhoneBackResult(result, message, resTable);
         }
         #endregion
         #region 往来单位详情
@@ -744,7 +744,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
         {
             GetBTypeDetailInfoObject data = Newtonsoft.Json.JsonConvert.DeserializeObject<GetBTypeDetailInfoObject>(jsonData.ToString().Trim());
             string result = string.Empty;
-            string code = string.Empty;
+            string message = string.Empty;
             StringBuilder sql = new StringBuilder();
             DataTable resTable = new DataTable();
             var param = new
@@ -782,20 +782,20 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 if (resTable.Rows.Count > 0)
                 {
                     result = "1";
-                    code = "SUC";
+                    message = "SUC";
                 }
                 else
                 {
                     result = "0";
-                    code = "无数据";
+                    message = "无数据";
                 }
             }
             catch (Exception ex)
             {
                 result = "0";
-                code = "接口有误：" + ex.Message.ToString();
+                message = "接口有误：" + ex.Message.ToString();
             }
-            return PublicParmBackClass.PhoneBackResult(result, code, resTable);
+            return PublicParmBackClass.PhoneBackResult(result, message, resTable);
         }
         #endregion
         #endregion
@@ -819,7 +819,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
         {
             DepartmentListObject data = Newtonsoft.Json.JsonConvert.DeserializeObject<DepartmentListObject>(jsonData.ToString().Trim());
             string wStr = string.Empty;
-            string code = string.Empty;
+            string message = string.Empty;
             string result = string.Empty;
             string ws = string.Empty;
             StringBuilder sql = new StringBuilder();
@@ -866,20 +866,20 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 if (resTable.Rows.Count > 0)
                 {
                     result = "1";
-                    code = "SUC";
+                    message = "SUC";
                 }
                 else
                 {
                     result = "0";
-                    code = "无数据";
+                    message = "无数据";
                 }
             }
             catch (Exception ex)
             {
                 result = "0";
-                code = "接口有误：" + ex.Message.ToString();
+                message = "接口有误：" + ex.Message.ToString();
             }
-            return PublicParmBackClass.PhoneBackResult(result, code, resTable);
+            return PublicParmBackClass.PhoneBackResult(result, message, resTable);
         }
         #endregion
         #region 人员列表
@@ -903,7 +903,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
         {
             EmployeeListObject data = Newtonsoft.Json.JsonConvert.DeserializeObject<EmployeeListObject>(jsonData.ToString().Trim());
             string wStr = string.Empty;
-            string code = string.Empty;
+            string message = string.Empty;
             string result = string.Empty;
             string ws = string.Empty;
             StringBuilder sql = new StringBuilder();
@@ -960,20 +960,20 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 if (resTable.Rows.Count > 0)
                 {
                     result = "1";
-                    code = "SUC";
+                    message = "SUC";
                 }
                 else
                 {
                     result = "0";
-                    code = "无数据";
+                    message = "无数据";
                 }
             }
             catch (Exception ex)
             {
                 result = "0";
-                code = "接口有误：" + ex.Message.ToString();
+                message = "接口有误：" + ex.Message.ToString();
             }
-            return PublicParmBackClass.PhoneBackResult(result, code, resTable);
+            return PublicParmBackClass.PhoneBackResult(result, message, resTable);
         }
         #endregion
         #endregion
