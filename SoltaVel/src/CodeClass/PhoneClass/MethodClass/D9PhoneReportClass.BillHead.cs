@@ -28,41 +28,41 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
 
             // Fallback table name, kept when BillType matches none of the checks below. The order
             // branch may still overwrite it.
-            string BillNo = "MoveBill";
+            string billTable = "MoveBill";
 
             if (hmRoot.BillType == "Buy")
             {
-                BillNo = "PD_PchBill";
+                billTable = "PD_PchBill";
             }
             if (hmRoot.BillType == "BuyBack")
             {
-                BillNo = "PD_PchRetBill";
+                billTable = "PD_PchRetBill";
             }
             // Buy and BuyBack are tested by separate ifs, and this if/else chain handles the other
             // types. Because the type strings are distinct, at most one assignment takes effect.
             if (hmRoot.BillType == "Sale")
             {
-                BillNo = "PD_SellBill";
+                billTable = "PD_SellBill";
             }
             else if (hmRoot.BillType == "SaleBack")
             {
-                BillNo = "PD_SellRetBill";
+                billTable = "PD_SellRetBill";
             }
             else if (hmRoot.BillType == "OtherOutBill")
             {
-                BillNo = "PD_InOutWhsBill";
+                billTable = "PD_InOutWhsBill";
             }
             else if (hmRoot.BillType == "SameMove")
             {
-                BillNo = "PD_AllotBill";
+                billTable = "PD_AllotBill";
             }
             else if (hmRoot.BillType == "PayBill" || hmRoot.BillType == "CollectionBill")
             {
-                BillNo = "MF_PayRecBill";
+                billTable = "MF_PayRecBill";
             }
             else if (hmRoot.BillType == "CashBill" || hmRoot.BillType == "MoneyBill")
             {
-                BillNo = "MF_FeeRecBill";
+                billTable = "MF_FeeRecBill";
             }
             //绑定各种信息 
             if (hmRoot.IsBusiness == "Woolaudit" || hmRoot.IsBusiness == "Wooldraft" || hmRoot.IsBusiness == "Woolprocess")
@@ -132,7 +132,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                                              left join BD_Btype c on a.BtypeID=c.BtypeID 
                                              left join BD_Employee f on f.ElyID=a.ElyID  
                                              where a.BillNo in(@BillNumberID) {2}  
-                                            ", hmRoot.BillType, BillNo, sqlWhere, MaxPayATypeID.Replace("'", "''"), MaxPayATypeName.Replace("'", "''"), MaxPayTotal.Replace("'", "''"));
+                                            ", hmRoot.BillType, billTable, sqlWhere, MaxPayATypeID.Replace("'", "''"), MaxPayATypeName.Replace("'", "''"), MaxPayTotal.Replace("'", "''"));
 
                 }
                 else if (hmRoot.BillType == "OtherOutBill") //其他出库 
@@ -214,11 +214,11 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                 // table name chosen above.
                 if (hmRoot.BillType == "SaleOrder")  //销售订单
                 {
-                    BillNo = "PD_SellOrdBill";
+                    billTable = "PD_SellOrdBill";
                 }
                 else if (hmRoot.BillType == "BuyOrder")  //采购订单
                 {
-                    BillNo = "PD_PchOrdBill";
+                    billTable = "PD_PchOrdBill";
                 }
                 // PassTotal is the sum of ComTotal over the order's detail rows, or 0 when there
                 // are none. The detail table follows the header table: sales order details for
@@ -240,7 +240,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                                         SELECT BillNo,sum(ComTotal) PassTotal FROM {2}  WHERE 1=1 AND BillNo=@BillNumberID  GROUP BY BillNo
                                         ) Ob on Ob.BillNo=a.BillNo  
                                         where 1=1 AND a.BillNo=@BillNumberID"
-              , BillNo, (hmRoot.BillType ?? string.Empty).Replace("'", "''"), (BillNo == "PD_SellOrdBill" ? "PD_SellOrdDetail" : "PD_PchOrdDetail"));
+              , billTable, (hmRoot.BillType ?? string.Empty).Replace("'", "''"), (billTable == "PD_SellOrdBill" ? "PD_SellOrdDetail" : "PD_PchOrdDetail"));
             }
 
             // Every branch returns the same column names, so the client reads one shape whatever
