@@ -1006,20 +1006,20 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
         {
             GetReportDaySumMaryObject data = Newtonsoft.Json.JsonConvert.DeserializeObject<GetReportDaySumMaryObject>(jsonData.ToString().Trim());
             List<ReportDaySumMaryModel> _list = new List<ReportDaySumMaryModel>();
-            ReportDaySumMaryModel _listTable = new ReportDaySumMaryModel();
+            ReportDaySumMaryModel summary = new ReportDaySumMaryModel();
             string result = string.Empty;
             string message = string.Empty;
             StringBuilder sql = new StringBuilder();
-            StringBuilder sql2 = new StringBuilder();
-            DataTable dt = new DataTable();
-            DataTable dt2 = new DataTable();
-            DataTable dt3 = new DataTable();
+            StringBuilder saleCollectionSql = new StringBuilder();
+            DataTable billTotals = new DataTable();
+            DataTable saleCollections = new DataTable();
+            DataTable users = new DataTable();
             var param = new
             {
                 BeginDate = data.BeginDate,
                 EndDate = data.EndDate,
             };
-            string sqls = string.Empty;
+            string usersSql = string.Empty;
             sql.Append(" select a.billtype,sum(a.qty) as qty ,sum(a.total) as total,b.loginid,b.loginname from   ");
             sql.Append(" (  ");
             sql.Append(" select a.loginid,a.loginname, 'saleorsaleorder' as billtype, CEILING(count(a.billnumberid))as qty,CEILING(sum(b.total))as total from MdD9_Billindex a   ");
@@ -1052,60 +1052,60 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
             sql.Append(" join MdD9_User b on a.loginid=b.loginid   ");
             sql.Append(" group by a.billtype,b.loginid,b.loginname order by b.loginid; ");
             //collectionbill累计收款只查询销售
-            sql2.Append(" SELECT a.LoginID,a.LoginName,'CollectionBill' as BillType, 0 as Qty,a.PayMoney as Total  ");
-            sql2.Append(" FROM MdD9_Billindex a   ");
-            sql2.Append(" WHERE a.BillType='Sale' AND CONVERT(varchar(10), a.BillDate, 20) BETWEEN @BeginDate AND @EndDate ");
-            sql2.Append(" AND a.PayMoney!='' AND ISNULL( a.PayMoney,'')<>'' AND a.PayMoney!='0' AND a.PayMoney!='0.00000000' ");
-            sqls = string.Format(@"SELECT* FROM MdD9_User WHERE Deleted = 0");
+            saleCollectionSql.Append(" SELECT a.LoginID,a.LoginName,'CollectionBill' as BillType, 0 as Qty,a.PayMoney as Total  ");
+            saleCollectionSql.Append(" FROM MdD9_Billindex a   ");
+            saleCollectionSql.Append(" WHERE a.BillType='Sale' AND CONVERT(varchar(10), a.BillDate, 20) BETWEEN @BeginDate AND @EndDate ");
+            saleCollectionSql.Append(" AND a.PayMoney!='' AND ISNULL( a.PayMoney,'')<>'' AND a.PayMoney!='0' AND a.PayMoney!='0.00000000' ");
+            usersSql = string.Format(@"SELECT* FROM MdD9_User WHERE Deleted = 0");
             try
             {
-                dt = SQLDBManger.getDbDapperHelper(data.DbName).QueryToDataTable(sql.ToString(), param);//合并
-                dt2 = SQLDBManger.getDbDapperHelper(data.DbName).QueryToDataTable(sql2.ToString(), param);//合并
-                dt3 = SQLDBManger.getDbHelper(data.DbName).Query(sqls).Tables[0];
-                if (dt != null && dt.Rows.Count != 0 && dt3 != null && dt3.Rows.Count != 0)
+                billTotals = SQLDBManger.getDbDapperHelper(data.DbName).QueryToDataTable(sql.ToString(), param);//合并
+                saleCollections = SQLDBManger.getDbDapperHelper(data.DbName).QueryToDataTable(saleCollectionSql.ToString(), param);//合并
+                users = SQLDBManger.getDbHelper(data.DbName).Query(usersSql).Tables[0];
+                if (billTotals != null && billTotals.Rows.Count != 0 && users != null && users.Rows.Count != 0)
                 {
-                    for (int i = 0; i < dt3.Rows.Count; i++)
+                    for (int i = 0; i < users.Rows.Count; i++)
                     {
-                        _listTable = new ReportDaySumMaryModel();
+                        summary = new ReportDaySumMaryModel();
 
-                        for (int j = 0; j < dt.Rows.Count; j++)
+                        for (int j = 0; j < billTotals.Rows.Count; j++)
                         {
-                            if (dt3.Rows[i]["loginid"].ToString() == dt.Rows[j]["loginid"].ToString())//找同一条数据
+                            if (users.Rows[i]["loginid"].ToString() == billTotals.Rows[j]["loginid"].ToString())//找同一条数据
                             {
-                                if (dt.Rows[j]["billtype"].ToString() == "CollectionBill") //销售的收款金额加自带的收款金额得出收款金额
+                                if (billTotals.Rows[j]["billtype"].ToString() == "CollectionBill") //销售的收款金额加自带的收款金额得出收款金额
                                 {
-                                    decimal temp = 0;
-                                    if (dt2 != null && dt2.Rows.Count != 0)
+                                    decimal saleCollected = 0;
+                                    if (saleCollections != null && saleCollections.Rows.Count != 0)
                                     {
-                                        for (int h = 0; h < dt2.Rows.Count; h++)
+                                        for (int h = 0; h < saleCollections.Rows.Count; h++)
                                         {
-                                            if (!string.IsNullOrEmpty(dt2.Rows[h]["total"].ToString()) && dt3.Rows[i]["loginid"].ToString() == dt2.Rows[h]["loginid"].ToString())
+                                            if (!string.IsNullOrEmpty(saleCollections.Rows[h]["total"].ToString()) && users.Rows[i]["loginid"].ToString() == saleCollections.Rows[h]["loginid"].ToString())
                                             {
-                                                string[] temp2 = dt2.Rows[h]["total"].ToString().Split(',');
-                                                for (int s = 0; s < temp2.Length; s++)
+                                                string[] payMoneyParts = saleCollections.Rows[h]["total"].ToString().Split(',');
+                                                for (int s = 0; s < payMoneyParts.Length; s++)
                                                 {
-                                                    temp += decimal.Parse(temp2[s]);
+                                                    saleCollected += decimal.Parse(payMoneyParts[s]);
                                                 }
                                             }
                                         }
                                     }
-                                    _listTable.CollectionBillTotal = (decimal.Parse(dt.Rows[j]["total"].ToString()) + temp).ToString("#.00");
+                                    summary.CollectionBillTotal = (decimal.Parse(billTotals.Rows[j]["total"].ToString()) + saleCollected).ToString("#.00");
                                 }
-                                if (dt.Rows[j]["billtype"].ToString() == "SaleBack")
+                                if (billTotals.Rows[j]["billtype"].ToString() == "SaleBack")
                                 {
-                                    _listTable.BackSaleQty = dt.Rows[j]["qty"].ToString();
-                                    _listTable.BackSaleTotal = dt.Rows[j]["total"].ToString();
+                                    summary.BackSaleQty = billTotals.Rows[j]["qty"].ToString();
+                                    summary.BackSaleTotal = billTotals.Rows[j]["total"].ToString();
                                 }
-                                if (dt.Rows[j]["billtype"].ToString() == "saleorsaleorder")
+                                if (billTotals.Rows[j]["billtype"].ToString() == "saleorsaleorder")
                                 {
-                                    _listTable.SaleQty = dt.Rows[j]["qty"].ToString();
-                                    _listTable.SaleTotal = dt.Rows[j]["total"].ToString();
+                                    summary.SaleQty = billTotals.Rows[j]["qty"].ToString();
+                                    summary.SaleTotal = billTotals.Rows[j]["total"].ToString();
                                 }
-                                _listTable.LoginID = dt.Rows[j]["loginid"].ToString();
-                                _listTable.LoginName = dt.Rows[j]["loginname"].ToString();
+                                summary.LoginID = billTotals.Rows[j]["loginid"].ToString();
+                                summary.LoginName = billTotals.Rows[j]["loginname"].ToString();
                             }
                         }
-                        _list.Add(_listTable);
+                        _list.Add(summary);
                     }
                     result = "1";
                     message = "SUC";

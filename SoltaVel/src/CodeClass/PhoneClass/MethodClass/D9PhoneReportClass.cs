@@ -140,21 +140,21 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                             sb.AppendLine(@" left join ");
                         }
                         sb.AppendLine(@"(   SELECT  ");
-                        // num sets how long the path prefix is that each stock row is cut to: 5 +
-                        // num. The cut is always one 5-character segment longer than the requested
+                        // parentPathLength sets how long the path prefix is that each stock row is cut to: 5 +
+                        // parentPathLength. The cut is always one 5-character segment longer than the requested
                         // path. A 10-character request cuts to 15 characters, a 5-character one to
                         // 10, and the root ("") to 5. Grouping by that prefix rolls stock held in
                         // deeper types up into the direct sub-type whose path equals it.
-                        int num = 0;
+                        int parentPathLength = 0;
                         if (getStockReportRootObject.PTypeID_.Length > 5)
                         {
-                            num = getStockReportRootObject.PTypeID_.Length; 
+                            parentPathLength = getStockReportRootObject.PTypeID_.Length; 
                         }
                         else if (getStockReportRootObject.PTypeID_.Length == 5 && getStockReportRootObject.PTypeID_ != "00000")
                         {
-                            num = 5;
+                            parentPathLength = 5;
                         }
-                        sb.AppendLine(" SubString(CAST(gt.Path AS VARCHAR(30)),1, Len('00000')+" + num + ")   ");
+                        sb.AppendLine(" SubString(CAST(gt.Path AS VARCHAR(30)),1, Len('00000')+" + parentPathLength + ")   ");
 
                         // Inner rows are per item and full type path, grouped at the end of this
                         // subquery. The outer GROUP BY then sums them per sub-type.
