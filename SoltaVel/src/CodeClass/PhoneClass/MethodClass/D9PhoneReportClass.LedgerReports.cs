@@ -23,9 +23,9 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
         public HttpResponseMessage GetBTypeAPTotalLinerReport(dynamic jsonData)
         {
             GetBTypeAPTotalLinearReportRootObject RootObject = JsonConvert.DeserializeObject<GetBTypeAPTotalLinearReportRootObject>(jsonData.ToString().Trim());
-            var BP = new { BTypeID_ = RootObject.BTypeID_.Trim() };
+            var partnerParam = new { BTypeID_ = RootObject.BTypeID_.Trim() };
 
-            SqlParameter[] zparams = { new SqlParameter("@BTypeID_", RootObject.BTypeID_.Trim()) };
+            SqlParameter[] sqlParams = { new SqlParameter("@BTypeID_", RootObject.BTypeID_.Trim()) };
 
             StringBuilder sb = new StringBuilder();
             sb.AppendFormat(@"Select distinct b.BTypeID as BTypeID_,'' ParID,'0' Sonnum, B.FullName as BTypeName,    
@@ -41,7 +41,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
             {
                 // If the id matches a category Path, all partners in that category are listed;
                 // otherwise it is treated as a single partner id.
-                DataTable _TypeTable = SQLDBManger.getDbDapperHelper(RootObject.DbName).QueryToDataTable($"SELECT 1 FROM BD_Btype_type WHERE Path=@BTypeID_", BP);
+                DataTable _TypeTable = SQLDBManger.getDbDapperHelper(RootObject.DbName).QueryToDataTable($"SELECT 1 FROM BD_Btype_type WHERE Path=@BTypeID_", partnerParam);
 
                 if (_TypeTable.Rows.Count > 0)
                 {
@@ -61,7 +61,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
             // selected partners' balances are summed, not the whole ledger.
             if (RootObject.BTypeID_.Length > 0)
             {
-                DataTable _TypeTable = SQLDBManger.getDbDapperHelper(RootObject.DbName).QueryToDataTable($"SELECT 1 FROM BD_Btype_type WHERE Path=@BTypeID_", BP);
+                DataTable _TypeTable = SQLDBManger.getDbDapperHelper(RootObject.DbName).QueryToDataTable($"SELECT 1 FROM BD_Btype_type WHERE Path=@BTypeID_", partnerParam);
 
                 if (_TypeTable.Rows.Count > 0)
                 {
@@ -85,7 +85,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
             paramer["startIndex"] = (int.Parse(RootObject.CountNub) - 1) * PageSize;
             paramer["pageLength"] = PageSize;
 
-            return PublicParmBackClass.PhoneBackResult("1", "", SQLDBManger.getDbHelper(RootObject.DbName).QueryTable(sb.ToString(), paramer, zparams));
+            return PublicParmBackClass.PhoneBackResult("1", "", SQLDBManger.getDbHelper(RootObject.DbName).QueryTable(sb.ToString(), paramer, sqlParams));
 
         }
 
@@ -104,8 +104,8 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
             {
                 rootObject.ATypeID_ = "00001";
             }
-            SqlParameter[] zparams = { new SqlParameter("@ATypeID_", rootObject.ATypeID_.Trim()) };
-            var _bp = new { ATypeID_ = rootObject.ATypeID_.Trim() };
+            SqlParameter[] sqlParams = { new SqlParameter("@ATypeID_", rootObject.ATypeID_.Trim()) };
+            var accountParam = new { ATypeID_ = rootObject.ATypeID_.Trim() };
 
             // Only SortID "3" or "4" sets a direction; other values leave it empty, and SortType
             // is never added to the query.
@@ -138,7 +138,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                                         and(CAST(a.FinanceID AS VARCHAR(50)) = @ATypeID_ OR a.[Path] LIKE @ATypeID_ + '%')";
 
 
-            DataTable SumTable = SQLDBManger.getDbDapperHelper(rootObject.DbName).QueryToDataTable(sum, _bp);
+            DataTable SumTable = SQLDBManger.getDbDapperHelper(rootObject.DbName).QueryToDataTable(sum, accountParam);
 
             Dictionary<string, object> paramersValue = new Dictionary<string, object>();
             paramersValue["isNeedPaging"] = true;
@@ -149,7 +149,7 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
             // SUM over no rows still returns one row holding NULL, so Rows[0] exists and an empty
             // selection yields an empty SumTotal.
             rdata.Add("SumTotal", SumTable.Rows[0]["Total"].ToString().Trim());
-            rdata.Add("BodyList", SQLDBManger.getDbHelper(rootObject.DbName).QueryTable(strSQL.ToString(), paramersValue, zparams));          
+            rdata.Add("BodyList", SQLDBManger.getDbHelper(rootObject.DbName).QueryTable(strSQL.ToString(), paramersValue, sqlParams));          
             return PublicParmBackClass.PhoneBackResult("1", "", rdata);
         }
         #endregion
