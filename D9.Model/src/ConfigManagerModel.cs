@@ -27,10 +27,10 @@ namespace D9.Model
             }
             if (obj is ConfigManagerModel)
             {
-                ConfigManagerModel newobj = (ConfigManagerModel)obj;
+                ConfigManagerModel other = (ConfigManagerModel)obj;
                 // Equality depends only on CfgName, so two entries with different CfgValue compare
                 // equal; List<T>.Contains and Remove use this comparison.
-                return this.CfgName == newobj.CfgName;
+                return this.CfgName == other.CfgName;
             }
             else
             {
