@@ -10,11 +10,11 @@ namespace createD9PhoneVM
         {
             // Default path is relative to the current working directory, so launching from another
             // folder changes the target.
-            string dD9Room = Path.Combine(Environment.CurrentDirectory, @"Program\Soltavel");
+            string physicalPath = Path.Combine(Environment.CurrentDirectory, @"Program\Soltavel");
             if (args.Length > 0)
-                dD9Room = args[0];
+                physicalPath = args[0];
             // The returned result is never checked, so a failed creation goes unreported.
-            D9VM.D9VM.returnValue r = D9VM.D9VM.IISManger.createVirtualDirectory("Default Web Site", "D9ERP", "D9Phone", dD9Room);
+            D9VM.D9VM.returnValue r = D9VM.D9VM.IISManger.createVirtualDirectory("Default Web Site", "D9ERP", "D9Phone", physicalPath);
         }
     }
 }
