@@ -120,7 +120,7 @@ namespace D9.Base
         }
         private bool CheckPtDelete(string strWhsPtNO, string iWhsID)
         {
-            PtTypeDelectCheck fxtPt = new PtTypeDelectCheck();
+            PtTypeDelectCheck ptDeleteCheck = new PtTypeDelectCheck();
 
             List<PtTypeDeleteCheckEntity> deletePt = new List<PtTypeDeleteCheckEntity>();
 
@@ -132,7 +132,7 @@ namespace D9.Base
 
             deletePt.Add(delectKtypePt);
             // One entry is sent, so only the first check result is read.
-            return Convert.ToBoolean(((IHashObject)fxtPt.CallAPI(deletePt).GetValue<System.Collections.ArrayList>("checkresults", null
+            return Convert.ToBoolean(((IHashObject)ptDeleteCheck.CallAPI(deletePt).GetValue<System.Collections.ArrayList>("checkresults", null
             )[0])["checkflag"]);
         }
 

@@ -139,9 +139,9 @@ namespace D9.OSMgt
             DataColumn dc = new DataColumn("ShopName", typeof(string));
             IHashObjectList ShopInfoList = GetShopInfo();
             // 0 means no single shop was chosen. Each row is then named from its own ShopID.
-            long iz = re.GetValue<long>("ShopID", (long)0);
+            long shopId = re.GetValue<long>("ShopID", (long)0);
             //整合门店名称
-            if (iz == 0)
+            if (shopId == 0)
             {
                 dt.Columns.Add(dc);
                 // Rows whose ShopID matches no shop keep a null ShopName. The first match wins.
@@ -163,7 +163,7 @@ namespace D9.OSMgt
                 string shopname = "";
                 foreach (HashObject ho1 in ShopInfoList)
                 {
-                    if (((object)ho1["eshopid"]).ToString() == iz.ToString())
+                    if (((object)ho1["eshopid"]).ToString() == shopId.ToString())
                     {
                         shopname = ((object)ho1["fullname"]).ToString();
                         break;

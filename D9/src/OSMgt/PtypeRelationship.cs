@@ -166,16 +166,16 @@ namespace D9.OSMgt
                 }
                 else
                 {
-                    foreach (IHashObject obj1 in list)
+                    foreach (IHashObject listing in list)
                     {
-                        IList skuList = (IList)obj1["skus"];
+                        IList skuList = (IList)listing["skus"];
 
                         if (skuList.Count > 0)
                         {
                             // With no outerid filter, or when the listing's own code equals the
                             // filter, every SKU is taken. Otherwise only SKUs whose own code
                             // equals the filter are kept.
-                            if (obj.GetValue<string>("outerid", string.Empty) == string.Empty || obj1["outerid"].ToString() == obj.GetValue<string>("outerid", ""))
+                            if (obj.GetValue<string>("outerid", string.Empty) == string.Empty || listing["outerid"].ToString() == obj.GetValue<string>("outerid", ""))
                             {
                                 foreach (IHashObject iho in skuList)
                                 {
@@ -185,7 +185,7 @@ namespace D9.OSMgt
                                     // scan is linear for each SKU.
                                     foreach (DataRow dr in dt.Rows)
                                     {
-                                        if (dr["numiid"].ToString() == obj1["num_iid"].ToString() && dr["skuid"].ToString() == iho["skuid"].ToString())
+                                        if (dr["numiid"].ToString() == listing["num_iid"].ToString() && dr["skuid"].ToString() == iho["skuid"].ToString())
                                         {
                                             flag = 1;
                                             break;
@@ -194,16 +194,16 @@ namespace D9.OSMgt
                                     if (flag != 1)
                                     {
                                         DataRow newRows = dt.NewRow();
-                                        newRows["status"] = obj1["status"];
-                                        newRows["numiid"] = obj1["num_iid"];
-                                        newRows["title"] = obj1["title"];
+                                        newRows["status"] = listing["status"];
+                                        newRows["numiid"] = listing["num_iid"];
+                                        newRows["title"] = listing["title"];
                                         newRows["skus"] = iho["propsname"];
                                         newRows["props"] = iho["props"];
                                         newRows["price"] = iho["price"];
                                         newRows["skuid"] = iho["skuid"];
                                         // A SKU with an empty merchant code inherits the listing's
                                         // code, so GetDetail matches it by the listing's code.
-                                        newRows["outerid"] = iho["outerid"].ToString() == "" ? obj1["outerid"] : iho["outerid"];
+                                        newRows["outerid"] = iho["outerid"].ToString() == "" ? listing["outerid"] : iho["outerid"];
                                         newRows["goodstype"] = 1;
 
                                         // With "flag" set, GetDetail returns null for listings
@@ -224,7 +224,7 @@ namespace D9.OSMgt
                                     int flag = 0;
                                     foreach (DataRow dr in dt.Rows)
                                     {
-                                        if (dr["numiid"].ToString() == obj1["num_iid"].ToString() && dr["skuid"].ToString() == iho["skuid"].ToString())
+                                        if (dr["numiid"].ToString() == listing["num_iid"].ToString() && dr["skuid"].ToString() == iho["skuid"].ToString())
                                         {
                                             flag = 1;
                                             break;
@@ -236,14 +236,14 @@ namespace D9.OSMgt
                                             continue;
 
                                         DataRow newRows = dt.NewRow();
-                                        newRows["status"] = obj1["status"];
-                                        newRows["numiid"] = obj1["num_iid"];
-                                        newRows["title"] = obj1["title"];
+                                        newRows["status"] = listing["status"];
+                                        newRows["numiid"] = listing["num_iid"];
+                                        newRows["title"] = listing["title"];
                                         newRows["skus"] = iho["propsname"];
                                         newRows["props"] = iho["props"];
                                         newRows["price"] = iho["price"];
                                         newRows["skuid"] = iho["skuid"];
-                                        newRows["outerid"] = iho["outerid"].ToString() == "" ? obj1["outerid"] : iho["outerid"];
+                                        newRows["outerid"] = iho["outerid"].ToString() == "" ? listing["outerid"] : iho["outerid"];
                                         newRows["goodstype"] = 1;
 
                                         newRows = GetDetail(newRows, obj.GetValue<bool>("flag", false));
@@ -259,7 +259,7 @@ namespace D9.OSMgt
                             int flag = 0;
                             foreach (DataRow dr in dt.Rows)
                             {
-                                if (dr["numiid"].ToString() == obj1["num_iid"].ToString())
+                                if (dr["numiid"].ToString() == listing["num_iid"].ToString())
                                 {
                                     flag = 1;
                                     break;
@@ -269,17 +269,17 @@ namespace D9.OSMgt
                             if (flag != 1)
                             {
                                 DataRow drs = dt.NewRow();
-                                drs["status"] = obj1["status"];
-                                drs["numiid"] = obj1["num_iid"];
-                                drs["title"] = obj1["title"];
+                                drs["status"] = listing["status"];
+                                drs["numiid"] = listing["num_iid"];
+                                drs["title"] = listing["title"];
                                 drs["skus"] = "";
                                 drs["props"] = "";
-                                drs["price"] = obj1["price"];
+                                drs["price"] = listing["price"];
                                 // Listings without SKUs are unique by numiid alone and get skuid
                                 // "0", the same value ConvertPtypeUpdateEntity sends for an empty
                                 // skuid.
                                 drs["skuid"] = "0";
-                                drs["outerid"] = obj1["outerid"];
+                                drs["outerid"] = listing["outerid"];
                                 drs["goodstype"] = 1;
 
 

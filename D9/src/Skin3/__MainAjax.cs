@@ -279,12 +279,12 @@ namespace D9.Skin3
 			        // icon number. This depends on the order reflection returns for the Param
 			        // type.
 			        PropertyInfo[] properties = node.Param.GetType().GetProperties();
-			        object obj3 = properties[3].GetValue(node.Param, null);
-			        if ((obj3 != null) && (Convert.ToInt32(obj3) == 1))
+			        object flagValue = properties[3].GetValue(node.Param, null);
+			        if ((flagValue != null) && (Convert.ToInt32(flagValue) == 1))
 			        {
 
-			            object obj2 = properties[2].GetValue(node.Param, null);
-			            string s = "images/MenuIcon_" + Convert.ToInt32(obj2) + ".gif";
+			            object iconNumber = properties[2].GetValue(node.Param, null);
+			            string s = "images/MenuIcon_" + Convert.ToInt32(iconNumber) + ".gif";
 			        }
 			    }
 			}

@@ -71,11 +71,11 @@ namespace D9.SysSet
                     ChangeBillAuditStatus(db,SetID);
                     //删除步骤对应的原因              
                     //删除步骤、审核设置明细、审核设置
-                    string str2 = @"DELETE FROM dbo.SS_AuditStepReason WHERE EXISTS(SELECT 1 FROM SS_AuditSetDetail WHERE ID=SS_AuditStepReason.SetDID AND  SetID=@SetID)
+                    string deleteSql = @"DELETE FROM dbo.SS_AuditStepReason WHERE EXISTS(SELECT 1 FROM SS_AuditSetDetail WHERE ID=SS_AuditStepReason.SetDID AND  SetID=@SetID)
                                    DELETE FROM dbo.SS_AuditSetDetail WHERE SetID=@SetID 
                                    DELETE FROM SS_AuditSet WHERE ID=@SetID";
                     db.AddParameter("@SetID", SetID);                   
-                    db.ExecuteNonQuerySQL(str2);
+                    db.ExecuteNonQuerySQL(deleteSql);
                     db.CommitTransaction();
                     return true;
                 }

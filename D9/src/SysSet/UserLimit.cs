@@ -58,19 +58,19 @@ namespace D9.SysSet
                 string key = row["JurID"].ToString().Substring(0, 3);
                 if (!dictionary.ContainsKey(key))
                 {
-                    IHashObject obj2 = new HashObject();
-                    obj2["JurID"] = row["JurID"];
-                    obj2["opp"] = row["opp"];
+                    IHashObject item = new HashObject();
+                    item["JurID"] = row["JurID"];
+                    item["opp"] = row["opp"];
                     IList<IHashObject> list = new List<IHashObject>();
-                    list.Add(obj2);
+                    list.Add(item);
                     dictionary.Add(key, list);
                 }
                 else
                 {
-                    IHashObject obj3 = new HashObject();
-                    obj3["JurID"] = row["JurID"];
-                    obj3["opp"] = row["opp"];
-                    dictionary[key].Add(obj3);
+                    IHashObject item = new HashObject();
+                    item["JurID"] = row["JurID"];
+                    item["opp"] = row["opp"];
+                    dictionary[key].Add(item);
                 }
             }
             return dictionary;
@@ -147,20 +147,20 @@ namespace D9.SysSet
             {
                 foreach (DataRow row in cfgLimit.Rows)
                 {
-                    IHashObject obj3 = new HashObject();
+                    IHashObject item = new HashObject();
                     if (row["CfgID"].ToString() == "4001")
                     {
-                        obj3["LimitName"] = "业务草稿";
-                        obj3["CfgID"] = 0xfa1;
-                        obj3["CfgValue"] = row["CfgValue"];
+                        item["LimitName"] = "业务草稿";
+                        item["CfgID"] = 0xfa1;
+                        item["CfgValue"] = row["CfgValue"];
                     }
                     else if (row["CfgID"].ToString() == "4002")
                     {
-                        obj3["LimitName"] = "经营历程";
-                        obj3["CfgID"] = 0xfa2;
-                        obj3["CfgValue"] = row["CfgValue"];
+                        item["LimitName"] = "经营历程";
+                        item["CfgID"] = 0xfa2;
+                        item["CfgValue"] = row["CfgValue"];
                     }
-                    list.Add(obj3);
+                    list.Add(item);
                 }
             }
             return list;

@@ -120,14 +120,14 @@ namespace D9.Api.ApiHandle
             new RNGCryptoServiceProvider().GetBytes(b);
             Random random = new Random(BitConverter.ToInt32(b, 0));
             string str = null;
-            string str2 = custom;
-            if (useNum == true) { str2 += "0123456789"; }
-            if (useLow == true) { str2 += "abcdefghijklmnopqrstuvwxyz"; }
-            if (useUpp == true) { str2 += "ABCDEFGHIJKLMNOPQRSTUVWXYZ"; }
-            if (useSpe == true) { str2 += "!\"#$%&'()*+,-./:;<=>?@[\\]^_`{|}~"; }
+            string chars = custom;
+            if (useNum == true) { chars += "0123456789"; }
+            if (useLow == true) { chars += "abcdefghijklmnopqrstuvwxyz"; }
+            if (useUpp == true) { chars += "ABCDEFGHIJKLMNOPQRSTUVWXYZ"; }
+            if (useSpe == true) { chars += "!\"#$%&'()*+,-./:;<=>?@[\\]^_`{|}~"; }
             for (int i = 0; i < length; i++)
             {
-                str += str2.Substring(random.Next(0, str2.Length), 1);
+                str += chars.Substring(random.Next(0, chars.Length), 1);
             }
             return str;
         }
