@@ -45,7 +45,7 @@ namespace D9
                     user.PassWord = osData.GetValue<string>("password", "");
                     user.AppKey = osData.GetValue<string>("appkey", "");
                     user.AppSecret = osData.GetValue<string>("appsecret", "");
-                    profileAccount[(object)SessionManager.GetProfile()] = user;
+                    profileAccount[SessionManager.GetProfile()] = user;
                 }
 
                 return user;
@@ -57,7 +57,7 @@ namespace D9
         /// </summary>
         public static void ClearAppInfo() {
             // The next AppInfo call for this profile reloads the account from the database.
-            profileAccount.Remove((object)SessionManager.GetProfile());
+            profileAccount.Remove(SessionManager.GetProfile());
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace D9.Base {
             CtxBag["PathVisible"] = action == "Modify";
             CtxBag["addvisible"] = addvisible;
             CtxBag["LabelStyle"] = D9Settings.LabelStyle;
-            CtxBag["obj"] = (IHashObject)pageParams;
+            CtxBag["obj"] = pageParams;
             
         }
         /// <summary>

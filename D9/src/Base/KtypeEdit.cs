@@ -40,7 +40,7 @@ namespace D9.Base
 
             Context["Enable"] = limit;
 
-            Context["obj"] = (IHashObject)pageParams;
+            Context["obj"] = pageParams;
             Context["LabelStyle"] = D9Settings.LabelStyle;
             Context["PathVisible"] = ispath;
         }

@@ -36,7 +36,7 @@ namespace D9.Base
             bool enab = pageParams.ContainsKey("action") ? (pageParams["action"].ToString() == "Modify"
                 ? Convert.ToBoolean(pageParams["limit"]) : true) : true;
             Context["Enable"] = enab;
-            Context["obj"] = (IHashObject)pageParams;
+            Context["obj"] = pageParams;
             Context["LabelStyle"] = D9Settings.LabelStyle;
         }
         [Galbenia.Web.Ajax.WebMethod]

@@ -88,7 +88,7 @@ namespace D9.ImportOCX
                 }
             }
             HashObject cso = Galbenia.Web.Ajax.JavaScriptSerializer.CreateInstance().DeserializeObject(sqlconfig) as HashObject;
-            info.UserID = ((object)(cso["userid"])).ToString();
+            info.UserID = cso["userid"].ToString();
             return info;
         }
 
@@ -222,9 +222,9 @@ namespace D9.ImportOCX
             if (configso != null)
             {
                 connectData = new ConnectData();
-                connectData.ConnectionString = ((object)(configso["connectionstring"])).ToString();
+                connectData.ConnectionString = configso["connectionstring"].ToString();
                 connectData.UserID = Convert.ToInt32(configso["userid"]);
-                connectData.DefaultDatabase = ((object)(configso["defaultdatabase"])).ToString();
+                connectData.DefaultDatabase = configso["defaultdatabase"].ToString();
             }
         }
         #endregion

@@ -149,9 +149,9 @@ namespace D9.OSMgt
                 {
                     foreach (HashObject ho in ShopInfoList)
                     {
-                        if (((object)ho["eshopid"]).ToString() == dr["ShopID"].ToString())
+                        if (ho["eshopid"].ToString() == dr["ShopID"].ToString())
                         {
-                            dr["ShopName"] = ((object)ho["fullname"]).ToString();
+                            dr["ShopName"] = ho["fullname"].ToString();
                             break;
                         }
                     }
@@ -163,9 +163,9 @@ namespace D9.OSMgt
                 string shopname = "";
                 foreach (HashObject ho1 in ShopInfoList)
                 {
-                    if (((object)ho1["eshopid"]).ToString() == shopId.ToString())
+                    if (ho1["eshopid"].ToString() == shopId.ToString())
                     {
-                        shopname = ((object)ho1["fullname"]).ToString();
+                        shopname = ho1["fullname"].ToString();
                         break;
                     }
                 }

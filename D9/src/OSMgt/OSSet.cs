@@ -50,7 +50,7 @@ namespace D9.OSMgt
             param["SourceName"] = "eshops";
             param["KeyName"] = "eshopid";
             param["ValueName"] = "fullname";
-            return this.GetDropDownData((IHashObject)param, "GetShop");
+            return this.GetDropDownData(param, "GetShop");
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace D9.SysSet
                 Context["gridDataSource"] = roleBLL.GetFormData(Convert.ToInt32(pageParams["RoleID"].ToString()));
             }
 
-            Context["dataSource"] = (IHashObject)pageParams; //RoleID
+            Context["dataSource"] = pageParams; //RoleID
         }
         /// <summary>
         /// 保存数据方法

@@ -70,7 +70,7 @@ namespace D9.Base.TCSelector
                 return;
             }
             obj["GoodsCount"] = goodsCount;
-            obj["UsePptGroupList"] = GetUsePptGroupList((int)obj.GetValue<int>("GoodsID",0));
+            obj["UsePptGroupList"] = GetUsePptGroupList(obj.GetValue<int>("GoodsID",0));
             Context["formData"] = obj;
             if (goodsCount > 1)
             {
@@ -83,13 +83,13 @@ namespace D9.Base.TCSelector
             Context["name"] = GetName();
             IHashObject param = new HashObject();
             param["WhsID"] = pageParams["WhsID"];
-            param["GoodsID"] = (int)obj.GetValue<int>("GoodsID");
+            param["GoodsID"] = obj.GetValue<int>("GoodsID");
             // The incoming key is WhsPtID, while the query key is WhsPptID. A value of "-1" means
             // no location attribute value was passed, so the row's own WhsPtID is used.
             if (pageParams["WhsPtID"].ToString() != "-1")      //传过来的默认货位ID为-1时，说明货位属性没有值（属性组合、属性明细取货位属性时）
                 param["WhsPptID"] = pageParams["WhsPtID"]; 
             else
-                param["WhsPptID"] = (int)obj.GetValue<int>("WhsPtID");
+                param["WhsPptID"] = obj.GetValue<int>("WhsPtID");
             // The incoming key here starts with a lowercase w.
             param["WhsPtFlag"] = pageParams["whsPtFlag"];
             param["GridFlag"] = 0;

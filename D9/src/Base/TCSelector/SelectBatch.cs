@@ -42,7 +42,7 @@ namespace D9.Base.TCSelector
             Context["IsShowWhsPt"] = ConfigData.GeteValue<bool>(ConfigKey.K_2220_1_WHS001_PPT_SHOW_ON_SEARCH, false, null);
             // Price is shown for every cost method except average price, and a missing CostMethod
             // counts as average price.
-            Context["IsShowPrice"] = (int)pageParams.GetValue<int>("CostMethod", (int)D9Enum.CostMethod.AveragePrice) == (int)D9Enum.CostMethod.AveragePrice ? false : true;
+            Context["IsShowPrice"] = pageParams.GetValue<int>("CostMethod", (int)D9Enum.CostMethod.AveragePrice) == (int)D9Enum.CostMethod.AveragePrice ? false : true;
             Context["PriceDit"] = D9Settings.PriceDit;
             Context["QtyDit"] = D9Settings.QtyDit;
 

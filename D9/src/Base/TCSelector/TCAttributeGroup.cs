@@ -28,7 +28,7 @@ namespace D9.Base.TCSelector
         {
             // formData is the page parameter object itself, so the key written below is added to
             // pageParams too.
-            IHashObject formData = (IHashObject)pageParams;
+            IHashObject formData = pageParams;
 
             // GoodsID must be numeric text or a number; Convert.ToInt32 throws on anything else.
             formData["UsePptGroupList"] = GetUsePptGroupList(Convert.ToInt32(pageParams["GoodsID"]));
