@@ -34,17 +34,17 @@ namespace D9.Base
             Context["QtyDit"] = D9DitSettingsSession.GetDitSessionValue().QtyDit;
             Context["MaxRowCount"] = 500;
             Context["editType"] = pageParams["editType"].ToString();
-            bool flag = false;
+            bool canEdit = false;
             if (pageParams["editType"].ToString() == "Modify")
             {
-                flag = D9.BLL.Login.OperatorLimit.GetLimit(1430810);
+                canEdit = D9.BLL.Login.OperatorLimit.GetLimit(1430810);
             }
             else
             {
-                flag = D9.BLL.Login.OperatorLimit.GetLimit(1430710);
+                canEdit = D9.BLL.Login.OperatorLimit.GetLimit(1430710);
             }
             //判断状态是否能点编辑
-            Context["Enable"] = flag;
+            Context["Enable"] = canEdit;
 
             // 有新增权限才可以另存为
             Context["SaveAsLimit"] = D9.BLL.Login.OperatorLimit.GetLimit(1430710);

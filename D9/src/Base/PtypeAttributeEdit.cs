@@ -64,17 +64,17 @@ namespace D9.Base
             model.Name = obj.GetValue<string>("name", "");
             model.Remark = obj.GetValue<string>("remark", string.Empty);
 
-            bool flag = false;
+            bool isSuccess = false;
             if (obj.GetValue<string>("edittype") == "New")
             {
-                flag = BaseManager.CreateInstall<PtypeAttributeModel>(BaseInfoType.PtypeAttributeListBLL).Add(model).IsSuccess;
+                isSuccess = BaseManager.CreateInstall<PtypeAttributeModel>(BaseInfoType.PtypeAttributeListBLL).Add(model).IsSuccess;
             }
             else
             {
                 model.PptID = obj.GetValue<int>("PptId", 0);
-                flag = BaseManager.CreateInstall<PtypeAttributeModel>(BaseInfoType.PtypeAttributeListBLL).Update(model).IsSuccess;
+                isSuccess = BaseManager.CreateInstall<PtypeAttributeModel>(BaseInfoType.PtypeAttributeListBLL).Update(model).IsSuccess;
             }
-            if (flag && EShopZT.DBName == D9.BLL.SessionManager.DBName && EShopZT.IsBindCompany())
+            if (isSuccess && EShopZT.DBName == D9.BLL.SessionManager.DBName && EShopZT.IsBindCompany())
             {
                 try
                 {
@@ -94,7 +94,7 @@ namespace D9.Base
                 }
                 catch { }
             }
-            return flag;
+            return isSuccess;
         }
 
     }

@@ -54,15 +54,15 @@ namespace D9.Skin3
                 return;
             }
 
-            bool flag = LoadDataAccess.SoftType == LoadDataAccess.SoftTypes.All;
+            bool isSingleAccount = LoadDataAccess.SoftType == LoadDataAccess.SoftTypes.All;
 
-            Context["IsCloud"] = !flag;
+            Context["IsCloud"] = !isSingleAccount;
 
             string ztName = string.Empty;
             bool showverificationcode = true;
             var ztCode = string.Empty;
 
-            if (flag)
+            if (isSingleAccount)
             {
                 string connection = LoadDataAccess.GetConnection(string.Empty);
                 var refObj = LoginHelper.GetD9ZtInfo(connection);

@@ -264,10 +264,10 @@ namespace D9.SysSet
                 sp += " AND BillTypeID=@BillTypeID ";
             }
 
-            string[] temp2 = new string[] { "201", "202", "404", "405", "305" };
+            string[] osBillTypeIds = new string[] { "201", "202", "404", "405", "305" };
             // Range 2 gives IsOS 0 and Range 3 gives IsOS 1. If an existing scheme changes its
             // Range, no IsOS filter is added, so bills of both IsOS values are reset.
-            if (Array.IndexOf<string>(temp2, data["BillTypeID"].ToString()) >= 0 && data["Range"].ToString()!= "1")
+            if (Array.IndexOf<string>(osBillTypeIds, data["BillTypeID"].ToString()) >= 0 && data["Range"].ToString()!= "1")
             {
                 if (add || (!add && newRow["Range"].ToString() == data["Range"].ToString()))
                 {
@@ -411,9 +411,9 @@ namespace D9.SysSet
                     Db.AddParameter("@ElyID" + paramIndex, Convert.ToString(temp["ElyID"]));
                     Db.AddParameter("@AuditType" + paramIndex, temp["AuditType"]);
                     Db.AddParameter("@RowIndex" + paramIndex, temp["__rowIndex"]);
-                    string temp2 = string.Format("(@SetID,@Type{0},{1},@StepName{0},@ElyID{0},@AuditType{0},@RowIndex{0},{2}),", paramIndex, l, sort);
+                    string stepValues = string.Format("(@SetID,@Type{0},{1},@StepName{0},@ElyID{0},@AuditType{0},@RowIndex{0},{2}),", paramIndex, l, sort);
 
-                    sb.Append(temp2);
+                    sb.Append(stepValues);
                     count++;
                 }
             }
@@ -421,8 +421,8 @@ namespace D9.SysSet
             // fails, so SaveData returns false.
             sb = new StringBuilder(sb.ToString().Substring(0, sb.Length - 1));
             sb.Append("  SELECT * FROM #temptable Order BY ID DELETE #temptable ");
-            IHashObjectList temp1 = Db.Select(sb.ToString());
-            int num = 1;
+            IHashObjectList insertedIds = Db.Select(sb.ToString());
+            int detailNo = 1;
             for (int l = 1; l <= 5; l++)
             {
                 string li = "detail" + l;
@@ -432,15 +432,15 @@ namespace D9.SysSet
                 }
                 foreach (IHashObject temp in ((object[])data[li]))
                 {
-                    foreach (IHashObject temp2 in temp1)
+                    foreach (IHashObject inserted in insertedIds)
                     {
-                        if (temp2["id"].ToString() == num.ToString())
+                        if (inserted["id"].ToString() == detailNo.ToString())
                         {
-                            temp["ID"] = temp2["detailid"];
+                            temp["ID"] = inserted["detailid"];
                             break;
                         }
                     }
-                    num++;
+                    detailNo++;
                 }
             }
         }
@@ -464,14 +464,14 @@ namespace D9.SysSet
                 }
                 foreach (IHashObject temp in ((object[])data[li]))
                 {
-                    foreach (IHashObject temp2 in (object[])temp["ReasonData"])
+                    foreach (IHashObject reason in (object[])temp["ReasonData"])
                     {
                         paramIndex++;
                         Db.AddParameter("@SetDID" + paramIndex, temp["ID"]);
-                        Db.AddParameter("@ItemsID" + paramIndex, temp2["ItemsID"]);
-                        Db.AddParameter("@Value" + paramIndex, Convert.ToString(temp2["Value"]));
-                        string temp3 = string.Format("(@SetDID{0},@ItemsID{0},@Value{0}),", paramIndex);
-                        sb.Append(temp3);
+                        Db.AddParameter("@ItemsID" + paramIndex, reason["ItemsID"]);
+                        Db.AddParameter("@Value" + paramIndex, Convert.ToString(reason["Value"]));
+                        string reasonValues = string.Format("(@SetDID{0},@ItemsID{0},@Value{0}),", paramIndex);
+                        sb.Append(reasonValues);
                     }
                 }
             }

@@ -114,7 +114,7 @@ namespace D9.Base.TCSelector
                 foreach (IHashObject data in serialDatas)
                 {
                     string serialNo = data.GetValue<string>("Serial");
-                    bool flag = false;
+                    bool inStock = false;
                     // There is no break, so every stock row with a matching serial is marked, not
                     // just the first.
                     foreach (DataRow row in snDetailData.Rows)
@@ -123,13 +123,13 @@ namespace D9.Base.TCSelector
                         if (serialNo == rowNo)
                         {
                             row["MulSelect"] = true;
-                            flag = true;
+                            inStock = true;
                         }
                     }
 
                     // A passed serial that is not in the stock list is appended, and ColorStt
                     // flags it for the grid.
-                    if (!flag)
+                    if (!inStock)
                     {
                         DataRow row = snDetailData.NewRow();
 

@@ -161,13 +161,13 @@ namespace D9.Base.TCSelector
             {
                 DataTable pptNum = GetPptNum(queryParams.GoodsID);
                 DataTable ptTable = null;
-                bool flag = false;
+                bool listsPpt2 = false;
                 // A goods item with no property group sums to NULL, whose text is empty rather
                 // than "0", so it takes the property one branch.
                 if (pptNum.Rows[0]["Ppt1"].ToString() == "0")
                 {
                     ptTable = GetPpt2Name(queryParams.GoodsID);
-                    flag = true;
+                    listsPpt2 = true;
                 }
                 else
                 {
@@ -182,17 +182,17 @@ namespace D9.Base.TCSelector
                     Dictionary<string, object> dic = new Dictionary<string, object>();
 
                     dic["Name"] = pptRow["Value"];
-                    string ptID = flag ? "Ppt2ID" : "Ppt1ID";
+                    string ptID = listsPpt2 ? "Ppt2ID" : "Ppt1ID";
                     dic[ptID] = pptRow[ptID];
                     DataTable stock = null;
-                    if (flag)
-                        stock = GetPpt1StockData(queryParams.GoodsID, queryParams.WhsID, queryParams.WhsPptID, flag ? Convert.ToInt32(pptRow["Ppt2ID"].ToString()) : Convert.ToInt32(pptRow["Ppt1ID"].ToString()), queryParams.WhsPtFlag);
+                    if (listsPpt2)
+                        stock = GetPpt1StockData(queryParams.GoodsID, queryParams.WhsID, queryParams.WhsPptID, listsPpt2 ? Convert.ToInt32(pptRow["Ppt2ID"].ToString()) : Convert.ToInt32(pptRow["Ppt1ID"].ToString()), queryParams.WhsPtFlag);
                     else
-                        stock = GetStockData(queryParams.GoodsID, queryParams.WhsID, queryParams.WhsPptID, flag ? Convert.ToInt32(pptRow["Ppt2ID"].ToString()) : Convert.ToInt32(pptRow["Ppt1ID"].ToString()), queryParams.WhsPtFlag);
+                        stock = GetStockData(queryParams.GoodsID, queryParams.WhsID, queryParams.WhsPptID, listsPpt2 ? Convert.ToInt32(pptRow["Ppt2ID"].ToString()) : Convert.ToInt32(pptRow["Ppt1ID"].ToString()), queryParams.WhsPtFlag);
 
                     foreach (DataRow stockRow in stock.Rows)
                     {
-                        string str = flag ? stockRow["Ppt1ID"].ToString() : stockRow["Ppt2ID"].ToString();
+                        string str = listsPpt2 ? stockRow["Ppt1ID"].ToString() : stockRow["Ppt2ID"].ToString();
 
                         if (queryParams.GridFlag == 0)
                         {
