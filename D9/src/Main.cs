@@ -148,8 +148,7 @@ namespace D9
             using (DbHelper db = new DbHelper(SessionManager.ConnectionString))
             {
                 string strSQL = @"SELECT IsServiceOnline,QQType,QQ,ServiceTel FROM dbo.D9AgentCustomInfo ";
-                var dt = db.SelectFirstRow(strSQL);
-                return dt;
+                return db.SelectFirstRow(strSQL);
             }
         }
 
@@ -158,8 +157,7 @@ namespace D9
             using (DbHelper db = new DbHelper(SessionManager.ConnectionString))
             {
                 string strSQL = @"select top 1 CfgValue from ss_othercfg where id = 103 ";
-                var dt = db.SelectFirstRow(strSQL);
-                return dt;
+                return db.SelectFirstRow(strSQL);
             }
             
         }

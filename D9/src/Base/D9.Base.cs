@@ -402,9 +402,7 @@ namespace D9.Base
         {
             BtypeInfo bll = new BtypeInfo();
 
-            IHashObject o = bll.GetData(BTypeID);
-
-            return o;
+            return bll.GetData(BTypeID);
         }
 
         [WebMethod]

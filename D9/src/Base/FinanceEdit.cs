@@ -31,8 +31,7 @@ namespace D9.Base
             if (pageParams.Tag.GetValue<string>("action", "") != "doModify")
                 return true;
             //限制参数
-            bool limit = pageParams.Tag.GetValue<bool>("limit", true);
-            return limit;
+            return pageParams.Tag.GetValue<bool>("limit", true);
 
         }
         private string className()

@@ -44,8 +44,7 @@ namespace D9.Base
         {
             KtypePtModel modelParent = new KtypePtModel();
             StringHelper.ConvertFields(data, modelParent);
-            var resultData = new D9.BLL.BaseInfo.KtypeInfo.KtypePtBLL().Add(modelParent);
-            return resultData;
+            return new D9.BLL.BaseInfo.KtypeInfo.KtypePtBLL().Add(modelParent);
         }
 
         private BillParentBLL bll = new BillParentBLL();

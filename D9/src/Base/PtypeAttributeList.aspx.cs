@@ -67,8 +67,7 @@ namespace D9.Base
             // Color rows carry their id in PPt1ID and other rows in PPt2ID. A missing key gives 0.
             model.PptID = model.Type == "color" ? obj.GetValue<int>("PPt1ID", 0) : obj.GetValue<int>("PPt2ID", 0);
             var result = StructureMap.ObjectFactory.GetInstance<IResultData>();
-            var temp = PtypeAttributeListBLL.CheckDeleteData(model);
-            return temp;
+            return PtypeAttributeListBLL.CheckDeleteData(model);
         }
 
         [WebMethod]

@@ -103,8 +103,7 @@ namespace D9.ImportOCX
         /// <returns></returns>
         private List<string> getBill()
         {
-            List<string> list = new List<string>(new string[] { "BuyBill", "SaleBill" });
-            return list;
+            return new List<string>(new string[] { "BuyBill", "SaleBill" });
         }
         /// <summary>
         /// 基础数据收集

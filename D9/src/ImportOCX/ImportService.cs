@@ -151,8 +151,7 @@ namespace D9.ImportOCX
         {
             get
             {
-                string action = Context.Request["useraction"];
-                return action;
+                return Context.Request["useraction"];
             }
         }
         /// <summary>
@@ -172,8 +171,7 @@ namespace D9.ImportOCX
         {
             get
             {
-                var DataTab = JavaScriptSerializer.CreateInstance().Deserialize<HashObjectList>(Context.Request["datatable"]);
-                return DataTab;
+                return JavaScriptSerializer.CreateInstance().Deserialize<HashObjectList>(Context.Request["datatable"]);
             }
         }
         /// <summary>

@@ -102,8 +102,7 @@ namespace D9.OSMgt
 
         public IHashObject GetDropDownData(IHashObject param, string apiType)
         {
-            var result = MyGJP.SDK.InterfaceHandle.OtherHandle.GetShopItemsData();
-            return result;
+            return MyGJP.SDK.InterfaceHandle.OtherHandle.GetShopItemsData();
         }
 
         /// <summary>

@@ -207,13 +207,11 @@ namespace D9.SysSet
 
         private DataRow GetRightType(int RoleID)
         {
-            DataRow dr = new RoleBLL().GetRightType(RoleID);
-            return dr;
+            return new RoleBLL().GetRightType(RoleID);
         }
         private DataRow GetOperatorRightType()
         {
-            DataRow dr = new RoleBLL().GetOperatorRightType();
-            return dr;
+            return new RoleBLL().GetOperatorRightType();
         }
 
         [WebMethod]
@@ -253,8 +251,7 @@ namespace D9.SysSet
         [WebMethod]
         public bool SaveRight_BI(int rightType, int RoleID, int type)
         {
-            bool isSuccess = new RoleBLL().SaveRight_BI(rightType, RoleID, type);
-            return isSuccess;
+            return new RoleBLL().SaveRight_BI(rightType, RoleID, type);
         }
         [WebMethod]
         public bool IsNULL_0_BI(int RoleID, int type)

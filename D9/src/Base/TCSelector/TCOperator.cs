@@ -57,8 +57,7 @@ namespace D9.Base.TCSelector
         public IResultData AddList(IList objList)
         {
             TCOperatorBLL bll = new TCOperatorBLL();
-            IResultData iResultData = bll.AddList(objList);
-            return iResultData;
+            return bll.AddList(objList);
         }
 
     }

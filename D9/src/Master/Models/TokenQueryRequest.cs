@@ -33,9 +33,7 @@ namespace D9.Master.Models
 
         public IDictionary<string, string> GetParameters()
         {
-            AopDictionary appPosition = new AopDictionary();
-
-            return appPosition;
+            return new AopDictionary();
         }
 
         public string GetProdCode()
