@@ -28,8 +28,8 @@ namespace D9.OSMgt
         private void IniForm()
         {
             #region 商品类别数据
-            Interface.BLL.IAction<TreeNodeManageModel> tnmm = (Interface.BLL.IAction<TreeNodeManageModel>)BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage);
-            Context["dataTableTree"] = ((Interface.Model.IResultData<object, object>)tnmm.QueryData<object>("P")).CustomData;
+            Interface.BLL.IAction<TreeNodeManageModel> treeNodeManage = (Interface.BLL.IAction<TreeNodeManageModel>)BaseManager.CreateInstall<TreeNodeManageModel>(BaseInfoType.TreeNodeManage);
+            Context["dataTableTree"] = ((Interface.Model.IResultData<object, object>)treeNodeManage.QueryData<object>("P")).CustomData;
             #endregion
             Context["gridData"] = DataSource(D9.BLL.SessionManager.ConnectionString);
             Context["gridUpDataSource"] = GridUpDataSource(D9.BLL.SessionManager.ConnectionString);

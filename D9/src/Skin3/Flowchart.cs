@@ -37,10 +37,10 @@ namespace D9.Skin3
         public DataRow[] GetGuideInfoByMenuType(int menutype)
         {
             DataTable d = new DataTable();
-            using (Task cMD = new Task(SessionManager.ConnectionString))
+            using (Task task = new Task(SessionManager.ConnectionString))
             {
-                cMD.AddParameter("@UserID", SessionManager.UserID);
-                d = cMD.ExecuteProcedure("UP_WS_GetGuideMenu");
+                task.AddParameter("@UserID", SessionManager.UserID);
+                d = task.ExecuteProcedure("UP_WS_GetGuideMenu");
                 return d.Select("1=1");
             }
         }

@@ -200,10 +200,11 @@ namespace D9.Base.TCSelector
                 page = new HashObject();
             IHashObject pageRow = page;
             int billType = queryParams.GetValue<int>("BillType", 0);
-            // Sale bill types always start from the computed page, never the saved one.
-            bool billTypeIsSale = (billType == 401 || billType == 402 || billType == 101 || billType == 102 || billType == 404);
+            // Payment, receipt, purchase, purchase return and expense bills always start from the
+            // computed page, never the saved one.
+            bool ignoresSavedPage = (billType == 401 || billType == 402 || billType == 101 || billType == 102 || billType == 404);
             //加载到当前路径
-            if (Islocation && IsNotSearch(queryParams) && pageRow.Count != 0 && !billTypeIsSale)
+            if (Islocation && IsNotSearch(queryParams) && pageRow.Count != 0 && !ignoresSavedPage)
             {
                 queryParams["PageNo"] = pageRow.GetValue<int>("PageNo", 1);
                 queryParams["ParID"] = GetLastSelectParID(fromType);

@@ -93,14 +93,14 @@ namespace D9.Base.TCSelector
             {
                 DataTable Pptnums = GetPptNum(queryParams.GoodsID);
                 DataTable Pptnames = null;
-                bool p2 = false;
+                bool listsPpt2 = false;
                 // The sums come from a single aggregate row. A sum of "0" means the group has no
                 // first attribute, so rows are built from second-attribute values instead. A NULL
                 // sum becomes "" and falls through to the first-attribute branch.
                 if (Pptnums.Rows[0]["Ppt1"].ToString() == "0")
                 {
                      Pptnames = GetPpt2Name(queryParams.GoodsID);
-                     p2 = true;
+                     listsPpt2 = true;
                 }
                 else
                 {
@@ -114,21 +114,21 @@ namespace D9.Base.TCSelector
                     Dictionary<string, object> item = new Dictionary<string, object>();
                     item["Name"] = dr["Value"];
                     // The ID column copied is the one matching the dimension the rows come from.
-                    string pptname = p2 ?  "Ppt2ID" : "Ppt1ID";
+                    string pptname = listsPpt2 ?  "Ppt2ID" : "Ppt1ID";
                     item[pptname] = dr[pptname];
                     DataTable stockData = null ;
-                    if (p2)
+                    if (listsPpt2)
                     {
-                        stockData = GetPpt1StockData(queryParams.GoodsID, p2 ? Convert.ToInt32(dr["Ppt2ID"].ToString()) : Convert.ToInt32(dr["Ppt1ID"].ToString()));
+                        stockData = GetPpt1StockData(queryParams.GoodsID, listsPpt2 ? Convert.ToInt32(dr["Ppt2ID"].ToString()) : Convert.ToInt32(dr["Ppt1ID"].ToString()));
                     }
                     else
                     {
-                        stockData = GetStockData(queryParams.GoodsID, p2 ? Convert.ToInt32 (dr["Ppt2ID"].ToString()) : (dr["Ppt1ID"].ToString() == "" ? 0 : Convert.ToInt32(dr["Ppt1ID"].ToString())));
+                        stockData = GetStockData(queryParams.GoodsID, listsPpt2 ? Convert.ToInt32 (dr["Ppt2ID"].ToString()) : (dr["Ppt1ID"].ToString() == "" ? 0 : Convert.ToInt32(dr["Ppt1ID"].ToString())));
                     }
                     // Columns are keyed by the other dimension's IDs.
                     foreach (DataRow dr2 in stockData.Rows)
                     {
-                        string qty = p2 ? dr2["Ppt1ID"].ToString() :  dr2["Ppt2ID"].ToString();
+                        string qty = listsPpt2 ? dr2["Ppt1ID"].ToString() :  dr2["Ppt2ID"].ToString();
                         // The key must match a DataFields entry from ExpandColumn to be shown. For
                         // example, ID 3 gives "Ppt_3", and a group whose Ppt1ID is 0 gives
                         // "Ppt_0", matching the single column added when an attribute is missing.

@@ -285,8 +285,8 @@ namespace D9.Base.TCSelector
             {
                 // A missing or empty BTypeID is treated as 0.
                 int btypeID = (!param.ContainsKey("BTypeID") || param["BTypeID"].ToString() == "") ? 0 : param.GetValue<int>("BTypeID");
-                bool pT = param.GetValue<bool>("PriceTrack");
-                bool dT = param.GetValue<bool>("DisTrack");
+                bool priceTrack = param.GetValue<bool>("PriceTrack");
+                bool disTrack = param.GetValue<bool>("DisTrack");
                 int operatorID = param.GetValue<int>("OperatorID");
                 string BillType = param.GetValue<int>("BillType").ToString();
                 int ShowTrackInfoType = 0;
@@ -304,7 +304,7 @@ namespace D9.Base.TCSelector
                 {
                     ShowTrackInfoType = 3;
                 }
-                dt = param.GetValue<bool>("Unit") ? new TCPtypeBLL().AddUnit(dt, btypeID, pT, dT, operatorID, ShowTrackInfoType) : dt;
+                dt = param.GetValue<bool>("Unit") ? new TCPtypeBLL().AddUnit(dt, btypeID, priceTrack, disTrack, operatorID, ShowTrackInfoType) : dt;
 
                 // Last-trade columns need one of the two config flags and a track type of 1 or 2.
                 if (ConfigData.GeteValue<bool>(ConfigKey.销售单上常用标准进货单价) || ConfigData.GeteValue<bool>(ConfigKey.进货单上常用最近一次进货单))
