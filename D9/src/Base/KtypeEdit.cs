@@ -87,10 +87,10 @@ namespace D9.Base
                 DataTable dt = new DataTable();
                 String sqlStr = "SELECT * FROM BD_Whs WHERE WhsName = @WhsName";
                 task.AddParameter("@WhsName", strWhsName);
-                DataTable dt1 = task.ExecuteSQL(sqlStr);
+                DataTable whsTable = task.ExecuteSQL(sqlStr);
 
                 IHashObject keyObj = new HashObject();
-                foreach (DataRow item in dt1.Rows)
+                foreach (DataRow item in whsTable.Rows)
                 {
                     keyObj["WhsID"] = item["WhsID"].ToString();
                     keyObj["WhsName"] = item["WhsName"].ToString();

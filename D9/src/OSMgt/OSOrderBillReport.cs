@@ -220,12 +220,12 @@ namespace D9.OSMgt
             // Rows are sorted by id. Clone copies only the schema, so the result holds just the
             // matching rows.
             DataRow[] dr = dt.Select(string.Format("parentid={0}", parent_id), "id");
-            DataTable dt2 = dt.Clone();
+            DataTable children = dt.Clone();
             foreach (DataRow t in dr)
             {
-                dt2.ImportRow(t);
+                children.ImportRow(t);
             }
-            return dt2;
+            return children;
         }
 
         #region 从电子零售对接借用代码

@@ -179,7 +179,7 @@ namespace D9.OSMgt
                             {
                                 foreach (IHashObject iho in skuList)
                                 {
-                                    int flag = 0;
+                                    int alreadyAdded = 0;
                                     // Rows are unique by numiid plus skuid across all categories
                                     // and pages, so a listing returned twice is added once. The
                                     // scan is linear for each SKU.
@@ -187,11 +187,11 @@ namespace D9.OSMgt
                                     {
                                         if (dr["numiid"].ToString() == listing["num_iid"].ToString() && dr["skuid"].ToString() == iho["skuid"].ToString())
                                         {
-                                            flag = 1;
+                                            alreadyAdded = 1;
                                             break;
                                         }
                                     }
-                                    if (flag != 1)
+                                    if (alreadyAdded != 1)
                                     {
                                         DataRow newRows = dt.NewRow();
                                         newRows["status"] = listing["status"];
@@ -221,16 +221,16 @@ namespace D9.OSMgt
                             {
                                 foreach (IHashObject iho in skuList)
                                 {
-                                    int flag = 0;
+                                    int alreadyAdded = 0;
                                     foreach (DataRow dr in dt.Rows)
                                     {
                                         if (dr["numiid"].ToString() == listing["num_iid"].ToString() && dr["skuid"].ToString() == iho["skuid"].ToString())
                                         {
-                                            flag = 1;
+                                            alreadyAdded = 1;
                                             break;
                                         }
                                     }
-                                    if (flag != 1)
+                                    if (alreadyAdded != 1)
                                     {
                                         if (iho["outerid"].ToString() != obj.GetValue<string>("outerid", ""))
                                             continue;
@@ -256,17 +256,17 @@ namespace D9.OSMgt
                         }
                         else
                         {
-                            int flag = 0;
+                            int alreadyAdded = 0;
                             foreach (DataRow dr in dt.Rows)
                             {
                                 if (dr["numiid"].ToString() == listing["num_iid"].ToString())
                                 {
-                                    flag = 1;
+                                    alreadyAdded = 1;
                                     break;
                                 }
                             }
 
-                            if (flag != 1)
+                            if (alreadyAdded != 1)
                             {
                                 DataRow drs = dt.NewRow();
                                 drs["status"] = listing["status"];
