@@ -82,13 +82,13 @@ namespace D9.Base {
                 r = eType.IsOperability<int>(1, ElyID);
                 if (r.IsSuccess) {
                     EtypeModel Model = new EtypeModel();
-                    IHashObject r1 = new EtypeBLL().GetDetailData(ElyID);
+                    IHashObject detail = new EtypeBLL().GetDetailData(ElyID);
                     Model.ElyID = ElyID;
-                    Model.ElyCode = r1["ElyCode"].ToString();
-                    Model.ElyName = r1["ElyName"].ToString();
-                    Model.Spell = r1["Spell"].ToString();
-                    Model.Remark = r1["Remark"].ToString();
-                    Model.Tel = r1["Tel"].ToString();
+                    Model.ElyCode = detail["ElyCode"].ToString();
+                    Model.ElyName = detail["ElyName"].ToString();
+                    Model.Spell = detail["Spell"].ToString();
+                    Model.Remark = detail["Remark"].ToString();
+                    Model.Tel = detail["Tel"].ToString();
                     Model.Stt = 1;
                     UpdateEly(Model, 0);
                 }
@@ -108,13 +108,13 @@ namespace D9.Base {
                 r = eType.IsOperability<int>(0, ElyID);
                 if (r.IsSuccess) {
                     EtypeModel Model = new EtypeModel();
-                    IHashObject r1 = new EtypeBLL().GetDetailData(ElyID);
+                    IHashObject detail = new EtypeBLL().GetDetailData(ElyID);
                     Model.ElyID = ElyID;
-                    Model.ElyCode = r1["ElyCode"].ToString();
-                    Model.ElyName = r1["ElyName"].ToString();
-                    Model.Spell = r1["Spell"].ToString();
-                    Model.Remark = r1["Remark"].ToString();
-                    Model.Tel = r1["Tel"].ToString();
+                    Model.ElyCode = detail["ElyCode"].ToString();
+                    Model.ElyName = detail["ElyName"].ToString();
+                    Model.Spell = detail["Spell"].ToString();
+                    Model.Remark = detail["Remark"].ToString();
+                    Model.Tel = detail["Tel"].ToString();
                     Model.Stt = 0;
                     UpdateEly(Model, 0);
                 }

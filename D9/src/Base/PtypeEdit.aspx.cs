@@ -175,10 +175,10 @@ namespace D9.Base
             // setting defaults to 1.
             Context["CostMethodLimit"] = ConfigData.GeteValue<int>(ConfigKey.CostMethod, 1) == 3;
             Context["IsUseService"] = ConfigData.GeteValue<bool>(ConfigKey.OpenServer);
-            // If GoodsID is absent, id1 ends up as 0 or null, and both convert to 0.
-            object id1 = 0;
-            pageParams.TryGetValue("GoodsID", out id1);
-            Context["IsServerEnable"] = new ProductInfo().CheckServiceGoods(Convert.ToInt32(id1));
+            // If GoodsID is absent, goodsId ends up as 0 or null, and both convert to 0.
+            object goodsId = 0;
+            pageParams.TryGetValue("GoodsID", out goodsId);
+            Context["IsServerEnable"] = new ProductInfo().CheckServiceGoods(Convert.ToInt32(goodsId));
             var d9Ztinfo = LoginHelper.GetD9ZtInfo(SessionManager.ConnectionString);
             Context["IsBaseVersion"] = int.Parse(d9Ztinfo.VersionCategory) > 1;
             IniPriceColumn();
@@ -366,45 +366,45 @@ namespace D9.Base
             {
                 // The table must already have Convfactor, UnitID, Unit and BarCode columns, or
                 // these assignments throw. The defaults match GetPtypeEmptyUnit.
-                DataRow dr1 = dt.NewRow();
-                dr1["unitbasename"] = "基本单位";
-                dr1["Convfactor"] = 1;
-                dr1["UnitID"] = 1;
-                dr1["Unit"] = "Pcs";
-                dr1["BarCode"] = string.Empty;
-                dt.Rows.Add(dr1);
-                dr1 = dt.NewRow();
-                dr1["unitbasename"] = "辅助单位1";
-                dr1["UnitID"] = 2;
-                dr1["BarCode"] = string.Empty;
-                dt.Rows.Add(dr1);
-                dr1 = dt.NewRow();
-                dr1["unitbasename"] = "辅助单位2";
-                dr1["UnitID"] = 3;
-                dr1["BarCode"] = string.Empty;
-                dt.Rows.Add(dr1);
+                DataRow unitRow = dt.NewRow();
+                unitRow["unitbasename"] = "基本单位";
+                unitRow["Convfactor"] = 1;
+                unitRow["UnitID"] = 1;
+                unitRow["Unit"] = "Pcs";
+                unitRow["BarCode"] = string.Empty;
+                dt.Rows.Add(unitRow);
+                unitRow = dt.NewRow();
+                unitRow["unitbasename"] = "辅助单位1";
+                unitRow["UnitID"] = 2;
+                unitRow["BarCode"] = string.Empty;
+                dt.Rows.Add(unitRow);
+                unitRow = dt.NewRow();
+                unitRow["unitbasename"] = "辅助单位2";
+                unitRow["UnitID"] = 3;
+                unitRow["BarCode"] = string.Empty;
+                dt.Rows.Add(unitRow);
 
             }
             else if (dt.Rows.Count == 1)
             {
-                DataRow dr1 = dt.NewRow();
-                dr1["unitbasename"] = "辅助单位1";
-                dr1["UnitID"] = 2;
-                dr1["BarCode"] = string.Empty;
-                dt.Rows.Add(dr1);
-                dr1 = dt.NewRow();
-                dr1["unitbasename"] = "辅助单位2";
-                dr1["UnitID"] = 3;
-                dr1["BarCode"] = string.Empty;
-                dt.Rows.Add(dr1);
+                DataRow unitRow = dt.NewRow();
+                unitRow["unitbasename"] = "辅助单位1";
+                unitRow["UnitID"] = 2;
+                unitRow["BarCode"] = string.Empty;
+                dt.Rows.Add(unitRow);
+                unitRow = dt.NewRow();
+                unitRow["unitbasename"] = "辅助单位2";
+                unitRow["UnitID"] = 3;
+                unitRow["BarCode"] = string.Empty;
+                dt.Rows.Add(unitRow);
             }
             else if (dt.Rows.Count == 2)
             {
-                DataRow dr1 = dt.NewRow();
-                dr1["unitbasename"] = "辅助单位2";
-                dr1["UnitID"] = 3;
-                dr1["BarCode"] = string.Empty;
-                dt.Rows.Add(dr1);
+                DataRow unitRow = dt.NewRow();
+                unitRow["unitbasename"] = "辅助单位2";
+                unitRow["UnitID"] = 3;
+                unitRow["BarCode"] = string.Empty;
+                dt.Rows.Add(unitRow);
             }
             return dt;
         }
