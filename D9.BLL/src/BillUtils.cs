@@ -31,21 +31,21 @@ namespace D9.BLL
             DateTime t1 = DateTime.Today;
             DateTime RecEndTime = DateTime.Today;
             DateTime RecBaseTime = t1.AddDays(-PaidDeadline);
-            int liDy = RecBaseTime.Day;
+            int baseDay = RecBaseTime.Day;
             t1 = DateTime.Today;
-            int ting2 = t1.Month % 2;
+            int monthMod2 = t1.Month % 2;
             t1 = DateTime.Today;
-            int ting3 = t1.Month % 3;
+            int monthMod3 = t1.Month % 3;
             t2 = DateTime.Today;
             if (DealPeriod == 2)//按周
             {
-                if (liDy <= 15)//结束时间在15号之前
+                if (baseDay <= 15)//结束时间在15号之前
                 {
-                    RecEndTime = RecBaseTime.AddDays(-liDy);
+                    RecEndTime = RecBaseTime.AddDays(-baseDay);
                 }
                 else//结束时间超过15号
                 {
-                    RecEndTime = RecBaseTime.AddDays(15 - liDy);
+                    RecEndTime = RecBaseTime.AddDays(15 - baseDay);
                 }
             }
             else if (RecPeriod == 0)//按月对单
@@ -55,35 +55,35 @@ namespace D9.BLL
                     case 3:
                         //去掉天,并加上相应的月
                         t1 = RecBaseTime.AddMonths(-(DealPeriod - 3));
-                        RecEndTime = t1.AddDays(-liDy);
+                        RecEndTime = t1.AddDays(-baseDay);
                         break;
                     case 4:
-                        if (ting2 == 1)
+                        if (monthMod2 == 1)
                         {
                             t1 = RecBaseTime.AddMonths(-(DealPeriod - 4));
-                            RecEndTime = t1.AddDays(-liDy);
+                            RecEndTime = t1.AddDays(-baseDay);
                         }
                         else
                         {
                             t1 = RecBaseTime.AddMonths(-(DealPeriod - 3));
-                            RecEndTime = t1.AddDays(-liDy);
+                            RecEndTime = t1.AddDays(-baseDay);
                         }
                         break;
                     case 5:
-                        if (ting3 == 1)
+                        if (monthMod3 == 1)
                         {
                             t1 = RecBaseTime.AddMonths(-(DealPeriod - 5));
-                            RecEndTime = t1.AddDays(-liDy);
+                            RecEndTime = t1.AddDays(-baseDay);
                         }
-                        else if (ting3 == 2)
+                        else if (monthMod3 == 2)
                         {
                             t1 = RecBaseTime.AddMonths(-(DealPeriod - 4));
-                            RecEndTime = t1.AddDays(-liDy);
+                            RecEndTime = t1.AddDays(-baseDay);
                         }
                         else
                         {
                             t1 = RecBaseTime.AddMonths(-(DealPeriod - 3));
-                            RecEndTime = t1.AddDays(-liDy);
+                            RecEndTime = t1.AddDays(-baseDay);
                         }
                         break;
                 }
@@ -94,9 +94,9 @@ namespace D9.BLL
                 {
                     case 3:
                         t1 = DateTime.Today;
-                        int yue2 = t1.Year;
+                        int nian2 = t1.Year;
                         t1 = DateTime.Today;
-                        t1 = new DateTime(yue2, t1.Month - (DealPeriod - 3), Math.Min(RecPeriod, DateTime.DaysInMonth(yue2, t1.Month - (DealPeriod - 3))));
+                        t1 = new DateTime(nian2, t1.Month - (DealPeriod - 3), Math.Min(RecPeriod, DateTime.DaysInMonth(nian2, t1.Month - (DealPeriod - 3))));
                         t2 = t1.AddDays(PaidDeadline);
                         if (t2 >= DateTime.Today)
                         {
@@ -115,7 +115,7 @@ namespace D9.BLL
                         }
                         break;
                     case 4:
-                        switch (ting2)
+                        switch (monthMod2)
                         {
                             case 0:
                                 t1 = DateTime.Today;
@@ -126,9 +126,9 @@ namespace D9.BLL
                                 break;
                             case 1:
                                 t1 = DateTime.Today;
-                                int yue = t1.Year;
+                                int nian = t1.Year;
                                 t1 = DateTime.Today;
-                                t1 = new DateTime(yue, t1.Month + 1, Math.Min(RecPeriod, DateTime.DaysInMonth(yue, t1.Month + 1)));
+                                t1 = new DateTime(nian, t1.Month + 1, Math.Min(RecPeriod, DateTime.DaysInMonth(nian, t1.Month + 1)));
                                 t2 = t1.AddDays(PaidDeadline);
                                 break;
                         }
@@ -143,7 +143,7 @@ namespace D9.BLL
                         }
                         break;
                     case 5:
-                        switch (ting3)
+                        switch (monthMod3)
                         {
                             case 0:
                                 t1 = DateTime.Today;
@@ -154,9 +154,9 @@ namespace D9.BLL
                                 break;
                             case 1:
                                 t1 = DateTime.Today;
-                                int yues = t1.Year;
+                                int nian1 = t1.Year;
                                 t1 = DateTime.Today;
-                                t1 = new DateTime(yues, t1.Month + 2, Math.Min(RecPeriod, DateTime.DaysInMonth(yues, t1.Month + 2)));
+                                t1 = new DateTime(nian1, t1.Month + 2, Math.Min(RecPeriod, DateTime.DaysInMonth(nian1, t1.Month + 2)));
                                 t2 = t1.AddDays(PaidDeadline);
                                 break;
                             case 2:

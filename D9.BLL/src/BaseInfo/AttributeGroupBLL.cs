@@ -143,15 +143,15 @@ namespace D9.BLL.BaseInfo
         {
             // The result stays false unless the DAL check inside the scope reports the group as
             // deletable.
-            bool flag = false;
+            bool deletable = false;
             
             CreateDbHelper(db =>
             {
                 var productDAL = new PtypeAttributeDAL(db);
-                flag = DAL.CheckDeleteData( model);
+                deletable = DAL.CheckDeleteData( model);
             });
             
-            return flag;
+            return deletable;
         }
 
         /// <summary>

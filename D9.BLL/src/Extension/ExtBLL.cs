@@ -508,13 +508,13 @@ namespace D9.BLL.Extension
                 // The built-in row has eleven columns, so PageType and ExtName stay at their
                 // defaults.
                 dt.Rows.Add(row.ItemArray);
-                int egparID = Convert.ToInt32(row["ParID"]);
-                if (egparID != 0)
+                int grandParID = Convert.ToInt32(row["ParID"]);
+                if (grandParID != 0)
                 {
-                    var select = dt.Select("MenuID=" + egparID);
+                    var select = dt.Select("MenuID=" + grandParID);
                     if (select == null || select.Length == 0)
                     {
-                        AddParMenuForExt(task, egparID, ref dt);
+                        AddParMenuForExt(task, grandParID, ref dt);
                     }
                 }
             }

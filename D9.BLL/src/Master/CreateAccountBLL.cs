@@ -17,22 +17,22 @@ namespace D9.BLL.Master
 
         public bool DataExists(string dbname)
         {
-            bool flag = false;
+            bool exists = false;
             using (var db = CreateDB())
             {
-                flag = CreateAccountDAL.DataExists(db, dbname);
+                exists = CreateAccountDAL.DataExists(db, dbname);
             }
-            return flag;
+            return exists;
         }
 
         public bool ExistAccount(string ztname, string ztcode)
         {
-            bool flag = false;
+            bool exists = false;
             using (var db = CreateDB())
             {
-                flag = CreateAccountDAL.ExistAccount(db, ztname, ztcode);
+                exists = CreateAccountDAL.ExistAccount(db, ztname, ztcode);
             }
-            return flag;
+            return exists;
         }
 
         /// <summary>

@@ -285,7 +285,7 @@ namespace D9.BLL.Vip
                 onEntGoodsScore = Convert.ToInt32(Math.Floor(rewardTimes * onEntGoodsScore));
             }
 
-            VipCardScoreDetail detail2 = new VipCardScoreDetail()
+            VipCardScoreDetail scoreDetail = new VipCardScoreDetail()
             {
                 ScoreRemark = scoreRemark,
                 Cent = onEntGoodsScore,
@@ -297,15 +297,15 @@ namespace D9.BLL.Vip
             {
                 // Returns record negative points, but the method still returns the positive value,
                 // so the bill total stays positive.
-                detail2.Cent *= -1;
+                scoreDetail.Cent *= -1;
             }
 
-            detail2.RecordType = VipInfo.VipType.GoodsScoreType == GoodsScoreTypes.Goods
+            scoreDetail.RecordType = VipInfo.VipType.GoodsScoreType == GoodsScoreTypes.Goods
                                            ? ScoreRecordType.GoodsScore
                                            : ScoreRecordType.GoodsTypeScore;
 
             // Each group adds its own line to the score detail list kept by the base class.
-            listScoreDetail.Add(detail2);
+            listScoreDetail.Add(scoreDetail);
 
             return onEntGoodsScore;
         }

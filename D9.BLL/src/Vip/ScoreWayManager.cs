@@ -93,19 +93,19 @@ namespace D9.BLL.Vip
             if(!(value is decimal))
                 return string.Empty;
 
-            string str1 = value.ToString();
+            string text = value.ToString();
             // Zeros are trimmed only when a decimal point is present, so "100" stays whole.
-            if (str1.IndexOf('.') >= 0)
+            if (text.IndexOf('.') >= 0)
             {
-                str1 = str1.TrimEnd(new char[] { '0' });
-                int num1 = str1.Length - 1;
+                text = text.TrimEnd(new char[] { '0' });
+                int lastIndex = text.Length - 1;
                 // Drops a trailing point left over from trimming, e.g. "3." becomes "3".
-                if ((num1 > 0) && (str1.IndexOf('.') == num1))
+                if ((lastIndex > 0) && (text.IndexOf('.') == lastIndex))
                 {
-                    str1 = str1.Substring(0, num1);
+                    text = text.Substring(0, lastIndex);
                 }
             }
-            return str1;
+            return text;
         }
         #endregion
 

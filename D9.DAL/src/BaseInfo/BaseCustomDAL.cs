@@ -43,44 +43,44 @@ namespace D9.DAL.BaseInfo {
             }
             IHashObjectList list = source;
             if (list.Count > 0) {
-                foreach (IHashObject obj2 in list) {
-                    string str = string.Empty;
+                foreach (IHashObject item in list) {
+                    string sql = string.Empty;
                     bool isSelector = true;
                     // SourceType 1 is free text, read straight from CustValN. SourceType 2 looks
                     // up the enum-defined table named by Source. SourceType 3 looks up user
                     // records in BD_Custom.
-                    int num = Convert.ToInt16(obj2["SourceType"]);
+                    int sourceType = Convert.ToInt16(item["SourceType"]);
                     // When BaseID is 0 or less, meaning a new record, no values are queried and
                     // CustData stays empty.
                     if (BaseID > 0) {
-                        switch (num) {
+                        switch (sourceType) {
                             case 1:
-                                str = string.Format(this.customTextQuerySql, obj2["CustItemID"], strArray[1]);
+                                sql = string.Format(this.customTextQuerySql, item["CustItemID"], strArray[1]);
                                 isSelector = false;
                                 break;
 
                             case 2:
-                                str = this.GetSql(obj2, strArray[1]);
+                                sql = this.GetSql(item, strArray[1]);
                                 break;
 
                             case 3:
-                                str = string.Format(this.customValQuerySql, new object[] { obj2["CustItemID"], "CustName", strArray[1], "BD_Custom", "CustID" });
+                                sql = string.Format(this.customValQuerySql, new object[] { item["CustItemID"], "CustName", strArray[1], "BD_Custom", "CustID" });
                                 break;
                         }
                     }
-                    string custVal = string.Format("CustVal{0}", obj2["CustItemID"]);
+                    string custVal = string.Format("CustVal{0}", item["CustItemID"]);
 
-                    if (string.IsNullOrWhiteSpace(str)) {
-                        obj2["CustData"] = string.Empty;
+                    if (string.IsNullOrWhiteSpace(sql)) {
+                        item["CustData"] = string.Empty;
                     }
                     else {
                         Db.AddParameter("@BaseID", BaseID);
-                        IHashObject row = Db.SelectFirstRow(str);
+                        IHashObject row = Db.SelectFirstRow(sql);
                         // Selector items keep the whole row (value plus Txt), while text items
                         // keep only the scalar value.
-                        obj2["CustData"] = ((row != null) ? (isSelector ? row : row[custVal]) : string.Empty);
+                        item["CustData"] = ((row != null) ? (isSelector ? row : row[custVal]) : string.Empty);
                     }
-                    obj2["isSelector"] = num != 1;
+                    item["isSelector"] = sourceType != 1;
                 }
             }
             return list;

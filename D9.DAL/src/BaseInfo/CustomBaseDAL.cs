@@ -48,9 +48,9 @@ namespace D9.DAL.BaseInfo
         /// <param name="model"></param>
         public void SaveData(CustomBaseModel model, IResultData result)
         {
-            StringBuilder builder1 = new StringBuilder();
-            StringBuilder builder2 = new StringBuilder();
-            StringBuilder builder3 = new StringBuilder();
+            StringBuilder insertColumns = new StringBuilder();
+            StringBuilder insertValues = new StringBuilder();
+            StringBuilder updateSets = new StringBuilder();
             int index = 0;
 
             // Only the code is checked for duplicates. A non-empty result is the name of the
@@ -80,15 +80,15 @@ namespace D9.DAL.BaseInfo
                 {
                     if (index == fields.Length - 1)
                     {
-                        builder1.Append(string.Format("{0}) VALUES ( ", fieldInfo.Name));
-                        builder2.Append(string.Format("@{0} )", fieldInfo.Name));
-                        builder3.Append(string.Format("{0} = @{0} ", fieldInfo.Name));
+                        insertColumns.Append(string.Format("{0}) VALUES ( ", fieldInfo.Name));
+                        insertValues.Append(string.Format("@{0} )", fieldInfo.Name));
+                        updateSets.Append(string.Format("{0} = @{0} ", fieldInfo.Name));
                     }
                     else
                     {
-                        builder1.Append(string.Format("{0} ,", fieldInfo.Name));
-                        builder2.Append(string.Format("@{0} ,", fieldInfo.Name));
-                        builder3.Append(string.Format("{0} = @{0} ,", fieldInfo.Name));
+                        insertColumns.Append(string.Format("{0} ,", fieldInfo.Name));
+                        insertValues.Append(string.Format("@{0} ,", fieldInfo.Name));
+                        updateSets.Append(string.Format("{0} = @{0} ,", fieldInfo.Name));
                     }
                 }
                 // CustID is still bound as a parameter, because the UPDATE's WHERE clause needs
@@ -98,12 +98,12 @@ namespace D9.DAL.BaseInfo
             }
             StringBuilder insertString = new StringBuilder();
             insertString.Append("DECLARE @NewID INT");
-            insertString.Append(string.Format(" INSERT INTO BD_Custom({0}{1} ", builder1, builder2));
+            insertString.Append(string.Format(" INSERT INTO BD_Custom({0}{1} ", insertColumns, insertValues));
             insertString.Append(" SELECT @NewID = @@IDENTITY");
             string newString = insertString.ToString();
 
             //update
-            string updateString = string.Format("UPDATE BD_Custom SET {0}  WHERE CustID=@CustID", builder3.ToString());
+            string updateString = string.Format("UPDATE BD_Custom SET {0}  WHERE CustID=@CustID", updateSets.ToString());
 
             try
             {

@@ -36,11 +36,11 @@ namespace D9.BLL.Report.Buy
                 List<int> btypeList = new List<int>();
                 if (item.Count > 0)
                 {
-                    foreach (IHashObject rr in item)
+                    foreach (IHashObject row in item)
                     {
                       // A missing DefaultBtypeID throws here, and the catch turns it into a failed
                       // result.
-                      int btypeID= Convert.ToInt32(rr["DefaultBtypeID"].ToString());
+                      int btypeID= Convert.ToInt32(row["DefaultBtypeID"].ToString());
                         btypeList.Add(btypeID);
                     }
                    
