@@ -19,7 +19,7 @@ namespace D9.BLL.BaseInfo
             // The insert commits only when SaveData returns true, and rolls back otherwise.
             DAL.Db.BeginTransaction();
 
-            if (DAL.SaveData(((UnitCommonModel)model)))
+            if (DAL.SaveData(model))
             {
                 DAL.Db.CommitTransaction();
                 reslut.IsSuccess = true;
@@ -33,7 +33,7 @@ namespace D9.BLL.BaseInfo
         public override void Update(UnitCommonModel model, ref IResultData reslut)
         {
             DAL.Db.BeginTransaction();
-            if (DAL.UpDateData(((UnitCommonModel)model)))
+            if (DAL.UpDateData(model))
             {
                 DAL.Db.CommitTransaction();
                 reslut.IsSuccess = true;
@@ -56,7 +56,7 @@ namespace D9.BLL.BaseInfo
         public override void Delete(UnitCommonModel model, ref IResultData reslut)
         {
             // Runs without a transaction and reports the result as a message.
-            reslut.IsSuccess = DAL.DeleteData(((UnitCommonModel)model));
+            reslut.IsSuccess = DAL.DeleteData(model);
             reslut.CustomData = (reslut.IsSuccess == true) ? "删除成功" : "删除失败";
         }
         public override SpPagerDataSource PageDataSource<T>(T _params)
