@@ -7,8 +7,7 @@ namespace D9.Common
 
         public static string GetUrl()
         {
-            string url = AgentSystemUrl_SandBox;
-            return url;
+            return AgentSystemUrl_SandBox;
         }
     }
 }

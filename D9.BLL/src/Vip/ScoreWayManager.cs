@@ -54,8 +54,7 @@ namespace D9.BLL.Vip
                 var vt = new VipCardType();
                 StringHelper.ConvertProperties<VipCardType>(data, vt);
                 // Convert.ToDateTime returns DateTime.MinValue when Birthday is DBNull.
-                var vipCard = new VipCard() { ID = VipCardID, VipType = vt, Birthday = Convert.ToDateTime(data["Birthday"]) };
-                return vipCard;
+                return new VipCard() { ID = VipCardID, VipType = vt, Birthday = Convert.ToDateTime(data["Birthday"]) };
             }
         }
 

@@ -104,8 +104,7 @@ namespace D9.BLL.Vip
 
             #region 逻辑
 
-            decimal result = (new List<decimal>() { this.WeekMatching(), this.BirthdayMatching(), this.DayMatching() }.ToArray()).Max();
-            return result;
+            return (new List<decimal>() { this.WeekMatching(), this.BirthdayMatching(), this.DayMatching() }.ToArray()).Max();
             #endregion
         }
 

@@ -71,8 +71,7 @@ namespace D9.BLL.BaseInfo.BtypeInfo
 
             // AreaName, AreaID and ParID are the display, key and parent columns; rows with ParID
             // 0 become top-level nodes.
-            ITreeNode Child = new DbTreeDataSource(dt, "AreaName", "AreaID", "ParID",0);
-            return Child;
+            return new DbTreeDataSource(dt, "AreaName", "AreaID", "ParID",0);
         }
         /// <summary>
         /// 获到某个类别下的子节点数据
