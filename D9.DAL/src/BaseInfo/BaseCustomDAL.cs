@@ -88,7 +88,7 @@ namespace D9.DAL.BaseInfo {
 
         private string GetSql(IHashObject  custData, string custValTB) {
             string str = string.Empty;
-            Source result = (Source)0;
+            Source result = Source.None;
             // An unparsable Source yields an empty SQL string, so the item ends up with empty
             // CustData.
             if (Enum.TryParse<Source>(custData["Source"].ToString(), out result)) {

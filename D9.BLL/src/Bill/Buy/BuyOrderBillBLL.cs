@@ -41,7 +41,7 @@ namespace D9.BLL.Bill.Buy
 
             draft = bill.IsDraft == 1;
             // Audit status 2 or 3 blocks confirmation even when the bill is flagged as a draft.
-            if (bill.AuditStatus == 3 || bill.AuditStatus == 2)
+            if (bill.AuditStatus == (int)AuditStatus.Auditing || bill.AuditStatus == (int)AuditStatus.Inital)
             {
                 draft = false;
             }

@@ -54,7 +54,7 @@ namespace D9.BLL.Report.Buy
                         BillType bt =  billType == 0 ? BillType.BuyOrderBill : BillType.BuyBill;
                      // Code 100 goes with BuyPchOrderBill and 101 with BuyPchStockBill; it must
                      // match the bt chosen above, or the number prefix and sequence disagree.
-                     condiction["BillType"] = billType==0?100:101;
+                     condiction["BillType"] = billType==0?(int)BillType.BuyOrderBill:(int)BillType.BuyBill;
                            condiction["BillDate"] = DateTime.Now;
                             condiction["Type"] =2;
                           
