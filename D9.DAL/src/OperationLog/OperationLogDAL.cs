@@ -521,28 +521,28 @@ VALUES  ");
 
                 // Empty counts as 0, so "" against "0" is unchanged. Text that is not a number
                 // throws a FormatException and stops the whole log.
-                int oldint = string.IsNullOrEmpty(oldObj) ? 0 : int.Parse(oldObj);
-                int newint = string.IsNullOrEmpty(newObj) ? 0 : int.Parse(newObj);
-                return oldint == newint;
+                int oldValue = string.IsNullOrEmpty(oldObj) ? 0 : int.Parse(oldObj);
+                int newValue = string.IsNullOrEmpty(newObj) ? 0 : int.Parse(newObj);
+                return oldValue == newValue;
             }
             if (dataType == typeof(decimal))
             {
-                decimal oldint = string.IsNullOrEmpty(oldObj) ? 0 : decimal.Parse(oldObj);
-                decimal newint = string.IsNullOrEmpty(newObj) ? 0 : decimal.Parse(newObj);
-                return oldint == newint;
+                decimal oldValue = string.IsNullOrEmpty(oldObj) ? 0 : decimal.Parse(oldObj);
+                decimal newValue = string.IsNullOrEmpty(newObj) ? 0 : decimal.Parse(newObj);
+                return oldValue == newValue;
             }
             if (dataType == typeof(double))
             {
-                double oldint = string.IsNullOrEmpty(oldObj) ? 0 : double.Parse(oldObj);
-                double newint = string.IsNullOrEmpty(newObj) ? 0 : double.Parse(newObj);
-                return oldint == newint;
+                double oldValue = string.IsNullOrEmpty(oldObj) ? 0 : double.Parse(oldObj);
+                double newValue = string.IsNullOrEmpty(newObj) ? 0 : double.Parse(newObj);
+                return oldValue == newValue;
             }
             if (dataType == typeof(DateTime))
             {
                 // Empty counts as DateTime.MinValue, so an empty value differs from any real date.
-                DateTime oldint = string.IsNullOrEmpty(oldObj) ? DateTime.MinValue : DateTime.Parse(oldObj);
-                DateTime newint = string.IsNullOrEmpty(newObj) ? DateTime.MinValue : DateTime.Parse(newObj);
-                return oldint == newint;
+                DateTime oldValue = string.IsNullOrEmpty(oldObj) ? DateTime.MinValue : DateTime.Parse(oldObj);
+                DateTime newValue = string.IsNullOrEmpty(newObj) ? DateTime.MinValue : DateTime.Parse(newObj);
+                return oldValue == newValue;
             }
             if (dataType == typeof(bool))
             {
@@ -550,9 +550,9 @@ VALUES  ");
                 // "True" is equal.
                 oldObj = oldObj.ToLower() == "1" ? "true" : oldObj.ToLower() == "0" ? "false" : oldObj;
                 newObj = newObj.ToLower() == "1" ? "true" : newObj.ToLower() == "0" ? "false" : newObj;
-                bool oldint = !string.IsNullOrEmpty(oldObj) && bool.Parse(oldObj);
-                bool newint = !string.IsNullOrEmpty(newObj) && bool.Parse(newObj);
-                return oldint == newint;
+                bool oldValue = !string.IsNullOrEmpty(oldObj) && bool.Parse(oldObj);
+                bool newValue = !string.IsNullOrEmpty(newObj) && bool.Parse(newObj);
+                return oldValue == newValue;
             }
             // Any other type is compared as exact text, so case and spacing matter.
             return oldObj.Equals(newObj);
