@@ -87,7 +87,7 @@ namespace D9.DAL.BaseInfo {
         }
 
         private string GetSql(IHashObject  custData, string custValTB) {
-            string str = string.Empty;
+            string sql = string.Empty;
             Source result = Source.None;
             // An unparsable Source yields an empty SQL string, so the item ends up with empty
             // CustData.
@@ -96,9 +96,9 @@ namespace D9.DAL.BaseInfo {
                 // The caption of a Source value is "keyColumn,textColumn", and its display text
                 // names the lookup table.
                 string[] strArray = description.EnumCaption.Split(',');
-                str = string.Format(this.customValQuerySql, new object[] { custData["CustItemID"], strArray[1], custValTB, description.EnumDisplayText, strArray[0] });
+                sql = string.Format(this.customValQuerySql, new object[] { custData["CustItemID"], strArray[1], custValTB, description.EnumDisplayText, strArray[0] });
             }
-            return str;
+            return sql;
         }
 
         public void SaveCustomData<Tmodel>(CustBaseType custBaseType, Tmodel model, ref IResultData result)
@@ -151,13 +151,13 @@ namespace D9.DAL.BaseInfo {
         }
 
         public string QueryCustTypeName(int CustTypeID) {
-            string str = string.Empty;
+            string typeName = string.Empty;
             Db.AddParameter("@CustTypeID", CustTypeID);
             IHashObject row = Db.SelectFirstRow(this.queryCustTypeNameSql);
             if (row != null) {
-                str = row["TypeName"].ToString();
+                typeName = row["TypeName"].ToString();
             }
-            return str;
+            return typeName;
         }
     }
 }

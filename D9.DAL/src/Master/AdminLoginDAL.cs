@@ -21,7 +21,7 @@ namespace D9.DAL.Master
             // Before the login lookup, any account row with a null or empty d9phonecode gets a
             // random 32-character hex value, since NEWID() with its dashes removed leaves 32
             // characters.
-            string str = @" if exists(select top 1 1 from d9master.dbo.d9accountlist where isnull(d9phonecode,'')='')
+            string sql = @" if exists(select top 1 1 from d9master.dbo.d9accountlist where isnull(d9phonecode,'')='')
                                     begin
                                         update d9master.dbo.d9accountlist set d9phonecode=REPLACE(NEWID(),'-','') where isnull(d9phonecode,'')=''
                                     end;
@@ -30,7 +30,7 @@ namespace D9.DAL.Master
             // The name matches either UserName or UserCode, together with the password.
             // SingleOrDefault returns null when nothing matches, and TOP 1 keeps it from seeing
             // more than one row.
-            return db.Query<AdminLoginModel>(str, new { uname =username, password=pwd}).SingleOrDefault();
+            return db.Query<AdminLoginModel>(sql, new { uname =username, password=pwd}).SingleOrDefault();
         }
 
         /// <summary>
@@ -74,19 +74,19 @@ namespace D9.DAL.Master
         }
 
         public AdminLoginModel GetAdmin(IDbConnection db) {
-            string str = "SELECT TOP 1 ID, UserName,loginCount,[password] FROM masteruser where username='master' and isnull([password],'')<>'' ";
+            string sql = "SELECT TOP 1 ID, UserName,loginCount,[password] FROM masteruser where username='master' and isnull([password],'')<>'' ";
             // The result is null when no 'master' user has a non-empty password.
-            return db.Query<AdminLoginModel>(str,null).SingleOrDefault();
+            return db.Query<AdminLoginModel>(sql,null).SingleOrDefault();
         }
 
         /// <summary>
         /// 检查账户是否可以
         /// </summary>
         public bool CheckUserState(IDbConnection db,string username) {
-            string str = "SELECT COUNT(1) count FROM dbo.MasterUser WHERE (UserName=@uname OR UserCode=@uname) AND UserState=0 ";
+            string sql = "SELECT COUNT(1) count FROM dbo.MasterUser WHERE (UserName=@uname OR UserCode=@uname) AND UserState=0 ";
             // The account counts as usable only when exactly one row matches by name or code with
             // UserState 0. Zero matches or a duplicate match both give false.
-            return (int)(db.QueryFirst(str, new { uname=username})).count == 1;
+            return (int)(db.QueryFirst(sql, new { uname=username})).count == 1;
         }
 
     }
