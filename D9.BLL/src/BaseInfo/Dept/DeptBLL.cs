@@ -32,7 +32,7 @@ namespace D9.BLL.BaseInfo.Dept
         {
             // The duplicate check passes 0 as the ID, so any existing row with this code counts as
             // a clash; Update passes its own ID instead.
-            if (!DAL.CheckData2(model.DeptCode, 0))
+            if (!DAL.CodeFree(model.DeptCode, 0))
             {
                 result.IsSuccess = false;
                 result.CustomData = "该部门编号已经存在";
@@ -66,7 +66,7 @@ namespace D9.BLL.BaseInfo.Dept
         {
             // Passing the row's own DeptID lets a department keep its current code while still
             // blocking a code used by another row.
-            if (!DAL.CheckData2(model.DeptCode, model.DeptID))
+            if (!DAL.CodeFree(model.DeptCode, model.DeptID))
             {
                 result.IsSuccess = false;
                 result.CustomData = "该部门编号已经存在";

@@ -37,7 +37,7 @@ namespace D9.BLL.BaseInfo.Dept
             // 0, uses the default one; a non-numeric filter throws.
             if (Convert.ToInt32(queryFilter) == 1)
             {
-                data = DAL.GetData1();
+                data = DAL.GetAllData();
             }
             else
             {

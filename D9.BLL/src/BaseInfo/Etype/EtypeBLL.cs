@@ -24,9 +24,9 @@ namespace D9.BLL.BaseInfo.Etype
         /// <param name="model"></param>
         public override void Add(EtypeModel model, ref IResultData result)
         {
-            // CheckData2 returns true when the code is free; 0 is passed as the id since a new
+            // CodeFree returns true when the code is free; 0 is passed as the id since a new
             // record has none.
-            if (!DAL.CheckData2(model.ElyCode, 0))
+            if (!DAL.CodeFree(model.ElyCode, 0))
             {
                 result.IsSuccess = false;
                 result.CustomData = "该职员编号已经存在";
@@ -49,7 +49,7 @@ namespace D9.BLL.BaseInfo.Etype
         public override void Update(EtypeModel model, ref IResultData result)
         {
             // The record's own ElyID is passed so its current code does not count as a duplicate.
-            if (!DAL.CheckData2(model.ElyCode, model.ElyID))
+            if (!DAL.CodeFree(model.ElyCode, model.ElyID))
             {
                 result.IsSuccess = false;
                 result.CustomData = "该职员编号已经存在";

@@ -13,7 +13,7 @@ namespace D9.DAL.BaseInfo.Dept
         /// <summary>
         /// 部门编号可用（没有其它部门用它）时为 true；deptID 是本部门，新增时为 0
         /// </summary>
-        public bool CheckData2(string deptCode, int deptID)
+        public bool CodeFree(string deptCode, int deptID)
         {
             return BaseInfoSql.CodeFree(Db, "BD_Dept", "DeptCode", "DeptID", deptCode, deptID);
         }

@@ -20,7 +20,7 @@ namespace D9.DAL.BaseInfo.Dept
         /// <summary>
         /// 全部部门（含停用的）
         /// </summary>
-        public DataTable GetData1()
+        public DataTable GetAllData()
         {
             return Db.ExecuteSQL(TreeSql + " ORDER BY Path");
         }

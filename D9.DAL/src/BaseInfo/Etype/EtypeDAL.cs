@@ -12,7 +12,7 @@ namespace D9.DAL.BaseInfo.Etype
         /// <summary>
         /// 职员编号可用（没有其它职员用它）时为 true；elyID 是本职员，新增时为 0
         /// </summary>
-        public bool CheckData2(string elyCode, int elyID)
+        public bool CodeFree(string elyCode, int elyID)
         {
             return BaseInfoSql.CodeFree(Db, "BD_Employee", "ElyCode", "ElyID", elyCode, elyID);
         }
