@@ -63,14 +63,14 @@ namespace D9.DAL.Master
             ServersRegist model = new ServersRegist();
             string sql = @"SELECT s.DoMainName,s.AppID,s.ServerKey,s.Lasttime,s.EncryKey,s.linsencekey,s.[Version] ,s.Token
                             FROM serversregist s WHERE s.ServerKey IN(SELECT a.ServerKey FROM dbo.AccessAddress a WHERE a.linkpath=@url)  OR s.domainName=@url ";
-            var cdcResult = db.Query<ServersRegist>(sql, new { url = url });
+            var servers = db.Query<ServersRegist>(sql, new { url = url });
             // If nothing matches, or more than one server does, an empty ServersRegist is returned
             // instead of null, so callers get a blank model rather than an exception.
-            if (cdcResult.Count() != 1)
+            if (servers.Count() != 1)
             {
                 return model;
             }
-            return cdcResult.SingleOrDefault();
+            return servers.SingleOrDefault();
         }
 
         public AdminLoginModel GetAdmin(IDbConnection db) {

@@ -83,9 +83,9 @@ namespace D9.DAL.Master
             // the order DoBind wrote them.
             string sql = $"select top 4  LinkPath,id  from AccessAddress where ServerKey=@skey ORDER BY ID";
             string sql1 = $"select top 1 DoMainName from ServersRegist where ServerKey=@skey";
-            var cdcResult = db.Query<string>(sql, new { skey = serverkey });
+            var linkPaths = db.Query<string>(sql, new { skey = serverkey });
             List<string> linkList = new List<string>();
-            linkList = cdcResult.ToList();
+            linkList = linkPaths.ToList();
             string domainname = db.Query<string>(sql1, new { skey = serverkey }).SingleOrDefault();
             model.domainname = domainname;
             // When the server has no bound addresses, all four slots are set to empty strings

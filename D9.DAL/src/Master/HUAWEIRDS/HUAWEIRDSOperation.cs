@@ -193,15 +193,15 @@ namespace D9.DAL.Master.HUAWEIRDS
         {
             Uri url = new Uri("https://" + HUAWEIRDSOperation.url + "/v3/" + projectid + "/backups");
             HttpRequest req = new HttpRequest("GET", url, null, null);
-            List<string> lastPlayer = new List<string>();
-            lastPlayer.Add(projectid);
+            List<string> queryValues = new List<string>();
+            queryValues.Add(projectid);
             // Query values go in the query dictionary rather than the URL, so the signer sees
             // them. Each key holds a list so a name may repeat.
-            req.query.Add("project_id", lastPlayer);            
+            req.query.Add("project_id", queryValues);            
      
-            lastPlayer = new List<string>();
-            lastPlayer.Add(instancesid);
-            req.query.Add("instance_id", lastPlayer);
+            queryValues = new List<string>();
+            queryValues.Add(instancesid);
+            req.query.Add("instance_id", queryValues);
             req.body = "";
             return req;
         }
