@@ -205,8 +205,7 @@ namespace D9.Common
                         Type fieldtype = filedinfo.PropertyType;
                         if (inputtype == fieldtype || (inputval is int && filedinfo.PropertyType.Name.ToLower() == "boolean"))
                         {
-                            var x = Convert.ChangeType(inputval, fieldtype);
-                            filedinfo.SetValue(obj, x, null);
+                            filedinfo.SetValue(obj, Convert.ChangeType(inputval, fieldtype), null);
                         }
                         else if (inputtype == typeof(DateTime) && fieldtype == typeof(string))
                         {

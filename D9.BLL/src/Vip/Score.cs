@@ -451,8 +451,7 @@ namespace D9.BLL.Vip
             FieldInfo field = type.GetField(billTypeName);
             if (field != null && field.FieldType == typeof(int))
             {
-                object value = field.GetValue(data);
-                model.BillTypeID = (BillType)value;
+                model.BillTypeID = (BillType)field.GetValue(data);
             }
 
             field = type.GetField(totalName);

@@ -71,8 +71,7 @@ namespace D9.BLL.BaseInfo.KtypeInfo
         }
         public override SpPagerDataSource PageDataSource<T>(T _params)
         {
-            T t = _params;
-            IHashObject model = t as IHashObject;
+            IHashObject model = _params as IHashObject;
 
             // A missing or wrongly typed parameter becomes a new HashObject, so OperatorID can
             // always be set.
