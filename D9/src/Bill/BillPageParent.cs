@@ -515,17 +515,17 @@ namespace D9.Bill
                     foreach (HashObject item in viewData["Details"] as HashObjectList)
                     {
                         
-                        if (((Dictionary<string, object>)item).ContainsKey("DID"))
+                        if (item.ContainsKey("DID"))
                         {
                             item["DID"] = "0";
                         }
                         //采购订单和销售订单加入RLeftQty值
                         if (viewData["BillType"].ToString() == "301" || viewData["BillType"].ToString() == "309")
                         {
-                            ((Dictionary<string, object>)item).Remove("InspectQty");
+                            item.Remove("InspectQty");
                         }
                         //销售订单加入RLeftQty值
-                        if (((Dictionary<string, object>)item).ContainsKey("VerifyQty"))
+                        if (item.ContainsKey("VerifyQty"))
                         {
                             item["VerifyQty"] = 0;
                             item["VerifyStatus"] = "×";

@@ -32,7 +32,7 @@ namespace D9.Report
             pageParams["IsInvoice"] = ii;
 
             Context["ShowLogist"] = pageParams["BillTypeID"].ToString() == "201";
-            Context["obj"] = (IDictionary<string, object>)pageParams;
+            Context["obj"] = pageParams;
             Context["LabelStyle"] = D9.Common.D9Settings.LabelStyle;
             Context["ModifyBillDate"] = SessionManager.GetLoginUser().UserId == 1 || D9.BLL.Login.OperatorLimit.GetLimit(1710510);
             Context["IsInvoiceEnable"] = isEnable;

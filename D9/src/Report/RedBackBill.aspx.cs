@@ -19,7 +19,7 @@ namespace D9.Report
         {
             base.Initialize();
 
-            Context["obj"] = (IDictionary<string, object>)pageParams;
+            Context["obj"] = pageParams;
         }
 
         #region 单据红字反冲

@@ -50,7 +50,7 @@ namespace D9.Bill.Accounts
 
         public override IPagerDataSource DataSource(string conString)
         {
-            return new GridSpPagerSource((IHashObject)pageParams, delegate(IHashObject re, DbHelper task)
+            return new GridSpPagerSource(pageParams, delegate(IHashObject re, DbHelper task)
             {
                 IResultData result = ObjectFactory.GetInstance<IResultData>();
                 task.AddParameter("@pageNo", re.GetValue<int>("PageNo", 1));

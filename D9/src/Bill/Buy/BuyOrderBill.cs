@@ -30,7 +30,7 @@ namespace D9.Bill.Buy
         public override D9.Interface.Model.IResultData NewBill()
         {
             D9.Interface.Model.IResultData result = base.NewBill();
-            IDictionary<string, object> bill = ((D9.Interface.Model.IResultData<object, object>)result).Data as IHashObject;
+            IDictionary<string, object> bill = result.Data as IHashObject;
             bill["DlvDate"] = DateTime.Now;
             bill["BarCode"] = string.Empty;
             return result;

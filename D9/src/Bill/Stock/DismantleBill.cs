@@ -33,7 +33,7 @@ namespace D9.Bill.Stock
 
             // Half of the client height (default 700) after subtracting 185, e.g. (700 - 185) / 2
             // = 257 with integer division.
-            this.Context["GridHeight"] = ((int)this.Context.GetClientHeight(700) - 185) / 2;
+            this.Context["GridHeight"] = (this.Context.GetClientHeight(700) - 185) / 2;
             this.Context["IsAssemble"] = isAssemble;
            
         }
@@ -64,7 +64,7 @@ namespace D9.Bill.Stock
             IHashObject hash = new HashObject();
             if (pageParams != null)
             {
-                ((IHashObject)pageParams).CopyTo(hash);
+                pageParams.CopyTo(hash);
 
             }
             // Initial values are written into the copy, not into pageParams itself.

@@ -34,7 +34,7 @@ namespace D9.Bill.Vip
             }
             else
             {
-                Context["obj"] = (IHashObject)pageParams;
+                Context["obj"] = pageParams;
             }
         }
 

@@ -20,7 +20,7 @@ namespace D9.Bill.Vip
             {
                 this.pageParams = new HashObject();
             }
-            Context["obj"] = (IHashObject)pageParams;
+            Context["obj"] = pageParams;
             base.Initialize();
         }
     }

@@ -20,7 +20,7 @@ namespace D9.Report.Accounts
             base.Initialize();
             Context["DzTitle"] = ((IDictionary<string, object>)pageParams)["Type"].ToString() == "0" ? string.Format("单号【{0}】对账说明如下", ((IDictionary<string, object>)pageParams)["BillCode"].ToString()) : "批量对账说明内容";
             Context["DzDescription"] = "";
-            if ((((IDictionary<string, object>)pageParams)["Type"].ToString() == "0") &&((IDictionary<string, object>)pageParams).ContainsKey("DzDescription")) {
+            if ((((IDictionary<string, object>)pageParams)["Type"].ToString() == "0") &&pageParams.ContainsKey("DzDescription")) {
                 Context["DzDescription"] = ((IDictionary<string, object>)pageParams)["DzDescription"] == null ? "" : ((IDictionary<string, object>)pageParams)["DzDescription"].ToString();
             }
         }

@@ -174,8 +174,8 @@ namespace D9.Report.Accounts
                 (param, task) =>
                 {
                     IHashObject returnData = new HashObject();
-                    returnData[QueryKeys.InvoiceTotal] = (decimal)param.GetValue<decimal>(QueryKeys.TotalSum, 0);
-                    returnData[QueryKeys.TaxTotal] = (decimal)param.GetValue<decimal>(QueryKeys.TaxTotal, 0);
+                    returnData[QueryKeys.InvoiceTotal] = param.GetValue<decimal>(QueryKeys.TotalSum, 0);
+                    returnData[QueryKeys.TaxTotal] = param.GetValue<decimal>(QueryKeys.TaxTotal, 0);
                     return returnData;
                 });//获取统计列表
         }

@@ -66,7 +66,7 @@ namespace D9.Report.Buy
                        task.AddParameter("@ActualType", queryParam.GetValue<int>("ActualType",0));
                        // The operator id comes from the session and is cast to int for the
                        // procedure.
-                       task.AddParameter("@OperatorID", (int)SessionManager.UserID);
+                       task.AddParameter("@OperatorID", SessionManager.UserID);
                        DataTable dt = task.ExecuteProcedure("UP_PD_BuyPurchaseDecision");
                        result.Data = dt;
                        return result;
@@ -99,7 +99,7 @@ namespace D9.Report.Buy
                        task.AddParameter("@PlannedDay", queryParam.GetValue<int>("PlannedDay", 0));
                        task.AddParameter("@Privilege", queryParam.GetValue<int>("Privilege", 0));
                        task.AddParameter("@ActualType", queryParam.GetValue<int>("ActualType", 0));
-                       task.AddParameter("@OperatorID", (int)SessionManager.UserID);
+                       task.AddParameter("@OperatorID", SessionManager.UserID);
                        DataTable dt = task.ExecuteProcedure("UP_PD_BuyPurchaseDecisionSum");
                        // When the procedure returns no table or no rows, obj stays empty and no
                        // totals are shown.

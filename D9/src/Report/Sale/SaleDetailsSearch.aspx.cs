@@ -113,7 +113,7 @@ namespace D9.Report.Sale
                 // DID missing or 0 falls through to the full search.
                 if (param.ContainsKey("DID") && param.GetValue<int>("DID", 0) != 0)
                 {
-                    task.AddParameter("@AuQtyFlag", param.GetValue("AuQtyFlag", (int)0));
+                    task.AddParameter("@AuQtyFlag", param.GetValue("AuQtyFlag", 0));
                     task.AddParameter("@DID", param.GetValue<int>("DID", 0));
                     // The operator always comes from the session login, never from the request
                     // parameters.
@@ -121,7 +121,7 @@ namespace D9.Report.Sale
                     // When AuQtyFlag is 1, the procedure result goes through ConvfactorData before
                     // use. Any other value returns the raw table. The full search below follows
                     // the same rule.
-                    if (param.GetValue("AuQtyFlag", (int)0) == 1)
+                    if (param.GetValue("AuQtyFlag", 0) == 1)
                     {
                         data = D9.Utils.ConvfactorData(task.ExecuteProcedure("UP_PD_QueryOrdSaleDetails"));
                     }
@@ -136,11 +136,11 @@ namespace D9.Report.Sale
                     // The longer command timeout is set only for the full search. The drill-down
                     // above keeps the task default.
                     task.CommandTimeout = 1500;
-                task.AddParameter("@DateType", param.GetValue("DateType", (int)0));
+                task.AddParameter("@DateType", param.GetValue("DateType", 0));
                 task.AddParameter("@BeginDate", param.GetValue("BillStartDate", DateTime.Now.Date));
                 // DateType 0 passes the end date unchanged. Any other DateType adds one second to
                 // it. With no BillEndDate, today at 00:00 becomes today at 00:00:01.
-                if (param.GetValue("DateType", (int)0) == 0)//正常日期
+                if (param.GetValue("DateType", 0) == 0)//正常日期
                 {
                     task.AddParameter("@EndDate", param.GetValue("BillEndDate", DateTime.Now.Date));
                 }
@@ -148,8 +148,8 @@ namespace D9.Report.Sale
                 {
                     task.AddParameter("@EndDate", param.GetValue("BillEndDate", DateTime.Now.Date).AddSeconds(1));
                 }
-                task.AddParameter("@SaleBill", param.GetValue("SaleBill", (int)1));
-                task.AddParameter("@SaleBackBill", param.GetValue("SaleBackBill", (int)1));
+                task.AddParameter("@SaleBill", param.GetValue("SaleBill", 1));
+                task.AddParameter("@SaleBackBill", param.GetValue("SaleBackBill", 1));
                 task.AddParameter("@BTypeID", param.GetValue("BTypeID", ""));
                 task.AddParameter("@DeptID", param.GetValue("DeptID", ""));
                 task.AddParameter("@ElyID", param.GetValue("ElyID", ""));
@@ -157,50 +157,50 @@ namespace D9.Report.Sale
                 task.AddParameter("@WhsID", param.GetValue("WhsID", ""));
                 task.AddParameter("@GoodsID", param.GetValue("GoodsID", ""));
                 task.AddParameter("@BillCode", param.GetValue("BillCode", ""));
-                task.AddParameter("@BillCodeMatch", param.GetValue("BillCodeMatch", (int)0));
+                task.AddParameter("@BillCodeMatch", param.GetValue("BillCodeMatch", 0));
                 task.AddParameter("@UserCode", param.GetValue("UserCode", ""));
-                task.AddParameter("@UserCodeMatch", param.GetValue("UserCodeMatch", (int)0));
+                task.AddParameter("@UserCodeMatch", param.GetValue("UserCodeMatch", 0));
                 task.AddParameter("@FullName", param.GetValue("FullName", ""));
-                task.AddParameter("@FullNameMatch", param.GetValue("FullNameMatch", (int)0));
+                task.AddParameter("@FullNameMatch", param.GetValue("FullNameMatch", 0));
                 task.AddParameter("@Model", param.GetValue("Model", string.Empty));
-                task.AddParameter("@ModelMatch", param.GetValue("ModelMatch", (int)0));
+                task.AddParameter("@ModelMatch", param.GetValue("ModelMatch", 0));
                 task.AddParameter("@GoodsAbbName", param.GetValue("GoodsAbbName", string.Empty));
-                task.AddParameter("@GoodsAbbNameMatch", param.GetValue("GoodsAbbNameMatch", (int)0));
+                task.AddParameter("@GoodsAbbNameMatch", param.GetValue("GoodsAbbNameMatch", 0));
                 task.AddParameter("@Brand", param.GetValue("Brand", string.Empty));
-                task.AddParameter("@BrandMatch", param.GetValue("BrandMatch", (int)0));
+                task.AddParameter("@BrandMatch", param.GetValue("BrandMatch", 0));
                 task.AddParameter("@Spec", param.GetValue("Spec", string.Empty));
-                task.AddParameter("@SpecMatch", param.GetValue("SpecMatch", (int)0));
+                task.AddParameter("@SpecMatch", param.GetValue("SpecMatch", 0));
                 task.AddParameter("@BarCode", param.GetValue("BarCode", string.Empty));
-                task.AddParameter("@BarCodeMatch", param.GetValue("BarCodeMatch", (int)0));
+                task.AddParameter("@BarCodeMatch", param.GetValue("BarCodeMatch", 0));
                 task.AddParameter("@Ppt1", param.GetValue("Ppt1", ""));
-                task.AddParameter("@Ppt1Match", param.GetValue("Ppt1Match", (int)0));
+                task.AddParameter("@Ppt1Match", param.GetValue("Ppt1Match", 0));
                 task.AddParameter("@Ppt2", param.GetValue("Ppt2", ""));
-                task.AddParameter("@Ppt2Match", param.GetValue("Ppt2Match", (int)0));
+                task.AddParameter("@Ppt2Match", param.GetValue("Ppt2Match", 0));
                 task.AddParameter("@Summary", param.GetValue("Summary", ""));
-                task.AddParameter("@SummaryMatch", param.GetValue("SummaryMatch", (int)0));
+                task.AddParameter("@SummaryMatch", param.GetValue("SummaryMatch", 0));
                 task.AddParameter("@Description", param.GetValue("Description", ""));
-                task.AddParameter("@DescriptionMatch", param.GetValue("DescriptionMatch", (int)0));
+                task.AddParameter("@DescriptionMatch", param.GetValue("DescriptionMatch", 0));
                 task.AddParameter("@Remark", param.GetValue("Remark", ""));
-                task.AddParameter("@RemarkMatch", param.GetValue("RemarkMatch", (int)0));
-                task.AddParameter("@GiftFlag", param.GetValue("GiftFlag", (int)0));
-                task.AddParameter("@BillState", param.GetValue("BillState", (int)0));
+                task.AddParameter("@RemarkMatch", param.GetValue("RemarkMatch", 0));
+                task.AddParameter("@GiftFlag", param.GetValue("GiftFlag", 0));
+                task.AddParameter("@BillState", param.GetValue("BillState", 0));
                 // These ordering defaults apply only when the request has no ordering. The system
                 // plan supplies PosTime instead.
                 task.AddParameter("@orderType1", param.GetValue("orderType1", "CreateTime"));
-                task.AddParameter("@OrderSeq1", param.GetValue("OrderSeq1", (int)0));
+                task.AddParameter("@OrderSeq1", param.GetValue("OrderSeq1", 0));
                 task.AddParameter("@orderType2", param.GetValue("orderType2", "GoodsNo"));
-                task.AddParameter("@OrderSeq2", param.GetValue("OrderSeq2", (int)0));
-                task.AddParameter("@AuQtyFlag", param.GetValue("AuQtyFlag", (int)0));
-                task.AddParameter("@IsRedFlag", param.GetValue("IsRedFlag", (int)0));
+                task.AddParameter("@OrderSeq2", param.GetValue("OrderSeq2", 0));
+                task.AddParameter("@AuQtyFlag", param.GetValue("AuQtyFlag", 0));
+                task.AddParameter("@IsRedFlag", param.GetValue("IsRedFlag", 0));
                 task.AddParameter("@OperatorID", D9.BLL.SessionManager.GetLoginUser().UserId);
-                task.AddParameter("@ClassID1", param.GetValue("ClassID1", (int)0));
-                task.AddParameter("@ClassType1", param.GetValue("ClassType1", (int)0));
-                task.AddParameter("@ClaseFlag1", param.GetValue("ClaseFlag1", (int)0));
-                task.AddParameter("@ClassID2", param.GetValue("ClassID2", (int)0));
-                task.AddParameter("@ClassType2", param.GetValue("ClassType2", (int)0));
-                task.AddParameter("@ClaseFlag2", param.GetValue("ClaseFlag2", (int)0));
-                task.AddParameter("@IsHistory", param.GetValue("IsHistory", (int)0));
-                task.AddParameter("@ClickFlag", param.GetValue("ClickFlag", (int)0));
+                task.AddParameter("@ClassID1", param.GetValue("ClassID1", 0));
+                task.AddParameter("@ClassType1", param.GetValue("ClassType1", 0));
+                task.AddParameter("@ClaseFlag1", param.GetValue("ClaseFlag1", 0));
+                task.AddParameter("@ClassID2", param.GetValue("ClassID2", 0));
+                task.AddParameter("@ClassType2", param.GetValue("ClassType2", 0));
+                task.AddParameter("@ClaseFlag2", param.GetValue("ClaseFlag2", 0));
+                task.AddParameter("@IsHistory", param.GetValue("IsHistory", 0));
+                task.AddParameter("@ClickFlag", param.GetValue("ClickFlag", 0));
 
                 task.AddParameter("@GoodsDataFile1", param.GetValue("GoodsDataFile1", ""));
                 task.AddParameter("@GoodsDataFile2", param.GetValue("GoodsDataFile2", ""));
@@ -210,22 +210,22 @@ namespace D9.Report.Sale
                 // Request keys GoodsC1..GoodsC5 feed the procedure parameters @GoodsCFlag1..5. The
                 // two name sets must be renamed together. The Btype block below follows the same
                 // pattern.
-                task.AddParameter("@GoodsCFlag1", param.GetValue("GoodsC1", (int)0));
-                task.AddParameter("@GoodsCFlag2", param.GetValue("GoodsC2", (int)0));
-                task.AddParameter("@GoodsCFlag3", param.GetValue("GoodsC3", (int)0));
-                task.AddParameter("@GoodsCFlag4", param.GetValue("GoodsC4", (int)0));
-                task.AddParameter("@GoodsCFlag5", param.GetValue("GoodsC5", (int)0));
+                task.AddParameter("@GoodsCFlag1", param.GetValue("GoodsC1", 0));
+                task.AddParameter("@GoodsCFlag2", param.GetValue("GoodsC2", 0));
+                task.AddParameter("@GoodsCFlag3", param.GetValue("GoodsC3", 0));
+                task.AddParameter("@GoodsCFlag4", param.GetValue("GoodsC4", 0));
+                task.AddParameter("@GoodsCFlag5", param.GetValue("GoodsC5", 0));
 
                 task.AddParameter("@BtypeDataFile1", param.GetValue("BtypeDataFile1", ""));
                 task.AddParameter("@BtypeDataFile2", param.GetValue("BtypeDataFile2", ""));
                 task.AddParameter("@BtypeDataFile3", param.GetValue("BtypeDataFile3", ""));
                 task.AddParameter("@BtypeDataFile4", param.GetValue("BtypeDataFile4", ""));
                 task.AddParameter("@BtypeDataFile5", param.GetValue("BtypeDataFile5", ""));
-                task.AddParameter("@BtypeCFlag1", param.GetValue("BtypeC1", (int)0));
-                task.AddParameter("@BtypeCFlag2", param.GetValue("BtypeC2", (int)0));
-                task.AddParameter("@BtypeCFlag3", param.GetValue("BtypeC3", (int)0));
-                task.AddParameter("@BtypeCFlag4", param.GetValue("BtypeC4", (int)0));
-                task.AddParameter("@BtypeCFlag5", param.GetValue("BtypeC5", (int)0));
+                task.AddParameter("@BtypeCFlag1", param.GetValue("BtypeC1", 0));
+                task.AddParameter("@BtypeCFlag2", param.GetValue("BtypeC2", 0));
+                task.AddParameter("@BtypeCFlag3", param.GetValue("BtypeC3", 0));
+                task.AddParameter("@BtypeCFlag4", param.GetValue("BtypeC4", 0));
+                task.AddParameter("@BtypeCFlag5", param.GetValue("BtypeC5", 0));
 
                 // The key and parameter CustomHeade, and the ClaseFlag names above, must match the
                 // client and the stored procedure exactly as spelled.
@@ -235,7 +235,7 @@ namespace D9.Report.Sale
                 task.AddParameter("@CustomBodyType",param.GetValue("CustomBodyType", ""));
                 task.AddParameter("@CustomBodyMatch",param.GetValue("CustomBodyMatch", 0));
                 task.AddParameter("@CustomBody",param.GetValue("CustomBody", ""));
-                if (param.GetValue("AuQtyFlag", (int)0) == 1)
+                if (param.GetValue("AuQtyFlag", 0) == 1)
                     {
                         data = D9.Utils.ConvfactorData(task.ExecuteProcedure("UP_PD_QuerySaleDetails"));
                     }
@@ -263,11 +263,11 @@ namespace D9.Report.Sale
                     // The totals must get the same filter values as the page query, or the totals
                     // row will not describe the rows in the grid. Ordering and paging are not sent
                     // because one summary row covers the whole result.
-                    task.AddParameter("@DateType", param.GetValue("DateType", (int)0));
+                    task.AddParameter("@DateType", param.GetValue("DateType", 0));
                 task.AddParameter("@BeginDate", param.GetValue("BillStartDate", new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).ToString()));
                 task.AddParameter("@EndDate", param.GetValue("BillEndDate", DateTime.Now.Date.ToString()));
-                task.AddParameter("@SaleBill", param.GetValue("SaleBill", (int)1));
-                task.AddParameter("@SaleBackBill", param.GetValue("SaleBackBill", (int)1));
+                task.AddParameter("@SaleBill", param.GetValue("SaleBill", 1));
+                task.AddParameter("@SaleBackBill", param.GetValue("SaleBackBill", 1));
                 task.AddParameter("@BTypeID", param.GetValue("BTypeID", ""));
                 task.AddParameter("@DeptID", param.GetValue("DeptID", ""));
                 task.AddParameter("@ElyID", param.GetValue("ElyID", ""));
@@ -275,65 +275,65 @@ namespace D9.Report.Sale
                 task.AddParameter("@WhsID", param.GetValue("WhsID", ""));
                 task.AddParameter("@GoodsID", param.GetValue("GoodsID", ""));
                 task.AddParameter("@BillCode", param.GetValue("BillCode", ""));
-                task.AddParameter("@BillCodeMatch", param.GetValue("BillCodeMatch", (int)0));
+                task.AddParameter("@BillCodeMatch", param.GetValue("BillCodeMatch", 0));
                 task.AddParameter("@UserCode", param.GetValue("UserCode", ""));
-                task.AddParameter("@UserCodeMatch", param.GetValue("UserCodeMatch", (int)0));
+                task.AddParameter("@UserCodeMatch", param.GetValue("UserCodeMatch", 0));
                 task.AddParameter("@FullName", param.GetValue("FullName", ""));
-                task.AddParameter("@FullNameMatch", param.GetValue("FullNameMatch", (int)0));
+                task.AddParameter("@FullNameMatch", param.GetValue("FullNameMatch", 0));
                 task.AddParameter("@Model", param.GetValue("Model", string.Empty));
-                task.AddParameter("@ModelMatch", param.GetValue("ModelMatch", (int)0));
+                task.AddParameter("@ModelMatch", param.GetValue("ModelMatch", 0));
                 task.AddParameter("@GoodsAbbName", param.GetValue("GoodsAbbName", string.Empty));
-                task.AddParameter("@GoodsAbbNameMatch", param.GetValue("GoodsAbbNameMatch", (int)0));
+                task.AddParameter("@GoodsAbbNameMatch", param.GetValue("GoodsAbbNameMatch", 0));
                 task.AddParameter("@Brand", param.GetValue("Brand", string.Empty));
-                task.AddParameter("@BrandMatch", param.GetValue("BrandMatch", (int)0));
+                task.AddParameter("@BrandMatch", param.GetValue("BrandMatch", 0));
                 task.AddParameter("@Spec", param.GetValue("Spec", string.Empty));
-                task.AddParameter("@SpecMatch", param.GetValue("SpecMatch", (int)0));
+                task.AddParameter("@SpecMatch", param.GetValue("SpecMatch", 0));
                 task.AddParameter("@BarCode", param.GetValue("BarCode", string.Empty));
-                task.AddParameter("@BarCodeMatch", param.GetValue("BarCodeMatch", (int)0));
+                task.AddParameter("@BarCodeMatch", param.GetValue("BarCodeMatch", 0));
                 task.AddParameter("@Ppt1", param.GetValue("Ppt1", ""));
-                task.AddParameter("@Ppt1Match", param.GetValue("Ppt1Match", (int)0));
+                task.AddParameter("@Ppt1Match", param.GetValue("Ppt1Match", 0));
                 task.AddParameter("@Ppt2", param.GetValue("Ppt2", ""));
-                task.AddParameter("@Ppt2Match", param.GetValue("Ppt2Match", (int)0));
+                task.AddParameter("@Ppt2Match", param.GetValue("Ppt2Match", 0));
                 task.AddParameter("@Summary", param.GetValue("Summary", ""));
-                task.AddParameter("@SummaryMatch", param.GetValue("SummaryMatch", (int)0));
+                task.AddParameter("@SummaryMatch", param.GetValue("SummaryMatch", 0));
                 task.AddParameter("@Description", param.GetValue("Description", ""));
-                task.AddParameter("@DescriptionMatch", param.GetValue("DescriptionMatch", (int)0));
+                task.AddParameter("@DescriptionMatch", param.GetValue("DescriptionMatch", 0));
                 task.AddParameter("@Remark", param.GetValue("Remark", ""));
-                task.AddParameter("@RemarkMatch", param.GetValue("RemarkMatch", (int)0));
-                task.AddParameter("@GiftFlag", param.GetValue("GiftFlag", (int)0));
-                task.AddParameter("@BillState", param.GetValue("BillState", (int)0));
-                task.AddParameter("@IsRedFlag", param.GetValue("IsRedFlag", (int)0));
+                task.AddParameter("@RemarkMatch", param.GetValue("RemarkMatch", 0));
+                task.AddParameter("@GiftFlag", param.GetValue("GiftFlag", 0));
+                task.AddParameter("@BillState", param.GetValue("BillState", 0));
+                task.AddParameter("@IsRedFlag", param.GetValue("IsRedFlag", 0));
                 task.AddParameter("@OperatorID", D9.BLL.SessionManager.GetLoginUser().UserId);
-                task.AddParameter("@ClassID1", param.GetValue("ClassID1", (int)0));
-                task.AddParameter("@ClassType1", param.GetValue("ClassType1", (int)0));
-                task.AddParameter("@ClaseFlag1", param.GetValue("ClaseFlag1", (int)0));
-                task.AddParameter("@ClassID2", param.GetValue("ClassID2", (int)0));
-                task.AddParameter("@ClassType2", param.GetValue("ClassType2", (int)0));
-                task.AddParameter("@ClaseFlag2", param.GetValue("ClaseFlag2", (int)0));
-                task.AddParameter("@IsHistory", param.GetValue("IsHistory", (int)0));
-                task.AddParameter("@ClickFlag", param.GetValue("ClickFlag", (int)0));
+                task.AddParameter("@ClassID1", param.GetValue("ClassID1", 0));
+                task.AddParameter("@ClassType1", param.GetValue("ClassType1", 0));
+                task.AddParameter("@ClaseFlag1", param.GetValue("ClaseFlag1", 0));
+                task.AddParameter("@ClassID2", param.GetValue("ClassID2", 0));
+                task.AddParameter("@ClassType2", param.GetValue("ClassType2", 0));
+                task.AddParameter("@ClaseFlag2", param.GetValue("ClaseFlag2", 0));
+                task.AddParameter("@IsHistory", param.GetValue("IsHistory", 0));
+                task.AddParameter("@ClickFlag", param.GetValue("ClickFlag", 0));
 
                 task.AddParameter("@GoodsDataFile1", param.GetValue("GoodsDataFile1", ""));
                 task.AddParameter("@GoodsDataFile2", param.GetValue("GoodsDataFile2", ""));
                 task.AddParameter("@GoodsDataFile3", param.GetValue("GoodsDataFile3", ""));
                 task.AddParameter("@GoodsDataFile4", param.GetValue("GoodsDataFile4", ""));
                 task.AddParameter("@GoodsDataFile5", param.GetValue("GoodsDataFile5", ""));
-                task.AddParameter("@GoodsCFlag1", param.GetValue("GoodsC1", (int)0));
-                task.AddParameter("@GoodsCFlag2", param.GetValue("GoodsC2", (int)0));
-                task.AddParameter("@GoodsCFlag3", param.GetValue("GoodsC3", (int)0));
-                task.AddParameter("@GoodsCFlag4", param.GetValue("GoodsC4", (int)0));
-                task.AddParameter("@GoodsCFlag5", param.GetValue("GoodsC5", (int)0));
+                task.AddParameter("@GoodsCFlag1", param.GetValue("GoodsC1", 0));
+                task.AddParameter("@GoodsCFlag2", param.GetValue("GoodsC2", 0));
+                task.AddParameter("@GoodsCFlag3", param.GetValue("GoodsC3", 0));
+                task.AddParameter("@GoodsCFlag4", param.GetValue("GoodsC4", 0));
+                task.AddParameter("@GoodsCFlag5", param.GetValue("GoodsC5", 0));
 
                 task.AddParameter("@BtypeDataFile1", param.GetValue("BtypeDataFile1", ""));
                 task.AddParameter("@BtypeDataFile2", param.GetValue("BtypeDataFile2", ""));
                 task.AddParameter("@BtypeDataFile3", param.GetValue("BtypeDataFile3", ""));
                 task.AddParameter("@BtypeDataFile4", param.GetValue("BtypeDataFile4", ""));
                 task.AddParameter("@BtypeDataFile5", param.GetValue("BtypeDataFile5", ""));
-                task.AddParameter("@BtypeCFlag1", param.GetValue("BtypeC1", (int)0));
-                task.AddParameter("@BtypeCFlag2", param.GetValue("BtypeC2", (int)0));
-                task.AddParameter("@BtypeCFlag3", param.GetValue("BtypeC3", (int)0));
-                task.AddParameter("@BtypeCFlag4", param.GetValue("BtypeC4", (int)0));
-                task.AddParameter("@BtypeCFlag5", param.GetValue("BtypeC5", (int)0));
+                task.AddParameter("@BtypeCFlag1", param.GetValue("BtypeC1", 0));
+                task.AddParameter("@BtypeCFlag2", param.GetValue("BtypeC2", 0));
+                task.AddParameter("@BtypeCFlag3", param.GetValue("BtypeC3", 0));
+                task.AddParameter("@BtypeCFlag4", param.GetValue("BtypeC4", 0));
+                task.AddParameter("@BtypeCFlag5", param.GetValue("BtypeC5", 0));
 
                 task.AddParameter("@CustomHeadType",param.GetValue("CustomHeadType", ""));
                 task.AddParameter("@CustomHeadMatch",param.GetValue("CustomHeadMatch", 0));
@@ -434,8 +434,8 @@ namespace D9.Report.Sale
             planObject["BillCodeMatch"] = 1;
             planObject["orderType1"] = "PosTime";
             planObject["orderType2"] = "GoodsNo";
-            planObject["OrderSeq1"] = (int)1;
-            planObject["OrderSeq2"] = (int)1;
+            planObject["OrderSeq1"] = 1;
+            planObject["OrderSeq2"] = 1;
             return planObject;
         }
     }

@@ -47,7 +47,7 @@ namespace D9.Report.Sale
         }
         public override IHashObject GetSysPlan()
         {
-            var obj = utils.ReportFilterDataBind() as IHashObject;
+            var obj = utils.ReportFilterDataBind();
             var clickFlag = pageParams.ContainsKey("ClickFlag");
             // On a click-through, the request parameters replace the filter defaults. Otherwise
             // the defaults below are used.

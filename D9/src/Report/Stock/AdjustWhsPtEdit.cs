@@ -57,7 +57,7 @@ namespace D9.Report.Stock
             }
             // AllQty starts equal to the current stock quantity.
             pageParams["AllQty"] = pageParams["Qty"];
-            Context["DataSource"] = this.pageParams as IDictionary<string, object>;
+            Context["DataSource"] = this.pageParams;
             Context["GridDataSource"] =  awpb.GetGridData(Convert.ToInt32(pageParams["WhsID"].ToString()),
                                                    Convert.ToInt32(pageParams["GoodsID"].ToString()));
             // Both property flags come from the same switch and are narrowed per item below.

@@ -179,16 +179,16 @@ namespace D9.Report.Stock
         {
             IHashObject re = new HashObject();
 
-            re["GoodsNoMatch"] = (int)1;
+            re["GoodsNoMatch"] = 1;
 
             GetDefaultWhs().CopyTo(re);
 
-            re["GoodsNameMatch"] = (int)0;
-            re["ModelMatch"] = (int)0;
-            re["AbbNameMatch"] = (int)0;
-            re["BrandMatch"] = (int)0;
-            re["SpecMatch"] = (int)0;
-            re["BarCodeMatch"] = (int)0;
+            re["GoodsNameMatch"] = 0;
+            re["ModelMatch"] = 0;
+            re["AbbNameMatch"] = 0;
+            re["BrandMatch"] = 0;
+            re["SpecMatch"] = 0;
+            re["BarCodeMatch"] = 0;
 
             return re;
         }

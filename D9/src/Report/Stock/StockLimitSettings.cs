@@ -33,12 +33,12 @@ namespace D9.Report.Stock
                 obj["WhsName"] = "全部仓库";
             }
             obj["UserCodeMatch"] = 1;
-            obj["FullNameMatch"] = (int)0;
-            obj["ModelMatch"] = (int)0;
-            obj["AbbNameMatch"] = (int)0;
-            obj["BrandMatch"] = (int)0;
-            obj["SpecMatch"] = (int)0;
-            obj["BarCodeMatch"] = (int)0;
+            obj["FullNameMatch"] = 0;
+            obj["ModelMatch"] = 0;
+            obj["AbbNameMatch"] = 0;
+            obj["BrandMatch"] = 0;
+            obj["SpecMatch"] = 0;
+            obj["BarCodeMatch"] = 0;
             Context["obj"] = obj;
 
         }

@@ -222,7 +222,7 @@ namespace D9.Report.Stock
         {
             HashObject re = new HashObject();
 
-            re["GoodsNoMatch"] = (int)1;
+            re["GoodsNoMatch"] = 1;
             // Default plan: grouped Single at the GoodsNo level and sorted by GoodsNo ascending,
             // which triggers the conversion and AddCustVal steps.
             re["SumParam2"] = (int)SumParam.Single;
@@ -232,12 +232,12 @@ namespace D9.Report.Stock
 
             re["StockStt"] = (int)StockStt.All;
 
-            re["GoodsNameMatch"] = (int)0;
-            re["ModelMatch"] = (int)0;
-            re["AbbNameMatch"] = (int)0;
-            re["BrandMatch"] = (int)0;
-            re["SpecMatch"] = (int)0;
-            re["BarCodeMatch"] = (int)0;
+            re["GoodsNameMatch"] = 0;
+            re["ModelMatch"] = 0;
+            re["AbbNameMatch"] = 0;
+            re["BrandMatch"] = 0;
+            re["SpecMatch"] = 0;
+            re["BarCodeMatch"] = 0;
 
             return re;
         }
