@@ -1257,18 +1257,18 @@ namespace D9.Bill
         /// <returns></returns>
         public string _calcAuQty(decimal sumQty, List<_Unit> unitList, List<_Unit> SortedUnitList)
         {
-            decimal num1 = sumQty / SortedUnitList[0].Convfactor;//大单位个数/小单位个数
-            decimal num2 = Math.Truncate(num1);
-            decimal num3 = SortedUnitList[1].Convfactor == 0 ? 0 : (sumQty - SortedUnitList[0].Convfactor * num2) / SortedUnitList[1].Convfactor;//(总数-大单位数量)/中间单位个数
-            decimal num4 = Math.Truncate(num3);
-            decimal num5 = SortedUnitList[2].Convfactor == 0 ? 0 : ((sumQty - SortedUnitList[0].Convfactor * num2 - SortedUnitList[1].Convfactor * num4) / SortedUnitList[2].Convfactor);//(总数-大单位个数-中间单位个数)/最小单位个数
-            decimal num6 = Math.Truncate(num5);
+            decimal bigUnitQty = sumQty / SortedUnitList[0].Convfactor;//大单位个数/小单位个数
+            decimal bigUnitWholeQty = Math.Truncate(bigUnitQty);
+            decimal midUnitQty = SortedUnitList[1].Convfactor == 0 ? 0 : (sumQty - SortedUnitList[0].Convfactor * bigUnitWholeQty) / SortedUnitList[1].Convfactor;//(总数-大单位数量)/中间单位个数
+            decimal midUnitWholeQty = Math.Truncate(midUnitQty);
+            decimal smallUnitQty = SortedUnitList[2].Convfactor == 0 ? 0 : ((sumQty - SortedUnitList[0].Convfactor * bigUnitWholeQty - SortedUnitList[1].Convfactor * midUnitWholeQty) / SortedUnitList[2].Convfactor);//(总数-大单位个数-中间单位个数)/最小单位个数
+            decimal smallUnitWholeQty = Math.Truncate(smallUnitQty);
 
-            List<decimal> DecimalList = new List<decimal>() { num2, num4, num6 };
+            List<decimal> DecimalList = new List<decimal>() { bigUnitWholeQty, midUnitWholeQty, smallUnitWholeQty };
             string Aquantity = "";
             if (unitList[1].Unit == "" && unitList[2].Unit == "")
             {
-                Aquantity = num1 + unitList[0].Unit;
+                Aquantity = bigUnitQty + unitList[0].Unit;
             }
             else if (unitList[1].Unit != "" && unitList[2].Unit == "")
             {
@@ -1278,7 +1278,7 @@ namespace D9.Bill
                     {
                         if (i == 1)
                         {
-                            Aquantity = Aquantity + num3 + unitList[i].Unit;
+                            Aquantity = Aquantity + midUnitQty + unitList[i].Unit;
                         }
                         else
                         {
@@ -1287,9 +1287,9 @@ namespace D9.Bill
                     }
                 }
                 //特别判断,如果中间单位等于0并且数量不等于0，那么这个数量需要转为小数显示
-                if (num4 == 0 && num3 != 0)
+                if (midUnitWholeQty == 0 && midUnitQty != 0)
                 {   //再需要加上最小单位数
-                    Aquantity = Aquantity + Math_D9.roundTo(num3, 4) + unitList[1].Unit;//默认设置4位够了吧
+                    Aquantity = Aquantity + Math_D9.roundTo(midUnitQty, 4) + unitList[1].Unit;//默认设置4位够了吧
                 }
             }
             else
@@ -1300,7 +1300,7 @@ namespace D9.Bill
                     {
                         if (i == 2)
                         {
-                            Aquantity = Aquantity + num5 + unitList[i].Unit;
+                            Aquantity = Aquantity + smallUnitQty + unitList[i].Unit;
                         }
                         else
                         {
@@ -1309,9 +1309,9 @@ namespace D9.Bill
                     }
                 }
                 //特别判断,如果最小单位等于0并且数量不等于0，那么这个数量需要转为小数显示
-                if (num6 == 0 && num5 != 0)
+                if (smallUnitWholeQty == 0 && smallUnitQty != 0)
                 {   //再需要加上最小单位数
-                    Aquantity = Aquantity + Math_D9.roundTo(num5, 4) + unitList[2].Unit;//默认设置4位够了吧
+                    Aquantity = Aquantity + Math_D9.roundTo(smallUnitQty, 4) + unitList[2].Unit;//默认设置4位够了吧
                 }
             }
 
