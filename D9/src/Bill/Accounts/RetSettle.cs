@@ -80,8 +80,7 @@ namespace D9.Bill.Accounts
 
         public override IHashObject GetSysPlan()
         {
-            IHashObject obj = new HashObject();
-            return obj;
+            return new HashObject();
         }
 
         protected override int GetMenuId()

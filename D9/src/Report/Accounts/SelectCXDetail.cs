@@ -183,8 +183,7 @@ namespace D9.Report.Accounts
         /// <returns>返回初始化参数</returns>
         public override IHashObject GetSysPlan()
         {
-            IHashObject param = new HashObject();
-            return param;
+            return new HashObject();
         }
 
         private string selectInvoiceSql = @"SELECT SUM(p.InvoiceQty), SUM(p.InvoiceTotal) FROM {0} p INNER JOIN {1} pBill ON p.BillNo = pBill.BillNo WHERE p.{2}BillNo = @BillNo AND p.{2}DID = @DID AND BillType = @BillType AND pBill.IsDraft = 0 ";

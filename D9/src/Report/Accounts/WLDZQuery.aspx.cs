@@ -237,8 +237,7 @@ namespace D9.Report.Accounts
                 // Unlike the grid footer, the goods-level sum is used only when ShowDZ is non-zero
                 // as well as in 单据明细对账 mode.
                 string procName = (Obj.GetValue("DZType", (int)DZType.单据对账) == (int)DZType.单据明细对账 && Obj.GetValue("ShowDZ", 0)!=0) ? "UP_PD_GoodsWLDZSum" : "UP_PD_QueryWLDZSum";
-                DataTable dt = task.ExecuteProcedure(procName);
-                return dt;
+                return task.ExecuteProcedure(procName);
             }
         }
 

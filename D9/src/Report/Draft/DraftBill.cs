@@ -392,8 +392,7 @@ namespace D9.Report.Draft
         [WebMethod]
         public IResultData BatchPostBill(long BillNo, int BillType)
         {
-            IResultData result = ObjectFactory.GetNamedInstance<IBillCs>(((D9.Model.Bill.BillType)BillType).ToString()).BatchPostBill(BillNo);
-            return result;
+            return ObjectFactory.GetNamedInstance<IBillCs>(((D9.Model.Bill.BillType)BillType).ToString()).BatchPostBill(BillNo);
         }
         #endregion
 

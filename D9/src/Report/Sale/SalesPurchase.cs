@@ -294,8 +294,7 @@ namespace D9.Report.Sale
         /// </summary>
         public override IHashObject GetSysPlan()
         {
-            IHashObject hash = new HashObject();
-            return hash;
+            return new HashObject();
         }
 
 

@@ -41,8 +41,7 @@ namespace D9.Report.Stock
 
         public override IHashObject GetSysPlan()
         {
-            IHashObject tmpObj = new HashObject();
-            return tmpObj;
+            return new HashObject();
         }
 
         public override IPagerDataSource DataSource(string conString)

@@ -142,8 +142,7 @@ namespace D9.Report.Stock
 
         public override IHashObject GetSysPlan()
         {
-            IHashObject plan = new HashObject();
-            return plan;
+            return new HashObject();
         }
 
         public override void InitializeContext()
