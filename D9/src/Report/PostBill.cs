@@ -71,9 +71,9 @@ namespace D9.Report
                 var jsonData = StructureMap.ObjectFactory.GetInstance<IResultData>();
 
                 string[] sOrderType = { "", "BillDate", "BillTypeID", "BillCode", "CreateTime", "PosTime" };
-                var sOrderByBillType = (param.GetValue<int>("OrderSeq", 2) == 1 ? "" : " DESC") + ",BillTypeID";
+                var sOrderByBillType = (param.GetValue<int>("OrderSeq", 2) == (int)OrderSeq.Asc ? "" : " DESC") + ",BillTypeID";
                 var sOrderField = sOrderType[param.GetValue<int>("OrderType", 2)] + (param.GetValue<int>("OrderType", 2) == 1 ? sOrderByBillType : "");
-                sOrderField += param.GetValue<int>("OrderSeq", 2) == 1 ? "" : " DESC,BillNo Desc";
+                sOrderField += param.GetValue<int>("OrderSeq", 2) == (int)OrderSeq.Asc ? "" : " DESC,BillNo Desc";
 
                 task.AddParameter("@pageNo", param.GetValue<int>("PageNo", 1));
                 task.AddParameter("@pageSize", param.GetValue<int>("PageSize", 15));
@@ -117,9 +117,9 @@ namespace D9.Report
                 var jsonData = new Galbenia.Web.Script.HashObject();
 
                 string[] sOrderType = { "", "BillDate", "BillTypeID", "BillCode", "CreateTime", "PosTime" };
-                var sOrderByBillType = (param.GetValue<int>("OrderSeq", 2) == 1 ? "" : " DESC") + ",BillTypeID";
+                var sOrderByBillType = (param.GetValue<int>("OrderSeq", 2) == (int)OrderSeq.Asc ? "" : " DESC") + ",BillTypeID";
                 var sOrderField = sOrderType[param.GetValue<int>("OrderType", 2)] + (param.GetValue<int>("OrderType", 2) == 1 ? sOrderByBillType : "");
-                sOrderField += param.GetValue<int>("OrderSeq", 2) == 1 ? "" : " DESC,BillNo Desc";
+                sOrderField += param.GetValue<int>("OrderSeq", 2) == (int)OrderSeq.Asc ? "" : " DESC,BillNo Desc";
 
                 task.AddParameter("@pageNo", param.GetValue<int>("PageNo", 1));
                 task.AddParameter("@pageSize", param.GetValue<int>("PageSize", 15));

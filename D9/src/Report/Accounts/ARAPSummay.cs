@@ -31,7 +31,7 @@ namespace D9.Report.Accounts
                 // Descending order applies only when OrderSeq is 2 and Order is not blank.
                 // Example: "BTypeCode" with OrderSeq 2 gives "BTypeCode Desc", and with OrderSeq 1
                 // gives "BTypeCode ".
-                string orderSeq = queryParam.GetValue<int>("OrderSeq", 0) == 2 && !string.IsNullOrWhiteSpace(order) ? "Desc" : string.Empty;
+                string orderSeq = queryParam.GetValue<int>("OrderSeq", 0) == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(order) ? "Desc" : string.Empty;
                 string orderStr = string.Format("{0} {1}",order, orderSeq);
                 task.AddParameter("@PageNo", queryParam.GetValue<int>("PageNo", 1));
                 task.AddParameter("@PageSize", queryParam.GetValue<int>("PageSize", 15));
@@ -55,7 +55,7 @@ namespace D9.Report.Accounts
                 if (D9.BLL.SysSet.ConfigData.GeteValue<bool>(ConfigKey.ReportSum, false))
                 {
                     string order = queryParam.GetValue<string>("Order", string.Empty);
-                    string orderSeq = queryParam.GetValue<int>("OrderSeq", 0) == 2 && !string.IsNullOrWhiteSpace(order) ? "Desc" : string.Empty;
+                    string orderSeq = queryParam.GetValue<int>("OrderSeq", 0) == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(order) ? "Desc" : string.Empty;
                     string orderStr = string.Format("{0} {1}", order, orderSeq);
                     task.AddParameter("@PageNo", queryParam.GetValue<int>("PageNo", 1));
                     task.AddParameter("@PageSize", queryParam.GetValue<int>("PageSize", 15));
@@ -124,7 +124,7 @@ namespace D9.Report.Accounts
             obj["SumParam"] = 1;//分类依据，往来单位
             obj["SumLevel"] = 6;//级次，单位编号
             obj["Order"] = "BTypeCode";
-            obj["OrderSeq"] = 1;//Asc
+            obj["OrderSeq"] = (int)OrderSeq.Asc;//Asc
             return obj;
         }
     }

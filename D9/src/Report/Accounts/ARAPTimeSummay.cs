@@ -45,7 +45,7 @@ namespace D9.Report.Accounts
                 // "Desc" is appended only when OrderSeq is 2 and a sort column is given. For
                 // example, Order "BTypeCode" with OrderSeq 2 gives "BTypeCode Desc", OrderSeq 1
                 // gives "BTypeCode " and an empty Order gives " ".
-                string orderSeq = queryParam.GetValue<int>("OrderSeq", 0) == 2 && !string.IsNullOrWhiteSpace(order) ? "Desc" : string.Empty;
+                string orderSeq = queryParam.GetValue<int>("OrderSeq", 0) == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(order) ? "Desc" : string.Empty;
                 string strOrder = string.Format("{0} {1}", order, orderSeq);
 
                 task.AddParameter("@PageNo", queryParam.GetValue<int>("PageNo", 1));
@@ -79,7 +79,7 @@ namespace D9.Report.Accounts
                 if (ConfigData.GeteValue(ConfigKey.ReportSum, false))
                 {
                     string order = queryParam.GetValue<string>("Order", string.Empty);
-                    string orderSeq = queryParam.GetValue<int>("OrderSeq", 0) == 2 && !string.IsNullOrWhiteSpace(order) ? "Desc" : string.Empty;
+                    string orderSeq = queryParam.GetValue<int>("OrderSeq", 0) == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(order) ? "Desc" : string.Empty;
                     string strOrder = string.Format("{0} {1}", order, orderSeq);
 
                     // These must mirror the paged query's parameters so the totals cover exactly

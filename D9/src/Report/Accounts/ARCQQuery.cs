@@ -33,7 +33,7 @@ namespace D9.Report.Accounts
                 // "Desc" is added only for OrderSeq 2 with a non-blank Order. For example,
                 // "BTypeCode" with 2 gives "BTypeCode Desc", and any other value leaves the column
                 // with a trailing space.
-                string orderSeq = queryParam.GetValue<int>("OrderSeq", 0) == 2 && !string.IsNullOrWhiteSpace(order) ? "Desc" : string.Empty;
+                string orderSeq = queryParam.GetValue<int>("OrderSeq", 0) == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(order) ? "Desc" : string.Empty;
                 string strOrder = string.Format("{0} {1}", order, orderSeq);
 
                 task.AddParameter("@PageNo", queryParam.GetValue<int>("PageNo", 1));
@@ -57,7 +57,7 @@ namespace D9.Report.Accounts
                 // This must mirror the paged query's parameters so the totals cover the same
                 // customers.
                 string order = queryParam.GetValue<string>("Order", string.Empty);
-                string orderSeq = queryParam.GetValue<int>("OrderSeq", 0) == 2 && !string.IsNullOrWhiteSpace(order) ? "Desc" : string.Empty;
+                string orderSeq = queryParam.GetValue<int>("OrderSeq", 0) == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(order) ? "Desc" : string.Empty;
                 string strOrder = string.Format("{0} {1}", order, orderSeq);
 
                 task.AddParameter("@PageNo", queryParam.GetValue<int>("PageNo", 1));

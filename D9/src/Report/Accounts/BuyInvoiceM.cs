@@ -36,7 +36,7 @@ namespace D9.Report.Accounts
             plan["BillType"] = 9999;
             plan["BillCodeMatch"] = 0;
             plan["Order"] = "BillCode";
-            plan["OrderSeq"] = 1;
+            plan["OrderSeq"] = (int)OrderSeq.Asc;
             plan["InvoiceStartDate"] = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
             plan["InvoiceEndDate"] = DateTime.Now.Date;
 
@@ -101,7 +101,7 @@ namespace D9.Report.Accounts
                     if (fromOtherView == false)
                     { //从汇总情况过来的不用排序
                         string type = param.GetValue<string>("Order", string.Empty);
-                        string asd = (param.GetValue<int>("OrderSeq", 0) == 2) && !string.IsNullOrWhiteSpace(type) ? "Desc" : string.Empty;
+                        string asd = (param.GetValue<int>("OrderSeq", 0) == (int)OrderSeq.Desc) && !string.IsNullOrWhiteSpace(type) ? "Desc" : string.Empty;
                         p = string.Format("{0} {1}", type, asd);
                     }
                     //发票日期

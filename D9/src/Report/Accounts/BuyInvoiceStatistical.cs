@@ -119,7 +119,7 @@ namespace D9.Report.Accounts
             sys["BillType"] = 0;
             sys["Layer2"] = 6;
             sys["OrderType1"] = "BTypeCode";
-            sys["OrderSeq1"] = 1;
+            sys["OrderSeq1"] = (int)OrderSeq.Asc;
             return sys;
         }
     }

@@ -31,7 +31,7 @@ namespace D9.Report.Accounts
             param["CollectType"] = 1;
             param["Layer"] = 6;
             param["OrderType"] = 1;
-            param["OrderSeq"] = 1;
+            param["OrderSeq"] = (int)OrderSeq.Asc;
             return param;
         }
 
@@ -46,7 +46,7 @@ namespace D9.Report.Accounts
                     // OrderType picks the sort column from 0 to 7. OrderSeq 1 sorts ascending and
                     // any other value adds DESC. Example: OrderType 3 with OrderSeq 2 gives
                     // "ARTotal DESC".
-                    string OrderField = new string[] { "", "UserCode", "FullName", "ARTotal", "APTotal", "BRTotal", "BPTotal", "ARAPTotal" }[param.GetValue("OrderType", 1)] + (param.GetValue("OrderSeq", 1) == 1 ? "" : " DESC");
+                    string OrderField = new string[] { "", "UserCode", "FullName", "ARTotal", "APTotal", "BRTotal", "BPTotal", "ARAPTotal" }[param.GetValue("OrderType", 1)] + (param.GetValue("OrderSeq", 1) == (int)OrderSeq.Asc ? "" : " DESC");
 
                     IResultData result = ObjectFactory.GetInstance<IResultData>();
                     task.AddParameter("@pageNo", param.GetValue<int>("PageNo", 1));

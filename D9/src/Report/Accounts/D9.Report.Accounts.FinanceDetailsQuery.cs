@@ -35,7 +35,7 @@ namespace D9.Report.Accounts
         {
             IHashObject queryData = utils.ReportFilterDataBind();
             queryData["OrderType"] = 1;
-            queryData["OrderSeq"] = 1;//Asc
+            queryData["OrderSeq"] = (int)OrderSeq.Asc;//Asc
             return queryData;
         }
 

@@ -35,7 +35,7 @@ namespace D9.Report.Accounts
             result["CollectType"] = (int)CollectType.按客户汇总;
             result["Layer"] = 6;
             result["OrderType"] = 1;
-            result["OrderSeq"] = 1;
+            result["OrderSeq"] = (int)OrderSeq.Asc;
             return result;
         }
 

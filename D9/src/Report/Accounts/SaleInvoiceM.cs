@@ -50,7 +50,7 @@ namespace D9.Report.Accounts
             param[QueryKeys.BillType] = 9999;
             param[QueryKeys.BillCodeMatch] = 0;
             param["Order"] = "BillCode";
-            param["OrderSeq"] = 1;
+            param["OrderSeq"] = (int)OrderSeq.Asc;
             param["InvoiceStartDate"] = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
             param["InvoiceEndDate"] = DateTime.Now.Date;
             return param;
@@ -118,7 +118,7 @@ namespace D9.Report.Accounts
                     if (!fromWork)
                     {
                         var fieldName = param.GetValue<string>("Order", string.Empty);
-                        var ordering = param.GetValue<int>("OrderSeq", 0) == 2 && !string.IsNullOrWhiteSpace(fieldName) ? "Desc" : string.Empty;
+                        var ordering = param.GetValue<int>("OrderSeq", 0) == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(fieldName) ? "Desc" : string.Empty;
                         orderExpress = string.Format("{0} {1}", fieldName, ordering);
                     }
                     var invoiceStartDate = param.GetValue<DateTime?>(QueryKeys.InvoiceStartDate);

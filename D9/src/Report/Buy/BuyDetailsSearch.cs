@@ -476,8 +476,8 @@ namespace D9.Report.Buy
             data["orderType2"] = "GoodsNo";
             // The saved plan uses sequence 1, but a request without OrderSeq1 or OrderSeq2 is
             // queried with 0.
-            data["OrderSeq1"] = 1;
-            data["OrderSeq2"] = 1;
+            data["OrderSeq1"] = (int)OrderSeq.Asc;
+            data["OrderSeq2"] = (int)OrderSeq.Asc;
             return data;
         }
         #endregion

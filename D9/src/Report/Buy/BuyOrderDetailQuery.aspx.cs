@@ -78,9 +78,9 @@ namespace D9.Report.Buy
                     string order1 = GetOrderField(param.GetValue<string>("Order1", string.Empty));
                     // Sequence 2 means descending. Every other value, including a missing one read
                     // as 0, sorts ascending.
-                    string orderSeq1 = param.GetValue<int>("OrderSeq1") == 2 && !string.IsNullOrWhiteSpace(order1) ? "Desc" : string.Empty;
+                    string orderSeq1 = param.GetValue<int>("OrderSeq1") == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(order1) ? "Desc" : string.Empty;
                     string order2 = GetOrderField(param.GetValue<string>("Order2", string.Empty));
-                    string orderSeq2 = param.GetValue<int>("OrderSeq2") == 2 && !string.IsNullOrWhiteSpace(order2) ? "Desc" : string.Empty;
+                    string orderSeq2 = param.GetValue<int>("OrderSeq2") == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(order2) ? "Desc" : string.Empty;
                     // A comma appears only when both fields survive, and "Desc" only when a field
                     // survived and its sequence is 2. Example: BillCode with 2 and GoodsNo with 1
                     // gives "BillCode Desc,GoodsNo ". An empty first field with GoodsNo and 2
@@ -223,9 +223,9 @@ namespace D9.Report.Buy
                     string orderStr = string.Empty;
 
                     string order1 = GetOrderField(param.GetValue<string>("Order1", string.Empty));
-                    string orderSeq1 = param.GetValue<int>("OrderSeq1") == 2 && !string.IsNullOrWhiteSpace(order1) ? "Desc" : string.Empty;
+                    string orderSeq1 = param.GetValue<int>("OrderSeq1") == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(order1) ? "Desc" : string.Empty;
                     string order2 = GetOrderField(param.GetValue<string>("Order2", string.Empty));
-                    string orderSeq2 = param.GetValue<int>("OrderSeq2") == 2 && !string.IsNullOrWhiteSpace(order2) ? "Desc" : string.Empty;
+                    string orderSeq2 = param.GetValue<int>("OrderSeq2") == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(order2) ? "Desc" : string.Empty;
 
 
                     orderStr = string.Format("{0} {1}{2}{3} {4}", order1, orderSeq1, !string.IsNullOrWhiteSpace(order1) && !string.IsNullOrWhiteSpace(order2) ? "," : string.Empty, order2, orderSeq2);
@@ -383,9 +383,9 @@ namespace D9.Report.Buy
             info["Stt3"] = true;
             info["StopTag"] = 1;
             info["Order1"] = "BillCode";
-            info["OrderSeq1"] = 1;
+            info["OrderSeq1"] = (int)OrderSeq.Asc;
             info["Order2"] = "GoodsNo";
-            info["OrderSeq2"] = 1;
+            info["OrderSeq2"] = (int)OrderSeq.Asc;
 
             //预置默认值
             info["ModelMatch"] = 0;

@@ -28,7 +28,7 @@ namespace D9.Report.Buy
                 // Descending only when OrderSeq is 2 and a column survived the filter; any other
                 // OrderSeq sorts ascending. Order "GoodsNo" with OrderSeq 2 gives "GoodsNo Desc",
                 // and an empty order gives a single space.
-                string seq = (param.GetValue("OrderSeq", 0) == 2 && !string.IsNullOrWhiteSpace(order)) ? "Desc" : string.Empty;
+                string seq = (param.GetValue("OrderSeq", 0) == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(order)) ? "Desc" : string.Empty;
                 string orderStr = string.Format("{0} {1}", order, seq);
                 task.AddParameter("@PageNo", param.GetValue("PageNo", 1));
                 task.AddParameter("@PageSize", param.GetValue("PageSize", 15));
@@ -105,7 +105,7 @@ namespace D9.Report.Buy
             {
                 HashObject result = new HashObject();
                 string order = GetOrderColumn(param);
-                string seq = (param.GetValue("OrderSeq", 0) == 2 && !string.IsNullOrWhiteSpace(order)) ? "Desc" : string.Empty;
+                string seq = (param.GetValue("OrderSeq", 0) == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(order)) ? "Desc" : string.Empty;
                 string orderStr = string.Format("{0} {1}", order, seq);
                 task.AddParameter("@PageNo", param.GetValue("PageNo", 1));
                 task.AddParameter("@PageSize", param.GetValue("PageSize", 15));
@@ -224,7 +224,7 @@ namespace D9.Report.Buy
             result["SumParam"] = 1;
             result["SumLevel"] = 6;
             result["Order"] = "GoodsNo";
-            result["OrderSeq"] = 1;
+            result["OrderSeq"] = (int)OrderSeq.Asc;
             //等于
             result["GoodsNoMatch"] = 1;
             result["GoodsNameMatch"] = 0;

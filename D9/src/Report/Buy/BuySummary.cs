@@ -43,7 +43,7 @@ namespace D9.Report.Buy
             plan["CollectType1"] = 1;
             plan["Layer1"] = 6;
             plan["OrderType1"] = 3;
-            plan["OrderSeq1"] = 1;
+            plan["OrderSeq1"] = (int)OrderSeq.Asc;
             plan["ModelMatch"] = 0;
             plan["GoodsAbbNameMatch"] = 0;
             plan["BrandMatch"] = 0;

@@ -434,8 +434,8 @@ namespace D9.Report.Sale
             planObject["BillCodeMatch"] = 1;
             planObject["orderType1"] = "PosTime";
             planObject["orderType2"] = "GoodsNo";
-            planObject["OrderSeq1"] = 1;
-            planObject["OrderSeq2"] = 1;
+            planObject["OrderSeq1"] = (int)OrderSeq.Asc;
+            planObject["OrderSeq2"] = (int)OrderSeq.Asc;
             return planObject;
         }
     }

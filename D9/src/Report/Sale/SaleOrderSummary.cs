@@ -27,7 +27,7 @@ namespace D9.Report.Sale
             query["GoodsAbbNameMatch"] = 0; query["BrandMatch"] = 0; query["SpecMatch"] = 0; query["BarCodeMatch"] = 0;
             query["SummaryMatch"] = 0; query["DescriptionMatch"] = 0; query["RemarkMatch"] = 0; query["GiftStt"] = 9;
             // OrderSeq 1 means ascending in GetOrderStr; only 2 gives descending.
-            query["SumParam"] = 1; query["SumLevel"] = 6; query["Order"] = "GoodsNo"; query["OrderSeq"] = 1;
+            query["SumParam"] = 1; query["SumLevel"] = 6; query["Order"] = "GoodsNo"; query["OrderSeq"] = (int)OrderSeq.Asc;
             return query;
         }
 
@@ -185,7 +185,7 @@ namespace D9.Report.Sale
             string field = param.GetValue("Order", string.Empty);
             // Descending only when OrderSeq is 2 and a field is given; any other value leaves a
             // trailing space, e.g. "GoodsNo ", which sorts ascending.
-            string order = param.GetValue("OrderSeq", 0) == 2 && !string.IsNullOrWhiteSpace(field) ? "Desc" : string.Empty;
+            string order = param.GetValue("OrderSeq", 0) == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(field) ? "Desc" : string.Empty;
             // The sort text reaches the procedure as @OrderStr, so only names made of letters,
             // digits, '_' and '.' pass; anything else, such as a space, comma or bracket, falls
             // back to ordering by Qty and drops the requested direction.

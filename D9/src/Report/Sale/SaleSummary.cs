@@ -124,7 +124,7 @@ namespace D9.Report.Sale
             results["CollectType1"] = 1;
             results["Layer1"] = 6;
             results["OrderType1"] = 3;
-            results["OrderSeq1"] = 1;
+            results["OrderSeq1"] = (int)OrderSeq.Asc;
             results["Goods"] = true;
             return results;
         }

@@ -23,7 +23,7 @@ namespace D9.Report.Sale
             {
                 string[] OrderFile = { "", "GoodsNo", "GoodsName", "SaleQty", "StockQty", };
                 //其中发生的类型[Type]可以是1(列表)和2统计
-                var orderFieldStr = OrderFile[re.GetValue("OrderType", 2)] + (re.GetValue("OrderSeq", 2) == 1 ? "" : " DESC");
+                var orderFieldStr = OrderFile[re.GetValue("OrderType", 2)] + (re.GetValue("OrderSeq", 2) == (int)OrderSeq.Asc ? "" : " DESC");
                 var result = ObjectFactory.GetInstance<IResultData>();
                 task.AddParameter("@PageNo", re.GetValue("PageNo", 1));
                 task.AddParameter("@PageSize", re.GetValue("PageSize", 500));

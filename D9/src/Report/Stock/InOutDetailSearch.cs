@@ -371,8 +371,8 @@ namespace D9.Report.Stock
             result["DateType"] = 0;
             result["orderType1"] = "PosTime";
             result["orderType2"] = "GoodsNo";
-            result["OrderSeq1"] = 1;
-            result["OrderSeq2"] = 1;
+            result["OrderSeq1"] = (int)OrderSeq.Asc;
+            result["OrderSeq2"] = (int)OrderSeq.Asc;
             result["ModelMatch"] = 0;
             result["AbbNameMatch"] = 0;
             result["BrandMatch"] = 0;

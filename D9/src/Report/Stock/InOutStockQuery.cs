@@ -172,8 +172,8 @@ namespace D9.Report.Stock
             obj["Layer2"] = 6;
             obj["OrderType1"] = "BillName";
             obj["OrderType2"] = "GoodsNo";
-            obj["OrderSeq1"] = 1;
-            obj["OrderSeq2"] = 1;
+            obj["OrderSeq1"] = (int)OrderSeq.Asc;
+            obj["OrderSeq2"] = (int)OrderSeq.Asc;
             obj["ModelMatch"] = 0;
             obj["AbbNameMatch"] = 0;
             obj["BrandMatch"] = 0;

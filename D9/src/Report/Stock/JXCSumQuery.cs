@@ -181,7 +181,7 @@ namespace D9.Report.Stock
             obj["CollectType1"] = 1;
             obj["Layer1"] = 6;
             obj["OrderType1"] = "GoodsNo";
-            obj["OrderSeq1"] = 1;
+            obj["OrderSeq1"] = (int)OrderSeq.Asc;
             obj["ModelMatch"] = 0;
             obj["AbbNameMatch"] = 0;
             obj["BrandMatch"] = 0;

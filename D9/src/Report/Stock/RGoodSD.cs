@@ -114,8 +114,8 @@ namespace D9.Report.Stock
             hash["BarCodeMatch"] = 0;
             hash["orderType1"] = 1;
             hash["orderType2"] = 0;
-            hash["OrderSeq1"] = 1;
-            hash["OrderSeq2"] = 1;
+            hash["OrderSeq1"] = (int)OrderSeq.Asc;
+            hash["OrderSeq2"] = (int)OrderSeq.Asc;
 
             return hash;
         }

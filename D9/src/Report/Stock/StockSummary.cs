@@ -55,9 +55,9 @@ namespace D9.Report.Stock
                 D9.Interface.Model.IResultData re = StructureMap.ObjectFactory.GetInstance<D9.Interface.Model.IResultData>();
                 string order1 = queryParam.GetValue<string>("Order1", string.Empty);
                 // "Desc" is added only when OrderSeq is 2 and the column name is not blank.
-                string order1Desc = queryParam.GetValue<int>("OrderSeq1", 0) == 2 && !string.IsNullOrWhiteSpace(order1) ? "Desc" : string.Empty;
+                string order1Desc = queryParam.GetValue<int>("OrderSeq1", 0) == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(order1) ? "Desc" : string.Empty;
                 string order2 = queryParam.GetValue<string>("Order2", string.Empty);
-                string order2Desc = queryParam.GetValue<int>("OrderSeq2", 0) == 2 && !string.IsNullOrWhiteSpace(order2) ? "Desc" : string.Empty;
+                string order2Desc = queryParam.GetValue<int>("OrderSeq2", 0) == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(order2) ? "Desc" : string.Empty;
                 // Example: Order1 "GoodsNo" with OrderSeq1 2 and Order2 "Qty" with OrderSeq2 1
                 // give "[GoodsNo] Desc,[Qty] ". The comma appears only when both names are
                 // non-blank.

@@ -39,9 +39,9 @@ namespace D9.Report.Stock
                     string order1 = queryParam.GetValue("Order1", string.Empty);
                     // Desc is added only when OrderSeq1 is 2 and a column is named. Any other
                     // value leaves the direction out, so the sort is ascending.
-                    string r1 = queryParam.GetValue("OrderSeq1", 0) == 2 && !string.IsNullOrWhiteSpace(order1) ? "Desc" : string.Empty;
+                    string r1 = queryParam.GetValue("OrderSeq1", 0) == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(order1) ? "Desc" : string.Empty;
                     string order2 = queryParam.GetValue("Order2", string.Empty);
-                    string r2 = queryParam.GetValue("OrderSeq2", 0) == 2 && !string.IsNullOrWhiteSpace(order2) ? "Desc" : string.Empty;
+                    string r2 = queryParam.GetValue("OrderSeq2", 0) == (int)OrderSeq.Desc && !string.IsNullOrWhiteSpace(order2) ? "Desc" : string.Empty;
                     // The comma is added only when both columns are named. Example: Order1
                     // "GoodsName" with OrderSeq1 2 and Order2 "GoodsNo" with OrderSeq2 1 give
                     // "[GoodsName] Desc,[GoodsNo] ". When no column is named the string holds only
@@ -162,7 +162,7 @@ namespace D9.Report.Stock
             r["SumParam2"] = (int)SumParam.Single;
             r["SumLevel2"] = (int)SumLevel.GoodsNo;
             r["Order2"] = "GoodsNo";
-            r["OrderSeq2"] = 1;
+            r["OrderSeq2"] = (int)OrderSeq.Asc;
 
             r["GoodsNameMatch"] = 0;
             r["ModelMatch"] = 0;

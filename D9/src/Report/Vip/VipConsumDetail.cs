@@ -126,8 +126,8 @@ namespace D9.Report.Vip
 
             sysPlan["orderType1"] = "VipCardNO";
             sysPlan["orderType2"] = "PosTime";
-            sysPlan["OrderSeq1"] = 1;
-            sysPlan["OrderSeq2"] = 1;
+            sysPlan["OrderSeq1"] = (int)OrderSeq.Asc;
+            sysPlan["OrderSeq2"] = (int)OrderSeq.Asc;
 
             return sysPlan;
         }

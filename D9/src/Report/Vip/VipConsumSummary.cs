@@ -81,7 +81,7 @@ namespace D9.Report.Vip
             context["CollectType1"] = 2;
             context["Layer1"] = 1;
             context["OrderType1"] = 5;
-            context["OrderSeq1"] = 1;
+            context["OrderSeq1"] = (int)OrderSeq.Asc;
             context["Goods"] = false;
 
             context["VipNameMatch"] = 0;
