@@ -101,8 +101,8 @@ namespace D9.Report.Accounts
                     if (fromOtherView == false)
                     { //从汇总情况过来的不用排序
                         string type = param.GetValue<string>("Order", string.Empty);
-                        string asd = (param.GetValue<int>("OrderSeq", 0) == (int)OrderSeq.Desc) && !string.IsNullOrWhiteSpace(type) ? "Desc" : string.Empty;
-                        p = string.Format("{0} {1}", type, asd);
+                        string seq = (param.GetValue<int>("OrderSeq", 0) == (int)OrderSeq.Desc) && !string.IsNullOrWhiteSpace(type) ? "Desc" : string.Empty;
+                        p = string.Format("{0} {1}", type, seq);
                     }
                     //发票日期
                     DateTime? st = param.GetValue<DateTime?>("InvoiceStartDate"),

@@ -114,8 +114,8 @@ namespace D9.Report.Stock
         [WebMethod, NeedSyncProxy]
         public IHashObject ExactPTtype(IHashObject pageParam)
         {
-            BillParentBLL bblll = new BillParentBLL();
-            return bblll.ExactPTtype(pageParam);
+            BillParentBLL billBll = new BillParentBLL();
+            return billBll.ExactPTtype(pageParam);
         }
         #endregion
     }
