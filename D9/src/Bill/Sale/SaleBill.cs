@@ -257,7 +257,7 @@ namespace D9.Bill.Sale
             _Data["ExchangeCent"] = bill.ExchangeCent;
             _Data["DeductionCent"] = bill.DeductionCent;
 
-            #region 保存成功了 且使用会员卡保存，返回文字提示用，弹框消息--卡号，储值余额，积分余额 TCDD-1001--20160312
+            #region 保存成功了 且使用会员卡保存，返回文字提示用，弹框消息--卡号，储值余额，积分余额
             if (bill.VipCardID != 0 && bill.IsDraft == 0 && result.IsSuccess)
             {
                 IHashObject hObj = GetVipCardInfo(bill.VipCardID);
