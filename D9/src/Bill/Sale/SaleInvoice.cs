@@ -56,8 +56,7 @@ namespace D9.Bill.Sale
                 e.BillData = new HashObject();
                 return;
             }
-            IHashObject mainData = DbHelper.DataTableFirstRowToObject(e.dtArry[0]) ?? new HashObject();
-            IHashObject dataRead = mainData;
+            IHashObject dataRead = DbHelper.DataTableFirstRowToObject(e.dtArry[0]) ?? new HashObject();
             dataRead["BillType"] = (int)GetBillType();
             dataRead["Details"] = DbHelper.DataTableToObjectList(e.dtArry[1]);
             if (e.dtArry.Length > 2)

@@ -49,8 +49,7 @@ namespace D9.Bill.Stock
             billParams.ProcedureName = "UP_PD_QueryStockBill";//商品盘点单
             billParams.OwnerLoadBilled += (LoadBilledEventArgs data) =>
             {
-                IHashObject hobjInfo = DbHelper.DataTableFirstRowToObject(data.dtArry[0]) ?? new HashObject();
-                IHashObject hobj = hobjInfo;
+                IHashObject hobj = DbHelper.DataTableFirstRowToObject(data.dtArry[0]) ?? new HashObject();
                 IHashObjectList details = ConvfactorData(DbHelper.DataTableToObjectList(data.dtArry[1]));
 
                 IHashObjectList serials = DbHelper.DataTableToObjectList(data.dtArry[2]);

@@ -51,8 +51,7 @@ namespace D9.Report.Accounts
                   db.AddParameter("@Period", param.GetValue("Period", 0));
                   db.AddParameter("@UserID", SessionManager.UserID);
 
-                  DataTable dt = db.ExecuteProcedure("UP_MF_ExpenditureStatistics");
-                  res.Data = dt;
+                  res.Data = db.ExecuteProcedure("UP_MF_ExpenditureStatistics");
                   return res;
               },
               false

@@ -62,8 +62,7 @@ namespace D9.Report.Stock
                 task.AddParameter("@OutWhsID", re.GetValue("OutWhsID", 0));
                 task.AddParameter("@VerifyStatus", re.GetValue("VerifyStatus", 0));
                 task.AddParameter("@OperatorID", SessionManager.UserID);
-                DataTable dt = task.ExecuteProcedure("UP_PD_BarCodeVerifyListQuery");
-                result.Data = dt;
+                result.Data = task.ExecuteProcedure("UP_PD_BarCodeVerifyListQuery");
                 return result;
             });
         }
