@@ -35,7 +35,7 @@ namespace D9.Report.Accounts
             param["BillStartDate"] = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
             param["BillEndDate"] = DateTime.Now;
             param["DateType"] = 0;
-            param["DZType"] = 1;
+            param["DZType"] = (int)DZType.单据对账;
             param["ShowDZ"] = 0;
             // Coming from another page with ClickFlag set, the partner and dates come from the
             // page parameters as strings and replace the month-to-date defaults.

@@ -256,7 +256,7 @@ namespace D9.Report.Accounts
             result["BillStartDate"] = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
             result["BillEndDate"] = DateTime.Now;
             result["DateType"] = 0;
-            result["DZType"]   = 1;
+            result["DZType"]   = (int)DZType.单据对账;
             result["ShowDZ"]   = 0;
             //从往来账查明细带出的条件
             if (pageParams.ContainsKey("ClickFlag"))

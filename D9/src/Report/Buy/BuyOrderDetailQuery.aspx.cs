@@ -166,7 +166,7 @@ namespace D9.Report.Buy
                         // executed) then counts as cancelled instead of unfinished. BSQty, ComQty,
                         // TaxTotal and ComTotal must come back non-null, because Convert.ToDecimal
                         // throws on DBNull.
-                        bool stop = Convert.ToInt32(row["StopTag"]) == 1;
+                        bool stop = Convert.ToInt32(row["StopTag"]) == (int)StopTag.Stop;
                         decimal bSqty = Convert.ToDecimal(row["BSQty"]);//下单数量
                         decimal comqty = Convert.ToDecimal(row["ComQty"]);//执行数量
 

@@ -222,7 +222,7 @@ namespace D9.Report.Buy
             IHashObject result = utils.ReportFilterDataBind();//获取报表默认参数
             result["GiftStt"] = 1;
             result["SumParam"] = 1;
-            result["SumLevel"] = 6;
+            result["SumLevel"] = (int)SumLevel.GoodsNo;
             result["Order"] = "GoodsNo";
             result["OrderSeq"] = (int)OrderSeq.Asc;
             //等于

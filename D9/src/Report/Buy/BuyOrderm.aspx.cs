@@ -110,7 +110,7 @@ namespace D9.Report.Buy
                     task.AddParameter("@Summary", re.GetValue<string>("Summary", ""));
                     
                     task.AddParameter("@Stt", re.GetValue<string>("Stt", ""));
-                    task.AddParameter("@StopTag", re.GetValue<int>("StopTag", 9));
+                    task.AddParameter("@StopTag", re.GetValue<int>("StopTag", (int)StopTag.Whole));
                     task.AddParameter("@IsDraft", re.GetValue<int>("IsDraft", 9));
                     task.AddParameter("@AuditStatus", re.GetValue<string>("AuditStatus", ""));
                     task.AddParameter("@IsHistory", re.GetValue<int>("IsHistory", 0));
@@ -173,7 +173,7 @@ namespace D9.Report.Buy
                     task.AddParameter("@Summary", re.GetValue<string>("Summary", ""));
                     
                     task.AddParameter("@Stt", re.GetValue<string>("Stt", ""));
-                    task.AddParameter("@StopTag", re.GetValue<int>("StopTag", 9));
+                    task.AddParameter("@StopTag", re.GetValue<int>("StopTag", (int)StopTag.Whole));
                     task.AddParameter("@IsDraft", re.GetValue<int>("IsDraft", 9));
                     task.AddParameter("@IsHistory", re.GetValue<int>("IsHistory", 0));
                     task.AddParameter("@OperatorID", SessionManager.UserID);
@@ -234,7 +234,7 @@ namespace D9.Report.Buy
                     task.AddParameter("@BarCode", re.GetValue<string>("BarCode", string.Empty));
                     task.AddParameter("@BarCodeMatch", re.GetValue<int>("BarCodeMatch", 0));
 
-                    task.AddParameter("@StopTag", re.GetValue<int>("StopTag", 9));
+                    task.AddParameter("@StopTag", re.GetValue<int>("StopTag", (int)StopTag.Whole));
                     task.AddParameter("@OperatorID", SessionManager.UserID);
                     DataTable dt = task.ExecuteProcedure("UP_PD_QueryBuyOrdermDetailList");
                     dt.Columns.Add("Stt", typeof(int));//采购定单执行状态
@@ -303,7 +303,7 @@ namespace D9.Report.Buy
                     task.AddParameter("@BarCode", re.GetValue<string>("BarCode", string.Empty));
                     task.AddParameter("@BarCodeMatch", re.GetValue<int>("BarCodeMatch", 0));
 
-                    task.AddParameter("@StopTag", re.GetValue<int>("StopTag", 9));
+                    task.AddParameter("@StopTag", re.GetValue<int>("StopTag", (int)StopTag.Whole));
                     task.AddParameter("@OperatorID", SessionManager.UserID);
                     DataTable dt = task.ExecuteProcedure("UP_PD_QueryBODTLSum");
                     hash.Clear();
@@ -447,7 +447,7 @@ namespace D9.Report.Buy
                 }
                 sql = @"SELECT TOP 1 StopTag FROM PD_PchOrdBill WHERE BillNo=@parID";
                 task.AddParameter("@parID", parID);
-                if (Convert.ToInt32(task.ExecuteFirstRowSQL(sql)["StopTag"]) == 1)
+                if (Convert.ToInt32(task.ExecuteFirstRowSQL(sql)["StopTag"]) == (int)StopTag.Stop)
                 {
                     sql = @"UPDATE PD_PchOrdBill SET StopTag=0 WHERE BillNo=@parID";
                     task.AddParameter("@parID", parID);

@@ -26,7 +26,7 @@ namespace D9.Report.Buy
         public override Galbenia.Web.Script.IHashObject GetSysPlan()
         {
             Galbenia.Web.Script.HashObject plan = new Galbenia.Web.Script.HashObject();
-            plan["BillDateType"] = 1;
+            plan["BillDateType"] = (int)BillDateType.BillDate;
             // The default range starts at midnight on the first day of the current month. A
             // request made on the 17th therefore covers the 1st up to the end of the 17th.
             plan["BillStartDate"] = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
@@ -66,13 +66,13 @@ namespace D9.Report.Buy
                         task.AddParameter("@pageNo", re.GetValue<int>("PageNo", 1));
                         task.AddParameter("@pageSize", re.GetValue<int>("PageSize", 15));
 
-                        task.AddParameter("@BillDateType", re.GetValue<int>("BillDateType", 1));
+                        task.AddParameter("@BillDateType", re.GetValue<int>("BillDateType", (int)BillDateType.BillDate));
                         task.AddParameter("@BillStartDate", re.GetValue<DateTime>("BillStartDate", DateTime.Now.Date));
                         // Only BillDateType 1 sends the end date as received. Every other type
                         // sends it one second later. For example, 23:59:59 becomes 00:00:00 of the
                         // next day. This branch must stay identical to the one in the totals
                         // query, or the rows and the totals will cover different ranges.
-                        if (re.GetValue<int>("BillDateType", 1) == 1)
+                        if (re.GetValue<int>("BillDateType", (int)BillDateType.BillDate) == (int)BillDateType.BillDate)
                             task.AddParameter("@BillEndDate", re.GetValue<DateTime>("BillEndDate", DateTime.Now.Date));
                         else
                             task.AddParameter("@BillEndDate", re.GetValue<DateTime>("BillEndDate", DateTime.Now.Date).AddSeconds(1));
@@ -171,9 +171,9 @@ namespace D9.Report.Buy
                         task.AddParameter("@pageNo", re.GetValue<int>("PageNo", 1));
                         task.AddParameter("@pageSize", re.GetValue<int>("PageSize", 15));
 
-                        task.AddParameter("@BillDateType", re.GetValue<int>("BillDateType", 1));
+                        task.AddParameter("@BillDateType", re.GetValue<int>("BillDateType", (int)BillDateType.BillDate));
                         task.AddParameter("@BillStartDate", re.GetValue<DateTime>("BillStartDate", DateTime.Now.Date));
-                        if (re.GetValue<int>("BillDateType", 1) == 1)
+                        if (re.GetValue<int>("BillDateType", (int)BillDateType.BillDate) == (int)BillDateType.BillDate)
                             task.AddParameter("@BillEndDate", re.GetValue<DateTime>("BillEndDate", DateTime.Now.Date));
                         else
                             task.AddParameter("@BillEndDate", re.GetValue<DateTime>("BillEndDate", DateTime.Now.Date).AddSeconds(1));

@@ -23,11 +23,11 @@ namespace D9.Report.Sale
             IHashObject query = utils.ReportFilterDataBind();
             // Set after ReportFilterDataBind, so these defaults replace any bound values for the
             // same keys.
-            query["BillDateType"] = 1; query["GoodsNoMatch"] = 1; query["GoodsNameMatch"] = 0; query["ModelMatch"] = 0;
+            query["BillDateType"] = (int)BillDateType.BillDate; query["GoodsNoMatch"] = 1; query["GoodsNameMatch"] = 0; query["ModelMatch"] = 0;
             query["GoodsAbbNameMatch"] = 0; query["BrandMatch"] = 0; query["SpecMatch"] = 0; query["BarCodeMatch"] = 0;
-            query["SummaryMatch"] = 0; query["DescriptionMatch"] = 0; query["RemarkMatch"] = 0; query["GiftStt"] = 9;
+            query["SummaryMatch"] = 0; query["DescriptionMatch"] = 0; query["RemarkMatch"] = 0; query["GiftStt"] = (int)OrderGift.Whole;
             // OrderSeq 1 means ascending in GetOrderStr; only 2 gives descending.
-            query["SumParam"] = 1; query["SumLevel"] = 6; query["Order"] = "GoodsNo"; query["OrderSeq"] = (int)OrderSeq.Asc;
+            query["SumParam"] = 1; query["SumLevel"] = (int)SumLevel.GoodsNo; query["Order"] = "GoodsNo"; query["OrderSeq"] = (int)OrderSeq.Asc;
             return query;
         }
 
@@ -48,7 +48,7 @@ namespace D9.Report.Sale
                 // describe a different filter than the page.
                 task.AddParameter("@PageNo", re.GetValue("PageNo", 1));
                 task.AddParameter("@PageSize", re.GetValue("PageSize", 15));
-                task.AddParameter("@BillDateType", re.GetValue("BillDateType", 1));
+                task.AddParameter("@BillDateType", re.GetValue("BillDateType", (int)BillDateType.BillDate));
                 // With no start date the range opens on the first day of the current month.
                 task.AddParameter("@BillStartDate", re.GetValue("BillStartDate", new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1)));
                 task.AddParameter("@BillEndDate", Utils.GetEndDate(re.GetValue("BillEndDate", DateTime.Now.Date)));
@@ -76,7 +76,7 @@ namespace D9.Report.Sale
                 task.AddParameter("@Description", re.GetValue<string>("Description", string.Empty));
                 task.AddParameter("@RemarkMatch", re.GetValue<int>("RemarkMatch", 0));
                 task.AddParameter("@Remark", re.GetValue<string>("Remark", string.Empty));
-                task.AddParameter("@GiftStt", re.GetValue<int>("GiftStt", 9));
+                task.AddParameter("@GiftStt", re.GetValue<int>("GiftStt", (int)OrderGift.Whole));
                 // Defaults here apply only when a key is absent and differ from those in
                 // InitQueryParam (SumParam 1, SumLevel 6, GoodsNoMatch 1).
                 task.AddParameter("@SumParam", re.GetValue("SumParam", 0));
@@ -93,7 +93,7 @@ namespace D9.Report.Sale
                 var param = new HashObject();
                 task.AddParameter("@PageNo", re.GetValue("PageNo", 1));
                 task.AddParameter("@PageSize", re.GetValue("PageSize", 15));
-                task.AddParameter("@BillDateType", re.GetValue("BillDateType", 1));
+                task.AddParameter("@BillDateType", re.GetValue("BillDateType", (int)BillDateType.BillDate));
                 task.AddParameter("@BillStartDate", re.GetValue("BillStartDate", new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1)));
                 task.AddParameter("@BillEndDate", Utils.GetEndDate(re.GetValue("BillEndDate", DateTime.Now.Date)));
                 task.AddParameter("@BTypeID", re.GetValue("BTypeID", string.Empty));
@@ -120,7 +120,7 @@ namespace D9.Report.Sale
                 task.AddParameter("@Description", re.GetValue<string>("Description", string.Empty));
                 task.AddParameter("@RemarkMatch", re.GetValue<int>("RemarkMatch", 0));
                 task.AddParameter("@Remark", re.GetValue<string>("Remark", string.Empty));
-                task.AddParameter("@GiftStt", re.GetValue<int>("GiftStt", 9));
+                task.AddParameter("@GiftStt", re.GetValue<int>("GiftStt", (int)OrderGift.Whole));
                 task.AddParameter("@SumParam", re.GetValue("SumParam", 0));
                 task.AddParameter("@SumLevel", re.GetValue("SumLevel", 0));
                 task.AddParameter("@OrderStr", GetOrderStr(re));

@@ -86,7 +86,7 @@ namespace D9.Report.Sale
                 task.AddParameter("@Description", re.GetValue("Description", ""));
                 task.AddParameter("@Summary", re.GetValue("Summary", ""));
                 task.AddParameter("@Stt", re.GetValue("Stt", ""));
-                task.AddParameter("@StopTag", re.GetValue("StopTag", 9));
+                task.AddParameter("@StopTag", re.GetValue("StopTag", (int)StopTag.Whole));
                 task.AddParameter("@IsDraft", re.GetValue("IsDraft", 9));
                 task.AddParameter("@AuditStatus", re.GetValue("AuditStatus", ""));
                 task.AddParameter("@IsHistory", re.GetValue("IsHistory", 0));
@@ -146,7 +146,7 @@ namespace D9.Report.Sale
                 task.AddParameter("@Summary", re.GetValue("Summary", ""));
                 task.AddParameter("@Stt", re.GetValue("Stt", ""));
                 task.AddParameter("@IsDraft", re.GetValue("IsDraft", 9));
-                task.AddParameter("@StopTag", re.GetValue("StopTag", 9));
+                task.AddParameter("@StopTag", re.GetValue("StopTag", (int)StopTag.Whole));
                 task.AddParameter("@IsHistory", re.GetValue("IsHistory", 0));
                 task.AddParameter("@OperatorID", SessionManager.UserID);
                 task.AddParameter("@BtypeAddr", re.GetValue("BtypeAddr", ""));
@@ -206,7 +206,7 @@ namespace D9.Report.Sale
                 task.AddParameter("@BarCode", re.GetValue("BarCode", string.Empty));
                 task.AddParameter("@BarCodeMatch", re.GetValue("BarCodeMatch", 0));
                 
-                task.AddParameter("@StopTag", re.GetValue("StopTag", 9));
+                task.AddParameter("@StopTag", re.GetValue("StopTag", (int)StopTag.Whole));
                 task.AddParameter("@OperatorID", SessionManager.UserID);
                 var dt = task.ExecuteProcedure("UP_PD_QuerySaleOrdermDetailList");
                 dt.Columns.Add("Stt", Type.GetType("System.Int32"));
@@ -274,7 +274,7 @@ namespace D9.Report.Sale
                 task.AddParameter("@BarCode", re.GetValue("BarCode", string.Empty));
                 task.AddParameter("@BarCodeMatch", re.GetValue("BarCodeMatch", 0));
 
-                task.AddParameter("@StopTag", re.GetValue("StopTag", 9));
+                task.AddParameter("@StopTag", re.GetValue("StopTag", (int)StopTag.Whole));
                 task.AddParameter("@OperatorID", SessionManager.UserID);
                 var dt = task.ExecuteProcedure("UP_PD_QuerySODTLSum");
                 Sumresult.Clear();
@@ -418,7 +418,7 @@ namespace D9.Report.Sale
 
                 strSql = @"SELECT TOP 1 StopTag FROM PD_SellOrdBill WHERE BillNo=@parID";
                 task.AddParameter("@parID", parID);
-                if (Convert.ToInt32(task.ExecuteFirstRowSQL(strSql)["StopTag"]) == 1)
+                if (Convert.ToInt32(task.ExecuteFirstRowSQL(strSql)["StopTag"]) == (int)StopTag.Stop)
                 {
                     strSql = @"UPDATE PD_SellOrdBill SET StopTag=0 WHERE BillNo=@parID";
                     task.AddParameter("@parID", parID);

@@ -101,7 +101,7 @@ namespace D9.Report.Sale
         public override IHashObject GetSysPlan()
         {
             HashObject results = new HashObject();
-            results["BillDateType"] = 1;
+            results["BillDateType"] = (int)BillDateType.BillDate;
             // The range runs from the first of the current month to the end of today. On the 15th
             // it covers the 1st through the 15th.
             results["BillStartDate"] = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
@@ -226,12 +226,12 @@ namespace D9.Report.Sale
                 task.CommandTimeout = 600;
                 task.AddParameter("@pageNo", re.GetValue<int>("PageNo", 1));
                 task.AddParameter("@pageSize", re.GetValue<int>("PageSize", 15));
-                task.AddParameter("@BillDateType", re.GetValue<int>("BillDateType", 1));
+                task.AddParameter("@BillDateType", re.GetValue<int>("BillDateType", (int)BillDateType.BillDate));
                 task.AddParameter("@BillStartDate", re.GetValue<DateTime>("BillStartDate", DateTime.Now.Date));
                 // Only date type 1 passes the end date unchanged. Every other type moves it one
                 // second later, so 10:00:00 becomes 10:00:01. The totals callback repeats this and
                 // must stay identical.
-                if (re.GetValue<int>("BillDateType", 1) == 1)
+                if (re.GetValue<int>("BillDateType", (int)BillDateType.BillDate) == (int)BillDateType.BillDate)
                     task.AddParameter("@BillEndDate", re.GetValue<DateTime>("BillEndDate", DateTime.Now.Date));
                 else
                     task.AddParameter("@BillEndDate", re.GetValue<DateTime>("BillEndDate", DateTime.Now.Date).AddSeconds(1));
@@ -313,9 +313,9 @@ namespace D9.Report.Sale
                 task.CommandTimeout = 600;
                 task.AddParameter("@pageNo", re.GetValue<int>("PageNo", 1));
                 task.AddParameter("@pageSize", re.GetValue<int>("PageSize", 15));
-                task.AddParameter("@BillDateType", re.GetValue<int>("BillDateType", 1));
+                task.AddParameter("@BillDateType", re.GetValue<int>("BillDateType", (int)BillDateType.BillDate));
                 task.AddParameter("@BillStartDate", re.GetValue<DateTime>("BillStartDate", DateTime.Now.Date));
-                if (re.GetValue<int>("BillDateType", 1) == 1)
+                if (re.GetValue<int>("BillDateType", (int)BillDateType.BillDate) == (int)BillDateType.BillDate)
                     task.AddParameter("@BillEndDate", re.GetValue<DateTime>("BillEndDate", DateTime.Now.Date));
                 else
                     task.AddParameter("@BillEndDate", re.GetValue<DateTime>("BillEndDate", DateTime.Now.Date).AddSeconds(1));

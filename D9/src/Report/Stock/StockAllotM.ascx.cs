@@ -103,7 +103,7 @@ namespace D9.Report.Stock
                     task.AddParameter("@BarCodeMatch", re.GetValue("BarCodeMatch", 0));
                     task.AddParameter("@Description", re.GetValue("Description", ""));
                     task.AddParameter("@Summary", re.GetValue("Summary", ""));
-                    task.AddParameter("@StopTag", re.GetValue("StopTag", 9));
+                    task.AddParameter("@StopTag", re.GetValue("StopTag", (int)StopTag.Whole));
                     task.AddParameter("@IsDraft", re.GetValue("IsDraft", 9));
                     task.AddParameter("@Stt", re.GetValue("Stt", ""));
                     task.AddParameter("@IsHistory", re.GetValue("IsHistory", 0));
@@ -156,7 +156,7 @@ namespace D9.Report.Stock
                     task.AddParameter("@BarCodeMatch", re.GetValue("BarCodeMatch", 0));
                     task.AddParameter("@Description", re.GetValue("Description", ""));
                     task.AddParameter("@Summary", re.GetValue("Summary", ""));
-                    task.AddParameter("@StopTag", re.GetValue("StopTag", 9));
+                    task.AddParameter("@StopTag", re.GetValue("StopTag", (int)StopTag.Whole));
                     task.AddParameter("@Stt", re.GetValue("Stt", ""));
                     task.AddParameter("@IsHistory", re.GetValue("IsHistory", 0));
                     task.AddParameter("@OperatorID", SessionManager.UserID);
@@ -198,7 +198,7 @@ namespace D9.Report.Stock
                     task.AddParameter("@SpecMatch", re.GetValue("SpecMatch", 0));
                     task.AddParameter("@BarCode", re.GetValue("BarCode", string.Empty));
                     task.AddParameter("@BarCodeMatch", re.GetValue("BarCodeMatch", 0));
-                    task.AddParameter("@StopTag", re.GetValue("StopTag", 9));
+                    task.AddParameter("@StopTag", re.GetValue("StopTag", (int)StopTag.Whole));
                     task.AddParameter("@OperatorID", SessionManager.UserID);
                     DataTable dt = task.ExecuteProcedure("UP_PD_QueryStockAllotMDetailList");
 
@@ -274,7 +274,7 @@ namespace D9.Report.Stock
                     task.AddParameter("@SpecMatch", re.GetValue("SpecMatch", 0));
                     task.AddParameter("@BarCode", re.GetValue("BarCode", string.Empty));
                     task.AddParameter("@BarCodeMatch", re.GetValue("BarCodeMatch", 0));
-                    task.AddParameter("@StopTag", re.GetValue("StopTag", 9));
+                    task.AddParameter("@StopTag", re.GetValue("StopTag", (int)StopTag.Whole));
                     task.AddParameter("@OperatorID", SessionManager.UserID);
                     DataTable dt = task.ExecuteProcedure("UP_PD_QuerySAMDTLSum");
 
@@ -492,7 +492,7 @@ namespace D9.Report.Stock
                 strSql = @"SELECT TOP 1 StopTag FROM PD_AllotReqBill WHERE BillNo=@parID";
                 task.AddParameter("@parID", parID);
 
-                if (Convert.ToInt32(task.ExecuteFirstRowSQL(strSql)["StopTag"]) == 1)
+                if (Convert.ToInt32(task.ExecuteFirstRowSQL(strSql)["StopTag"]) == (int)StopTag.Stop)
                 {
                     strSql = @"UPDATE PD_AllotReqBill SET StopTag=0 WHERE BillNo=@parID";
                     task.AddParameter("@parID", parID);

@@ -83,7 +83,7 @@ namespace D9.Report.Stock
                 task.AddParameter("@BarCode", queryParam.GetValue<string>("BarCode", string.Empty));
                 task.AddParameter("@BarCodeMatch", queryParam.GetValue<int>("BarCodeMatch", 0));
                 task.AddParameter("@ShowStop", queryParam.GetValue<bool>("ShowStop", false));
-                task.AddParameter("@StockStt", queryParam.GetValue<int>("StockStt", 1));
+                task.AddParameter("@StockStt", queryParam.GetValue<int>("StockStt", (int)StockStt.All));
                 task.AddParameter("@SumParam1", queryParam.GetValue<int>("SumParam1", 0));
                 task.AddParameter("@SumLevel1", queryParam.GetValue<int>("SumLevel1", 0));
                 // The procedure gets 1 and 6 when these keys are absent, but the checks after the
@@ -129,7 +129,7 @@ namespace D9.Report.Stock
                 task.AddParameter("@BarCode", queryParam.GetValue<string>("BarCode", string.Empty));
                 task.AddParameter("@BarCodeMatch", queryParam.GetValue<int>("BarCodeMatch", 0));
                 task.AddParameter("@ShowStop", queryParam.GetValue<bool>("ShowStop", false));
-                task.AddParameter("@StockStt", queryParam.GetValue<int>("StockStt", 1));
+                task.AddParameter("@StockStt", queryParam.GetValue<int>("StockStt", (int)StockStt.All));
                 task.AddParameter("@SumParam1", queryParam.GetValue<int>("SumParam1", 0));
                 task.AddParameter("@SumLevel1", queryParam.GetValue<int>("SumLevel1", 0));
                 task.AddParameter("@SumParam2", queryParam.GetValue<int>("SumParam2", 1));

@@ -65,7 +65,7 @@ namespace D9.Report.Vip
         public override IHashObject GetSysPlan()
         {
             IHashObject context = new HashObject();
-            context["BillDateType"] = 1;
+            context["BillDateType"] = (int)BillDateType.BillDate;
             context["BillStartDate"] = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
             context["BillEndDate"] = Utils.GetEndDate(DateTime.Now.Date);
             context["SaleBillOut"] = 1;
@@ -187,9 +187,9 @@ namespace D9.Report.Vip
                 //开始查询
                 task.AddParameter("@pageNo", re.GetValue<int>("PageNo", 1));
                 task.AddParameter("@pageSize", re.GetValue<int>("PageSize", 15));
-                task.AddParameter("@BillDateType", re.GetValue<int>("BillDateType", 1));
+                task.AddParameter("@BillDateType", re.GetValue<int>("BillDateType", (int)BillDateType.BillDate));
                 task.AddParameter("@BillStartDate", re.GetValue<DateTime>("BillStartDate", DateTime.Now.Date));
-                if(re.GetValue<int>("BillDateType", 1) == 1)
+                if(re.GetValue<int>("BillDateType", (int)BillDateType.BillDate) == (int)BillDateType.BillDate)
                     task.AddParameter("@BillEndDate", re.GetValue<DateTime>("BillEndDate", DateTime.Now.Date));
                 else
                     task.AddParameter("@BillEndDate", re.GetValue<DateTime>("BillEndDate", DateTime.Now.Date).AddSeconds(1));//加1秒锁取到时分秒的时间
@@ -255,9 +255,9 @@ namespace D9.Report.Vip
             {
                 IHashObject data = new HashObject();
                 task.CommandTimeout = 600;
-                task.AddParameter("@BillDateType", re.GetValue<int>("BillDateType", 1));
+                task.AddParameter("@BillDateType", re.GetValue<int>("BillDateType", (int)BillDateType.BillDate));
                 task.AddParameter("@BillStartDate", re.GetValue<DateTime>("BillStartDate", DateTime.Now.Date));
-                if (re.GetValue<int>("BillDateType", 1) == 1)
+                if (re.GetValue<int>("BillDateType", (int)BillDateType.BillDate) == (int)BillDateType.BillDate)
                     task.AddParameter("@BillEndDate", re.GetValue<DateTime>("BillEndDate", DateTime.Now.Date));
                 else
                     task.AddParameter("@BillEndDate", re.GetValue<DateTime>("BillEndDate", DateTime.Now.Date).AddSeconds(1));//加1秒锁取到时分秒的时间
