@@ -5,7 +5,7 @@ namespace Galbenia.Web.Script.UI
 	public class IMStatusTag:WebControl {
 
 		string _QQ = null;
-		string _koala = "";
+		string _key = "";
 		string _AliIM = null;
 
 
@@ -26,8 +26,8 @@ namespace Galbenia.Web.Script.UI
 		/// </summary>
 		public string Key
 		{
-			get { return _koala; }
-			set { _koala = value; }
+			get { return _key; }
+			set { _key = value; }
 		}
 
 		/// <summary>
