@@ -31,7 +31,7 @@ namespace Galbenia.Web.Script.Content {
             } else {
                 // ImageAlign is applied only to the image placed inside the link.
                 img["align"] = HtmlTextWriter.ImageAlignToString(this.imageAlign);
-                A a = new A(this.context.ConvertUrl(this.url), (string)null, this.Target);
+                A a = new A(this.context.ConvertUrl(this.url), null, this.Target);
                 a.AppendChild(img);
                 a.Render(writer);
             }
