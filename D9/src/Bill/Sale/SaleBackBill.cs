@@ -222,11 +222,11 @@ namespace D9.Bill.Sale
             // The base result's CustomData is extended, not replaced, so the page also gets the
             // draft flag and the points values.
             IResultData result = base.SaveBillPost(bill);
-            IHashObject hasData =(IHashObject)result.CustomData;
-            hasData["IsDraft"] = bill.IsDraft;
-            hasData["ExchangeCent"] = bill.ExchangeCent;
-            hasData["DeductionCent"] = bill.DeductionCent;
-            result.CustomData = hasData;
+            IHashObject customData =(IHashObject)result.CustomData;
+            customData["IsDraft"] = bill.IsDraft;
+            customData["ExchangeCent"] = bill.ExchangeCent;
+            customData["DeductionCent"] = bill.DeductionCent;
+            result.CustomData = customData;
             // The online-shop order is cancelled only for shop slips (IsOS 1) that are saved as
             // final and succeeded. Drafts and failed saves leave the order alone.
             if (bill.IsOS == 1 && bill.IsDraft == 0 && result.IsSuccess)
