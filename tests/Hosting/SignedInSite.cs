@@ -132,6 +132,12 @@ namespace D9.Tests.Hosting
             }));
         }
 
+        /// <summary>Signs the user out: the session holds nothing, as before a login.</summary>
+        public void SignOut()
+        {
+            session.Clear();
+        }
+
         /// <summary>
         /// Puts rows in place for the commands whose text holds the part (after the account rows, which
         /// win for a part of theirs): a JSON array of rows, or an array of arrays for several result sets.

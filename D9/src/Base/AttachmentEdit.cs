@@ -14,6 +14,7 @@ namespace D9.Base
     /// <summary>
     /// 业务附件编辑
     /// </summary>
+    [NeedLogin]
     public class AttachmentEdit : Page
     {
         AttachmentBLL bll = new AttachmentBLL();

@@ -18,6 +18,7 @@ namespace D9.Base
     /// <summary>
     /// Bulk update of a single column on BD_Btype for all of the selected customer ids.
     /// </summary>
+    [NeedLogin]
     public class BtypeMultiEdit : Page
     {
 

@@ -13,6 +13,7 @@ using System.Data.SqlClient;
 using System.Web;
 using System.Web.SessionState;
 namespace D9.Base {
+    [NeedLogin]
     public class CustomBaseTreeEdit:Page {
         public override void Initialize() {
             base.Initialize();

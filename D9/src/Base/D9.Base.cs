@@ -582,6 +582,7 @@ namespace D9.Base
 
         }
     }
+    [NeedLogin]
     public class CustomBaseEdit : Page
     {
         public override void Initialize()

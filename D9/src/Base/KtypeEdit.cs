@@ -24,6 +24,7 @@ using MyGJP.SDK.InterfaceEntity;
 
 namespace D9.Base
 {
+    [NeedLogin]
     public class KtypeEdit : Page
     {
         public override void Initialize()

@@ -22,6 +22,7 @@ namespace D9.Base
     /// Edit page for warehouse storage positions. Saving is local, and uploads to the platform
     /// always cover every position of a warehouse.
     /// </summary>
+    [Galbenia.Web.Script.NeedLogin]
     public class KtypePtEdit : Galbenia.Web.Script.Page
     {
         public override void Initialize()

@@ -16,6 +16,7 @@ namespace D9.Base
     /// <summary>
     /// Bulk update of a single column on BD_Goods for all of the selected goods ids.
     /// </summary>
+    [NeedLogin]
     public class PtypeMultiEdit : Page
     {
 

@@ -4,6 +4,7 @@ using D9.BLL.BaseInfo.ProductionTemplate;
 
 namespace D9.Base
 {
+    [NeedLogin]
     public class SaveAs : Page 
     {
         public override void Initialize()

@@ -15,6 +15,7 @@ namespace D9.Base
     /// <summary>
     /// 计量单位维护
     /// </summary>
+    [NeedLogin]
     public class UnitCommonEdit : Page
     {
         public override void Initialize()

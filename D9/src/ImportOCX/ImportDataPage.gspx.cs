@@ -10,6 +10,7 @@ using System.Text.RegularExpressions;
 
 namespace D9.ImportOCX
 {
+    [NeedLogin]
     public class ImportDataPage : Page<ImportDataPageParams>
     {
         //模板配置

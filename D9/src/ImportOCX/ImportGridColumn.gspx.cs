@@ -15,6 +15,7 @@ namespace D9.ImportOCX
     /// <summary>
     /// 列配置模板
     /// </summary>
+    [NeedLogin]
     public class ImportGridColumn : Page<ImportDataPageParams>
     {
         //模板配置

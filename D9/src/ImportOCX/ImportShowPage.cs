@@ -12,6 +12,7 @@ using D9.Model;
 
 namespace D9.ImportOCX
 {
+    [Galbenia.Web.Script.NeedLogin]
     public class ImportShowPage : Galbenia.Web.Script.Page<ImportDataPageParams>
     {
         public static List<XMLTable> xmltable = new List<XMLTable>();

@@ -7,6 +7,7 @@ using D9.Common;
 
 namespace D9.ImportOCX
 {
+    [NeedLogin]
     public class ImportUtils : Page
     {
         public override void Initialize()

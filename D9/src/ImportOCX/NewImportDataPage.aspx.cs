@@ -23,6 +23,7 @@ using NPOI.SS.UserModel;
 
 namespace D9.ImportOCX
 {
+    [NeedLogin]
     public class NewImportDataPage : Page<ImportDataPageParams>
     {
         //xml实体对象：如材料入库入库单

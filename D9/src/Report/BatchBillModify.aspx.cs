@@ -16,6 +16,7 @@ namespace D9.Report
     /// Web page whose single web method applies one chosen field value to many bills and reports
     /// how many succeeded and which failed.
     /// </summary>
+    [Galbenia.Web.Script.NeedLogin]
     public class BatchBillModify : Galbenia.Web.Script.Page
     {
         public override void Initialize()

@@ -12,6 +12,7 @@ using System.Web;
 
 namespace D9.Report
 {
+    [NeedLogin]
     public class EditNotice : Page
     {
         public override void Initialize()

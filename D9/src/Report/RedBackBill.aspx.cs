@@ -13,6 +13,7 @@ using D9.Common;
 
 namespace D9.Report
 {
+    [NeedLogin]
     public class RedBackBill : Page
     {
         public override void Initialize()

@@ -9,6 +9,7 @@ using System;
 
 namespace D9.SysSet
 {
+    [NeedLogin]
     public class Archiving : Page
     {
         ArchivingBLL bll = new ArchivingBLL();

@@ -17,6 +17,7 @@ namespace D9.SysSet
     /// scheme. SaveData writes the scheme, its steps for up to five levels and their reasons in one
     /// transaction.
     /// </summary>
+    [Galbenia.Web.Script.NeedLogin]
     public class AuditSetInfo : Galbenia.Web.Script.Page
     {
         private D9.BLL.Bill.BillParentBLL bll = new D9.BLL.Bill.BillParentBLL();

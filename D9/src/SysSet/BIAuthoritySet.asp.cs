@@ -20,6 +20,7 @@ namespace D9.SysSet
     /// items (F). Each right type is 0 = none, 1 = partial or 2 = all, as the option lists below
     /// spell out.
     /// </summary>
+    [NeedLogin]
     public class BIAuthoritySet : Page
     {
         private IBaseInfo<KtypeModel> ktype = BaseManager.CreateInstall<KtypeModel>(BaseInfoType.KtypeInfo);

@@ -14,6 +14,7 @@ namespace D9.SysSet
     /// Edits barcode parsing rules. QueryBarcodeRuleSet also fills request through ref, and that is
     /// sent as Info.
     /// </summary>
+    [Galbenia.Web.Script.NeedLogin]
     public class BarcodeRuleSet : Galbenia.Web.Script.Page
     {
         public override void Initialize()

@@ -14,6 +14,7 @@ namespace D9.SysSet
     /// <summary>
     /// Bill numbering settings, one grid row per bill type, filtered by bill category.
     /// </summary>
+    [NeedLogin]
     public class BillCodeSet : Page
     {
         public override void Initialize()

@@ -16,6 +16,7 @@ namespace D9.SysSet
     /// Custom bill field settings: a fixed tree of bill types plus three field lists, one for each
     /// defined type 0, 1 and 2.
     /// </summary>
+    [NeedLogin]
     public class BillDefinedSet : Page
     {
         public override void Initialize()

@@ -14,6 +14,7 @@ namespace D9.SysSet
     /// <summary>
     /// Multi-warehouse settings per bill type. Saving uses one Task, the same way BillCodeSet does.
     /// </summary>
+    [NeedLogin]
     public class BillMultiWhsSet : Page
     {
         public override void Initialize()

@@ -15,6 +15,7 @@ namespace D9.SysSet
     /// Print options per bill type, plus one ExportRecordPrintCount value sent separately from the
     /// per-bill list.
     /// </summary>
+    [NeedLogin]
     public class BillPrintSet : Page
     {
         /// <summary>

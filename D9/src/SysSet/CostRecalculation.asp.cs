@@ -10,6 +10,7 @@ namespace D9.SysSet
     /// <summary>
     /// Starts a stock cost recalculation that runs from a given start date up to the current time.
     /// </summary>
+    [NeedLogin]
     public class CostRecalculation : Page
     {
         public override void Initialize()

@@ -10,6 +10,7 @@ using D9.BLL.SysSet;
 
 namespace D9.SysSet
 {
+    [NeedLogin]
     public class MonthBalance : Page
     {
         public override void Initialize()        {

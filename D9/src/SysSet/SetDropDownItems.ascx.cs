@@ -10,6 +10,7 @@ using D9.DAL.SysSet;
 
 namespace D9.SysSet
 {
+    [NeedLogin]
     public class SetDropDownItems : Page
     {
         public override void Initialize()

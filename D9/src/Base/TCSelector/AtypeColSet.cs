@@ -14,6 +14,7 @@ namespace D9.Base.TCSelector
     /// Lists accounting types for the in and out columns. The lists are bound at start and can be
     /// reloaded through the web methods.
     /// </summary>
+    [global::Galbenia.Web.Script.NeedLogin]
     public class AtypeColSet : global::Galbenia.Web.Script.Page
     {
 

@@ -15,6 +15,7 @@ using System.IO;
 
 namespace D9.Base.TCSelector
 {
+    [global::Galbenia.Web.Script.NeedLogin]
     public class ImportSN : global::Galbenia.Web.Script.Page
     {
         /// <summary>

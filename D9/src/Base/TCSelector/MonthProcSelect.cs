@@ -6,6 +6,7 @@ using System.Data;
 
 namespace D9.Base.TCSelector
 {
+    [global::Galbenia.Web.Script.NeedLogin]
     public class MonthProcSelect : global::Galbenia.Web.Script.Page
     {
 

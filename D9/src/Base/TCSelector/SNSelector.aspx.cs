@@ -15,6 +15,7 @@ namespace D9.Base.TCSelector
     /// Serial number entry and selection page for stock in and out bills. InOutType picks the mode:
     /// 0 and the view mode only list the serials passed in, and the others also load stock serials.
     /// </summary>
+    [NeedLogin]
     public class SNSelector : Page<HashObject>
     {
         public override void Initialize()

@@ -18,6 +18,7 @@ namespace D9.Base.TCSelector
     /// <summary>
     /// Page for picking stock batches, optionally marking the batch already entered on the bill.
     /// </summary>
+    [Galbenia.Web.Script.NeedLogin]
     public class SelectBatch : Galbenia.Web.Script.Page<HashObject>
     {
         public override void Initialize()

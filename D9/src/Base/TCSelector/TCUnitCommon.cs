@@ -15,6 +15,7 @@ namespace D9.Base.TCSelector
     /// <summary>
     /// 计量单位选择器
     /// </summary>
+    [NeedLogin]
     public class TCUnitCommon : Page
     {
         public override void Initialize()

@@ -11,6 +11,7 @@ namespace D9.Base.TCSelector
     /// <summary>
     /// Pick-list page for membership card types. The whole table is loaded at once, without paging.
     /// </summary>
+    [NeedLogin]
     public class TCVipCardType : Page<HashObject>
     {
         public override void Initialize()

@@ -7,6 +7,7 @@ using Galbenia.Task;
 
 namespace D9.Bill.BillFormula
 {
+    [NeedLogin]
     public class AddFormulaColumn : Page
     {
         public override void Initialize()

@@ -9,6 +9,7 @@ using System.Text.RegularExpressions;
 
 namespace D9.Bill.BillFormula
 {
+    [NeedLogin]
     public class SetFormula : Page
     {
         public override void Initialize()

@@ -13,6 +13,7 @@ namespace D9.Bill.Vip
     /// <summary>
     /// 积分调整页面逻辑
     /// </summary>
+    [NeedLogin]
     public class AdjustmentBill : Page
     {
         public override void Initialize()

@@ -15,6 +15,7 @@ namespace D9.Bill.Vip
     /// Page for looking up member cards by keyword. Initialize always leaves an object in
     /// Context["obj"] for the page script.
     /// </summary>
+    [Galbenia.Web.Script.NeedLogin]
     public class VipCardInput : Galbenia.Web.Script.Page
     {
         public override void Initialize()

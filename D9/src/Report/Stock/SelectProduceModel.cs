@@ -11,6 +11,7 @@ using D9.Interface.Model;
 
 namespace D9.Report.Stock
 {
+     [NeedLogin]
      public class SelectProduceModel:Page
     {
         public override void Initialize()

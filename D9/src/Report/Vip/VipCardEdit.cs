@@ -12,6 +12,7 @@ namespace D9.Report.Vip
     using D9.Interface.Model;
     using System.Data;
 
+    [NeedLogin]
     public class VipCardEdit : Page<HashObject>
     {
         public override void Initialize()
