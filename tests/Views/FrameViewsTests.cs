@@ -137,11 +137,13 @@ namespace D9.Tests.Views
         }
 
         [Fact]
-        public void TheServiceChatWritesItsScriptTagWithTheQQUrlEncoded()
+        public void TheServiceChatWritesItsScriptTagWithTheQQUrlEncoded_AndLoadsNoScriptFromElsewhere()
         {
-            Answer answer = SignedInSite.SignedIn().Get("/QQChart.gspx?pageParams=" + Uri.EscapeDataString("{\"QQUrl\":\"http://qq/chat?a=1&b=\\\"2\"}"));
+            Answer answer = SignedInSite.SignedIn().Get("/QQChart.gspx?pageParams=" + Uri.EscapeDataString("{\"QQUrl\":\"http://wpa.qq.com/chat?a=1&b=\\\"2\"}"));
+            Answer elsewhere = SignedInSite.SignedIn().Get("/QQChart.gspx?pageParams=" + Uri.EscapeDataString("{\"QQUrl\":\"http://example.com/qq.com/chat.js\"}"));
 
-            Assert.Contains("<script charset=\"utf-8\" type=\"text/javascript\" src=\"http://qq/chat?a=1&amp;b=&quot;2\"></script>", answer.Body);
+            Assert.Contains("<script charset=\"utf-8\" type=\"text/javascript\" src=\"http://wpa.qq.com/chat?a=1&amp;b=&quot;2\"></script>", answer.Body);
+            Assert.Contains("<script charset=\"utf-8\" type=\"text/javascript\" src=\"\"></script>", elsewhere.Body);
         }
     }
 }
