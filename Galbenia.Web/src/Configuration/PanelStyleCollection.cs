@@ -12,11 +12,11 @@ namespace Galbenia.Web.Configuration
         {
             get { return _properties; }
         }
-        public AssemblyInfo this[int index]
+        public PanelStyleInfo this[int index]
         {
             get
             {
-                return ((AssemblyInfo)(BaseGet(index)));
+                return ((PanelStyleInfo)(BaseGet(index)));
             }
             // Replaces the element at index by removing it and inserting the new value at the same
             // position.
