@@ -29,8 +29,28 @@ namespace D9.Tests.GalbeniaWeb
         public XmlFieldKind Kind { get; set; }
     }
 
+    public class XmlPage
+    {
+        public XmlPage()
+        {
+            PageSize = 15;
+        }
+
+        public int PageSize { get; set; }
+    }
+
     public class XmlSerializerTests
     {
+        [Fact]
+        public void Serialize_KeepsAZeroThatTheConstructorWouldReplace()
+        {
+            var serializer = new XmlSerializer();
+
+            XmlPage page = serializer.Deserialize<XmlPage>(serializer.Serialize(new XmlPage { PageSize = 0 }));
+
+            Assert.Equal(0, page.PageSize);
+        }
+
         [Fact]
         public void Deserialize_AcceptsARequiredPropertyThatAChildElementFills()
         {

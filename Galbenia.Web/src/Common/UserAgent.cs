@@ -220,13 +220,13 @@ namespace Galbenia.Web.Common
             int v = 0;
             int p;
             decimal maxVersion = 0.0m;
-            // Reads the three characters after every ".NET CLR " and keeps the largest. For
-            // example, "1.1" and "2.0" give ".NET2.0".
+            // Reads the three characters after every ".NET CLR " (fewer at the end of the agent) and
+            // keeps the largest. For example, "1.1" and "2.0" give ".NET2.0".
             while ((p = userAgent.IndexOf(".NET CLR ", v)) >= 0)
             {
                 if (p >= 0)
                 {
-                    string clr = userAgent.Substring(p + ".NET CLR ".Length, 3);
+                    string clr = userAgent.Substring(p + ".NET CLR ".Length, Math.Min(3, userAgent.Length - p - ".NET CLR ".Length));
                     decimal d;
                     if (decimal.TryParse(clr, out d))
                     {
@@ -234,7 +234,7 @@ namespace Galbenia.Web.Common
                     }
                 }
                 // Moves past the parsed digits so the same occurrence is not found again.
-                v = p + ".NET CLR ".Length + 3;
+                v = Math.Min(p + ".NET CLR ".Length + 3, userAgent.Length);
             }
             return maxVersion > 0 ? ".NET" + maxVersion : null;
         }

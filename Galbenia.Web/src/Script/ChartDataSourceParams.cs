@@ -15,5 +15,12 @@ namespace Galbenia.Web.Script {
         /// </summary>
         internal ChartDataSourceBase DataSource;
         public string DataSourceField;
+
+        /// <summary>
+        /// A copy of these params of the same type, for one session's data source.
+        /// </summary>
+        internal ChartDataSourceParams Copy() {
+            return (ChartDataSourceParams)MemberwiseClone();
+        }
     }
 }

@@ -547,7 +547,8 @@ namespace Galbenia.Web.Script
 		{
 			foreach (string key in items.Keys)
 			{
-				ChartDataSourceParams chartParam = (ChartDataSourceParams)items[key];
+				// The cached params are shared by every session, so each session gets its own copy.
+				ChartDataSourceParams chartParam = ((ChartDataSourceParams)items[key]).Copy();
 				string dataSourceField = chartParam.DataSourceField;
 				if (!string.IsNullOrEmpty(dataSourceField) && dataSourceField.Trim().StartsWith("$") && dataSourceField.Length > 3)
 				{

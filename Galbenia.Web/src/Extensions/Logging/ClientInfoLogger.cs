@@ -31,7 +31,7 @@ namespace Galbenia.Web.Extensions.Logging
             item.Os = data.GetValue<string>("Os");
             item.SlVersion = data.GetValue<string>("slVersion");
             var httpContext = System.Web.HttpContext.Current;
-            LogQueue.LogSessionVar(item, httpContext.Session);
+            LogQueue.LogSessionVar(item, httpContext != null ? httpContext.Session : null);
             LogQueue.Add(item);
         }
     }

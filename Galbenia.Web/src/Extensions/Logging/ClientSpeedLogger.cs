@@ -56,7 +56,7 @@ namespace Galbenia.Web.Extensions.Logging
                 var request = httpContext.Request;
                 item.IPAddress = WebUtils.GetIP();
             }
-            LogQueue.LogSessionVar(item, httpContext.Session);
+            LogQueue.LogSessionVar(item, httpContext != null ? httpContext.Session : null);
             LogQueue.Add(item);        
         }
     }

@@ -43,9 +43,9 @@ namespace Galbenia.Web.Validation.Validators
         // 这个Attribute对应的Validator类型，具体的子类根据需要重写。
         protected override Validator DoCreateValidator(Type targetType)
         {
-            // On the server this is a MinValueValidator carrying the same bound, boundary type and
+            // On the server this is a MinLengthValidator carrying the same bound, boundary type and
             // Negated flag.
-            return new MinValueValidator(lowerBound, lowerBoundType, this.Negated);
+            return new MinLengthValidator(lowerBound, lowerBoundType, this.Negated);
         }
 
         internal IComparable LowerBound

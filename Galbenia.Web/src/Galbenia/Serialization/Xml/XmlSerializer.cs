@@ -432,8 +432,9 @@ namespace Galbenia.Serialization.Xml {
                 Type underlyingType;
                 if (IsSimpleType(propType, out underlyingType)) {
                     bool needWriteAttribute = true;
-                    // DefaultValue attribute
-                    object defaultValue = GetDefaultValue(property, propType, underlyingType);
+                    // DefaultValue attribute: only the value that loading gives a missing attribute is left out
+                    object defaultValue;
+                    GetDefaultValueFromAttribute(property, out defaultValue);
                     if (defaultValue != null) {
                         defaultValue = Convert.ChangeType(defaultValue, underlyingType, null);
                         if (defaultValue.Equals(propValue)) {
