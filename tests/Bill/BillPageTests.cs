@@ -65,5 +65,17 @@ namespace D9.Tests.Bill
             Assert.Equal(tenDaysBack.AddDays(-tenDaysBack.Day), check["BillEndDate"]);
             Assert.Equal(6, check["BTypeID"]);
         }
+
+        [Fact]
+        public void UnitsOfAGoods_AreReadFromTheGivenDatabase_AndLeaveTheDefaultConnectionAlone()
+        {
+            Galbenia.Task.TaskConfig.ConnectString = null;
+
+            new D9.Bill.AuQtySet().intiDataSource(3, D9.Tests.Hosting.TestRequests.StubDb);
+
+            Assert.Null(Galbenia.Task.TaskConfig.ConnectString);
+            RecordedCommand units = Assert.Single(CommandLog.Commands, c => c.CommandText.Contains("FROM BD_Goods_Price"));
+            Assert.Equal(D9.Tests.Hosting.TestRequests.StubDb, units.ConnectionString);
+        }
     }
 }

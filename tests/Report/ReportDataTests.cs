@@ -84,5 +84,36 @@ namespace D9.Tests.Report
             Assert.True(Has(queries[0], "BillNo", "11") && Has(queries[0], "SerialNoMgt", "True"));
             Assert.True(Has(queries[1], "BillNo", "12") && Has(queries[1], "SerialNoMgt", "True"));
         }
+
+        [Fact]
+        public void BalanceSheet_WithTotalsHidden_OtherCapitalStillTakesTheImbalance()
+        {
+            var sheet = new System.Data.DataTable();
+            foreach (string column in new[] { "FinanceName", "Path", "FinanceNameB", "PathB" })
+                sheet.Columns.Add(column);
+            sheet.Columns.Add("Total", typeof(decimal));
+            sheet.Columns.Add("TotalB", typeof(decimal));
+            sheet.Rows.Add("资产", "00001", "所有者权益类", "00002", 1000m, 950m);
+            sheet.Rows.Add("", "", "未分配利润", "0000200001", System.DBNull.Value, 30m);
+            sheet.Rows.Add("", "", "其他资本", "0000200002", System.DBNull.Value, 0m);
+            var profit = new System.Data.DataTable();
+            profit.Columns.Add("Profit", typeof(decimal));
+            profit.Rows.Add(50m);
+            D9.Tests.Web.PagesTests.SignIn();
+            StubAnswers.Add("UP_MF_BalanceSheetQuery", sheet, profit);
+            DbHelper._ScriptDbItemList list;
+            try
+            {
+                list = (DbHelper._ScriptDbItemList)new D9.Report.Accounts.BalanceSheetPagerSource(new HashObject()).GetItemList(0, 15);
+            }
+            finally
+            {
+                StubAnswers.Clear();
+                System.Web.HttpContext.Current = null;
+            }
+
+            // 1000 - 950, with the retained profit's change from 30 to 50 backed out.
+            Assert.Equal(30m, ((object[])list.rows[2])[System.Array.FindIndex(list.fields, f => f.ToLower() == "totalb")]);
+        }
     }
 }

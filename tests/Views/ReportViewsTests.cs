@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using D9.Tests.Hosting;
 using Xunit;
 
@@ -160,6 +161,24 @@ namespace D9.Tests.Views
             Assert.Equal(2, lines.Length);
             Assert.Contains("BillNo=11, BillType=101,", lines[0]);
             Assert.Contains("BillNo=12, BillType=101,", lines[1]);
+        }
+
+        [Fact]
+        public void PartnerStatement_SecondPage_CarriesTheBalanceOfTheBillsOnTheFirst()
+        {
+            SignedInSite site = SignedInSite.SignedIn();
+            string pagerId = SignedInSite.PagerId(site.Get("/Report/Accounts/BatchWLDZQuery.gspx"), "grid");
+            site.Answer("AS BeforeARTotal", "[{\"BeforeARTotal\":100,\"BeforeBRTotal\":0,\"BeforeAPTotal\":0,\"BeforeBPTotal\":0}]");
+            string bill = "{\"BTypeCode\":\"B07\",\"BillName\":\"销售单\",\"Red\":1,\"Property\":0,\"Qty\":1,\"Total\":10,\"Privilege\":0,\"MulATotal\":0,"
+                + "\"ARTotal\":10,\"APTotal\":0,\"BRTotal\":0,\"BPTotal\":0,\"Freight\":0,\"FreightPayTotal\":0,\"FreightTotal\":0,\"IsReconciled\":0,\"ROWCOUNT\":4}";
+            site.Answer("UP_PD_QueryBatchWLDZ", "[" + string.Join(",", Enumerable.Repeat(bill, 4)) + "]");
+            site.TakeCommands();
+
+            Answer answer = site.PagerData(pagerId, "{\"QueryF2\":1,\"BTypeID\":\"7\"}", 2, 2);
+
+            Assert.False(answer.JsonError, answer.Body);
+            Assert.Contains("pageNo=1, pageSize=4,", Command("UP_PD_QueryBatchWLDZ"));
+            Assert.Equal(new[] { "130", "140" }, Regex.Matches(answer.Body, ",4,(\\d+),\"\",0,0\\]").Cast<Match>().Select(m => m.Groups[1].Value));
         }
     }
 }

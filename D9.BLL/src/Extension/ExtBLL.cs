@@ -541,8 +541,8 @@ namespace D9.BLL.Extension
                         //扩展是否存在
                         if (GetRescourceAssembly(pathInfo.Assembly) != null)
                         {
-                            // Each node is committed in its own transaction. Only nodes actually
-                            // stored add their MenuID to menuIDStr.
+                            // Each node is committed in its own transaction. Nodes that are stored,
+                            // or whose store fails, add their MenuID to menuIDStr.
                             OperateMenuNode(task, pathInfo, ref menuIDStr);
                         }
                     }
@@ -702,9 +702,10 @@ namespace D9.BLL.Extension
             }
             catch (Exception)
             {
-                // A failed node is rolled back and skipped without an error. Its ID is not added
-                // to the list, so the purge removes its earlier rows.
+                // A failed node is rolled back and skipped without an error. Its ID is still kept
+                // in the list, so the purge leaves its earlier rows.
                 task.RollbackTransaction();
+                str.AppendFormat("{0}{1}", str.Length > 0 ? "," : "", nodeValue["MenuID"]);
             }
         }
 

@@ -17,10 +17,7 @@ namespace D9.Bill
         public DataTable intiDataSource(int GoodsID,string conString)
         {
             DataTable dt = new DataTable();
-            // TaskConfig.ConnectString is static, so this also sets the default connection for
-            // every later parameterless Task.
-            Galbenia.Task.TaskConfig.ConnectString = conString;
-            using (Galbenia.Task.Task db = new Galbenia.Task.Task())
+            using (Galbenia.Task.Task db = new Galbenia.Task.Task(conString))
             {
                 // UnitID 1 is the base unit, and 2 and 3 are auxiliary units. Any other ID gets a
                 // null name. Rows come out ordered by UnitID.

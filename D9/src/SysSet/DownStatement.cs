@@ -242,7 +242,8 @@ namespace D9.SysSet
                 if (WxPayConfigSettings.IsSet(profile))
                     return;
 
-                IHashObject hasObj = new HashObject();
+                // The account's stored payment settings, as the application's config event reads them.
+                IHashObject hasObj = new D9.BLL.Login.WXPayDBConfig().QueryWXPaySetDataForCache(SessionManager.GetLoginUser()) ?? new HashObject();
                 WxPayConfigSettings.SetValue(profile, new WxPayConfig()
                 {
                     AppID = hasObj.GetValue<string>("AppID", string.Empty),

@@ -25,7 +25,7 @@ namespace D9.Bill.BillFormula
         {
             string sql_Serachmax = @"DECLARE @ColumnDataField VARCHAR(100),@Number INT,@NewColumnDataField VARCHAR(100),@order INT 
  
-                           SET  @ColumnDataField = (SELECT  TOP 1 ColumnDataField FROM dbo.SS_BillFormula WHERE ColumnDataField LIKE 'CustomerColumn%'  AND BillType=@BillType order by ColumnDataField desc)
+                           SET  @ColumnDataField = (SELECT  TOP 1 ColumnDataField FROM dbo.SS_BillFormula WHERE ColumnDataField LIKE 'CustomerColumn%'  AND BillType=@BillType order by LEN(ColumnDataField) desc, ColumnDataField desc)
                            
                            SELECT @Number = SUBSTRING(@ColumnDataField,15,LEN(@ColumnDataField)-14)  
                            SELECT @NewColumnDataField =  'CustomerColumn'+ CONVERT(VARCHAR(10), @Number+1)

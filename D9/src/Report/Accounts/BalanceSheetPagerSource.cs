@@ -18,6 +18,13 @@ namespace D9.Report.Accounts
         /// </summary>
         [NonSerialized]
         private DataTable table;
+
+        /// <summary>
+        /// Set while DoQuery balances the two sides, which needs the sums whatever the totals
+        /// setting says.
+        /// </summary>
+        [NonSerialized]
+        private bool balancing;
         #endregion
 
         #region 构造
@@ -83,7 +90,9 @@ namespace D9.Report.Accounts
                 }
 
                 int itemCount = 0;
+                balancing = true;
                 IHashObject dr1 = DoSum(dbHelper, out  itemCount);
+                balancing = false;
                 // The imbalance between the two sides, with the retained-profit change backed out:
                 // for Total 1000, TotalB 950, old retained profit 30 and new 50, the difference is
                 // 1000 - 950 + 30 - 50 = 30.
@@ -119,9 +128,10 @@ namespace D9.Report.Accounts
                    IHashObject dr2 = DoSum(dbHelper, out  itemCount);
                    DataRow dr4 = table.NewRow();
                    dr4["FinanceName"] = "合计";
-                   dr4["Total"] = dr2["Total"];
+                   // With the totals hidden the sums are empty, and the row's cells stay empty.
+                   dr4["Total"] = dr2["Total"] ?? DBNull.Value;
                    dr4["FinanceNameB"] = "";
-                   dr4["TotalB"] = dr2["TotalB"];
+                   dr4["TotalB"] = dr2["TotalB"] ?? DBNull.Value;
                    table.Rows.Add(dr4);
             }
 
@@ -141,7 +151,7 @@ namespace D9.Report.Accounts
             IHashObject dr3 = new HashObject();
 
             //判断是否显示合计
-            if (ConfigData.GeteValue<int>(ConfigKey.ReportSum, 0, null) == 0)
+            if (!balancing && ConfigData.GeteValue<int>(ConfigKey.ReportSum, 0, null) == 0)
             {
                 return dr3;
             }

@@ -62,8 +62,11 @@ namespace D9.Report.Accounts
                     // This is a long timeout because the procedure covers the whole date range for
                     // every permitted partner.
                     task.CommandTimeout = 1000;
-                    task.AddParameter("@pageNo", param.GetValue<int>("PageNo", 1));
-                    task.AddParameter("@pageSize", param.GetValue<int>("PageSize", 15));
+                    // The rows of the earlier pages are read too, so that the running balances carry
+                    // their bills; they are dropped before the page is returned.
+                    int skip = (param.GetValue<int>("PageNo", 1) - 1) * param.GetValue<int>("PageSize", 15);
+                    task.AddParameter("@pageNo", 1);
+                    task.AddParameter("@pageSize", skip + param.GetValue<int>("PageSize", 15));
                     // The default start date is the first of the current month: on the 17th,
                     // AddDays(-16) gives the 1st.
                     task.AddParameter("@BeginDate", param.GetValue<string>("BillStartDate", DateTime.Now.Date.AddDays(-DateTime.Now.Day + 1).ToString()));
@@ -78,6 +81,7 @@ namespace D9.Report.Accounts
 
                     string strSQL = "UP_PD_QueryBatchWLDZ";
                     DataTable dt = task.ExecuteProcedureEx(strSQL)[0];
+                    DataRow firstOfPage = dt.Rows.Count > skip ? dt.Rows[skip] : null;
                     // These columns are filled here, not by the procedure. In the multi-partner
                     // branch, rows whose BTypeCode has no match in the balance table keep them
                     // empty and are not sign-flipped.
@@ -209,6 +213,15 @@ namespace D9.Report.Accounts
                         }
                     }
                     #endregion
+                    if (skip > 0)
+                    {
+                        // The page keeps the opening row of a partner whose first bill opens it.
+                        int first = firstOfPage == null ? dt.Rows.Count : dt.Rows.IndexOf(firstOfPage);
+                        if (first > 0 && dt.Rows[first - 1]["BillName"].ToString() == "期初" && dt.Rows[first - 1]["BTypeCode"].ToString() == firstOfPage["BTypeCode"].ToString())
+                            first--;
+                        for (int i = 0; i < first; i++)
+                            dt.Rows.RemoveAt(0);
+                    }
                     result.Data = dt;
                     return result;
                 },

@@ -26,11 +26,8 @@ namespace D9.Report.Accounts
             // Start of the period whose Name is '本期'. GetSysPlan and DataSource each run this
             // query.
             string sql = @"SELECT StartDate FROM dbo.SS_MonthProc WHERE Name = '本期' ";
-            // The parameterless Task takes its connection from TaskConfig, so this must be set
-            // before the Task is created.
-            TaskConfig.ConnectString = SessionManager.ConnectionString;
             DataRow row;
-            using (Task task = new Task())
+            using (Task task = new Task(SessionManager.ConnectionString))
             {
                 row = task.ExecuteFirstRowSQL(sql);
             }
@@ -163,9 +160,7 @@ namespace D9.Report.Accounts
                 // the summary empty.
                 if (D9.BLL.SysSet.ConfigData.GeteValue(ConfigKey.ReportSum, 0) == 1)
                 {
-                    // This Task relies on the TaskConfig connection set by GetReportData during
-                    // DoQuery.
-                    using (Task task = new Task())
+                    using (Task task = new Task(SessionManager.ConnectionString))
                     {
                         task.AddParameter("@BeginDate", queryParams.GetValue("BillStartDate", _startDate));
                         // An empty BillEndDate means no upper limit and is sent as
@@ -251,8 +246,7 @@ namespace D9.Report.Accounts
             public DataTable GetReportData(IHashObject param)
             {
                 DataTable result = new DataTable();
-                TaskConfig.ConnectString = SessionManager.ConnectionString;
-                using (Task task = new Task())
+                using (Task task = new Task(SessionManager.ConnectionString))
                 {
                     task.AddParameter("@PageNo", param.GetValue<int>("PageNo", 1));
                     task.AddParameter("@PageSize", param.GetValue<int>("PageSize", 15));

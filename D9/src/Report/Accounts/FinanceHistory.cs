@@ -130,9 +130,7 @@ namespace D9.Report.Accounts
                 // Always overwritten from the session, so a caller cannot choose the operator.
                 param["OperatorID"] = SessionManager.GetLoginUser().UserId;
 
-                // Must be set before the parameterless Task below is created.
-                TaskConfig.ConnectString = SessionManager.ConnectionString;
-                using (Task task = new Task())
+                using (Task task = new Task(SessionManager.ConnectionString))
                 {
                     result = task.ExecuteProcedure("UP_MF_FinanceHistory", param);
                 }
