@@ -88,5 +88,29 @@ namespace D9.Tests.SoltaVel
             Assert.Contains("and apar.BTypeID =@BTypeID_", commands[2].CommandText);
             Assert.Equal("12", commands[2]["@BTypeID_"]);
         }
+
+        [Fact]
+        public void StockReport_SecondLayout_GivesSubTypeRowsTheirPathToDrillDownWith()
+        {
+            var found = new DataTable();
+            found.Columns.Add("Found", typeof(int));
+            found.Rows.Add(1);
+            var sums = new DataTable();
+            sums.Columns.Add("SumQty", typeof(decimal));
+            sums.Columns.Add("SumTotal", typeof(decimal));
+            sums.Rows.Add(0m, 0m);
+            StubAnswers.Add("SELECT 1 FROM BD_Goods_Type", found);
+            StubAnswers.Add("AS SumQty", sums);
+            try
+            {
+                var commands = Run("GetStockReport", "{DbName:'D9Data',PTypeID_:'00001',KTypeID_:'',SortID:'',NotZero:0,classLinear:1,CountNub:'1'}");
+
+                Assert.Contains(commands, c => c.CommandText.Contains("P.Path as PTypeID_"));
+            }
+            finally
+            {
+                StubAnswers.Clear();
+            }
+        }
     }
 }

@@ -351,11 +351,11 @@ namespace SoltaVel.CodeClass.PhoneClass.MethodClass
                     {
                         #region 有下级，显示商品类
 
-                        // In this layout a sub-type row returns its GoodsTypeID as PTypeID_
-                        // instead of its path, and an empty PTypeName. The join is always LEFT.
+                        // As in the first layout, a sub-type row returns its path as PTypeID_,
+                        // here with an empty PTypeName. The join is always LEFT.
                         // With NotZero, the zero-quantity condition only lands in the ON clause,
                         // so every sub-type is still listed, with Qty "0.00" when nothing matches.
-                        sb.AppendFormat(@"Select P.GoodsNo AS PTypeCode,P.GoodsID as PTypeID_,CASE WHEN LEN(p.Path)=5 THEN '00000' ELSE SUBSTRING(p.path,1,LEN(p.Path)-5) end as ParID_,'1' as Sonnum,'' PStandard,'' AS PType,'' PTypeName,  
+                        sb.AppendFormat(@"Select P.GoodsNo AS PTypeCode,P.Path as PTypeID_,CASE WHEN LEN(p.Path)=5 THEN '00000' ELSE SUBSTRING(p.path,1,LEN(p.Path)-5) end as ParID_,'1' as Sonnum,'' PStandard,'' AS PType,'' PTypeName,  
                                             '' as Unit, CASE WHEN Cast(IsNull(SUM(GS.Qty),'0') as int)=IsNull(SUM(GS.Qty),'0')   
                                             THEN Cast(Cast(IsNull(SUM(GS.Qty),'0') as decimal(18,2)) as varchar(20))      ELSE Cast(Cast(IsNull(SUM(GS.Qty),'0') as decimal(18,2)) as varchar(20)) END as Qty,  
                                             ''  Unit1,'' AuxUnitQty,  
