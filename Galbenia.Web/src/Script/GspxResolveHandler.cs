@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using Galbenia.Web.Script;
 using System.Xml;
@@ -205,6 +206,8 @@ namespace Galbenia.Web.Script
 							GetXmlNodeChart(document, gspxItem.ChartSessionKeys);
 
 							//Scheduler的信息分析
+							// A scheduler without a fixed date shows the day of the request, so such a page is not kept.
+							bool showsToday = document.GetElementsByTagName("Scheduler").Cast<XmlNode>().Any(n => n.Attributes["SelectedDate"] == null);
 							GetXmlNodeScheduler(document, gspxItem.SchedulerDataSource, scriptContext);
 
 							//分析整个gspx的xml文档结构
@@ -214,7 +217,7 @@ namespace Galbenia.Web.Script
 							gspxContent = JsonConvert.SerializeObject(gspxNode);
 							gspx.Cache = gspxContent;
 
-							if (!isLocal)
+							if (!isLocal && !showsToday)
 								GspxItems.Add(controlerName, gspxItem);
 						}
 					}
