@@ -164,6 +164,14 @@ namespace D9.Tests.Views
         }
 
         [Fact]
+        public void WeChatStatementDownload_TakesTheMerchantFromTheAccountsPaymentSettings()
+        {
+            Call("/D9/D9.Report.Accounts.WeiXinPayCheckQuery.ajax/DownLoadWeiXinBill", "{\"BillDate\":\"2026-05-02\"}");
+
+            Assert.Contains(SignedInSite.Site.TakeCommands(), c => c.Contains("from OT_OtherConfig where ConfigBelong = 4"));
+        }
+
+        [Fact]
         public void PartnerStatement_SecondPage_CarriesTheBalanceOfTheBillsOnTheFirst()
         {
             SignedInSite site = SignedInSite.SignedIn();
