@@ -525,37 +525,6 @@ namespace Galbenia.Serialization.Xml {
             throw new InvalidOperationException("不支持类型 " + type.FullName);
         }
 
-        private static object GetDefaultValue(MemberInfo member, Type type, Type underlyingType) {
-            object answer;
-
-            if (GetDefaultValueFromAttribute(member, out answer)) {
-                return answer;
-            }
-
-            if (type.IsGenericType) return null;
-
-            if (underlyingType == typeof(int)
-                || underlyingType == typeof(decimal)
-                || underlyingType == typeof(long)
-                || underlyingType == typeof(ulong)
-                || underlyingType == typeof(byte)
-                || underlyingType == typeof(uint)
-                || underlyingType == typeof(double)
-                || underlyingType == typeof(float)
-                || underlyingType == typeof(sbyte)
-                || underlyingType == typeof(short)
-                || underlyingType == typeof(ushort)
-                ) {
-                return 0;
-            }
-
-            if (underlyingType == typeof(bool)) {
-                return false;
-            }
-
-            return null;
-        }
-
         private static bool GetDefaultValueFromAttribute(MemberInfo member, out object answer) {
             object[] attrs = member.GetCustomAttributes(typeof(DefaultValueAttribute), false);
             if (attrs.Length > 0) {
