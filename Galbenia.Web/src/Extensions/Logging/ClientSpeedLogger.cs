@@ -50,13 +50,13 @@ namespace Galbenia.Web.Extensions.Logging
             item.ClientSLVersion = data.GetValue<string>("slVersion");
             item.Params = data.GetValue<string>("params");
             var httpContext = System.Web.HttpContext.Current;
-            // The caller address is only set while a request context exists.
+            // The caller address and session values are only taken while a request context exists.
             if (httpContext != null)
             {
                 var request = httpContext.Request;
                 item.IPAddress = WebUtils.GetIP();
+                LogQueue.LogSessionVar(item, httpContext.Session);
             }
-            LogQueue.LogSessionVar(item, httpContext != null ? httpContext.Session : null);
             LogQueue.Add(item);        
         }
     }
