@@ -64,9 +64,10 @@ namespace D9.Report.Accounts
                     task.CommandTimeout = 1000;
                     // The rows of the earlier pages are read too, so that the running balances carry
                     // their bills; they are dropped before the page is returned.
-                    int skip = (param.GetValue<int>("PageNo", 1) - 1) * param.GetValue<int>("PageSize", 15);
+                    int pageSize = param.GetValue<int>("PageSize", 15);
+                    int skip = (param.GetValue<int>("PageNo", 1) - 1) * pageSize;
                     task.AddParameter("@pageNo", 1);
-                    task.AddParameter("@pageSize", skip + param.GetValue<int>("PageSize", 15));
+                    task.AddParameter("@pageSize", skip + pageSize);
                     // The default start date is the first of the current month: on the 17th,
                     // AddDays(-16) gives the 1st.
                     task.AddParameter("@BeginDate", param.GetValue<string>("BillStartDate", DateTime.Now.Date.AddDays(-DateTime.Now.Day + 1).ToString()));
